@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ColdwildPoolManager : SingletonTemplate<ColdwildPoolManager>
+{
+	public static ColdwildPoolManager activePool => instance;
+
+	private bool turnedOn = true;
+
+	private Dictionary<int, Queue<GameObject>> pooledObjects = new Dictionary<int, Queue<GameObject>>();
+
+	private Dictionary<int, int> retrievedObjectKeys = new Dictionary<int, int>();
+
+	public static T Create<T>(T prefab, Vector3 position, Quaternion rotation) where T : MonoBehaviour
+	{
+		if ((bool)(Object)prefab.gameObject)
+		{
+			return Create(prefab.gameObject, position, rotation).GetComponent<T>();
+		}
+		return null;
+	}
+
+	public static void TurnOff()
+	{
+		activePool.turnedOn = false;
+	}
+
+	public static GameObject CreateAndRescale(GameObject prefab, Vector3 position, Quaternion rotation)
+	{
+		GameObject gameObject = Create(prefab, position, rotation);
+		if ((bool)gameObject)
+		{
+			gameObject.transform.localScale = Vector3.one;
+		}
+		return gameObject;
+	}
+
+	public static GameObject Create(GameObject prefab, Vector3 position, Quaternion rotation)
+	{
+		if (!activePool.turnedOn)
+		{
+			return null;
+		}
+		GameObject gameObject;
+		int instanceID = prefab.GetInstanceID();
+		if (activePool.pooledObjects.ContainsKey(instanceID))
+		{
+			Queue<GameObject> queue = activePool.pooledObjects[instanceID];
+			if (queue.Count > 0)
+			{
+				gameObject = queue.Dequeue();
+				gameObject.SetActive(value: true);
+			}
+			else
+			{
+				gameObject = Object.Instantiate(prefab, activePool.transform);
+			}
+		}
+		else
+		{
+			activePool.pooledObjects.Add(instanceID, new Queue<GameObject>());
+			gameObject = Object.Instantiate(prefab, activePool.transform);
+		}
+		activePool.retrievedObjectKeys.Add(gameObject.GetInstanceID(), instanceID);
+		gameObject.transform.position = position;
+		gameObject.transform.rotation = rotation;
+		return gameObject;
+	}
+
+	public static bool Return(GameObject obj)
+	{
+		if (activePool == null || !activePool.turnedOn)
+		{
+			return false;
+		}
+		int instanceID = obj.GetInstanceID();
+		if (activePool.retrievedObjectKeys.ContainsKey(instanceID))
+		{
+			int num = activePool.retrievedObjectKeys[instanceID];
+			activePool.retrievedObjectKeys.Remove(instanceID);
+			activePool.pooledObjects[num].Enqueue(obj);
+			obj.SetActive(value: false);
+			return true;
+		}
+		return false;
+	}
+
+	private static void Clear()
+	{
+		foreach (KeyValuePair<int, Queue<GameObject>> pooledObject in activePool.pooledObjects)
+		{
+			pooledObject.Value.Clear();
+		}
+		activePool.pooledObjects.Clear();
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DebugDisable : MonoBehaviour
+{
+    private void OnDisable()
+    {
+    }
+}

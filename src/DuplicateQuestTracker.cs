@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DuplicateQuestTracker
+{
+    public GameSession lastSession = null;
+    public int lastProposedIslandId = -1;
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using TMPro;
+
+//displays the data usually showed on the building processor
+public class InnInfoDisplay : MonoBehaviour
+{
+	public TextMeshProUGUI header;
+	public TextMeshProUGUI breadLeft;
+	public TextMeshProUGUI juiceLeft;
+	public TextMeshProUGUI reputation;
+
+	public void Init(string _header, int juiceRemains, int breadRemains, string repString)
+	{
+		header.text = _header;
+		breadLeft.text = string.Format(TranslationHandler.Translate("inn_bread_left"), breadRemains, 20, 2);
+		juiceLeft.text = string.Format(TranslationHandler.Translate("inn_juice_left"), juiceRemains, 20, 1);
+		reputation.text = repString;
+	}
+}

@@ -1,0 +1,419 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using System.IO;
+using DG.Tweening;
+using UnityEngine.UI; 
+using UnityEngine.EventSystems;
+
+public class IslandMapStruct {
+     public string name;
+     public int islandId;
+     public Vector2 mapPos;
+     public List<IslandTileStruct> tiles;
+     public bool visited;
+     public IslandType islandType;
+     public Ownership ownership;
+
+    public IslandMapStruct(Vector2 _mapPos, int _islandId, IslandType _islandType,Ownership _islandOwnership)
+    {
+        this.tiles = new List<IslandTileStruct>();
+        this.mapPos = _mapPos;
+        this.visited = false;
+        this.islandId = _islandId;
+        this.islandType = _islandType;
+        this.ownership = _islandOwnership;
+    }
+
+    public IslandMapStruct(BinaryReader reader, int loadedSaveVer)
+    {
+        int tilesCount = reader.ReadInt32();
+        tiles = new List<IslandTileStruct>();
+        for (int i = 0; i < tilesCount; ++i)
+        {
+            string buildingType = reader.ReadString();
+            switch (buildingType)
+            {
+                case "ixnenex_tradepost":
+                    tiles.Add(new TradePostTileStruct());
+                    break;
+                case "ixnenex_storage":
+                    tiles.Add(new StorageTileStruct());
+                    break;
+                case "ixnenex_market":
+                    tiles.Add(new MarketTileStruct());
+                    break;
+                case "ixnenex_shipshop":
+                    tiles.Add(new ShipVendorTileStruct());
+                    break;
+
+                case "ixnenex_lumbermill":
+                    tiles.Add(new LumberMillTileStruct());
+                    break;
+                case "ixnenex_windmill":
+                    tiles.Add(new WindmillTileStruct());
+                    break;
+
+                case "ixnenex_lumberjack":
+                    tiles.Add(new LumberjackTileStruct());
+                    break;
+                case "ixnenex_house":
+                    tiles.Add(new HouseTileStruct());
+                    break;
+                case "ixnenex_fueldepot":
+                    tiles.Add(new FuelDepotTileStruct());
+                    break;
+                case "ixnenex_tradeguild":
+                    tiles.Add(new TradeGuildTileStruct());
+                    break;
+                case "ixnenex_apple_garden":
+                    tiles.Add(new AppleGathererTileStruct());
+                    break;
+
+
+                case "ixnenex_oven":
+                    tiles.Add(new OvenTileStruct());
+                    break;
+                case "ixnenex_forge":
+                    tiles.Add(new ForgeTileStruct());
+                    break;
+                case "ixnenex_alchemist":
+                    tiles.Add(new AlchemistTileStruct());
+                    break;
+                case "ixnenex_tool_workshop":
+                    tiles.Add(new ToolWorkshopTileStruct());
+                    break;
+
+                case "ixnenex_iron_quarry":
+                    tiles.Add(new IronQuarryTileStruct());
+                    break;
+                case "ixnenex_stone_quarry":
+                    tiles.Add(new StoneQuarryTileStruct());
+                    break;
+                case "ixnenex_gem_quarry":
+                    tiles.Add(new GemQuarryTileStruct());
+                    break;
+                case "ixnenex_sand_digging":
+                    tiles.Add(new SandMineTileStruct());
+                    break;
+
+                case "ixnenex_wheat_farm":
+                    tiles.Add(new WheatFarmTileStruct());
+                    break;
+                case "ixnenex_tea_gatherer":
+                    tiles.Add(new TeaGathererTileStruct());
+                    break;
+                case "ixnenex_spice_gatherer":
+                    tiles.Add(new SpiceGathererTileStruct());
+                    break;
+
+                case "ixnenex_inn":
+                    tiles.Add(new InnTileStruct());
+                    break;
+                case "ixnenex_shipwreck":
+                    tiles.Add(new ShipWreckChickenTileStruct());
+                    break;
+                case "ixnenex_bank":
+                    tiles.Add(new BankTileStruct());
+                    break;
+
+                case "ixnenex_hugefish":
+                    tiles.Add(new FishGodTileStruct());
+                    break;
+                case "ixnenex_carrot":
+                    tiles.Add(new CarrotTileStruct());
+                    break;
+                case "ixnenex_hands":
+                    tiles.Add(new GiantHandsTileStruct());
+                    break;
+
+                case "ixnenex_botanical":
+                    tiles.Add(new BotanicalGardenTileStruct());
+                    break;
+
+                case "ixnenex_wisemen":
+                    tiles.Add(new WisemenTileStruct());
+                    break;
+
+				case "ixnenex_caravan_office":
+					tiles.Add(new ShippingOfficeTileStruct());
+					break;
+
+				case "ixnenex_mansion":
+					tiles.Add(new MansionTileStruct());
+					break;
+
+				case "ixnenex_ora_workshop":
+					tiles.Add(new OrasWorkshopTileStruct());
+					break;
+
+				case "ixnenex_watertower":
+					tiles.Add(new WaterTowerTileStruct());
+					break;
+
+                default:
+                    tiles.Add(new IslandTileStruct());
+                    break;
+
+            }
+
+            tiles[i].Load(reader, loadedSaveVer);
+        }
+
+        mapPos = new Vector2(reader.ReadSingle(), reader.ReadSingle());
+        visited = reader.ReadBoolean();
+        islandId = reader.ReadInt32();
+        islandType = (IslandType)reader.ReadInt32();
+        if (loadedSaveVer < 11 && islandType == IslandType.Mansion)
+        {
+            islandType = IslandType.GemMine;
+        }
+        ownership = (Ownership)reader.ReadInt32();
+        name = reader.ReadString();
+    }
+
+     public void  AddTile(IslandTileStruct tile)
+    {
+        tile.tileId = tiles.Count;
+        tiles.Add(tile);
+    }
+
+     public bool HasTile(string islandIndicator)
+    {
+        
+        for(int i = 0;i <tiles.Count;i++)
+        {
+            if(tiles[i].buildingType == islandIndicator)
+            {
+                if (islandIndicator == TradePostTileStruct.INDICATOR)
+                    return !((TradePostTileStruct)tiles[i]).abandoned;
+                else if (islandIndicator == HouseTileStruct.INDICATOR)
+                {
+                    return !((HouseTileStruct)tiles[i]).abandoned;
+                }
+                else if (islandIndicator == ShipVendorTileStruct.INDICATOR)
+                {
+                    return !((ShipVendorTileStruct)tiles[i]).abandoned;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+        }
+
+        return false;
+    }
+     
+     public IslandTileStruct GetFirstTileWithType(string buildingType,bool includeAbandoned = false)
+    {
+
+        for (int i = 0; i < tiles.Count; i++)
+        {
+            if (tiles[i].buildingType == buildingType)
+            {
+                
+                if (tiles[i].buildingType == TradePostTileStruct.INDICATOR)
+                {
+                    if (((TradePostTileStruct)tiles[i]).abandoned && !includeAbandoned)
+                    {
+
+                        return null;
+                    }
+                    else
+                    {
+                        return tiles[i];
+                    }
+                    
+                }
+                else if (tiles[i].buildingType == HouseTileStruct.INDICATOR)
+                {
+                    if (((HouseTileStruct)tiles[i]).abandoned && !includeAbandoned)
+                    {
+
+                        continue;
+                    }
+                    else
+                    {
+                        return tiles[i];
+                    }
+                }
+                else if (tiles[i].buildingType == ShipVendorTileStruct.INDICATOR)
+                {
+                    if (((ShipVendorTileStruct)tiles[i]).abandoned && !includeAbandoned)
+                    {
+
+                        continue;
+                    }
+                    else
+                    {
+                        return tiles[i];
+                    }
+                }
+                else
+                {
+                    return tiles[i];
+                }
+            }
+        }
+
+        return null;
+    }
+
+     public void Save(BinaryWriter writer)
+    {
+        writer.Write(tiles.Count);
+        for (int i = 0; i < tiles.Count; ++i)
+        {
+            writer.Write(tiles[i].buildingType);
+            tiles[i].Save(writer);
+        }
+
+        writer.Write(mapPos.x);
+        writer.Write(mapPos.y);
+
+        writer.Write(visited);
+        writer.Write(islandId);
+        writer.Write((int)islandType);
+        writer.Write((int)ownership);
+        writer.Write(name);
+    }
+
+     public string RelativePositionOfOtherCoordinatesAgainstThisIsle(float x, float y)
+    {
+        if (mapPos.x > x)
+        {
+            if (mapPos.y > y)
+            {
+                return TranslationHandler.Translate("direction_southwest");
+            }
+            else if (mapPos.y < y)
+            {
+                return TranslationHandler.Translate("direction_northwest");
+            }
+        }
+        else if (mapPos.x < x)
+        {
+            if (mapPos.y > y)
+            {
+                return TranslationHandler.Translate("direction_southeast");
+            }
+            else if (mapPos.y < y)
+            {
+                return TranslationHandler.Translate("direction_northeast");
+            }
+        }
+        return string.Empty;
+    }
+
+    public void AddIfUnique(List<ShipRoute.PointType> pointList, ShipRoute.PointType newPoint)
+    {
+        if (!pointList.Contains(newPoint))
+        {
+            pointList.Add(newPoint);
+        }
+    }
+
+     public List<ShipRoute.PointType> getPossibleActions()
+     {
+         List<ShipRoute.PointType> points = new List<ShipRoute.PointType>();
+         for (int i = 0; i < tiles.Count; i++)
+         {
+             switch (tiles[i].buildingType)
+             {
+                 case TradePostTileStruct.INDICATOR:
+                     points.Add(ShipRoute.PointType.TRADE);
+                    points.Add(ShipRoute.PointType.BUY_SELL_AUTO);
+                    points.Add(ShipRoute.PointType.COLLECT);
+                    points.Add(ShipRoute.PointType.PLUNDER_COLLECT);
+                     AddIfUnique(points, ShipRoute.PointType.WAIT);
+                     break;
+
+                 case StorageTileStruct.INDICATOR:
+                     points.Add(ShipRoute.PointType.COLLECT_AT_WAREHOUSE);
+                     points.Add(ShipRoute.PointType.ADD_COMMODITY);
+                     points.Add(ShipRoute.PointType.ADD_CRAFTING);
+                     points.Add(ShipRoute.PointType.ADD_CHEST);
+                     AddIfUnique(points, ShipRoute.PointType.WAIT);
+                     break;
+
+                 case InnTileStruct.INDICATOR:
+                     points.Add(ShipRoute.PointType.ADD_PASSENGERS);
+                     
+                     AddIfUnique(points, ShipRoute.PointType.WAIT);
+                     break;
+
+                 case MarketTileStruct.INDICATOR:
+                     points.Add(ShipRoute.PointType.COLLECT_ISLAND);
+                     AddIfUnique(points, ShipRoute.PointType.WAIT);
+                     break;
+
+				 case "ixnenex_mansion":
+					points.Add(ShipRoute.PointType.ADD_COMMODITY);
+					points.Add(ShipRoute.PointType.COLLECT_AT_WAREHOUSE);
+					break;
+
+					case "ixnenex_shipwreck":
+					if ((tiles[i] as ShipWreckChickenTileStruct).status == ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN)
+						points.Add(ShipRoute.PointType.COLLECT_FISH);
+					break;
+
+				 case "ixnenex_lake_island":
+					 points.Add(ShipRoute.PointType.LAKE);
+					 break;
+
+				 case "ixnenex_watertower":
+					 points.Add(ShipRoute.PointType.LAKE);
+					 points.Add(ShipRoute.PointType.TAKE_WATER);
+					 break;
+             }
+         }
+
+         return points;
+     }
+
+     public void RemoveTile(int tileId)
+     {
+         tiles.RemoveAt(tileId);
+         for (int i = tileId; i < tiles.Count; ++i)
+         {
+             --tiles[i].tileId;
+         }
+     }
+
+     public enum IslandType{
+        None,
+        Market,
+        City,
+        Forest,
+        LumberCamp,
+        GemMine,
+        StoneMine,
+        Giants,
+        Lake,
+        IronMine,
+        HugeFish,
+        Apples,
+        Sand,
+        Bank,
+        Carrot,
+        GiantHands,
+        TradeHub,
+        Wheat,
+        Tea,
+        Spices,
+        Mansion,
+        Wisemen,
+        HiddenTreasure,
+        Shipwreck,
+        Botanical,
+     };
+
+     public enum Ownership{
+        Purchasable,
+        ByPlayer,
+        ByAiNonPurchasable,
+        ByAiPurchasable
+     }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.Profiling;
+
+public class MapRenderer : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using TMPro;
+using UnityEngine;
+
+public class MarketInfoDisplay : MonoBehaviour {
+    public TextMeshProUGUI header;
+    public GameObject[] days;
+    public static readonly string[] peopleIndicatorAmounts = { "a_few_visitors","several_visitors","pack_of_visitors","horde_of_visitors","swarm_of_visitors"};
+
+
+
+    public void Init(MarketTileStruct tile) {
+        header.text = TranslationHandler.Translate("ixnenex_bazaar");
+        for(int i=0;i<tile.peopleIndicator.Length;i++) {
+            days[i].GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate(peopleIndicatorAmounts[tile.peopleIndicator[i]-1]);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using TMPro;
+using UnityEngine;
+
+public class PriceHintAvgCosts : MonoBehaviour {
+    // market cost label
+    public TextMeshProUGUI priceLabel;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PriceHintDemand : MonoBehaviour {
+    public Image demandBarFill;
+}
