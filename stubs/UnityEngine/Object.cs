@@ -1,0 +1,199 @@
+// Stand-in for the Unity engine: UnityEngine.Object with Unity's null semantics, Instantiate and Destroy.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		private static int nextInstanceId = 1;
+
+		private int instanceId = nextInstanceId++;
+
+		internal bool destroyed;
+
+		private string objectName;
+
+		public virtual string name
+		{
+			get { return objectName ?? GetType().Name; }
+			set { objectName = value; }
+		}
+
+		public int GetInstanceID()
+		{
+			return instanceId;
+		}
+
+		internal static bool IsAlive(Object o)
+		{
+			return !ReferenceEquals(o, null) && !o.destroyed;
+		}
+
+		public static implicit operator bool(Object o)
+		{
+			return IsAlive(o);
+		}
+
+		public static bool operator ==(Object a, Object b)
+		{
+			bool aliveA = IsAlive(a), aliveB = IsAlive(b);
+			if (!aliveA || !aliveB) return aliveA == aliveB;
+			return ReferenceEquals(a, b);
+		}
+
+		public static bool operator !=(Object a, Object b)
+		{
+			return !(a == b);
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Object o ? this == o : (other == null && !IsAlive(this));
+		}
+
+		public override int GetHashCode()
+		{
+			return instanceId;
+		}
+
+		public override string ToString()
+		{
+			return name;
+		}
+
+		/// <summary>Copies the object after it was shallow-cloned by Instantiate.</summary>
+		internal void RenewIdentity()
+		{
+			instanceId = nextInstanceId++;
+			destroyed = false;
+		}
+
+		public static T Instantiate<T>(T original) where T : Object
+		{
+			return (T)Clone(original, null, null, null);
+		}
+
+		public static T Instantiate<T>(T original, Transform parent) where T : Object
+		{
+			return (T)Clone(original, null, null, parent);
+		}
+
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+		{
+			return (T)Clone(original, null, null, parent);
+		}
+
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+		{
+			return (T)Clone(original, position, rotation, null);
+		}
+
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+		{
+			return (T)Clone(original, position, rotation, parent);
+		}
+
+		private static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+		{
+			if (!IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+			GameObject sourceObject = original as GameObject ?? (original as Component)?.gameObject;
+			if (sourceObject == null)
+			{
+				Object copy = (Object)original.MemberwiseClone();
+				copy.RenewIdentity();
+				return copy;
+			}
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+			GameObject clone = sourceObject.CloneHierarchy(map);
+			foreach (KeyValuePair<Object, Object> pair in map)
+			{
+				if (pair.Value is Component component) RemapFields(component, map);
+			}
+			clone.name = sourceObject.name + "(Clone)";
+			clone.transform.SetParent(parent, false);
+			if (position.HasValue) clone.transform.position = position.Value;
+			if (rotation.HasValue) clone.transform.rotation = rotation.Value;
+			clone.WakeHierarchy();
+			return original is GameObject ? clone : map[original];
+		}
+
+		private static void RemapFields(Component component, Dictionary<Object, Object> map)
+		{
+			for (Type type = component.GetType(); type != null && type != typeof(Component); type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					object value = field.GetValue(component);
+					if (value is Object o && map.TryGetValue(o, out Object mapped))
+					{
+						field.SetValue(component, mapped);
+					}
+					else if (value is Events.UnityEventBase)
+					{
+						field.SetValue(component, Activator.CreateInstance(value.GetType()));
+					}
+					else if (value is IList list && !(value is string) && list.GetType().IsGenericType && typeof(Object).IsAssignableFrom(list.GetType().GetGenericArguments()[0]))
+					{
+						IList copy = (IList)Activator.CreateInstance(list.GetType());
+						foreach (object item in list) copy.Add(item is Object io && map.TryGetValue(io, out Object m) ? m : item);
+						field.SetValue(component, copy);
+					}
+					else if (value is Array array && typeof(Object).IsAssignableFrom(array.GetType().GetElementType()))
+					{
+						Array copy = (Array)array.Clone();
+						for (int i = 0; i < copy.Length; i++)
+						{
+							if (copy.GetValue(i) is Object io && map.TryGetValue(io, out Object m)) copy.SetValue(m, i);
+						}
+						field.SetValue(component, copy);
+					}
+				}
+			}
+		}
+
+		public static void Destroy(Object obj)
+		{
+			Engine.QueueDestroy(obj, 0f);
+		}
+
+		public static void Destroy(Object obj, float t)
+		{
+			Engine.QueueDestroy(obj, t);
+		}
+
+		public static void DestroyImmediate(Object obj)
+		{
+			Engine.DestroyNow(obj);
+		}
+
+		public static void DontDestroyOnLoad(Object target)
+		{
+			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+			if (go != null) go.transform.root.gameObject.keepOnLoad = true;
+		}
+
+		public static T FindObjectOfType<T>() where T : Object
+		{
+			foreach (T found in FindObjectsOfType<T>()) return found;
+			return null;
+		}
+
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			List<T> result = new List<T>();
+			foreach (GameObject go in Engine.AllObjects())
+			{
+				if (!go.activeInHierarchy) continue;
+				if (go is T self) result.Add(self);
+				foreach (Component c in go.components)
+				{
+					if (c is T t) result.Add(t);
+				}
+			}
+			return result.ToArray();
+		}
+	}
+}
