@@ -45,8 +45,8 @@ public class AppleGardenProcessor : BuildingProcessor, BuildingProcessor.Buildin
 
     public GameObject getDescriptor()
     {
-        GameObject obj = IxnenexPoolManager.Create(appleDescriptionPrefab, Vector3.zero, Quaternion.identity);
-		obj.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("ixnenex_apples");
+        GameObject obj = ColdwildPoolManager.Create(appleDescriptionPrefab, Vector3.zero, Quaternion.identity);
+		obj.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_apples");
         return obj;
     }
 

@@ -18,7 +18,7 @@ public class AppleGathererProcessor : BuildingProcessor, BuildingProcessor.Build
 
 	public GameObject getDescriptor()
 	{
-		GameObject obj = IxnenexPoolManager.Create(appleGathererDescPrefab, Vector3.zero, Quaternion.identity);
+		GameObject obj = ColdwildPoolManager.Create(appleGathererDescPrefab, Vector3.zero, Quaternion.identity);
 		obj.GetComponentInChildren<ProductionBuildingDisplay>().Init(FormatTitle(tile), tile.getGoodsProduced());
 		return obj;
 	}

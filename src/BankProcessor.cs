@@ -81,7 +81,7 @@ public class BankProcessor : BuildingProcessor, BuildingProcessor.BuildingIntera
 
 	public BuildingOptionList getBuildingOptions()
     {
-        BuildingOptionList optionList = new BuildingOptionList(TranslationHandler.Translate("ixnenex_bank"), tile);
+        BuildingOptionList optionList = new BuildingOptionList(TranslationHandler.Translate("coldwild_bank"), tile);
 
         Profile profile = Profile.getInstance();
 		float goldAmount = profile.activeSession.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
@@ -140,8 +140,8 @@ public class BankProcessor : BuildingProcessor, BuildingProcessor.BuildingIntera
 
     public GameObject getDescriptor()
     {
-        GameObject obj = IxnenexPoolManager.Create(bankDescriptorPrefab, Vector3.zero, Quaternion.identity);
-		obj.GetComponentInChildren<BankInfoDisplay>().Init(TranslationHandler.Translate("ixnenex_bank"), TranslationHandler.TranslateRichText((((BankTileStruct)tile).investment >= -0.00001f) ? "bank_investment":"bank_debt"), (int)((BankTileStruct)tile).investment);
+        GameObject obj = ColdwildPoolManager.Create(bankDescriptorPrefab, Vector3.zero, Quaternion.identity);
+		obj.GetComponentInChildren<BankInfoDisplay>().Init(TranslationHandler.Translate("coldwild_bank"), TranslationHandler.TranslateRichText((((BankTileStruct)tile).investment >= -0.00001f) ? "bank_investment":"bank_debt"), (int)((BankTileStruct)tile).investment);
 
         return obj;
     }

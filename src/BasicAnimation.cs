@@ -95,7 +95,7 @@ public class BasicAnimation : MonoBehaviour
 			{
                 if (returnOnFinish)
                 {
-                    IxnenexPoolManager.Return(this.gameObject);
+                    ColdwildPoolManager.Return(this.gameObject);
                     return;
                 }
 				if (loop)

@@ -16,7 +16,7 @@ public class BuildLighthouseWincondition : Wincondition {
     public override string getProgress(GameSession session)
     {
         List<IslandMapStruct> lighthouseIsles =
-            session.currentMap.getIslandsWithBuilding("ixnenex_lighthouse");
+            session.currentMap.getIslandsWithBuilding("coldwild_lighthouse");
         if (lighthouseIsles.Count <= 0)
         {
             return "Not found";
@@ -33,7 +33,7 @@ public class BuildLighthouseWincondition : Wincondition {
     }
     public override int GetTargetIslandId(GameSession session)
     {
-        List<IslandMapStruct> lighthouseIsles = session.currentMap.getIslandsWithBuilding("ixnenex_lighthouse");
+        List<IslandMapStruct> lighthouseIsles = session.currentMap.getIslandsWithBuilding("coldwild_lighthouse");
         if(lighthouseIsles != null && lighthouseIsles.Count > 0)
             return lighthouseIsles[0].islandId;
         return -1;

@@ -48,7 +48,7 @@ public class BuildTileMenu : MonoBehaviour {
                 continue;
             }
 
-            Button obj = IxnenexPoolManager.Create(buildingButtonPrefab, Vector3.zero, Quaternion.identity).GetComponent<Button>();
+            Button obj = ColdwildPoolManager.Create(buildingButtonPrefab, Vector3.zero, Quaternion.identity).GetComponent<Button>();
 
             row = counter / buttons_per_row;
             buildingMenu.Add(obj, row);

@@ -26,7 +26,7 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
 
         if (glow == null)
         {
-            glow = IxnenexPoolManager.Create(UILookup.instance.glowPrefab, transform.position, Quaternion.identity).GetComponent<SpriteRenderer>();
+            glow = ColdwildPoolManager.Create(UILookup.instance.glowPrefab, transform.position, Quaternion.identity).GetComponent<SpriteRenderer>();
 
             glow.transform.SetParent(this.transform);
             glow.GetComponent<SpriteRenderer>().sprite = sr.sprite;
@@ -50,23 +50,23 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
     {
         Profile p = Profile.getInstance();
 
-        if(p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && this.islandTile.buildingType != "ixnenex_fueldepot")
+        if(p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && this.islandTile.buildingType != "coldwild_fueldepot")
         {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("fuel_the_ship_first"));
             return;
         }
-        else if (p.activeSession.tutorialStep >= GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TASK_SELL && this.islandTile.buildingType != "ixnenex_postoffice")
+        else if (p.activeSession.tutorialStep >= GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TASK_SELL && this.islandTile.buildingType != "coldwild_postoffice")
         {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("get_the_postoffice_task_first_new"));
             return;
         }
-        else if (p.activeSession.tutorialStep >= GameSession.TUTORIAL_STEP.TASK_SELL_WAITING && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.SELL_ONION && this.islandTile.buildingType != "ixnenex_tradepost")
+        else if (p.activeSession.tutorialStep >= GameSession.TUTORIAL_STEP.TASK_SELL_WAITING && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.SELL_ONION && this.islandTile.buildingType != "coldwild_tradepost")
         {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("purchase_wood_at_the_trade_post"));
             return;
         }
 
-        if (this.islandTile.buildingType == "ixnenex_wisemen")
+        if (this.islandTile.buildingType == "coldwild_wisemen")
         {
             if (p.activeSession.isCampaign())
             {
@@ -91,16 +91,16 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
                 ConfirmMenuShow();
             }
         }
-        else if (this.islandTile.buildingType == "ixnenex_hugefish")
+        else if (this.islandTile.buildingType == "coldwild_hugefish")
         {
             bool shouldShowMenu = true;
             if (!p.activeSession.hasFlag("15"))
             {
-                LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sam", TranslationHandler.Translate("ixnenex_hugefish"), TranslationHandler.Translate("fish_intro_1"), TranslationHandler.Translate("button_what"), delegate
+                LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sam", TranslationHandler.Translate("coldwild_hugefish"), TranslationHandler.Translate("fish_intro_1"), TranslationHandler.Translate("button_what"), delegate
                 {
-                    LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sam", TranslationHandler.Translate("ixnenex_hugefish"), TranslationHandler.Translate("fish_intro_2"), TranslationHandler.Translate("button_help_how"), delegate
+                    LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sam", TranslationHandler.Translate("coldwild_hugefish"), TranslationHandler.Translate("fish_intro_2"), TranslationHandler.Translate("button_help_how"), delegate
                     {
-                        LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sam", TranslationHandler.Translate("ixnenex_hugefish"), TranslationHandler.Translate("fish_intro_3"), TranslationHandler.Translate("button_will_do"), () =>
+                        LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sam", TranslationHandler.Translate("coldwild_hugefish"), TranslationHandler.Translate("fish_intro_3"), TranslationHandler.Translate("button_will_do"), () =>
                         {
                             p.activeSession.currentMap.gamemodeSettings.GetCondition(Wincondition.ConditionType.FEED_THE_MONSTER).revealed = true;
                             p.activeSession.flagList.Add("15");
@@ -117,7 +117,7 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
                 if (feedTheMonsterCondition.progress > (feedTheMonsterCondition.targetProgress / 4))
                 {
                     shouldShowMenu = false;
-                    LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sam", TranslationHandler.Translate("ixnenex_hugefish"), TranslationHandler.Translate("fish_clarification_1"), TranslationHandler.Translate("button_why"), delegate
+                    LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sam", TranslationHandler.Translate("coldwild_hugefish"), TranslationHandler.Translate("fish_clarification_1"), TranslationHandler.Translate("button_why"), delegate
                     {
                         LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sam", TranslationHandler.Translate("sam_name"), TranslationHandler.Translate("fish_clarification_2"), TranslationHandler.Translate("button_understood"), () =>
                         {
@@ -133,15 +133,15 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
                 ConfirmMenuShow();
             }
         }
-        else if (this.islandTile.buildingType == "ixnenex_carrot")
+        else if (this.islandTile.buildingType == "coldwild_carrot")
         {
             if (p.activeSession.isCampaign())
             {
                 if (!p.activeSession.hasFlag("12"))
                 {
-                    LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sad_carrot", TranslationHandler.Translate("ixnenex_carrot"), TranslationHandler.Translate("carrot_intro_1"), TranslationHandler.Translate("button_whats_wrong"), delegate
+                    LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sad_carrot", TranslationHandler.Translate("coldwild_carrot"), TranslationHandler.Translate("carrot_intro_1"), TranslationHandler.Translate("button_whats_wrong"), delegate
                     {
-                        LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sad_carrot", TranslationHandler.Translate("ixnenex_carrot"), TranslationHandler.Translate("carrot_intro_2"), TranslationHandler.Translate("button_i_can_play"), () =>
+                        LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("sad_carrot", TranslationHandler.Translate("coldwild_carrot"), TranslationHandler.Translate("carrot_intro_2"), TranslationHandler.Translate("button_i_can_play"), () =>
                         {
                             p.activeSession.flagList.Add("12");
                             LocalMapScene.instance.WakeUpCarrot(0);
@@ -231,15 +231,15 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
     {
         if (p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TUTORIAL_DONE)
         {
-            if ((p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT && this.islandTile.buildingType == "ixnenex_postoffice") ||
-                (p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && this.islandTile.buildingType == "ixnenex_fueldepot") ||
-                (p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.VISIT_MARKET && this.islandTile.buildingType == "ixnenex_tradepost") ||
-                (p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.TASK_SELL_WAITING && this.islandTile.buildingType == "ixnenex_tradepost"))
+            if ((p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT && this.islandTile.buildingType == "coldwild_postoffice") ||
+                (p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && this.islandTile.buildingType == "coldwild_fueldepot") ||
+                (p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.VISIT_MARKET && this.islandTile.buildingType == "coldwild_tradepost") ||
+                (p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.TASK_SELL_WAITING && this.islandTile.buildingType == "coldwild_tradepost"))
             {
                 return true;
             }
         }
-        else if (this.islandTile.buildingType == "ixnenex_tradeguild")
+        else if (this.islandTile.buildingType == "coldwild_tradeguild")
         {
             if (p.activeSession.CanAddQuest())
             {
@@ -259,7 +259,7 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
                 return (Profile.getInstance().activeSession.getNewMail() != null);
             }
         }
-        else if (this.islandTile.buildingType == "ixnenex_postoffice")
+        else if (this.islandTile.buildingType == "coldwild_postoffice")
         {
             if (PostOfficeProcessor.MailQuestAvailable(p) ||
                 PostOfficeProcessor.GrietteVisitQuestAvailable(p) ||
@@ -271,28 +271,28 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
 
             return (Profile.getInstance().activeSession.getNewMail() != null);
         }
-        else if (this.islandTile.buildingType == "ixnenex_ship_workshop")
+        else if (this.islandTile.buildingType == "coldwild_ship_workshop")
         {
             return ShipWorkshopProcessor.YvaOraQuestAvailable();
         }
-        else if (this.islandTile.buildingType == "ixnenex_house")
+        else if (this.islandTile.buildingType == "coldwild_house")
         {
             return HouseProcessor.IanQuestAvailable(islandTile);
         }
-        else if (this.islandTile.buildingType == "ixnenex_carrot")
+        else if (this.islandTile.buildingType == "coldwild_carrot")
         {
             if (!p.activeSession.hasFlag("S4"))
             {
-                var faction = "ixnenex_carrot";
+                var faction = "coldwild_carrot";
                 var carrot = p.activeSession.currentMap.factions.availableFactions[faction];
                 return carrot.relationshipLevel >= carrot.relationshipTiers.Count;
             }
         }
-        else if (this.islandTile.buildingType == "ixnenex_hands")
+        else if (this.islandTile.buildingType == "coldwild_hands")
         {
             return !p.activeSession.hasFlag("HR") && p.activeSession.hasFlag("AD");
         }
-        else if (this.islandTile.buildingType == "ixnenex_giants")
+        else if (this.islandTile.buildingType == "coldwild_giants")
         {
             if (p.activeSession.captain.HasSparePoints())
             {
@@ -317,23 +317,23 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
 
             return true;
         }
-        else if (this.islandTile.buildingType == "ixnenex_griette_explorer")
+        else if (this.islandTile.buildingType == "coldwild_griette_explorer")
         {
             return (p.activeSession.hasFlag("BD") && !p.activeSession.hasFlag("G1") && p.activeSession.isCampaign());
         }
-        else if (this.islandTile.buildingType == "ixnenex_griette_builder")
+        else if (this.islandTile.buildingType == "coldwild_griette_builder")
         {
             return (p.activeSession.hasFlag("BD") && !p.activeSession.hasFlag("G3") && p.activeSession.isCampaign());
         }
-        else if (this.islandTile.buildingType == "ixnenex_griette_merchant")
+        else if (this.islandTile.buildingType == "coldwild_griette_merchant")
         {
             return (p.activeSession.hasFlag("BD") && !p.activeSession.hasFlag("G2") && p.activeSession.isCampaign());
         }
-        else if (this.islandTile.buildingType == "ixnenex_griette_musician")
+        else if (this.islandTile.buildingType == "coldwild_griette_musician")
         {
             return (p.activeSession.hasFlag("BD") && !p.activeSession.hasFlag("G4") && p.activeSession.isCampaign());
         }
-        else if (this.islandTile.buildingType == "ixnenex_shipwreck")
+        else if (this.islandTile.buildingType == "coldwild_shipwreck")
         {
             return ShipWreckProcessor.isShipwreckQuestAvailable(p.activeSession, this.islandTile as ShipWreckChickenTileStruct);
         }

@@ -57,7 +57,7 @@ public class BurstParticle : MonoBehaviour
 
         if(t > lifetime)
         {
-            IxnenexPoolManager.Return(gameObject);
+            ColdwildPoolManager.Return(gameObject);
         }
     }
 

@@ -12,7 +12,7 @@ public static class CaravanActions
 
 
         var session = Profile.getInstance().activeSession;
-        TradePostTileStruct villageTile = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct;
+        TradePostTileStruct villageTile = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_tradepost") as TradePostTileStruct;
 
         int totalGainedMoney = 0;
 
@@ -72,7 +72,7 @@ public static class CaravanActions
         trp.lastDayChecked = day;
 
         var session = Profile.getInstance().activeSession;
-        MarketTileStruct villageTile = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_market") as MarketTileStruct;
+        MarketTileStruct villageTile = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_market") as MarketTileStruct;
 
         int amount = villageTile.GetPeopleAmountAt(day);
 
@@ -107,7 +107,7 @@ public static class CaravanActions
     public static void CaravanStoreSpecific(ShipData ship, ShipRoute.TradeRoutePoint trp)
     {
         var session = Profile.getInstance().activeSession;
-        IslandTileStruct storage = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_storage");
+        IslandTileStruct storage = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_storage");
         if (storage != null)
         {
             StorageTileStruct sts = storage as StorageTileStruct;
@@ -126,7 +126,7 @@ public static class CaravanActions
         }
         else
         {
-            storage = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_mansion");
+            storage = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_mansion");
             if (storage != null)
             {
                 MansionTileStruct sts = storage as MansionTileStruct;
@@ -150,7 +150,7 @@ public static class CaravanActions
     {
         var session = Profile.getInstance().activeSession;
 
-        IslandTileStruct storage = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_storage");
+        IslandTileStruct storage = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_storage");
         if (storage != null)
         {
             StorageTileStruct sts = storage as StorageTileStruct;
@@ -158,7 +158,7 @@ public static class CaravanActions
         }
         else
         {
-            storage = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_mansion");
+            storage = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_mansion");
             if (storage != null)
             {
                 MansionTileStruct sts = storage as MansionTileStruct;
@@ -170,7 +170,7 @@ public static class CaravanActions
     public static bool CaravanTake(ShipData ship, ShipRoute.TradeRoutePoint trp)
     {
         var session = Profile.getInstance().activeSession;
-        StorageTileStruct storage = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_storage") as StorageTileStruct;
+        StorageTileStruct storage = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_storage") as StorageTileStruct;
 
         if (storage != null)
         {
@@ -226,7 +226,7 @@ public static class CaravanActions
 
     public static void CaravanSupplyInn(ShipData ship, ShipRoute.RoutePoint trp)
     {
-        InnTileStruct its = Profile.getInstance().activeSession.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_inn") as InnTileStruct;
+        InnTileStruct its = Profile.getInstance().activeSession.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_inn") as InnTileStruct;
         int amount = its.ProvideBread(ship.mainShipContainer);
         int amount2 = its.ProvideJuice(ship.mainShipContainer);
         if (amount != 0)
@@ -241,7 +241,7 @@ public static class CaravanActions
 
     public static void CaravanSupplyChicken(ShipData ship, ShipRoute.RoutePoint trp)
     {
-        ShipWreckChickenTileStruct its = Profile.getInstance().activeSession.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_shipwreck") as ShipWreckChickenTileStruct;
+        ShipWreckChickenTileStruct its = Profile.getInstance().activeSession.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_shipwreck") as ShipWreckChickenTileStruct;
         int amount = its.ProvideWheat(ship.mainShipContainer);
         if (amount != 0)
         {
@@ -252,7 +252,7 @@ public static class CaravanActions
     public static void CaravanTakeWater(ShipData ship, ShipRoute.RoutePoint trp)
     {
         var session = Profile.getInstance().activeSession;
-        WaterTowerTileStruct wtts = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_watertower") as WaterTowerTileStruct;
+        WaterTowerTileStruct wtts = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_watertower") as WaterTowerTileStruct;
         if(wtts != null)
         {
             int amountNeeded = ship.getWaterNeeded();
@@ -264,7 +264,7 @@ public static class CaravanActions
             ship.waterStored += amountNeeded;
         } else
         {
-            if(session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_lake_island") != null)
+            if(session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_lake_island") != null)
             {
                 ship.waterStored = ship.getMaxWaterStored();
             }
@@ -274,7 +274,7 @@ public static class CaravanActions
     public static void CaravanDeliverWater(ShipData ship, ShipRoute.RoutePoint trp)
     {
         var session = Profile.getInstance().activeSession;
-        WaterTowerTileStruct wtts = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_watertower") as WaterTowerTileStruct;
+        WaterTowerTileStruct wtts = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_watertower") as WaterTowerTileStruct;
         if (wtts != null)
         {
             int maxH20 = wtts.getMaxWater() - wtts.waterLeft;
@@ -294,7 +294,7 @@ public static class CaravanActions
     public static bool CaravanBuy(ShipData ship, ShipRoute.TradeRoutePoint trp, ShipRoute.PointType purchaseType)
     {
         var session = Profile.getInstance().activeSession;
-        TradePostTileStruct villageTile = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct;
+        TradePostTileStruct villageTile = session.currentMap.islands[trp.targetIslandId].GetFirstTileWithType("coldwild_tradepost") as TradePostTileStruct;
 
         int totalMoney = 0;
         foreach (ResourceContainer.StoredItem item in trp.resourcesInvolved.currentItems)

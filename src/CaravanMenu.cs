@@ -99,7 +99,7 @@ public class CaravanMenu : MonoBehaviour {
             if (subChild.gameObject != selector)
             {
                 subChild.SetParent(null);
-                IxnenexPoolManager.Return(subChild.gameObject);
+                ColdwildPoolManager.Return(subChild.gameObject);
             }
         }
 
@@ -209,7 +209,7 @@ public class CaravanMenu : MonoBehaviour {
 
         HideSelector();
 
-        GameObject noteObj = IxnenexPoolManager.CreateAndRescale(caravanNoteTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject noteObj = ColdwildPoolManager.CreateAndRescale(caravanNoteTemplate, Vector3.zero, Quaternion.identity); ;
         TMP_Text noteText = noteObj.GetComponentInChildren<TextMeshProUGUI>();
         noteText.text = TranslationHandler.Translate("select_island_route_point");
 
@@ -217,7 +217,7 @@ public class CaravanMenu : MonoBehaviour {
         noteObj.transform.localScale = Vector3.one;
         (noteObj.transform as RectTransform).anchoredPosition = new Vector2(0f, MENU_START - idx * LINE_H / 2);
 
-        GameObject selectViaPriceObj = IxnenexPoolManager.CreateAndRescale(newObjectiveButtonTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject selectViaPriceObj = ColdwildPoolManager.CreateAndRescale(newObjectiveButtonTemplate, Vector3.zero, Quaternion.identity); ;
         TMP_Text selectViaPriceText = selectViaPriceObj.GetComponentInChildren<TextMeshProUGUI>();
         selectViaPriceText.text = TranslationHandler.Translate("caravan_select_via_price_panel");
         idx++;
@@ -236,7 +236,7 @@ public class CaravanMenu : MonoBehaviour {
         (selectViaPriceObj.transform as RectTransform).anchoredPosition = new Vector2(0f, MENU_START - ((idx * LINE_H / 2) + 15));
 
 
-        GameObject navMenuObj = IxnenexPoolManager.CreateAndRescale(navMenuButtonTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject navMenuObj = ColdwildPoolManager.CreateAndRescale(navMenuButtonTemplate, Vector3.zero, Quaternion.identity); ;
         TMP_Text navMenuText = navMenuObj.GetComponentInChildren<TextMeshProUGUI>();
         navMenuText.text = TranslationHandler.Translate("caravan_select_via_quicknav_panel");
         idx++;
@@ -255,7 +255,7 @@ public class CaravanMenu : MonoBehaviour {
         navMenuObj.transform.localScale = Vector3.one;
         (navMenuObj.transform as RectTransform).anchoredPosition = new Vector2(0f, MENU_START - ((idx * LINE_H / 2) + 15));
 
-        GameObject backObj = IxnenexPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject backObj = ColdwildPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
         TMP_Text backText = backObj.GetComponentInChildren<TextMeshProUGUI>();
         backText.text = TranslationHandler.Translate("button_close");
 
@@ -321,7 +321,7 @@ public class CaravanMenu : MonoBehaviour {
         if (caravanShip.activeCaravanRoute != null) {
             for (int i = 0; i < caravanShip.activeCaravanRoute.routePoints.Count; i++) {
 
-                GameObject actionObj = IxnenexPoolManager.CreateAndRescale(existingActionTemplate, Vector3.zero, Quaternion.identity); ;
+                GameObject actionObj = ColdwildPoolManager.CreateAndRescale(existingActionTemplate, Vector3.zero, Quaternion.identity); ;
                 Button.ButtonClickedEvent clickEvent = new Button.ButtonClickedEvent();
                 clickEvent.AddListener(getClickEvent(caravanShip.activeCaravanRoute.routePoints[i].pointType, i, false));
 
@@ -398,7 +398,7 @@ public class CaravanMenu : MonoBehaviour {
 
 
 
-        GameObject newActionObj = IxnenexPoolManager.CreateAndRescale(newObjectiveButtonTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject newActionObj = ColdwildPoolManager.CreateAndRescale(newObjectiveButtonTemplate, Vector3.zero, Quaternion.identity); ;
         Button.ButtonClickedEvent newActionEvent = new Button.ButtonClickedEvent();
         newActionEvent.AddListener(
             delegate () {
@@ -413,7 +413,7 @@ public class CaravanMenu : MonoBehaviour {
         (newActionObj.transform as RectTransform).anchoredPosition = new Vector2(0f, MENU_START - lastY - LINE_H);
 
 
-        GameObject slightlyLessSillyActionObj = IxnenexPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject slightlyLessSillyActionObj = ColdwildPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
         Button.ButtonClickedEvent viewInventoryEvent = new Button.ButtonClickedEvent();
         viewInventoryEvent.AddListener(
             delegate () {
@@ -427,7 +427,7 @@ public class CaravanMenu : MonoBehaviour {
         slightlyLessSillyActionObj.transform.localScale = Vector3.one;
         (slightlyLessSillyActionObj.transform as RectTransform).anchoredPosition = new Vector2(0f, MENU_START - lastY - 2 * LINE_H);
 
-        GameObject sillyActionObj = IxnenexPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject sillyActionObj = ColdwildPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
         TMP_Text actionButtonText = sillyActionObj.GetComponentInChildren<TextMeshProUGUI>();
         actionButtonText.text = TranslationHandler.Translate("button_close");
 
@@ -512,7 +512,7 @@ public class CaravanMenu : MonoBehaviour {
     }
 
     private GameObject CreateBasicActionButton(string text, Button.ButtonClickedEvent clickEvent, float lastY) {
-        GameObject sillyActionObj = IxnenexPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject sillyActionObj = ColdwildPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
         sillyActionObj.GetComponent<Button>().onClick = clickEvent;
         sillyActionObj.transform.SetParent(contentTransform);
         TMP_Text actionButtonText = sillyActionObj.GetComponentInChildren<TextMeshProUGUI>();
@@ -529,7 +529,7 @@ public class CaravanMenu : MonoBehaviour {
         MenuManager.AttemptOpen(menu, true);
         menu.TurnOn(true);
 
-        GameObject noteObj = IxnenexPoolManager.CreateAndRescale(caravanNoteTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject noteObj = ColdwildPoolManager.CreateAndRescale(caravanNoteTemplate, Vector3.zero, Quaternion.identity); ;
         TMP_Text noteText = noteObj.GetComponentInChildren<TextMeshProUGUI>();
         noteText.text = TranslationHandler.Translate("select_action");
 
@@ -544,7 +544,7 @@ public class CaravanMenu : MonoBehaviour {
 
         for (int i = 0; i < actions.Count; i++) {
 
-            GameObject actionObj = IxnenexPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
+            GameObject actionObj = ColdwildPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
             Button.ButtonClickedEvent clickEvent = new Button.ButtonClickedEvent();
             clickEvent.AddListener(getClickEvent(actions[i], currentActionIndex, true));
 
@@ -564,7 +564,7 @@ public class CaravanMenu : MonoBehaviour {
             
         }
 
-        GameObject sillyActionObj = IxnenexPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject sillyActionObj = ColdwildPoolManager.CreateAndRescale(actionButtonTemplate, Vector3.zero, Quaternion.identity); ;
         TMP_Text actionButtonText = sillyActionObj.GetComponentInChildren<TextMeshProUGUI>();
         actionButtonText.text = TranslationHandler.Translate("button_close");
 
@@ -593,7 +593,7 @@ public class CaravanMenu : MonoBehaviour {
         MenuManager.AttemptOpen(menu, true);
         menu.TurnOn(true);
 
-        GameObject noteObj = IxnenexPoolManager.CreateAndRescale(caravanNoteTemplate, Vector3.zero, Quaternion.identity); ;
+        GameObject noteObj = ColdwildPoolManager.CreateAndRescale(caravanNoteTemplate, Vector3.zero, Quaternion.identity); ;
         TMP_Text noteText = noteObj.GetComponentInChildren<TextMeshProUGUI>();
         noteText.text = TranslationHandler.Translate("select_day_until_wait");
 
@@ -609,7 +609,7 @@ public class CaravanMenu : MonoBehaviour {
         {
 
 
-            GameObject actionObj = IxnenexPoolManager.CreateAndRescale(dayButtonTemplate, Vector3.zero, Quaternion.identity); ;
+            GameObject actionObj = ColdwildPoolManager.CreateAndRescale(dayButtonTemplate, Vector3.zero, Quaternion.identity); ;
             Image actionImage = actionObj.GetComponentsInChildren<Image>()[1];
             actionImage.sprite = UILookup.instance.daySprites[i];
 
@@ -649,7 +649,7 @@ public class CaravanMenu : MonoBehaviour {
                         SetActiveIsland(caravanShip.activeCaravanRoute.routePoints[actionIndex].targetIslandId);
                     }
 
-                    StorageTileStruct storage = session.currentMap.islands[currentIslandChoice].GetFirstTileWithType("ixnenex_storage") as StorageTileStruct;
+                    StorageTileStruct storage = session.currentMap.islands[currentIslandChoice].GetFirstTileWithType("coldwild_storage") as StorageTileStruct;
 
                     ResourceContainer islandStorageCopy = new ResourceContainer(storage.inventory.storageCapacity);
                     ResourceContainer constructionTransferStorage;
@@ -697,7 +697,7 @@ public class CaravanMenu : MonoBehaviour {
                     if (!createNewAction) {
                         SetActiveIsland(caravanShip.activeCaravanRoute.routePoints[actionIndex].targetIslandId);
                     }
-                    TradePostTileStruct tPost = session.currentMap.islands[currentIslandChoice].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct;
+                    TradePostTileStruct tPost = session.currentMap.islands[currentIslandChoice].GetFirstTileWithType("coldwild_tradepost") as TradePostTileStruct;
                     ResourceContainer carriedItems = new ResourceContainer(tPost.tradeableItems.Length);
 
                     ResourceContainer constructionTransferStorage;
@@ -731,7 +731,7 @@ public class CaravanMenu : MonoBehaviour {
                     {
                         SetActiveIsland(caravanShip.activeCaravanRoute.routePoints[actionIndex].targetIslandId);
                     }
-                    TradePostTileStruct tPost = session.currentMap.islands[currentIslandChoice].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct;
+                    TradePostTileStruct tPost = session.currentMap.islands[currentIslandChoice].GetFirstTileWithType("coldwild_tradepost") as TradePostTileStruct;
                     ResourceContainer carriedItems = new ResourceContainer(tPost.tradeableItems.Length);
 
                     ResourceContainer constructionTransferStorage;
@@ -841,7 +841,7 @@ public class CaravanMenu : MonoBehaviour {
                     if (!createNewAction) {
                         SetActiveIsland(caravanShip.activeCaravanRoute.routePoints[actionIndex].targetIslandId);
                     }
-                    TradePostTileStruct tPost = session.currentMap.islands[currentIslandChoice].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct;
+                    TradePostTileStruct tPost = session.currentMap.islands[currentIslandChoice].GetFirstTileWithType("coldwild_tradepost") as TradePostTileStruct;
 
 
                     ResourceContainer carriedItems = new ResourceContainer(tPost.tradeableItems.Length);
@@ -924,7 +924,7 @@ public class CaravanMenu : MonoBehaviour {
                         constructionTransferStorage = ((ShipRoute.TradeRoutePoint)caravanShip.activeCaravanRoute.routePoints[actionIndex]).resourcesInvolved;
                     }
                     mapWindow.UpdateCaravanInfo(true);
-                    containerControls.OpenInfiniteStorageExchange(constructionTransferStorage, allItems, new Vector3(260f, -200f), new Vector3(636f, -200f), "resource_list", "ixnenex_storage", ContinuePlottingRoute);
+                    containerControls.OpenInfiniteStorageExchange(constructionTransferStorage, allItems, new Vector3(260f, -200f), new Vector3(636f, -200f), "resource_list", "coldwild_storage", ContinuePlottingRoute);
 
                 };
 

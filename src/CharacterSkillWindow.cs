@@ -1,4 +1,4 @@
-using ObserverEngine;
+using static ObserverEngine;
 using Rewired;
 using TMPro;
 using UnityEngine;

@@ -75,7 +75,7 @@ public class ContainerControls : MonoBehaviour {
 		ResourceContainerUI.NormalButtonCallback _cancel, GameObject containerPrefab, bool enableButtons,
 		int maxW = -1, bool hideText = false) {
 		
-		var cont = IxnenexPoolManager.Create(containerPrefab, this.transform.position, Quaternion.identity);
+		var cont = ColdwildPoolManager.Create(containerPrefab, this.transform.position, Quaternion.identity);
 		cont.transform.SetParent(mainCanvas.transform);
 		
 		(cont.transform as RectTransform).anchoredPosition = canvasPos;
@@ -215,9 +215,9 @@ public class ContainerControls : MonoBehaviour {
 		EffectDirector.activeDirector.HideHint();
 		islandUi.currentContainer.MoveItems(shipUi.currentContainer);
 		CloseContainer(shipUi);
-		IxnenexPoolManager.Return(shipUi.gameObject);
+		ColdwildPoolManager.Return(shipUi.gameObject);
 		CloseContainer(islandUi);
-		IxnenexPoolManager.Return(islandUi.gameObject);
+		ColdwildPoolManager.Return(islandUi.gameObject);
 		
 		MarkInactive();
 		exchangeInfo.gameObject.SetActive(false);
@@ -231,9 +231,9 @@ public class ContainerControls : MonoBehaviour {
 		EffectDirector.activeDirector.HideHint();
 		
 		CloseContainer(shipUi);
-		IxnenexPoolManager.Return(shipUi.gameObject);
+		ColdwildPoolManager.Return(shipUi.gameObject);
 		CloseContainer(islandUi);
-		IxnenexPoolManager.Return(islandUi.gameObject);
+		ColdwildPoolManager.Return(islandUi.gameObject);
 		
 		MarkInactive();
 		exchangeInfo.gameObject.SetActive(false);
@@ -718,9 +718,9 @@ public class ContainerControls : MonoBehaviour {
 		exchangeInfo.gameObject.SetActive(false);
 		EffectDirector.activeDirector.HideHint();
 		CloseContainer(shipUi);
-		IxnenexPoolManager.Return(shipUi.gameObject);
+		ColdwildPoolManager.Return(shipUi.gameObject);
 		CloseContainer(islandUi);
-		IxnenexPoolManager.Return(islandUi.gameObject);
+		ColdwildPoolManager.Return(islandUi.gameObject);
 	}
 	
 	public void CloseCaravanExchange() {
@@ -728,9 +728,9 @@ public class ContainerControls : MonoBehaviour {
 		exchangeInfo.gameObject.SetActive(false);
 		EffectDirector.activeDirector.HideHint();
 		CloseContainer(shipUi);
-		IxnenexPoolManager.Return(shipUi.gameObject);
+		ColdwildPoolManager.Return(shipUi.gameObject);
 		CloseContainer(islandUi);
-		IxnenexPoolManager.Return(islandUi.gameObject);
+		ColdwildPoolManager.Return(islandUi.gameObject);
 
 		if (caravanActionDoneCallback != null) {
 			caravanActionDoneCallback();
@@ -742,7 +742,7 @@ public class ContainerControls : MonoBehaviour {
 		EffectDirector.activeDirector.HideHint();
 		
 		CloseContainer(shipUi);
-		IxnenexPoolManager.Return(shipUi.gameObject);
+		ColdwildPoolManager.Return(shipUi.gameObject);
 		
 		if (storageDoneCallback != null) {
 			storageDoneCallback();
@@ -759,11 +759,11 @@ public class ContainerControls : MonoBehaviour {
 		exchangeContainerUIPlayerBuying.GetComponent<TradePendingContainer>().Clear();
 		
 		CloseContainer(shipUi);
-		IxnenexPoolManager.Return(shipUi.gameObject);
+		ColdwildPoolManager.Return(shipUi.gameObject);
 		CloseContainer(islandUi);
-		IxnenexPoolManager.Return(islandUi.gameObject);
+		ColdwildPoolManager.Return(islandUi.gameObject);
 		CloseContainer(exchangeContainerUIPlayerBuying);
-		IxnenexPoolManager.Return(exchangeContainerUIPlayerBuying.gameObject);
+		ColdwildPoolManager.Return(exchangeContainerUIPlayerBuying.gameObject);
 		
 		LocalMapScene.instance.CheckShowTutorial();
 	}
@@ -779,13 +779,13 @@ public class ContainerControls : MonoBehaviour {
 		exchangeContainerUIPlayerSelling.GetComponent<TradePendingContainer>().Clear();
 		
 		CloseContainer(shipUi);
-		IxnenexPoolManager.Return(shipUi.gameObject);
+		ColdwildPoolManager.Return(shipUi.gameObject);
 		CloseContainer(islandUi);
-		IxnenexPoolManager.Return(islandUi.gameObject);
+		ColdwildPoolManager.Return(islandUi.gameObject);
 		CloseContainer(exchangeContainerUIPlayerBuying);
-		IxnenexPoolManager.Return(exchangeContainerUIPlayerBuying.gameObject);
+		ColdwildPoolManager.Return(exchangeContainerUIPlayerBuying.gameObject);
 		CloseContainer(exchangeContainerUIPlayerSelling);
-		IxnenexPoolManager.Return(exchangeContainerUIPlayerSelling.gameObject);
+		ColdwildPoolManager.Return(exchangeContainerUIPlayerSelling.gameObject);
 		
 		LocalMapScene.instance.CheckShowTutorial();
 	}

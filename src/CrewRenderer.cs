@@ -13,7 +13,7 @@ public class CrewRenderer : MonoBehaviour
 
     public GameObject CreateHuman(List<Waypoint> waypointsToFollow, Vector3 position, ResourceContainer.StoredItem carriedItem, WaypointFollower.OnLastWaypointCallback wptCallback)
     {
-        GameObject newHumanGO = IxnenexPoolManager.Create(humanPrefab, position, Quaternion.identity);
+        GameObject newHumanGO = ColdwildPoolManager.Create(humanPrefab, position, Quaternion.identity);
 
         newHumanGO.GetComponent<Human>().SetDrawOrder(humanOrderingGenerator.RequestNewOrder());
         if(waypointsToFollow != null)
@@ -24,7 +24,7 @@ public class CrewRenderer : MonoBehaviour
         if(carriedItem != null)
         {
             Human.CarriedItem newCarriedItem = new Human.CarriedItem();
-            newCarriedItem.crateObject = IxnenexPoolManager.Create(cratePrefab, position + new Vector3(0, 3.5f), Quaternion.identity);
+            newCarriedItem.crateObject = ColdwildPoolManager.Create(cratePrefab, position + new Vector3(0, 3.5f), Quaternion.identity);
             newCarriedItem.itemData = carriedItem;
 
             newHumanGO.GetComponent<Human>().Take(newCarriedItem);
@@ -35,7 +35,7 @@ public class CrewRenderer : MonoBehaviour
 
     public GameObject CreateCaptain(Vector3 position, List<Waypoint> waypointsToFollow, WaypointFollower.OnLastWaypointCallback wptCallback)
     {
-        GameObject newCaptainGO = IxnenexPoolManager.Create(captainPrefab, position, Quaternion.identity);
+        GameObject newCaptainGO = ColdwildPoolManager.Create(captainPrefab, position, Quaternion.identity);
 
         newCaptainGO.GetComponent<Human>().SetDrawOrder(humanOrderingGenerator.RequestNewOrder());
 
@@ -49,7 +49,7 @@ public class CrewRenderer : MonoBehaviour
 
     public GameObject CreateCustomer(List<Waypoint> waypointsToFollow, Vector3 position, WaypointFollower.OnLastWaypointCallback wptCallback)
     {
-        GameObject customerGO = IxnenexPoolManager.Create(customerPrefabs[UnityEngine.Random.Range(0, customerPrefabs.Length)], position, Quaternion.identity);
+        GameObject customerGO = ColdwildPoolManager.Create(customerPrefabs[UnityEngine.Random.Range(0, customerPrefabs.Length)], position, Quaternion.identity);
 
         customerGO.GetComponent<Human>().SetDrawOrder(humanOrderingGenerator.RequestNewOrder());
         if (waypointsToFollow != null)
@@ -66,7 +66,7 @@ public class CrewRenderer : MonoBehaviour
 
     public GameObject CreatePackAnimal(Vector3 position)
     {
-        GameObject packAnimalGO = IxnenexPoolManager.Create(packAnimalPrefabs[UnityEngine.Random.Range(0, packAnimalPrefabs.Length)], position, Quaternion.identity);
+        GameObject packAnimalGO = ColdwildPoolManager.Create(packAnimalPrefabs[UnityEngine.Random.Range(0, packAnimalPrefabs.Length)], position, Quaternion.identity);
         packAnimalGO.GetComponent<Human>().SetDrawOrder(humanOrderingGenerator.RequestNewOrder());
         return packAnimalGO;
     }

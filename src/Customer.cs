@@ -40,14 +40,14 @@ public class Customer : MonoBehaviour
             {
                 if (successful)
                 {
-                    IxnenexPoolManager.Create(EffectDirector.activeDirector.yesEffectPrefab, transform.position + new Vector3(0f, 5f));
+                    ColdwildPoolManager.Create(EffectDirector.activeDirector.yesEffectPrefab, transform.position + new Vector3(0f, 5f));
 
                     if (activeCallback != null)
                         activeCallback();
                 } else
                 {
                     MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.failSound, 1f, 1f, 0.8f);
-                    IxnenexPoolManager.Create(EffectDirector.activeDirector.noEffectPrefab, transform.position + new Vector3(0f, 5f));
+                    ColdwildPoolManager.Create(EffectDirector.activeDirector.noEffectPrefab, transform.position + new Vector3(0f, 5f));
                 }
             }
         }

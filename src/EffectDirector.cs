@@ -66,7 +66,7 @@ public class EffectDirector : MonoBehaviour
         {
             HideHint();
         }
-        var hint = IxnenexPoolManager.Create(hintPrefab, Vector3.zero, Quaternion.identity);
+        var hint = ColdwildPoolManager.Create(hintPrefab, Vector3.zero, Quaternion.identity);
         activeHint = hint.GetComponent<BasicHint>();
         activeHint.gameObject.SetActive(true);
         activeHint.transform.position = position;
@@ -89,7 +89,7 @@ public class EffectDirector : MonoBehaviour
 
     public void ItemGainedEffect(Vector3 canvasFrom, Vector3 canvasTo, Sprite itemSprite, Vector3 scale)
     {
-        GameObject gainedItem = IxnenexPoolManager.Create(gainedItemFlyingPrefab, Vector3.zero, Quaternion.identity);
+        GameObject gainedItem = ColdwildPoolManager.Create(gainedItemFlyingPrefab, Vector3.zero, Quaternion.identity);
         gainedItem.GetComponent<Image>().sprite = itemSprite;
         var width = Mathf.RoundToInt(itemSprite.rect.width);
         var height = Mathf.RoundToInt(itemSprite.rect.height);
@@ -103,14 +103,14 @@ public class EffectDirector : MonoBehaviour
             gainedItem.transform.DOScale(0f, COIN_FLY_TIME).OnComplete(() =>
             {
                 MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.successSound, 0.95f, 1.05f, 1f, true, false, false, false, 0.1f);
-                IxnenexPoolManager.Return(gainedItem);
+                ColdwildPoolManager.Return(gainedItem);
 
             });
         });
     }
     public void TakeQuestEffect(Vector3 canvasFrom, Vector3 canvasTo)
     {
-        GameObject scroll = IxnenexPoolManager.Create(takenQuestFlyingPrefab, Vector3.zero, Quaternion.identity);
+        GameObject scroll = ColdwildPoolManager.Create(takenQuestFlyingPrefab, Vector3.zero, Quaternion.identity);
         scroll.transform.SetParent(uiEffectHolder.transform);
         scroll.transform.localScale = Vector3.one;
         scroll.transform.position = canvasFrom;
@@ -119,7 +119,7 @@ public class EffectDirector : MonoBehaviour
             scroll.transform.DOScale(0f, COIN_FLY_TIME).OnComplete(() =>
             {
                 MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.successSound, 0.95f, 1.05f, 1f, true, false, false, false, 0.1f);
-                IxnenexPoolManager.Return(scroll);
+                ColdwildPoolManager.Return(scroll);
 
             });
         });
@@ -130,13 +130,13 @@ public class EffectDirector : MonoBehaviour
         if (activeHint != null)
         {
             activeHint.HideHint();
-            IxnenexPoolManager.Return(activeHint.gameObject);
+            ColdwildPoolManager.Return(activeHint.gameObject);
             activeHint = null;
         }
     }
     public void CreateFirework(Vector3 position)
     {
-        GameObject obj = IxnenexPoolManager.Create(fireworkPrefabs[UnityEngine.Random.Range(0, fireworkPrefabs.Length)], position, Quaternion.identity);
+        GameObject obj = ColdwildPoolManager.Create(fireworkPrefabs[UnityEngine.Random.Range(0, fireworkPrefabs.Length)], position, Quaternion.identity);
         obj.transform.localScale = new Vector3(Util.RandomSign(), 1f);
     }
     public void CreateBurstUI(float burstParticleLifeTime, int amount, Transform parent, Color color, bool setPosition, Vector3 position, float strength)
@@ -153,7 +153,7 @@ public class EffectDirector : MonoBehaviour
 
             ps.dx = UnityEngine.Random.Range(-strength * 0.2f, strength * 0.2f) * 10f;
             ps.dy = UnityEngine.Random.Range(strength, strength * 1.25f) * 2.5f;
-            var obj = IxnenexPoolManager.Create(uiBurstParticlePrefab, Vector2.zero, Quaternion.identity);
+            var obj = ColdwildPoolManager.Create(uiBurstParticlePrefab, Vector2.zero, Quaternion.identity);
             obj.transform.SetParent(parent);
             obj.GetComponent<BurstParticle>().Init(ps);
             if (setPosition)
@@ -178,7 +178,7 @@ public class EffectDirector : MonoBehaviour
             ps.gravityX = startPos.x * 2 / (ps.lifetime * ps.lifetime);
             ps.dy = 0;
             ps.dx = 0;
-            var obj = IxnenexPoolManager.Create(particlePrefab, Vector2.zero, Quaternion.identity);
+            var obj = ColdwildPoolManager.Create(particlePrefab, Vector2.zero, Quaternion.identity);
             obj.transform.SetParent(parent);
             obj.GetComponent<BurstParticle>().Init(ps);
             if (setPosition)
@@ -201,7 +201,7 @@ public class EffectDirector : MonoBehaviour
             ps.dx += 10f * Mathf.Sign(ps.dx);
             ps.dy = UnityEngine.Random.Range(-strength, strength) * 5f;
             ps.dy += 10f * Mathf.Sign(ps.dy);
-            var obj = IxnenexPoolManager.Create(uiBurstParticle, Vector2.zero, Quaternion.identity);
+            var obj = ColdwildPoolManager.Create(uiBurstParticle, Vector2.zero, Quaternion.identity);
             obj.transform.SetParent(parent);
             obj.GetComponent<BurstParticle>().Init(ps);
             if (setPosition)
@@ -224,7 +224,7 @@ public class EffectDirector : MonoBehaviour
         ScalePing scalePing = to.GetComponent<ScalePing>();
         for (int i = 0; i < amount; i++)
         {
-            GameObject flyingObj = IxnenexPoolManager.Create(objPrefab, Vector3.zero, Quaternion.identity);
+            GameObject flyingObj = ColdwildPoolManager.Create(objPrefab, Vector3.zero, Quaternion.identity);
             flyingObj.transform.SetParent(uiEffectHolder.transform);
             if (from.transform is RectTransform)
             {
@@ -258,7 +258,7 @@ public class EffectDirector : MonoBehaviour
                 {
                     MusicHandler.currentHandler.PlayAudio(sound, 0.95f, 1.05f, 0.5f, true, false, false, false, 0.1f);
                 }
-                IxnenexPoolManager.Return(flyingObj);
+                ColdwildPoolManager.Return(flyingObj);
             }));
             s.AppendCallback(delegate
             {
@@ -271,7 +271,7 @@ public class EffectDirector : MonoBehaviour
 
     public void CreateFlyingText(string txt, Sprite sprite, Vector3 position, bool fixedSpeed, float localScale = 1f, FlyUpText.OnComplete onComplete = null, RectTransform uiEffectHolderOverride = null)
     {
-        GameObject poptextGO = IxnenexPoolManager.Create(flyingTextPrefab, position, Quaternion.identity);
+        GameObject poptextGO = ColdwildPoolManager.Create(flyingTextPrefab, position, Quaternion.identity);
         poptextGO.GetComponent<FlyUpText>().Init(txt, sprite, fixedSpeed, onComplete);
         if (uiEffectHolderOverride == null)
         {
@@ -286,7 +286,7 @@ public class EffectDirector : MonoBehaviour
     }
     public void CreateResourceBurst(Vector3 position, float scale, Color color)
     {
-        GameObject obj = IxnenexPoolManager.Create(burstPrefab, position, Quaternion.identity);
+        GameObject obj = ColdwildPoolManager.Create(burstPrefab, position, Quaternion.identity);
         obj.GetComponent<ParticleSystem>().startColor = color;
         obj.transform.localScale = Vector3.one * scale;
     }
@@ -297,7 +297,7 @@ public class EffectDirector : MonoBehaviour
         ScalePing scalePing = to.GetComponent<ScalePing>();
         for (int i = 0; i < amount; i++)
         {
-            GameObject flyingObj = IxnenexPoolManager.Create(objPrefab, Vector3.zero, Quaternion.identity);
+            GameObject flyingObj = ColdwildPoolManager.Create(objPrefab, Vector3.zero, Quaternion.identity);
             flyingObj.GetComponent<Image>().sprite = resourceSprite;
             flyingObj.transform.SetParent(uiEffectHolder.transform);
             if (from.transform is RectTransform)
@@ -331,7 +331,7 @@ public class EffectDirector : MonoBehaviour
                 {
                     MusicHandler.currentHandler.PlayAudio(sound, 0.95f, 1.05f, 0.5f, true, false, false, false, 0.1f);
                 }
-                IxnenexPoolManager.Return(flyingObj);
+                ColdwildPoolManager.Return(flyingObj);
             }));
             s.Join(t.DOScale(Vector3.one * 0.2f * scale, flyUpSpeed / 2));
             s.AppendCallback(delegate
@@ -348,7 +348,7 @@ public class EffectDirector : MonoBehaviour
         {
             sequence.AppendInterval(0.25f);
             sequence.AppendCallback(delegate () {
-                FeedingApple feedingApple = IxnenexPoolManager.Create(waterPrefab, from, Quaternion.identity).GetComponent<FeedingApple>();
+                FeedingApple feedingApple = ColdwildPoolManager.Create(waterPrefab, from, Quaternion.identity).GetComponent<FeedingApple>();
                 feedingApple.Init(to, 0.9f);
                 feedingApple.rewardClip = MusicHolder.instance.gainSound;
 

@@ -137,7 +137,7 @@ public class FogOfWar : MonoBehaviour
 
             for (int j = 0; j < map.mapTileHeight; j++)
             {
-                GameObject obj = IxnenexPoolManager.Create(fogTileTexturePrefab, new Vector3(1, 1, 1), Quaternion.identity);
+                GameObject obj = ColdwildPoolManager.Create(fogTileTexturePrefab, new Vector3(1, 1, 1), Quaternion.identity);
 
                 RectTransform trans = obj.transform as RectTransform;
 

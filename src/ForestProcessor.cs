@@ -23,7 +23,7 @@ public class ForestProcessor : BuildingProcessor, BuildingProcessor.BuildingInte
 	/// <inheritdoc />
 	public BuildingOptionList getBuildingOptions()
 	{
-		BuildingOptionList retVal = new BuildingOptionList(TranslationHandler.Translate("ixnenex_forest"), tile);
+		BuildingOptionList retVal = new BuildingOptionList(TranslationHandler.Translate("coldwild_forest"), tile);
 
 		if (canScout())
 		{
@@ -50,8 +50,8 @@ public class ForestProcessor : BuildingProcessor, BuildingProcessor.BuildingInte
 	/// <inheritdoc />
 	public GameObject getDescriptor()
 	{
-		GameObject retVal = IxnenexPoolManager.Create(forestDescriptionPrefab, Vector3.zero, Quaternion.identity);
-		retVal.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("ixnenex_forest");
+		GameObject retVal = ColdwildPoolManager.Create(forestDescriptionPrefab, Vector3.zero, Quaternion.identity);
+		retVal.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_forest");
 
 		return retVal;
 	}

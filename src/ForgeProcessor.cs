@@ -31,7 +31,7 @@ public class ForgeProcessor : BuildingProcessor, BuildingProcessor.BuildingInter
     /// <inheritdoc />
     public GameObject getDescriptor()
     {
-        GameObject retVal = IxnenexPoolManager.Create(forgeDescPrefab, Vector3.zero, Quaternion.identity);
+        GameObject retVal = ColdwildPoolManager.Create(forgeDescPrefab, Vector3.zero, Quaternion.identity);
 
         ProductionBuildingDisplay display = retVal.GetComponentInChildren<ProductionBuildingDisplay>();
         display.Init(BuildingProcessor.FormatTitle(tile), tile.getGoodsProduced());

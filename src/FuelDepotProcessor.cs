@@ -51,10 +51,10 @@ public class FuelDepotProcessor : BuildingProcessor, BuildingProcessor.BuildingI
     /// <inheritdoc />
     public GameObject getDescriptor()
     {
-        GameObject retVal = IxnenexPoolManager.Create(fuelDepotDesc, Vector3.zero, Quaternion.identity);
+        GameObject retVal = ColdwildPoolManager.Create(fuelDepotDesc, Vector3.zero, Quaternion.identity);
 
         RefuelStationInfoDisplay display = retVal.GetComponentInChildren<RefuelStationInfoDisplay>();
-        display.Init(TranslationHandler.Translate("ixnenex_fueldepot"), (tile as FuelDepotTileStruct).costPerFuel);
+        display.Init(TranslationHandler.Translate("coldwild_fueldepot"), (tile as FuelDepotTileStruct).costPerFuel);
 
         return retVal;
     }
@@ -122,7 +122,7 @@ public class FuelDepotProcessor : BuildingProcessor, BuildingProcessor.BuildingI
     public static void PlayRechargeAnim(int particleAmount)
     {
         MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.chargeUpSound, .95f, 1.05f, 0.25f);
-        GameObject fuelDepotTile = LocalMapScene.instance.islandRenderer.getTileWithType("ixnenex_fueldepot");
+        GameObject fuelDepotTile = LocalMapScene.instance.islandRenderer.getTileWithType("coldwild_fueldepot");
         EffectDirector.activeDirector.FlyUpObject(EffectDirector.activeDirector.flyingFuelPrefab, MusicHolder.instance.chargeUpParticleCollisionSound, 1f, fuelDepotTile, EffectDirector.activeDirector.uiFuelPanel, particleAmount);
     }
 }

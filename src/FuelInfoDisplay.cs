@@ -1,5 +1,5 @@
 using DG.Tweening;
-using ObserverEngine;
+using static ObserverEngine;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,9 @@
 using System;
-using FogOfWar;
+using static FogOfWar;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using ObserverEngine;
+using static ObserverEngine;
 
 [Serializable]
 public class GameMap : ObserverListener

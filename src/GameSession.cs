@@ -212,7 +212,7 @@ public class GameSession
             {
                 for (int index2 = 0; index2 < this.currentMap.islands[index1].tiles.Count; ++index2)
                 {
-                    if (this.currentMap.islands[index1].tiles[index2].buildingType == "ixnenex_caravan_office")
+                    if (this.currentMap.islands[index1].tiles[index2].buildingType == "coldwild_caravan_office")
                     {
                         foreach (ShipData availableShip in (this.currentMap.islands[index1].tiles[index2] as ShippingOfficeTileStruct).availableShipList)
                             num += availableShip.maintenanceCost + availableShip.optimalCrew * 2;

@@ -560,7 +560,7 @@ public class GamepadMultiRowMenu : MonoBehaviour, MenuManager.Menu
                 if (actuallyRemoveButtons)
                 {
                     if (returnToPool)
-                        IxnenexPoolManager.Return(rows[y].buttons[x].gameObject);
+                        ColdwildPoolManager.Return(rows[y].buttons[x].gameObject);
                     else
                         Destroy(rows[y].buttons[x].gameObject);
                 }

@@ -56,8 +56,8 @@ public class GemMineProcessor : BuildingProcessor, BuildingProcessor.BuildingInt
     /// </summary>
     public GameObject getDescriptor()
     {
-        GameObject descriptionPanel = IxnenexPoolManager.Create(gemMineDescriptionPrefab, Vector3.zero, Quaternion.identity);
-        descriptionPanel.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("ixnenex_gems");
+        GameObject descriptionPanel = ColdwildPoolManager.Create(gemMineDescriptionPrefab, Vector3.zero, Quaternion.identity);
+        descriptionPanel.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_gems");
         return descriptionPanel;
     }
     public void StartChopping()

@@ -126,11 +126,11 @@ public class HouseProcessor : BuildingProcessor, BuildingProcessor.BuildingInter
 		Profile.getInstance().activeSession.resources.ChangeMoneyBy(-realCostToHire);
 		playerShip.AddCrew(1);
 
-		GameObject destinationHold = LocalMapScene.instance.islandRenderer.getTileWithType("ixnenex_house");
+		GameObject destinationHold = LocalMapScene.instance.islandRenderer.getTileWithType("coldwild_house");
 		List<Waypoint> path = LocalMapScene.instance.islandRenderer.waypointConnector.GetPathTo(destinationHold, LocalMapScene.instance.dockingShip.gameObject);
 		LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position, delegate (GameObject obj)
 		{
-			IxnenexPoolManager.Return(obj);
+			ColdwildPoolManager.Return(obj);
 		});
 
 		BuildingInteractionMenu.activeMenu.Refresh(getBuildingOptions(), true);
@@ -163,7 +163,7 @@ public class HouseProcessor : BuildingProcessor, BuildingProcessor.BuildingInter
 		Sequence crewAppears = DOTween.Sequence();
 		for (int i = 0; i < hireCount; i++)
 		{
-			GameObject destinationHold = LocalMapScene.instance.islandRenderer.getTileWithType("ixnenex_house");
+			GameObject destinationHold = LocalMapScene.instance.islandRenderer.getTileWithType("coldwild_house");
 
 			List<Waypoint> path = LocalMapScene.instance.islandRenderer.waypointConnector.GetPathTo(destinationHold, LocalMapScene.instance.dockingShip.gameObject);
 			crewAppears.AppendInterval(0.2f);
@@ -171,7 +171,7 @@ public class HouseProcessor : BuildingProcessor, BuildingProcessor.BuildingInter
 			{
 				LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position, delegate (GameObject obj)
 				{
-					IxnenexPoolManager.Return(obj);
+					ColdwildPoolManager.Return(obj);
 				});
 			});
 			
@@ -183,10 +183,10 @@ public class HouseProcessor : BuildingProcessor, BuildingProcessor.BuildingInter
 
 	public GameObject getDescriptor()
 	{
-		GameObject displayUI = IxnenexPoolManager.Create(giantDescPrefab);
+		GameObject displayUI = ColdwildPoolManager.Create(giantDescPrefab);
 		displayUI.GetComponentInChildren<TextMeshProUGUI>().text = (tile as HouseTileStruct).abandoned ?
 			TranslationHandler.Translate("abandoned_house") :
-			TranslationHandler.Translate("ixnenex_house");
+			TranslationHandler.Translate("coldwild_house");
 		return displayUI;
 	}
 

@@ -19,7 +19,7 @@ public class HubStatueProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 		Profile activeSession = Profile.getInstance();
 		if (activeSession.activeSession.isCampaign())
 		{
-			if (tile.buildingType == "ixnenex_griette_explorer")
+			if (tile.buildingType == "coldwild_griette_explorer")
 			{
 				if (activeSession.activeSession.hasFlag("BD") &&
 					!activeSession.activeSession.hasFlag("G1"))
@@ -27,7 +27,7 @@ public class HubStatueProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 					AddDuduk(options);
 				}
 			}
-			else if (tile.buildingType == "ixnenex_griette_builder")
+			else if (tile.buildingType == "coldwild_griette_builder")
 			{
 				if (activeSession.activeSession.hasFlag("BD") &&
 					!activeSession.activeSession.hasFlag("G3"))
@@ -35,7 +35,7 @@ public class HubStatueProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 					AddDuduk(options);
 				}
 			}
-			else if (tile.buildingType == "ixnenex_griette_merchant")
+			else if (tile.buildingType == "coldwild_griette_merchant")
 			{
 				if (activeSession.activeSession.hasFlag("BD") &&
 					!activeSession.activeSession.hasFlag("G2"))
@@ -43,7 +43,7 @@ public class HubStatueProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 					AddDuduk(options);
 				}
 			}
-			else if (tile.buildingType == "ixnenex_griette_musician")
+			else if (tile.buildingType == "coldwild_griette_musician")
 			{
 				if (activeSession.activeSession.hasFlag("BD") &&
 					!activeSession.activeSession.hasFlag("G4"))
@@ -63,7 +63,7 @@ public class HubStatueProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 
 	public GameObject getDescriptor()
 	{
-		GameObject displayUI = IxnenexPoolManager.Create(hubDesc);
+		GameObject displayUI = ColdwildPoolManager.Create(hubDesc);
 		displayUI.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate(tile.buildingType);
 
 		return displayUI;
@@ -75,16 +75,16 @@ public class HubStatueProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 		{
 			switch (tile.buildingType)
 			{
-				case "ixnenex_griette_explorer":
+				case "coldwild_griette_explorer":
 					LocalMapScene.instance.StartSpellPlay(LocalMapScene.NOTE_SEQUENCE_TYPE.STATUE_ONE, RestoreStatue);
 					break;
-				case "ixnenex_griette_merchant":
+				case "coldwild_griette_merchant":
 					LocalMapScene.instance.StartSpellPlay(LocalMapScene.NOTE_SEQUENCE_TYPE.STATUE_TWO, RestoreStatue);
 					break;
-				case "ixnenex_griette_builder":
+				case "coldwild_griette_builder":
 					LocalMapScene.instance.StartSpellPlay(LocalMapScene.NOTE_SEQUENCE_TYPE.STATUE_THREE, RestoreStatue);
 					break;
-				case "ixnenex_griette_musician":
+				case "coldwild_griette_musician":
 					LocalMapScene.instance.StartSpellPlay(LocalMapScene.NOTE_SEQUENCE_TYPE.STATUE_LAST, RestoreStatue);
 					break;
 			}
@@ -95,16 +95,16 @@ public class HubStatueProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 	{
 		switch (tile.buildingType)
 		{
-			case "ixnenex_griette_explorer":
+			case "coldwild_griette_explorer":
 				Profile.getInstance().activeSession.flagList.Add("G1");
 				break;
-			case "ixnenex_griette_merchant":
+			case "coldwild_griette_merchant":
 				Profile.getInstance().activeSession.flagList.Add("G2");
 				break;
-			case "ixnenex_griette_builder":
+			case "coldwild_griette_builder":
 				Profile.getInstance().activeSession.flagList.Add("G3");
 				break;
-			case "ixnenex_griette_musician":
+			case "coldwild_griette_musician":
 				Profile.getInstance().activeSession.flagList.Add("G4");
 				break;
 		}

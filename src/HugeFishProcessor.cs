@@ -15,7 +15,7 @@ public class HugeFishProcessor : BuildingProcessor, BuildingProcessor.BuildingIn
 	{
 		BuildingOptionList options = 
 		new BuildingProcessor.BuildingOptionList(
-			TranslationHandler.Translate(NameRevealed(Profile.getInstance().activeSession) ? "sam_name" : "ixnenex_hugefish"),
+			TranslationHandler.Translate(NameRevealed(Profile.getInstance().activeSession) ? "sam_name" : "coldwild_hugefish"),
 			tile);
 
 		if (Profile.getInstance().activeSession.getPlayerShip().waterStored > 0)
@@ -44,14 +44,14 @@ public class HugeFishProcessor : BuildingProcessor, BuildingProcessor.BuildingIn
 	
 	public GameObject getDescriptor()
 	{
-		GameObject displayUI = IxnenexPoolManager.Create(fishDescPrefab);
+		GameObject displayUI = ColdwildPoolManager.Create(fishDescPrefab);
 		if (NameRevealed(Profile.getInstance().activeSession))
 		{
 			displayUI.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("sam_name");
 		}
 		else
 		{
-			displayUI.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("ixnenex_hugefish");
+			displayUI.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_hugefish");
 		}
 
 		return displayUI;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-//displays the boat's crew - activated when entering ixnenex to have more crew is exposed
+//displays the boat's crew - activated when entering coldwild to have more crew is exposed
 public class Human : MonoBehaviour
 {
 	//carried items - mimicking the character's in 1.008

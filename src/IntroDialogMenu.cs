@@ -1,4 +1,3 @@
-using Coldwild.UI;
 using DG.Tweening;
 using Rewired;
 using TMPro;

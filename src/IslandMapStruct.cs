@@ -35,120 +35,120 @@ public class IslandMapStruct {
             string buildingType = reader.ReadString();
             switch (buildingType)
             {
-                case "ixnenex_tradepost":
+                case "coldwild_tradepost":
                     tiles.Add(new TradePostTileStruct());
                     break;
-                case "ixnenex_storage":
+                case "coldwild_storage":
                     tiles.Add(new StorageTileStruct());
                     break;
-                case "ixnenex_market":
+                case "coldwild_market":
                     tiles.Add(new MarketTileStruct());
                     break;
-                case "ixnenex_shipshop":
+                case "coldwild_shipshop":
                     tiles.Add(new ShipVendorTileStruct());
                     break;
 
-                case "ixnenex_lumbermill":
+                case "coldwild_lumbermill":
                     tiles.Add(new LumberMillTileStruct());
                     break;
-                case "ixnenex_windmill":
+                case "coldwild_windmill":
                     tiles.Add(new WindmillTileStruct());
                     break;
 
-                case "ixnenex_lumberjack":
+                case "coldwild_lumberjack":
                     tiles.Add(new LumberjackTileStruct());
                     break;
-                case "ixnenex_house":
+                case "coldwild_house":
                     tiles.Add(new HouseTileStruct());
                     break;
-                case "ixnenex_fueldepot":
+                case "coldwild_fueldepot":
                     tiles.Add(new FuelDepotTileStruct());
                     break;
-                case "ixnenex_tradeguild":
+                case "coldwild_tradeguild":
                     tiles.Add(new TradeGuildTileStruct());
                     break;
-                case "ixnenex_apple_garden":
+                case "coldwild_apple_garden":
                     tiles.Add(new AppleGathererTileStruct());
                     break;
 
 
-                case "ixnenex_oven":
+                case "coldwild_oven":
                     tiles.Add(new OvenTileStruct());
                     break;
-                case "ixnenex_forge":
+                case "coldwild_forge":
                     tiles.Add(new ForgeTileStruct());
                     break;
-                case "ixnenex_alchemist":
+                case "coldwild_alchemist":
                     tiles.Add(new AlchemistTileStruct());
                     break;
-                case "ixnenex_tool_workshop":
+                case "coldwild_tool_workshop":
                     tiles.Add(new ToolWorkshopTileStruct());
                     break;
 
-                case "ixnenex_iron_quarry":
+                case "coldwild_iron_quarry":
                     tiles.Add(new IronQuarryTileStruct());
                     break;
-                case "ixnenex_stone_quarry":
+                case "coldwild_stone_quarry":
                     tiles.Add(new StoneQuarryTileStruct());
                     break;
-                case "ixnenex_gem_quarry":
+                case "coldwild_gem_quarry":
                     tiles.Add(new GemQuarryTileStruct());
                     break;
-                case "ixnenex_sand_digging":
+                case "coldwild_sand_digging":
                     tiles.Add(new SandMineTileStruct());
                     break;
 
-                case "ixnenex_wheat_farm":
+                case "coldwild_wheat_farm":
                     tiles.Add(new WheatFarmTileStruct());
                     break;
-                case "ixnenex_tea_gatherer":
+                case "coldwild_tea_gatherer":
                     tiles.Add(new TeaGathererTileStruct());
                     break;
-                case "ixnenex_spice_gatherer":
+                case "coldwild_spice_gatherer":
                     tiles.Add(new SpiceGathererTileStruct());
                     break;
 
-                case "ixnenex_inn":
+                case "coldwild_inn":
                     tiles.Add(new InnTileStruct());
                     break;
-                case "ixnenex_shipwreck":
+                case "coldwild_shipwreck":
                     tiles.Add(new ShipWreckChickenTileStruct());
                     break;
-                case "ixnenex_bank":
+                case "coldwild_bank":
                     tiles.Add(new BankTileStruct());
                     break;
 
-                case "ixnenex_hugefish":
+                case "coldwild_hugefish":
                     tiles.Add(new FishGodTileStruct());
                     break;
-                case "ixnenex_carrot":
+                case "coldwild_carrot":
                     tiles.Add(new CarrotTileStruct());
                     break;
-                case "ixnenex_hands":
+                case "coldwild_hands":
                     tiles.Add(new GiantHandsTileStruct());
                     break;
 
-                case "ixnenex_botanical":
+                case "coldwild_botanical":
                     tiles.Add(new BotanicalGardenTileStruct());
                     break;
 
-                case "ixnenex_wisemen":
+                case "coldwild_wisemen":
                     tiles.Add(new WisemenTileStruct());
                     break;
 
-				case "ixnenex_caravan_office":
+				case "coldwild_caravan_office":
 					tiles.Add(new ShippingOfficeTileStruct());
 					break;
 
-				case "ixnenex_mansion":
+				case "coldwild_mansion":
 					tiles.Add(new MansionTileStruct());
 					break;
 
-				case "ixnenex_ora_workshop":
+				case "coldwild_ora_workshop":
 					tiles.Add(new OrasWorkshopTileStruct());
 					break;
 
-				case "ixnenex_watertower":
+				case "coldwild_watertower":
 					tiles.Add(new WaterTowerTileStruct());
 					break;
 
@@ -349,21 +349,21 @@ public class IslandMapStruct {
                      AddIfUnique(points, ShipRoute.PointType.WAIT);
                      break;
 
-				 case "ixnenex_mansion":
+				 case "coldwild_mansion":
 					points.Add(ShipRoute.PointType.ADD_COMMODITY);
 					points.Add(ShipRoute.PointType.COLLECT_AT_WAREHOUSE);
 					break;
 
-					case "ixnenex_shipwreck":
+					case "coldwild_shipwreck":
 					if ((tiles[i] as ShipWreckChickenTileStruct).status == ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN)
 						points.Add(ShipRoute.PointType.COLLECT_FISH);
 					break;
 
-				 case "ixnenex_lake_island":
+				 case "coldwild_lake_island":
 					 points.Add(ShipRoute.PointType.LAKE);
 					 break;
 
-				 case "ixnenex_watertower":
+				 case "coldwild_watertower":
 					 points.Add(ShipRoute.PointType.LAKE);
 					 points.Add(ShipRoute.PointType.TAKE_WATER);
 					 break;

@@ -81,7 +81,7 @@ public class IslandRenderer : MonoBehaviour
             myXDim -= coordinates.adjustedDrawCoordinates.x;
             coordinates.tileId = tile.tileId;
         }
-		GameObject islandBase = IxnenexPoolManager.Create(prefab,new Vector3(myXDim, yDim), Quaternion.identity);
+		GameObject islandBase = ColdwildPoolManager.Create(prefab,new Vector3(myXDim, yDim), Quaternion.identity);
 
 		islandBase.GetComponentInChildren<BuildingInteractionIcon>().Init(tile);
 
@@ -175,7 +175,7 @@ public class IslandRenderer : MonoBehaviour
 			lastX += b.adjustedDrawCoordinatesAfter.x;
 		}
 
-		GameObject bridge = IxnenexPoolManager.Create(prefab, new Vector3(lastX,-11f), Quaternion.identity);
+		GameObject bridge = ColdwildPoolManager.Create(prefab, new Vector3(lastX,-11f), Quaternion.identity);
 
         SpriteRenderer sr = bridge.GetComponent<SpriteRenderer>();
         sr.sortingOrder = islandOrderGenerator.RequestNewOrder();

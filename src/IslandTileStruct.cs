@@ -97,278 +97,278 @@ public class IslandTileStruct {
   /// The market identificator.
   /// </summary>
 
-	public const string MARKET_IDENTIFICATOR = "ixnenex_market";
+	public const string MARKET_IDENTIFICATOR = "coldwild_market";
   /// <summary>
   /// The guild identificator.
   /// </summary>
 
-	public const string GUILD_IDENTIFICATOR = "ixnenex_tradeguild";
+	public const string GUILD_IDENTIFICATOR = "coldwild_tradeguild";
 
   /// <summary>
   /// The postoffice identificator.
   /// </summary>
 
-	public const string POSTOFFICE_IDENTIFICATOR = "ixnenex_postoffice";
+	public const string POSTOFFICE_IDENTIFICATOR = "coldwild_postoffice";
   /// <summary>
   /// The lumbermill identificator.
   /// </summary>
 
-	public const string LUMBERMILL_IDENTIFICATOR = "ixnenex_lumbermill";
+	public const string LUMBERMILL_IDENTIFICATOR = "coldwild_lumbermill";
   /// <summary>
   /// The lumberjack identificator.
   /// </summary>
 
-	public const string LUMBERJACK_IDENTIFICATOR = "ixnenex_lumberjack";
+	public const string LUMBERJACK_IDENTIFICATOR = "coldwild_lumberjack";
   /// <summary>
   /// The forest identificator.
   /// </summary>
 
-	public const string FOREST_IDENTIFICATOR = "ixnenex_forest";
+	public const string FOREST_IDENTIFICATOR = "coldwild_forest";
   /// <summary>
   /// The stone mine identificator.
   /// </summary>
 
-	public const string STONE_MINE_IDENTIFICATOR = "ixnenex_stone";
+	public const string STONE_MINE_IDENTIFICATOR = "coldwild_stone";
   /// <summary>
   /// The gem mine identificator.
   /// </summary>
 
-	public const string GEM_MINE_IDENTIFICATOR = "ixnenex_gems";
+	public const string GEM_MINE_IDENTIFICATOR = "coldwild_gems";
   /// <summary>
   /// The iron mine identificator.
   /// </summary>
 
-	public const string IRON_MINE_IDENTIFICATOR = "ixnenex_iron";
+	public const string IRON_MINE_IDENTIFICATOR = "coldwild_iron";
   /// <summary>
   /// The apple grove identifier.
   /// </summary>
 
-	public const string APPLE_GROVE_IDENTIFIER = "ixnenex_apples";
+	public const string APPLE_GROVE_IDENTIFIER = "coldwild_apples";
   /// <summary>
   /// The apple gatherer identificator.
   /// </summary>
 
-	public const string APPLE_GATHERER_IDENTIFICATOR = "ixnenex_apple_garden";
+	public const string APPLE_GATHERER_IDENTIFICATOR = "coldwild_apple_garden";
   /// <summary>
   /// The oven identificator.
   /// </summary>
 
-	public const string OVEN_IDENTIFICATOR = "ixnenex_oven";
+	public const string OVEN_IDENTIFICATOR = "coldwild_oven";
   /// <summary>
   /// The forge identificator.
   /// </summary>
 
-	public const string FORGE_IDENTIFICATOR = "ixnenex_forge";
+	public const string FORGE_IDENTIFICATOR = "coldwild_forge";
   /// <summary>
   /// The tradepost identificator.
   /// </summary>
 
-	public const string TRADEPOST_IDENTIFICATOR = "ixnenex_tradepost";
+	public const string TRADEPOST_IDENTIFICATOR = "coldwild_tradepost";
   /// <summary>
   /// The storage identificator.
   /// </summary>
 
-	public const string STORAGE_IDENTIFICATOR = "ixnenex_storage";
+	public const string STORAGE_IDENTIFICATOR = "coldwild_storage";
   /// <summary>
   /// The giant identificator.
   /// </summary>
 
-	public const string GIANT_IDENTIFICATOR = "ixnenex_giants";
+	public const string GIANT_IDENTIFICATOR = "coldwild_giants";
   /// <summary>
   /// The house identificator.
   /// </summary>
 
-	public const string HOUSE_IDENTIFICATOR = "ixnenex_house";
+	public const string HOUSE_IDENTIFICATOR = "coldwild_house";
   /// <summary>
   /// The fuel depot identificator.
   /// </summary>
 
-	public const string FUEL_DEPOT_IDENTIFICATOR = "ixnenex_fueldepot";
+	public const string FUEL_DEPOT_IDENTIFICATOR = "coldwild_fueldepot";
   /// <summary>
   /// The ship shop identificator.
   /// </summary>
 
-	public const string SHIP_SHOP_IDENTIFICATOR = "ixnenex_shipshop";
+	public const string SHIP_SHOP_IDENTIFICATOR = "coldwild_shipshop";
   /// <summary>
   /// The ship workshop identificator.
   /// </summary>
 
-	public const string SHIP_WORKSHOP_IDENTIFICATOR = "ixnenex_ship_workshop";
+	public const string SHIP_WORKSHOP_IDENTIFICATOR = "coldwild_ship_workshop";
   /// <summary>
   /// The lake fish identificator.
   /// </summary>
 
-	public const string LAKE_FISH_IDENTIFICATOR = "ixnenex_lake_island";
+	public const string LAKE_FISH_IDENTIFICATOR = "coldwild_lake_island";
   /// <summary>
   /// The huge fish identificator.
   /// </summary>
 
-	public const string HUGE_FISH_IDENTIFICATOR = "ixnenex_hugefish";
+	public const string HUGE_FISH_IDENTIFICATOR = "coldwild_hugefish";
   /// <summary>
   /// The stone quarry identificator.
   /// </summary>
 
-	public const string STONE_QUARRY_IDENTIFICATOR = "ixnenex_stone_quarry";
+	public const string STONE_QUARRY_IDENTIFICATOR = "coldwild_stone_quarry";
   /// <summary>
   /// The iron quarry identificator.
   /// </summary>
 
-	public const string IRON_QUARRY_IDENTIFICATOR = "ixnenex_iron_quarry";
+	public const string IRON_QUARRY_IDENTIFICATOR = "coldwild_iron_quarry";
   /// <summary>
   /// The gem quarry identificator.
   /// </summary>
 
-	public const string GEM_QUARRY_IDENTIFICATOR = "ixnenex_gem_quarry";
+	public const string GEM_QUARRY_IDENTIFICATOR = "coldwild_gem_quarry";
   /// <summary>
   /// The tool workshop identificator.
   /// </summary>
 
-	public const string TOOL_WORKSHOP_IDENTIFICATOR = "ixnenex_tool_workshop";
+	public const string TOOL_WORKSHOP_IDENTIFICATOR = "coldwild_tool_workshop";
   /// <summary>
   /// The alchemist identificator.
   /// </summary>
 
-	public const string ALCHEMIST_IDENTIFICATOR = "ixnenex_alchemist";
+	public const string ALCHEMIST_IDENTIFICATOR = "coldwild_alchemist";
   /// <summary>
   /// The tavern identificator.
   /// </summary>
 
-	public const string TAVERN_IDENTIFICATOR = "ixnenex_tavern";
+	public const string TAVERN_IDENTIFICATOR = "coldwild_tavern";
   /// <summary>
   /// The inn identificator.
   /// </summary>
 
-	public const string INN_IDENTIFICATOR = "ixnenex_inn";
+	public const string INN_IDENTIFICATOR = "coldwild_inn";
   /// <summary>
   /// The sand pit identificator.
   /// </summary>
 
-	public const string SAND_PIT_IDENTIFICATOR = "ixnenex_sandpit";
+	public const string SAND_PIT_IDENTIFICATOR = "coldwild_sandpit";
   /// <summary>
   /// The sand mine identificator.
   /// </summary>
 
-	public const string SAND_MINE_IDENTIFICATOR = "ixnenex_sand_digging";
+	public const string SAND_MINE_IDENTIFICATOR = "coldwild_sand_digging";
   /// <summary>
   /// The wheat field identificator.
   /// </summary>
 
-	public const string WHEAT_FIELD_IDENTIFICATOR = "ixnenex_wheat_field";
+	public const string WHEAT_FIELD_IDENTIFICATOR = "coldwild_wheat_field";
   /// <summary>
   /// The wheat farm identificator.
   /// </summary>
 
-	public const string WHEAT_FARM_IDENTIFICATOR = "ixnenex_wheat_farm";
+	public const string WHEAT_FARM_IDENTIFICATOR = "coldwild_wheat_farm";
   /// <summary>
   /// The windmill identificator.
   /// </summary>
 
-	public const string WINDMILL_IDENTIFICATOR = "ixnenex_windmill";
+	public const string WINDMILL_IDENTIFICATOR = "coldwild_windmill";
   /// <summary>
   /// The bank identificator.
   /// </summary>
 
-	public const string BANK_IDENTIFICATOR = "ixnenex_bank";
+	public const string BANK_IDENTIFICATOR = "coldwild_bank";
   /// <summary>
   /// The lighthouse identificator.
   /// </summary>
 
-	public const string LIGHTHOUSE_IDENTIFICATOR = "ixnenex_lighthouse";
+	public const string LIGHTHOUSE_IDENTIFICATOR = "coldwild_lighthouse";
   /// <summary>
   /// The carrot identificator.
   /// </summary>
 
-	public const string CARROT_IDENTIFICATOR = "ixnenex_carrot";
+	public const string CARROT_IDENTIFICATOR = "coldwild_carrot";
   /// <summary>
   /// The giant hand identificator.
   /// </summary>
 
-	public const string GIANT_HAND_IDENTIFICATOR = "ixnenex_hands";
+	public const string GIANT_HAND_IDENTIFICATOR = "coldwild_hands";
   /// <summary>
   /// The special workshop identificator.
   /// </summary>
 
-	public const string SPECIAL_WORKSHOP_IDENTIFICATOR = "ixnenex_special_workshop";
+	public const string SPECIAL_WORKSHOP_IDENTIFICATOR = "coldwild_special_workshop";
   /// <summary>
   /// The trade hub statue identificator.
   /// </summary>
 
-	public const string TRADE_HUB_STATUE_IDENTIFICATOR = "ixnenex_hub_statue";
+	public const string TRADE_HUB_STATUE_IDENTIFICATOR = "coldwild_hub_statue";
   /// <summary>
   /// The caravan office identificator.
   /// </summary>
 
-	public const string CARAVAN_OFFICE_IDENTIFICATOR = "ixnenex_caravan_office";
+	public const string CARAVAN_OFFICE_IDENTIFICATOR = "coldwild_caravan_office";
   /// <summary>
   /// The spice field identificator.
   /// </summary>
 
-	public const string SPICE_FIELD_IDENTIFICATOR = "ixnenex_spice_isle";
+	public const string SPICE_FIELD_IDENTIFICATOR = "coldwild_spice_isle";
   /// <summary>
   /// The spice gatherer identificator.
   /// </summary>
 
-	public const string SPICE_GATHERER_IDENTIFICATOR = "ixnenex_spice_gatherer";
+	public const string SPICE_GATHERER_IDENTIFICATOR = "coldwild_spice_gatherer";
   /// <summary>
   /// The tea field identificator.
   /// </summary>
 
-	public const string TEA_FIELD_IDENTIFICATOR = "ixnenex_tea_isle";
+	public const string TEA_FIELD_IDENTIFICATOR = "coldwild_tea_isle";
   /// <summary>
   /// The tea gatherer identificator.
   /// </summary>
 
-	public const string TEA_GATHERER_IDENTIFICATOR = "ixnenex_tea_gatherer";
+	public const string TEA_GATHERER_IDENTIFICATOR = "coldwild_tea_gatherer";
   /// <summary>
   /// The mansion identificator.
   /// </summary>
 
-	public const string MANSION_IDENTIFICATOR = "ixnenex_mansion";
+	public const string MANSION_IDENTIFICATOR = "coldwild_mansion";
   /// <summary>
   /// The wisemen identificator.
   /// </summary>
 
-	public const string WISEMEN_IDENTIFICATOR = "ixnenex_wisemen";
+	public const string WISEMEN_IDENTIFICATOR = "coldwild_wisemen";
   /// <summary>
   /// The ora workshop identificator.
   /// </summary>
 
-	public const string ORA_WORKSHOP_IDENTIFICATOR = "ixnenex_ora_workshop";
+	public const string ORA_WORKSHOP_IDENTIFICATOR = "coldwild_ora_workshop";
   /// <summary>
   /// The griette statue explorer identificator.
   /// </summary>
 
-	public const string GRIETTE_STATUE_EXPLORER_IDENTIFICATOR = "ixnenex_griette_explorer";
+	public const string GRIETTE_STATUE_EXPLORER_IDENTIFICATOR = "coldwild_griette_explorer";
   /// <summary>
   /// The griette statue merchant identificator.
   /// </summary>
 
-	public const string GRIETTE_STATUE_MERCHANT_IDENTIFICATOR = "ixnenex_griette_merchant";
+	public const string GRIETTE_STATUE_MERCHANT_IDENTIFICATOR = "coldwild_griette_merchant";
   /// <summary>
   /// The griette statue builder identificator.
   /// </summary>
 
-	public const string GRIETTE_STATUE_BUILDER_IDENTIFICATOR = "ixnenex_griette_builder";
+	public const string GRIETTE_STATUE_BUILDER_IDENTIFICATOR = "coldwild_griette_builder";
   /// <summary>
   /// The griette statue musician identificator.
   /// </summary>
 
-	public const string GRIETTE_STATUE_MUSICIAN_IDENTIFICATOR = "ixnenex_griette_musician";
+	public const string GRIETTE_STATUE_MUSICIAN_IDENTIFICATOR = "coldwild_griette_musician";
   /// <summary>
   /// The shipwreck identificator.
   /// </summary>
 
-	public const string SHIPWRECK_IDENTIFICATOR = "ixnenex_shipwreck";
+	public const string SHIPWRECK_IDENTIFICATOR = "coldwild_shipwreck";
   /// <summary>
   /// The water tower identificator.
   /// </summary>
 
-	public const string WATER_TOWER_IDENTIFICATOR = "ixnenex_watertower";
+	public const string WATER_TOWER_IDENTIFICATOR = "coldwild_watertower";
   /// <summary>
   /// The botanical garden identificator.
   /// </summary>
 
-	public const string BOTANICAL_GARDEN_IDENTIFICATOR = "ixnenex_botanical";
+	public const string BOTANICAL_GARDEN_IDENTIFICATOR = "coldwild_botanical";
 
 	public const int GATHERING_HAPPENED_FLAG = 111;
 
@@ -565,7 +565,7 @@ public class IslandTileStruct {
   /// <returns>The faction key.</returns>
   public virtual string getFactionKey() {
 		if (buildingType == GUILD_IDENTIFICATOR) {
-      return "ixnenex_tradeguild_" + biome;
+      return "coldwild_tradeguild_" + biome;
     } else if (buildingType == SHIP_SHOP_IDENTIFICATOR) {
 			return SHIP_SHOP_IDENTIFICATOR;
 		}

@@ -28,7 +28,7 @@ public class LakeIslandProcessor : BuildingProcessor, BuildingProcessor.Building
   }
 
   public GameObject getDescriptor() {
-    GameObject go = IxnenexPoolManager.Create(lakeDescPrefab, Vector3.zero, Quaternion.identity);
+    GameObject go = ColdwildPoolManager.Create(lakeDescPrefab, Vector3.zero, Quaternion.identity);
     go.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate(IslandTileStruct.LAKE_FISH_IDENTIFICATOR);
     return go;
   }

@@ -6,9 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TMPro;
-using FuncExt;
 using UnityEngine.Events;
-using Option;
 using System.Linq;
 
 public class LocalMapScene : MonoBehaviour
@@ -90,7 +88,7 @@ public class LocalMapScene : MonoBehaviour
         {
             if (possibleDockingShips[i].dockingShipType == Profile.getInstance().activeSession.getPlayerShip().shipType)
             {
-                dockingShip = IxnenexPoolManager.Create(possibleDockingShips[i].dockingShipPrefab, new Vector3(-700, possibleDockingShips[i].dockingShipPrefab.transform.position.y, 5), Quaternion.identity).GetComponent<Docking>();
+                dockingShip = ColdwildPoolManager.Create(possibleDockingShips[i].dockingShipPrefab, new Vector3(-700, possibleDockingShips[i].dockingShipPrefab.transform.position.y, 5), Quaternion.identity).GetComponent<Docking>();
             }
         }
         dockingShip.Init(pr.activeSession.getPlayerShip(), islandRenderer.islandList[0], islandRenderer.firstCalculatedCameraPos, ShipDocked, MustDock(activeIslandStruct));
@@ -106,11 +104,11 @@ public class LocalMapScene : MonoBehaviour
 
         InitBackgrounds(activeIslandStruct);
 
-        if (activeIslandStruct.HasTile("ixnenex_lighthouse"))
+        if (activeIslandStruct.HasTile("coldwild_lighthouse"))
         {
             pr.activeSession.currentMap.gamemodeSettings.GetCondition(Wincondition.ConditionType.BUILD_A_LIGHTHOUSE).revealed = true;
         }
-        if (activeIslandStruct.HasTile("ixnenex_inn") && pr.activeSession.currentMap.gamemodeSettings.GetCondition(Wincondition.ConditionType.SUPPLY_INNS)!=null)
+        if (activeIslandStruct.HasTile("coldwild_inn") && pr.activeSession.currentMap.gamemodeSettings.GetCondition(Wincondition.ConditionType.SUPPLY_INNS)!=null)
         {
             pr.activeSession.currentMap.gamemodeSettings.GetCondition(Wincondition.ConditionType.SUPPLY_INNS).revealed = true;
         }
@@ -353,7 +351,7 @@ public class LocalMapScene : MonoBehaviour
     private void CheckShowNewTradepost()
     {
         GameSession pr = Profile.getInstance().activeSession;
-        IslandTileStruct data = pr.currentMap.islands[pr.islandId].GetFirstTileWithType("ixnenex_tradepost");
+        IslandTileStruct data = pr.currentMap.islands[pr.islandId].GetFirstTileWithType("coldwild_tradepost");
         bool tradepostDiscovered = false;
         if (data != null&& Profile.getInstance().activeSession.priceDiscovery.Discover(data as TradePostTileStruct)&& pr.tutorialStep >= GameSession.TUTORIAL_STEP.TUTORIAL_OVER_COMPLETELY)
         {
@@ -363,18 +361,18 @@ public class LocalMapScene : MonoBehaviour
         if (Profile.getInstance().activeSession.getPlayerShip().hasAddon(ShipData.SHIP_ADDON.AUTOCHARGER))
         {
             GameSession session = Profile.getInstance().activeSession;
-            FuelDepotTileStruct tileData = session.currentMap.islands[session.islandId].GetFirstTileWithType("ixnenex_fueldepot") as FuelDepotTileStruct;
+            FuelDepotTileStruct tileData = session.currentMap.islands[session.islandId].GetFirstTileWithType("coldwild_fueldepot") as FuelDepotTileStruct;
             GameObject tile = null;
             float costPerFuel = -1;
             if (tileData != null)
             {
                 costPerFuel = tileData.costPerFuel * 0.75f;
-                tile = instance.islandRenderer.getTileWithType("ixnenex_fueldepot");
+                tile = instance.islandRenderer.getTileWithType("coldwild_fueldepot");
             }
             else if (session.currentMap.islands[session.islandId].islandType==IslandMapStruct.IslandType.Mansion)
             {
                 costPerFuel = 0;
-                tile = instance.islandRenderer.getTileWithType("ixnenex_mansion");
+                tile = instance.islandRenderer.getTileWithType("coldwild_mansion");
             }
             if (tile!=null && session.getPlayerShip().getFuelNeeded() > 0)
             {
@@ -457,7 +455,7 @@ public class LocalMapScene : MonoBehaviour
         System.Collections.Generic.List<Waypoint> path = islandRenderer.waypointConnector.GetPathTo(dockingShip.gameObject, activeTradePost.gameObject, true, string.Empty);
         GameSession pr = Profile.getInstance().activeSession;
         Profile.getInstance().activeSession.dailyActionTaken = true;
-        MarketTileStruct data = pr.currentMap.islands[pr.islandId].GetFirstTileWithType("ixnenex_market") as MarketTileStruct;
+        MarketTileStruct data = pr.currentMap.islands[pr.islandId].GetFirstTileWithType("coldwild_market") as MarketTileStruct;
 		StartTrade();
 		sceneControls.EnableFFButton();
         activeTradePost.StartTradePrep(data, ship, null, AllowToLeaveMarket, crewRenderer, path);
@@ -509,7 +507,7 @@ public class LocalMapScene : MonoBehaviour
             sceneControls.RefreshControlsMenu();
         };
 
-        islandRenderer.islandList[islandTileIndex].GetComponent<SingingCarrot>().SingMe(callback, Profile.getInstance().activeSession.currentMap.factions.availableFactions["ixnenex_carrot"].relationshipLevel+2, 3);
+        islandRenderer.islandList[islandTileIndex].GetComponent<SingingCarrot>().SingMe(callback, Profile.getInstance().activeSession.currentMap.factions.availableFactions["coldwild_carrot"].relationshipLevel+2, 3);
         canLeave = false;
         sceneControls.RefreshControlsMenu();
     }
@@ -556,7 +554,7 @@ public class LocalMapScene : MonoBehaviour
             islandRenderer.islandList[0].GetComponent<BotanicalDisplay>().Appear(
                 delegate
                 {
-                    (Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("ixnenex_botanical", -1)[0].tiles[0] as BotanicalGardenTileStruct).upgradeProgress++;
+                    (Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("coldwild_botanical", -1)[0].tiles[0] as BotanicalGardenTileStruct).upgradeProgress++;
                     ObserverEngine.ObserverMessage botanicalMsg = new ObserverEngine.ObserverMessage("br");
                     SingletonTemplate<ObserverEngine>.instance.SendGameMessage("botanical", botanicalMsg);
                     campaignVictoryMenu.Show();
@@ -845,18 +843,18 @@ public class LocalMapScene : MonoBehaviour
                     sceneControls.tutorialIntroMenu.Show("uncle", TranslationHandler.Translate("uncle_name_new"),
                         TranslationHandler.Translate("tutorial_2"),
                         TranslationHandler.Translate("button_thanks_uncle"), delegate { });
-                    uiNavHelper.Init(islandRenderer.getTileWithType("ixnenex_fueldepot").GetComponentInChildren<BuildingInteractionIcon>().transform.position, false);
+                    uiNavHelper.Init(islandRenderer.getTileWithType("coldwild_fueldepot").GetComponentInChildren<BuildingInteractionIcon>().transform.position, false);
                     pr.activeSession.SetStep(GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT);
                     break;
                 case GameSession.TUTORIAL_STEP.GET_GUILD_TASK:
-                    uiNavHelper.Init(islandRenderer.getTileWithType("ixnenex_postoffice").GetComponentInChildren<BuildingInteractionIcon>().transform.position, false);
+                    uiNavHelper.Init(islandRenderer.getTileWithType("coldwild_postoffice").GetComponentInChildren<BuildingInteractionIcon>().transform.position, false);
                     pr.activeSession.SetStep(GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT);
                     sceneControls.tutorialIntroMenu.Show("uncle", TranslationHandler.Translate("uncle_name_new"),
                         TranslationHandler.Translate("tutorial_3"),
                         TranslationHandler.Translate("button_thanks_uncle"));
                     break;
                 case GameSession.TUTORIAL_STEP.GOT_GUILD_TASK:
-                    uiNavHelper.Init(islandRenderer.getTileWithType("ixnenex_tradepost").GetComponentInChildren<BuildingInteractionIcon>().transform.position,false);
+                    uiNavHelper.Init(islandRenderer.getTileWithType("coldwild_tradepost").GetComponentInChildren<BuildingInteractionIcon>().transform.position,false);
                     pr.activeSession.SetStep(GameSession.TUTORIAL_STEP.VISIT_MARKET);
                     sceneControls.tutorialIntroMenu.Show("uncle", TranslationHandler.Translate("uncle_name_new"),
                         string.Format(TranslationHandler.Translate("purchase_market_task"),pr.activeSession.currentMap.islands[pr.activeSession.questList[0].targetIslandId].name),
@@ -987,7 +985,7 @@ public class LocalMapScene : MonoBehaviour
 	public GameObject flyingRewardPrefab;
     public void LoadBatteries()
 	{
-        GameObject batteryTarget = islandRenderer.getTileWithType("ixnenex_hands");
+        GameObject batteryTarget = islandRenderer.getTileWithType("coldwild_hands");
         if (batteryTarget != null)
         {
             Vector3 from = batteryTarget.transform.position;
@@ -1001,7 +999,7 @@ public class LocalMapScene : MonoBehaviour
                 seq.AppendInterval(0.25f);
                 seq.AppendCallback(delegate
                 {
-                    FeedingApple apl = IxnenexPoolManager.Create(flyingRewardPrefab, from, Quaternion.identity).GetComponent<FeedingApple>();
+                    FeedingApple apl = ColdwildPoolManager.Create(flyingRewardPrefab, from, Quaternion.identity).GetComponent<FeedingApple>();
                     apl.Init(instance.dockingShip.transform.position, 0.9f);
                     apl.rewardClip = MusicHolder.instance.chargeUpParticleCollisionSound;
                     apl.GetComponent<SpriteRenderer>().sprite = ResourceLoader.activeLoader.GetResource("res_battery").icon;

@@ -11,7 +11,7 @@ public class LumberjackProcessor : BuildingProcessor, BuildingProcessor.Building
     }
 
     public GameObject getDescriptor() {
-        GameObject desc = IxnenexPoolManager.Create(lumberjackDescPrefab, Vector3.zero, Quaternion.identity);
+        GameObject desc = ColdwildPoolManager.Create(lumberjackDescPrefab, Vector3.zero, Quaternion.identity);
         desc.GetComponentInChildren<ProductionBuildingDisplay>().Init(FormatTitle(this.tile), this.tile.getGoodsProduced());
         return desc;
     }

@@ -31,7 +31,7 @@ public class LumbermillProcessor : BuildingProcessor, BuildingProcessor.Building
     }
 
     public GameObject getDescriptor() {
-        GameObject desc = IxnenexPoolManager.Create(lumbermillDescPrefab, Vector3.zero, Quaternion.identity);
+        GameObject desc = ColdwildPoolManager.Create(lumbermillDescPrefab, Vector3.zero, Quaternion.identity);
         desc.GetComponentInChildren<ProductionBuildingDisplay>().Init(FormatTitle(this.tile), this.lumberTile.getGoodsProduced());
         return desc;
     }

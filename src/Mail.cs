@@ -122,7 +122,7 @@ public class Mail {
         if(!activeSession.HasMail(15) && BotanicalGardenProcessor.botanicalLetterAvailable(Profile.getInstance()))
             activeSession.ReceiveMail(new Mail(15));
 
-        ShipWreckChickenTileStruct nea = Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("ixnenex_shipwreck")[0].tiles[0] as ShipWreckChickenTileStruct;
+        ShipWreckChickenTileStruct nea = Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("coldwild_shipwreck")[0].tiles[0] as ShipWreckChickenTileStruct;
         // 11 - New mail in X amount of days. Talk to Nea Weaver
         if(!activeSession.HasMail(11) && activeSession.hasFlag("SE") && nea.status == ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN && nea.chickenStage <= ShipWreckChickenTileStruct.CHICKEN_STAGE.EGG_INCUBATOR_2)
             activeSession.ReceiveMail(new Mail(11));
@@ -136,10 +136,10 @@ public class Mail {
 
         // 9 - SHIPWRECK: new ship >= 20 crew empty island found --> legend shipwreck
         if(activeSession.getPlayerShip().maxCrew >= 20 && !activeSession.HasMail(9)) {
-            List<IslandMapStruct> ring = activeSession.currentMap.getIslandsWithBuilding("ixnenex_shipwreck");
+            List<IslandMapStruct> ring = activeSession.currentMap.getIslandsWithBuilding("coldwild_shipwreck");
             if(ring.Count > 0 && (short)(ring[0].tiles[0] as ShipWreckChickenTileStruct).status == 0) {
                 activeSession.ReceiveMail(new Mail(9));
-                (ring[0].GetFirstTileWithType("ixnenex_shipwreck") as ShipWreckChickenTileStruct).status = ShipWreckChickenTileStruct.ISLAND_STATUS.SHIPWRECKED;
+                (ring[0].GetFirstTileWithType("coldwild_shipwreck") as ShipWreckChickenTileStruct).status = ShipWreckChickenTileStruct.ISLAND_STATUS.SHIPWRECKED;
             }
         }
     }

@@ -179,7 +179,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 					break;
 			}
 
-			GameObject g = IxnenexPoolManager.Create(mansionPartPrefabs[idx%mansionPartPrefabs.Length], new Vector2(leftPart.transform.position.x - 6 + 28 + (i * PART_LENGTH_PX), MID_PART_Y));
+			GameObject g = ColdwildPoolManager.Create(mansionPartPrefabs[idx%mansionPartPrefabs.Length], new Vector2(leftPart.transform.position.x - 6 + 28 + (i * PART_LENGTH_PX), MID_PART_Y));
 			g.transform.SetParent(partContainer.transform);
 			g.transform.position = new Vector3(leftPart.transform.position.x+28 + (i * PART_LENGTH_PX), transform.position.y+MID_PART_Y, transform.position.z);
 			g.GetComponent<SpriteRenderer>().sortingOrder = i+1;
@@ -227,11 +227,11 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 
 				if (mansionLayer.spriteDictionary[tileInfo.Value].hasPrefab)
 				{
-					g = IxnenexPoolManager.Create(mansionLayer.spriteDictionary[tileInfo.Value].alternativePrefab, Vector3.zero);
+					g = ColdwildPoolManager.Create(mansionLayer.spriteDictionary[tileInfo.Value].alternativePrefab, Vector3.zero);
 				}
 				else
 				{
-					g = IxnenexPoolManager.Create(drawnSpritePrefab, Vector3.zero);
+					g = ColdwildPoolManager.Create(drawnSpritePrefab, Vector3.zero);
 				}
 
 				g.transform.localScale = Vector3.one;
@@ -369,28 +369,28 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 
 	private void FillStructureUI()
 	{
-		GameObject border = IxnenexPoolManager.Create(pixelPrefab, Vector3.zero);
+		GameObject border = ColdwildPoolManager.Create(pixelPrefab, Vector3.zero);
 		border.transform.SetParent(emptyTileUIContainer.transform);
 		border.transform.localPosition = new Vector3(GetTileZeroX() + 16*mansion.partsBought, GetTileZeroY());
 		border.transform.localScale = new Vector3((PART_LENGTH_PX * mansion.partsBought), 1);
 		border.GetComponent<SpriteRenderer>().color = Color.white;
 		border.GetComponent<SpriteRenderer>().sortingOrder = 0;
 
-		GameObject border2 = IxnenexPoolManager.Create(pixelPrefab, Vector3.zero);
+		GameObject border2 = ColdwildPoolManager.Create(pixelPrefab, Vector3.zero);
 		border2.transform.SetParent(emptyTileUIContainer.transform);
 		border2.transform.localPosition = new Vector3(GetTileZeroX() + 16 * mansion.partsBought, GetTileZeroY() + PART_LENGTH_PX*2 + 16);
 		border2.transform.localScale = new Vector3((PART_LENGTH_PX * mansion.partsBought), 1);
 		border2.GetComponent<SpriteRenderer>().color = Color.white;
 		border2.GetComponent<SpriteRenderer>().sortingOrder = 0;
 
-		GameObject border3 = IxnenexPoolManager.Create(pixelPrefab, Vector3.zero);
+		GameObject border3 = ColdwildPoolManager.Create(pixelPrefab, Vector3.zero);
 		border3.transform.SetParent(emptyTileUIContainer.transform);
 		border3.transform.localPosition = new Vector3(GetTileZeroX(), GetTileZeroY() + PART_LENGTH_PX + 8);
 		border3.transform.localScale = new Vector3(1, PART_LENGTH_PX*2 + 16);
 		border3.GetComponent<SpriteRenderer>().color = Color.white;
 		border3.GetComponent<SpriteRenderer>().sortingOrder = 0;
 
-		GameObject border4 = IxnenexPoolManager.Create(pixelPrefab, Vector3.zero);
+		GameObject border4 = ColdwildPoolManager.Create(pixelPrefab, Vector3.zero);
 		border4.transform.SetParent(emptyTileUIContainer.transform);
 		border4.transform.localPosition = new Vector3(GetTileZeroX() + PART_LENGTH_PX * mansion.partsBought, GetTileZeroY() + PART_LENGTH_PX + 8);
 		border4.transform.localScale = new Vector3(1, PART_LENGTH_PX*2 +16);
@@ -406,7 +406,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 	{
 		for(int i = 0; i < deleteTiles.Count; i++)
 		{
-			IxnenexPoolManager.Return(deleteTiles[i]);
+			ColdwildPoolManager.Return(deleteTiles[i]);
 		}
 
 		deleteTiles.Clear();
@@ -420,7 +420,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 		ClearDeletionLines();
 
 
-		GameObject border = IxnenexPoolManager.Create(pixelPrefab, Vector3.zero);
+		GameObject border = ColdwildPoolManager.Create(pixelPrefab, Vector3.zero);
 		border.transform.SetParent(emptyTileUIContainer.transform);
 
 		Vector2 bottomLeft = getTilePos(xFrom, yFrom, 2, 2);
@@ -435,7 +435,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 		border.GetComponent<SpriteRenderer>().sortingOrder = DELETION_ORDER;
 		deleteTiles.Add(border);
 
-		border = IxnenexPoolManager.Create(pixelPrefab, Vector3.zero);
+		border = ColdwildPoolManager.Create(pixelPrefab, Vector3.zero);
 		border.transform.SetParent(emptyTileUIContainer.transform);
 		border.transform.position = new Vector3((bottomLeft.x + width/2), (topRight.y));
 		border.transform.localScale = new Vector3(width, 1);
@@ -443,7 +443,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 		border.GetComponent<SpriteRenderer>().sortingOrder = DELETION_ORDER;
 		deleteTiles.Add(border);
 
-		border = IxnenexPoolManager.Create(pixelPrefab, Vector3.zero);
+		border = ColdwildPoolManager.Create(pixelPrefab, Vector3.zero);
 		border.transform.SetParent(emptyTileUIContainer.transform);
 		border.transform.position = new Vector3((bottomLeft.x), (bottomLeft.y + height/2));
 		border.transform.localScale = new Vector3(1, height);
@@ -451,7 +451,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 		border.GetComponent<SpriteRenderer>().sortingOrder = DELETION_ORDER;
 		deleteTiles.Add(border);
 
-		border = IxnenexPoolManager.Create(pixelPrefab, Vector3.zero);
+		border = ColdwildPoolManager.Create(pixelPrefab, Vector3.zero);
 		border.transform.SetParent(emptyTileUIContainer.transform);
 		border.transform.position = new Vector3((topRight.x), (bottomLeft.y + height/2));
 		border.transform.localScale = new Vector3(1, height);
@@ -534,7 +534,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 			{
 				if (canPlaceTile(i, j, width, height, activeEditingLayer.tileFill))
 				{
-				GameObject tile = IxnenexPoolManager.Create(drawnSpritePrefab, Vector3.zero);
+				GameObject tile = ColdwildPoolManager.Create(drawnSpritePrefab, Vector3.zero);
 				tile.transform.localScale = Vector3.one;
 				tile.transform.SetParent(emptyTileUIContainer.transform);
 				SpriteRenderer sr = tile.GetComponent<SpriteRenderer>();
@@ -583,7 +583,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 					Sprite sprite = activeEditingLayer.spriteDictionary[activeEditingLayer.currentTiles[activeEditingLayer.tileFill[i][j]]].tileSprite;
 					spriteCursor.sprite = sprite;
 
-					GameObject tile = IxnenexPoolManager.Create(drawnSpritePrefab, Vector3.zero);
+					GameObject tile = ColdwildPoolManager.Create(drawnSpritePrefab, Vector3.zero);
 					tile.transform.localScale = Vector3.one;
 					tile.transform.SetParent(emptyTileUIContainer.transform);
 					SpriteRenderer sr = tile.GetComponent<SpriteRenderer>();
@@ -1039,7 +1039,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 
 		for (int i = 0; i < renderers.Count; i++)
 		{
-			IxnenexPoolManager.Return(renderers[i].gameObject);
+			ColdwildPoolManager.Return(renderers[i].gameObject);
 		}
 	}
 
@@ -1352,7 +1352,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 	{
 		for(int i = potentialSprites.Count -1 ; i >= 0; i--)
 		{
-			IxnenexPoolManager.Return(potentialSprites[i]);
+			ColdwildPoolManager.Return(potentialSprites[i]);
 		}
 
 		potentialSprites.Clear();

@@ -350,7 +350,7 @@ public class MansionTileSelector : MonoBehaviour
 		foreach (KeyValuePair<string, Dictionary<int, MansionTileImage>> tileGroup in tileGroups)
 		{
 			int num5 = 0;
-			GameObject gameObject = IxnenexPoolManager.Create(sectionPrefab, Vector3.zero, Quaternion.identity);
+			GameObject gameObject = ColdwildPoolManager.Create(sectionPrefab, Vector3.zero, Quaternion.identity);
 			gameObject.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate(tileGroup.Key);
 			gameObject.transform.SetParent(listContainer);
 			gameObject.transform.localScale = Vector3.one;
@@ -358,7 +358,7 @@ public class MansionTileSelector : MonoBehaviour
 			rectTransform.anchoredPosition = new Vector2(0f, (float)(-(num4 + num3) * 27 - 44 * num3));
 			foreach (KeyValuePair<int, MansionTileImage> tilePair in tileGroup.Value)
 			{
-				GameObject gameObject2 = IxnenexPoolManager.Create(tileButtonPrefab, Vector3.zero, Quaternion.identity);
+				GameObject gameObject2 = ColdwildPoolManager.Create(tileButtonPrefab, Vector3.zero, Quaternion.identity);
 				gameObject2.transform.SetParent(listContainer);
 				gameObject2.transform.localScale = Vector3.one;
 				gameObject2.GetComponent<Image>().sprite = tilePair.Value.tileSprite;

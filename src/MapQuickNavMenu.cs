@@ -90,14 +90,14 @@ public class MapQuickNavMenu : MonoBehaviour
         GameMap curr_map = Profile.getInstance().activeSession.currentMap;
         foreach (IslandMapStruct curr in curr_map.islands)
         {
-            if (buildingType == "ixnenex_griette_statues")
+            if (buildingType == "coldwild_griette_statues")
             {
                 if (curr.visited
                     && (
-                        curr.GetFirstTileWithType("ixnenex_griette_builder", false) != null
-                        || curr.GetFirstTileWithType("ixnenex_griette_explorer", false) != null
-                        || curr.GetFirstTileWithType("ixnenex_griette_merchant", false) != null
-                        || curr.GetFirstTileWithType("ixnenex_griette_musician", false) != null
+                        curr.GetFirstTileWithType("coldwild_griette_builder", false) != null
+                        || curr.GetFirstTileWithType("coldwild_griette_explorer", false) != null
+                        || curr.GetFirstTileWithType("coldwild_griette_merchant", false) != null
+                        || curr.GetFirstTileWithType("coldwild_griette_musician", false) != null
                     )
                 )
                 {
@@ -149,17 +149,17 @@ public class MapQuickNavMenu : MonoBehaviour
         {
             if (curr.visited)
             {
-                if (curr.GetFirstTileWithType("ixnenex_hugefish", false) != null
-                    || curr.GetFirstTileWithType("ixnenex_postoffice", false) != null
-                    || curr.GetFirstTileWithType("ixnenex_hands", false) != null
-                    || curr.GetFirstTileWithType("ixnenex_lighthouse", false) != null
-                    || curr.GetFirstTileWithType("ixnenex_shipwreck", false) != null
-                    || curr.GetFirstTileWithType("ixnenex_wisemen", false) != null
-                    || curr.GetFirstTileWithType("ixnenex_botanical", false) != null
-                    || curr.GetFirstTileWithType("ixnenex_mansion", false) != null
-                    || curr.GetFirstTileWithType("ixnenex_carrot", false) != null)
+                if (curr.GetFirstTileWithType("coldwild_hugefish", false) != null
+                    || curr.GetFirstTileWithType("coldwild_postoffice", false) != null
+                    || curr.GetFirstTileWithType("coldwild_hands", false) != null
+                    || curr.GetFirstTileWithType("coldwild_lighthouse", false) != null
+                    || curr.GetFirstTileWithType("coldwild_shipwreck", false) != null
+                    || curr.GetFirstTileWithType("coldwild_wisemen", false) != null
+                    || curr.GetFirstTileWithType("coldwild_botanical", false) != null
+                    || curr.GetFirstTileWithType("coldwild_mansion", false) != null
+                    || curr.GetFirstTileWithType("coldwild_carrot", false) != null)
                 {
-                    if(curr.GetFirstTileWithType("ixnenex_hugefish", false) != null)
+                    if(curr.GetFirstTileWithType("coldwild_hugefish", false) != null)
                     {
                         if(curr.mapPos.x < curr_map.GetMapW() * 0.9f)
                         {
@@ -252,14 +252,14 @@ public class MapQuickNavMenu : MonoBehaviour
         for (int i = 0; i < selectedIslands.Count; i++)
         {
             IslandMapStruct island = selectedIslands[i];
-            GameObject line = IxnenexPoolManager.Create(islandLinePrefab, Vector3.zero, Quaternion.identity);
+            GameObject line = ColdwildPoolManager.Create(islandLinePrefab, Vector3.zero, Quaternion.identity);
             line.transform.SetParent(listContainer);
             line.transform.localScale = Vector3.one;
             RectTransform lineRect = (line.transform as RectTransform);
             lineRect.anchoredPosition = getLinepos(i);
             height += lineRect.sizeDelta.y;
 
-            GameObject islandIcon = IxnenexPoolManager.Create(cityIconPrefab, Vector3.zero, Quaternion.identity);
+            GameObject islandIcon = ColdwildPoolManager.Create(cityIconPrefab, Vector3.zero, Quaternion.identity);
             islandIcon.transform.SetParent(lineRect);
             islandIcon.transform.localScale = Vector3.one;
             islandIcon.GetComponent<Image>().sprite = mapWindow.getIcon(selectedIslands[i].islandType);
@@ -267,7 +267,7 @@ public class MapQuickNavMenu : MonoBehaviour
             iconRect.anchoredPosition = new Vector2(ISLAND_X, 0);
             iconRect.sizeDelta = new Vector2(islandIcon.GetComponent<Image>().sprite.rect.width, islandIcon.GetComponent<Image>().sprite.rect.height);
 
-            GameObject cityName = IxnenexPoolManager.Create(cityNamePrefab, Vector3.zero, Quaternion.identity);
+            GameObject cityName = ColdwildPoolManager.Create(cityNamePrefab, Vector3.zero, Quaternion.identity);
             cityName.transform.SetParent(lineRect);
             cityName.transform.localScale = Vector3.one;
             cityName.GetComponentInChildren<TextMeshProUGUI>().text = island.name;
@@ -316,7 +316,7 @@ public class MapQuickNavMenu : MonoBehaviour
             Util.AddEventTriggerListener(trigger, EventTriggerType.PointerEnter, enterListener);
             Util.AddEventTriggerListener(trigger, EventTriggerType.Select, enterListener);
 
-            GameObject cityDistance = IxnenexPoolManager.Create(cityDistancePrefab, Vector3.zero, Quaternion.identity);
+            GameObject cityDistance = ColdwildPoolManager.Create(cityDistancePrefab, Vector3.zero, Quaternion.identity);
             cityDistance.transform.SetParent(lineRect);
             cityDistance.transform.localScale = Vector3.one;
             (cityDistance.transform as RectTransform).anchoredPosition = new Vector2(CITY_DISTANCE_X, 0);

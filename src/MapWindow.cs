@@ -151,7 +151,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 		GameMap currentMap = Profile.getInstance().activeSession.currentMap;
 		for (int x = 0; x < currentMap.mapTileWidth; x++) {
 			for (int y = 0; y < currentMap.mapTileHeight; y++) {
-				GameObject       g  = IxnenexPoolManager.Create(tilePrefabs[currentMap.tileTypes[x][y]], Vector3.one);
+				GameObject       g  = ColdwildPoolManager.Create(tilePrefabs[currentMap.tileTypes[x][y]], Vector3.one);
 				RectTransform rect = g.transform as RectTransform;
 				rect.SetParent(tileContainer);
 				g.transform.localScale = Vector3.one;
@@ -160,7 +160,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 
 				if (x == 0 || x == currentMap.mapTileWidth - 1) {
 					if (y < currentMap.mapTileHeight - 1) {
-						g                   = IxnenexPoolManager.Create(leftBorderPrefab, Vector3.one);
+						g                   = ColdwildPoolManager.Create(leftBorderPrefab, Vector3.one);
 						RectTransform rect2 = g.transform as RectTransform;
 						rect2.SetParent(tileContainer);
 						g.transform.localScale = new Vector3((x == 0 ? 1 : -1), 1);
@@ -170,7 +170,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 
 				if (y == 0 || y == currentMap.mapTileHeight - 1) {
 					if (x < currentMap.mapTileWidth - 1) {
-						g                   = IxnenexPoolManager.Create(bottomBorderPrefab, Vector3.one);
+						g                   = ColdwildPoolManager.Create(bottomBorderPrefab, Vector3.one);
 						RectTransform rect3 = g.transform as RectTransform;
 						rect3.SetParent(tileContainer);
 						g.transform.localScale = new Vector3(1, (y == 0 ? 1 : -1));
@@ -180,12 +180,12 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 			}
 
 			if (x == 0) {
-				GameObject g                    = IxnenexPoolManager.Create(cornerPrefab, Vector3.one);
+				GameObject g                    = ColdwildPoolManager.Create(cornerPrefab, Vector3.one);
 				RectTransform rect              = g.transform as RectTransform;
 				rect.SetParent(tileContainer);
 				g.transform.localScale = Vector3.one;
 				rect.anchoredPosition           = new Vector2(-BORDER_DIST, -BORDER_DIST);
-				g                               = IxnenexPoolManager.Create(cornerPrefab, Vector3.one);
+				g                               = ColdwildPoolManager.Create(cornerPrefab, Vector3.one);
 				RectTransform rect2             = g.transform as RectTransform;
 				rect2.SetParent(tileContainer);
 				rect2.anchoredPosition = new Vector2(-BORDER_DIST, currentMap.GetMapH() + BORDER_DIST);
@@ -193,12 +193,12 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 			}
 
 			if (x == currentMap.mapTileWidth - 1) {
-				GameObject g                    = IxnenexPoolManager.Create(cornerPrefab, Vector3.one);
+				GameObject g                    = ColdwildPoolManager.Create(cornerPrefab, Vector3.one);
 				RectTransform rect              = g.transform as RectTransform;
 				rect.SetParent(tileContainer);
 				g.transform.localScale = new Vector3(-1, 1);
 				rect.anchoredPosition = new Vector2(currentMap.GetMapW() + BORDER_DIST, -BORDER_DIST);
-				GameObject g2                   = IxnenexPoolManager.Create(cornerPrefab, Vector3.one);
+				GameObject g2                   = ColdwildPoolManager.Create(cornerPrefab, Vector3.one);
 				RectTransform rect2             = g2.transform as RectTransform;
 				rect2.SetParent(tileContainer);
 				rect2.anchoredPosition = new Vector2(
@@ -284,7 +284,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                 continue;
             }
 
-			GameObject newMapPoint = IxnenexPoolManager.Create(mapPoint);
+			GameObject newMapPoint = ColdwildPoolManager.Create(mapPoint);
 			newMapPoint.transform.SetParent(mapPointContainer.transform);
 			(newMapPoint.transform as RectTransform).anchoredPosition =
 				new Vector2(
@@ -311,11 +311,11 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 				    profile.activeSession.currentMap.islands[i]
 					    .islandType ==
 				    IslandMapStruct.IslandType.HugeFish) {
-					newQuestTargetIndicator = IxnenexPoolManager.Create(starMarkPrefabFollowing);
+					newQuestTargetIndicator = ColdwildPoolManager.Create(starMarkPrefabFollowing);
 					newQuestTargetIndicator.GetComponent<ObjectFollower>()
 						.Init(newMapPoint);
 				} else {
-					newQuestTargetIndicator = IxnenexPoolManager.Create(starMarkPrefab);
+					newQuestTargetIndicator = ColdwildPoolManager.Create(starMarkPrefab);
 				}
 				newQuestTargetIndicator.transform.SetParent(
 					fogOverlayContainer);
@@ -332,7 +332,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 			//Mark islands that belong to the player
 			if (profile.activeSession.currentMap.islands[i].ownership ==
 			    IslandMapStruct.Ownership.ByPlayer) {
-				GameObject newMarkerForOwnedIsland = IxnenexPoolManager.Create(ownedIslandPrefab);
+				GameObject newMarkerForOwnedIsland = ColdwildPoolManager.Create(ownedIslandPrefab);
 				newMarkerForOwnedIsland.transform.SetParent(
 					mapPointOverlayContainer);
 				newMarkerForOwnedIsland.transform.localScale =
@@ -352,7 +352,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 			if (profile.activeSession.currentMap.gamemodeSettings.wincondition != null &&
 			    profile.activeSession.currentMap.gamemodeSettings.wincondition.IsGoalIsland(profile.activeSession, profile.activeSession.currentMap.islands[i], true)) {
 				GameObject newMarkerForMainObjectiveIsland =
-					IxnenexPoolManager.Create(mainObjectiveIslandPrefab);
+					ColdwildPoolManager.Create(mainObjectiveIslandPrefab);
 				newMarkerForMainObjectiveIsland.transform.SetParent(
 					mapPointOverlayContainer);
 				newMarkerForMainObjectiveIsland.transform.localScale =
@@ -372,7 +372,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
                && ((profile.activeSession.currentMap.islands[i].tiles[0] as BankTileStruct).investment < -0.00001f)){ //has not yet got the cash (account for floating point errors)
                 //player currently targeting this bank
                 GameObject targetEffect =
-                    IxnenexPoolManager.Create(bankTargetPrefab);
+                    ColdwildPoolManager.Create(bankTargetPrefab);
                 targetEffect.transform.SetParent(
                     fogOverlayContainer);
                 targetEffect.transform.localScale =
@@ -422,7 +422,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 			     index++) {
 				QuestGenerator.Quest quest = Profile.getInstance().activeSession.questList[index];
 				if (quest.GetTargetIslandId() != -1) {
-					GameObject newObjectiveIndicator = IxnenexPoolManager.Create(objectivePointerPrefab);
+					GameObject newObjectiveIndicator = ColdwildPoolManager.Create(objectivePointerPrefab);
 					newObjectiveIndicator.transform.SetParent(shipImage.transform);
 					(newObjectiveIndicator.transform as RectTransform).anchoredPosition = Vector2.zero;
 					newObjectiveIndicator.GetComponent<ObjectivePointer>().Init(getIslandWithid(quest.GetTargetIslandId()), false, 0.75f);
@@ -430,20 +430,20 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 			}
 			SetMapMode(MapMode.Navigation);
 
-            if (Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("ixnenex_bank").Count > 0 
-                && ( (Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("ixnenex_bank")[0].tiles[0] as BankTileStruct).investment < -0.00001f)) { //if bank exists, and it hasnt been paid back yet (account for floating point errors)            
+            if (Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("coldwild_bank").Count > 0 
+                && ( (Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("coldwild_bank")[0].tiles[0] as BankTileStruct).investment < -0.00001f)) { //if bank exists, and it hasnt been paid back yet (account for floating point errors)            
                 GameObject newObjectiveIndicator =
-                    IxnenexPoolManager.Create(objectivePointerPrefab);
+                    ColdwildPoolManager.Create(objectivePointerPrefab);
                 newObjectiveIndicator.transform.SetParent(
                     shipImage.transform);
                 (newObjectiveIndicator.transform as RectTransform).anchoredPosition =
                     Vector2.zero;
                 newObjectiveIndicator.GetComponent<ObjectivePointer>()
-                    .Init(getIslandWithid(Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("ixnenex_bank")[0].islandId),
+                    .Init(getIslandWithid(Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("coldwild_bank")[0].islandId),
                         false, 0.75f);
             }
 
-			toShipPointer = IxnenexPoolManager.Create(objectivePointerPrefab);
+			toShipPointer = ColdwildPoolManager.Create(objectivePointerPrefab);
 			toShipPointer.transform.SetParent(fogOverlayContainer);
 			toShipPointer.gameObject.SetActive(true);
 			toShipPointer.GetComponent<ObjectivePointer>().Init(
@@ -514,7 +514,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 				Profile.getInstance()
 					.activeSession.currentMap
 					.getAllBuildingsOfType(
-						"ixnenex_caravan_office");
+						"coldwild_caravan_office");
 			caravanOffices = new List<ShippingOfficeTileStruct>();
 			for (int i = 0; i < newOffices.Count; i++) {
 				caravanOffices.Add(
@@ -533,7 +533,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 
 	private GameObject createCaravanShip(ShipData ship, int colorShipIdx) {
 		GameObject caravanShipObject =
-			IxnenexPoolManager.CreateAndRescale(caravanShipPrefab);
+			ColdwildPoolManager.CreateAndRescale(caravanShipPrefab);
 		caravanShipObject.GetComponent<Image>().sprite =
 			UILookup.instance.caravanSprites[colorShipIdx];
 		caravanShipObject.transform.SetParent(
@@ -573,7 +573,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 					} else {
 						//display route of caravan
 						GameObject lineRenderer =
-							IxnenexPoolManager.CreateAndRescale(caravanLineRendererPrefab);
+							ColdwildPoolManager.CreateAndRescale(caravanLineRendererPrefab);
 						lineRenderer.transform.SetParent(
 							caravanOverlayContainer);
 						lineRenderer.transform.localScale =
@@ -1418,7 +1418,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 		towing                                       = true;
 		for (int i = 0; i < gameMap.islands.Count; i++) {
 			if (gameMap.islands[i].visited &&
-			    gameMap.islands[i].HasTile("ixnenex_fueldepot")) {
+			    gameMap.islands[i].HasTile("coldwild_fueldepot")) {
 				if (closestPortInUncertainWaters == null ||
 				    Vector2.Distance(
 					    closestPortInUncertainWaters.mapPos,
@@ -1828,7 +1828,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 				    BuildingRequirements.POSSIBLE_BUILDINGS[
 					    t.buildingType].maxLevel) {
 					GameObject upgradeCostFields =
-						IxnenexPoolManager.Create(islandInfoDisplay.resourceCostPrefab);
+						ColdwildPoolManager.Create(islandInfoDisplay.resourceCostPrefab);
 					upgradeCostFields.GetComponent<
 						ResourceCostDisplays>().Init(
 						TranslationHandler.Translate(
@@ -1851,7 +1851,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 			}
 		} else {
 			GameObject notYetSeenWarning = 
-				IxnenexPoolManager.Create(notVisitedYetPrefab);
+				ColdwildPoolManager.Create(notVisitedYetPrefab);
 			islandInfoDisplay.Add(notYetSeenWarning, instant);
 		}
 
@@ -1859,7 +1859,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 		                                              .questList) {
 			if (quest.IsQuestTarget(id)) {
 				GameObject questDisplay =
-					IxnenexPoolManager.Create(islandInfoDisplay.questDisplayPrefab);
+					ColdwildPoolManager.Create(islandInfoDisplay.questDisplayPrefab);
 				questDisplay.GetComponent<QuestDataDisplay>()
 				            .Init(
 					            quest.GetName(),

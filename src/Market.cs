@@ -140,16 +140,16 @@ public class Market : MonoBehaviour {
 
     public void ReturnCrew(GameObject crewMan) {
         crewInUse -= 1;
-        IxnenexPoolManager.Return(crewMan);
+        ColdwildPoolManager.Return(crewMan);
     }
     public void ReturnCustomer(GameObject customer) {
         Human human = customer.GetComponent<Human>();
         Human.CarriedItem ht=human.TakeItem();
         if (ht != null) {
             ht.crateObject.transform.SetParent(transform);
-            IxnenexPoolManager.Return(ht.crateObject);
+            ColdwildPoolManager.Return(ht.crateObject);
         }
-        IxnenexPoolManager.Return(customer);
+        ColdwildPoolManager.Return(customer);
         crewInUse -= 1;
 
         CheckDoneTrade();
@@ -184,7 +184,7 @@ public class Market : MonoBehaviour {
             customer.attemptedpurchase = true;
             int purchased = confirmedTradeContainer.GetRandomItemIndex();
             if (purchased != -1) {
-                IxnenexPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, customer.transform.position + new Vector3(0, 10.0f), Quaternion.identity);
+                ColdwildPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, customer.transform.position + new Vector3(0, 10.0f), Quaternion.identity);
                 customer.GetComponent<WaypointFollower>().HoldUp(INTERVAL_BETWEEN_TRADER_ASSIGNMENTS, null);
                 string itemKey=confirmedTradeContainer.GetItemAt(purchased).key;
                 PriceSetter.PriceSetting setting=GetSettingOf(itemKey);
@@ -201,7 +201,7 @@ public class Market : MonoBehaviour {
                                 itemTaken.crateObject=crateStorage.TakeCrate();
                             }
                             else {
-                                itemTaken.crateObject = IxnenexPoolManager.Create(crewRenderer.cratePrefab, customer.transform.position, Quaternion.identity);
+                                itemTaken.crateObject = ColdwildPoolManager.Create(crewRenderer.cratePrefab, customer.transform.position, Quaternion.identity);
                             }
 
                             itemTaken.itemData = purchasedItem;

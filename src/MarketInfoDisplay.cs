@@ -9,7 +9,7 @@ public class MarketInfoDisplay : MonoBehaviour {
 
 
     public void Init(MarketTileStruct tile) {
-        header.text = TranslationHandler.Translate("ixnenex_bazaar");
+        header.text = TranslationHandler.Translate("coldwild_bazaar");
         for(int i=0;i<tile.peopleIndicator.Length;i++) {
             days[i].GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate(peopleIndicatorAmounts[tile.peopleIndicator[i]-1]);
         }

@@ -28,7 +28,7 @@ public class MarketProcessor : BuildingProcessor, BuildingProcessor.BuildingInte
     }
 
     public GameObject getDescriptor() {
-        GameObject gameObject=IxnenexPoolManager.Create(marketDescriptorPrefab,Vector3.zero,Quaternion.identity);
+        GameObject gameObject=ColdwildPoolManager.Create(marketDescriptorPrefab,Vector3.zero,Quaternion.identity);
         gameObject.GetComponent<MarketInfoDisplay>().Init(tile as MarketTileStruct);
         return gameObject;
     }

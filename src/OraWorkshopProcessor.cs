@@ -15,7 +15,7 @@ public class OraWorkshopProcessor : BuildingProcessor, BuildingProcessor.Buildin
     }
 
     public BuildingOptionList getBuildingOptions() {
-        BuildingOptionList options = new BuildingOptionList(TranslationHandler.Translate("ixnenex_ora_workshop"), tile);
+        BuildingOptionList options = new BuildingOptionList(TranslationHandler.Translate("coldwild_ora_workshop"), tile);
 
         if (Profile.getInstance().activeSession.hasFlag("SA"))
         {
@@ -92,8 +92,8 @@ public class OraWorkshopProcessor : BuildingProcessor, BuildingProcessor.Buildin
     }
 
 	public GameObject getDescriptor() {
-        GameObject descriptor = IxnenexPoolManager.Create(shipWorkshopDescPrefab, Vector3.zero, Quaternion.identity);
-		descriptor.GetComponentInChildren<TMPro.TextMeshProUGUI> ().text = TranslationHandler.Translate ("ixnenex_ora_workshop");
+        GameObject descriptor = ColdwildPoolManager.Create(shipWorkshopDescPrefab, Vector3.zero, Quaternion.identity);
+		descriptor.GetComponentInChildren<TMPro.TextMeshProUGUI> ().text = TranslationHandler.Translate ("coldwild_ora_workshop");
 		return descriptor;
 	}
 }

@@ -24,7 +24,7 @@ public class OvenProcessor : BuildingProcessor, BuildingProcessor.BuildingIntera
     }
 
     public GameObject getDescriptor() {
-        GameObject descriptor = IxnenexPoolManager.Create(ovenDescPrefab, Vector3.zero, Quaternion.identity);
+        GameObject descriptor = ColdwildPoolManager.Create(ovenDescPrefab, Vector3.zero, Quaternion.identity);
         descriptor.GetComponentInChildren<ProductionBuildingDisplay>().Init(FormatTitle(tile), tile.getGoodsProduced());
         return descriptor;
     }

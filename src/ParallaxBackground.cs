@@ -88,7 +88,7 @@ public class ParallaxBackground : MonoBehaviour {
         toX = bottomRight.x * Mathf.Max(1, Mathf.Abs(relativeToCameraMovementX * 2));
         currentX = fromX;
         while (currentX < toX) {
-            GameObject newBGElement = IxnenexPoolManager.Create(backgroundPrefabs[Random.Range(0, backgroundPrefabs.Length)], new Vector3(currentX, Random.Range(getBottomY(), getTopY()), transform.position.z), Quaternion.identity);
+            GameObject newBGElement = ColdwildPoolManager.Create(backgroundPrefabs[Random.Range(0, backgroundPrefabs.Length)], new Vector3(currentX, Random.Range(getBottomY(), getTopY()), transform.position.z), Quaternion.identity);
             if (assignColorFilter)
             {
                 newBGElement.GetComponent<SpriteRenderer>().color = colorFilter;

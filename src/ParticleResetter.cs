@@ -18,7 +18,7 @@ public class ParticleResetter : MonoBehaviour {
 	void Update () {
         currentLifeTime += Time.deltaTime;
         if (currentLifeTime >= maxLifeTime) {
-            IxnenexPoolManager.Return(gameObject);
+            ColdwildPoolManager.Return(gameObject);
         }
 	}
 }

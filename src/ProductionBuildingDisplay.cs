@@ -41,7 +41,7 @@ public class ProductionBuildingDisplay : MonoBehaviour
             for (int i = 0; i < costs.Length; i++)
             {
                 ResourceCostHint.ResourceCostRecord rec = costs[i];
-                GameObject newItem = IxnenexPoolManager.Create(resourceDescPrefab, Vector3.zero, Quaternion.identity);
+                GameObject newItem = ColdwildPoolManager.Create(resourceDescPrefab, Vector3.zero, Quaternion.identity);
                 if (rec.rType == ResourceCostHint.ResourceCostRecord.resType.item)
                 {
                     newItem.GetComponent<InfoDayDisplay>().Set(ResourceLoader.activeLoader.GetResource(rec.id).icon);

@@ -43,10 +43,10 @@ public class QuestAnimator : MonoBehaviour
         if (stopAndContemplate){
             path[path.Count/2].reachWaypointCallback = (GameObject obj) =>{
                 obj.GetComponent<WaypointFollower>().HoldUp(3f);
-                IxnenexPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, obj.transform.position + new Vector3(0, 10f), Quaternion.identity);
+                ColdwildPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, obj.transform.position + new Vector3(0, 10f), Quaternion.identity);
                 DOTween.Sequence().AppendInterval(1.5f).AppendCallback(delegate {
                     MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.touristHmm, 0.8f, 1.2f, 1f, true, false, false, false, 0.1f);
-                    IxnenexPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, obj.transform.position + new Vector3(0, 10f), Quaternion.identity);
+                    ColdwildPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, obj.transform.position + new Vector3(0, 10f), Quaternion.identity);
                 });
             };
         }
@@ -54,7 +54,7 @@ public class QuestAnimator : MonoBehaviour
         for (var i = 0; i < amount; i++){
             sequence.AppendCallback(delegate {
                 LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position,delegate(GameObject obj) {
-                    IxnenexPoolManager.Return(obj);
+                    ColdwildPoolManager.Return(obj);
                 });
             });
             sequence.AppendInterval(0.1f);
@@ -70,7 +70,7 @@ public class QuestAnimator : MonoBehaviour
             for (var j = 0; j < 8; j++){
                 sequence.AppendCallback(delegate {
                     LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position,delegate(GameObject obj) {
-                    IxnenexPoolManager.Return(obj);
+                    ColdwildPoolManager.Return(obj);
                     });
                 });
                 sequence.AppendInterval(0.1f);
@@ -95,7 +95,7 @@ public class QuestAnimator : MonoBehaviour
             });
         } else if (questKey == "yv1"){
             Profile p = Profile.getInstance();
-            IslandTileStruct tileStruct = BuildingProcessorFactory.CreateTileStruct("ixnenex_ora_workshop", 0, p.activeSession.GetQuest("yv1").targetIslandId);
+            IslandTileStruct tileStruct = BuildingProcessorFactory.CreateTileStruct("coldwild_ora_workshop", 0, p.activeSession.GetQuest("yv1").targetIslandId);
             p.activeSession.currentMap.islands[p.activeSession.GetQuest("yv1").targetIslandId].AddTile(tileStruct);
             LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("yvo", TranslationHandler.Translate("yvo_name"), TranslationHandler.Translate("quest_8_intro_1"), TranslationHandler.Translate("button_help_how"), delegate{
                 LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("yvo", TranslationHandler.Translate("yvo_name"), string.Format(TranslationHandler.Translate("quest_8_intro_2"), p.activeSession.currentMap.islands[p.activeSession.GetQuest("yv1").targetIslandId].name), TranslationHandler.Translate("button_will_do"), null);
@@ -155,9 +155,9 @@ public class QuestAnimator : MonoBehaviour
             Profile p = Profile.getInstance();
             p.activeSession.flagList.Add("SE");
             LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("nea", TranslationHandler.Translate("nea_name"), TranslationHandler.Translate("quest_15_outro"), TranslationHandler.Translate("button_happy_to_help"), delegate{
-                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("ixnenex_house") as HouseTileStruct).abandoned = false;
-                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("ixnenex_shipshop") as ShipVendorTileStruct).abandoned = false;
-                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("ixnenex_tradepost") as TradePostTileStruct).abandoned = false;
+                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("coldwild_house") as HouseTileStruct).abandoned = false;
+                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("coldwild_shipshop") as ShipVendorTileStruct).abandoned = false;
+                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("coldwild_tradepost") as TradePostTileStruct).abandoned = false;
                 LocalMapScene.instance.itemMenu.Show(LocalMapScene.instance.itemMenu.eggSprite);
             });
         } else if (questKey == "ira"){

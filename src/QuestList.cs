@@ -4,7 +4,6 @@ using DG.Tweening;
 using Rewired;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 
 public class QuestList : MonoBehaviour
@@ -153,7 +152,7 @@ public class QuestList : MonoBehaviour
 			{
 				if (playerMail[i].wasRead)
 				{
-					gameObject = IxnenexPoolManager.Create(this.letterButtonPrefab, Vector3.zero, Quaternion.identity);
+					gameObject = ColdwildPoolManager.Create(this.letterButtonPrefab, Vector3.zero, Quaternion.identity);
 					gameObject.GetComponent<MultirowMenuButton>().buttonHovered = new MultirowMenuButton.ButtonPressed(this.OnHoverLetter);
 					gameObject.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.OnClickLetter);
 					gameObject.GetComponent<MultirowMenuButton>().buttonSelected = new MultirowMenuButton.ButtonPressed(this.OnHoverLetter);
@@ -163,7 +162,7 @@ public class QuestList : MonoBehaviour
 			}
 			else
 			{
-				gameObject = IxnenexPoolManager.Create(this.closeItemButtonPrefab, Vector3.zero, Quaternion.identity);
+				gameObject = ColdwildPoolManager.Create(this.closeItemButtonPrefab, Vector3.zero, Quaternion.identity);
 				gameObject.GetComponent<MultirowMenuButton>().buttonHovered = null;
 				gameObject.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.CloseMenu);
 			}
@@ -212,7 +211,7 @@ public class QuestList : MonoBehaviour
 			GameObject gameObject;
 			if (i < tradeableItems.Count)
 			{
-				gameObject = IxnenexPoolManager.Create(this.noteButtonPrefab, Vector3.zero, Quaternion.identity);
+				gameObject = ColdwildPoolManager.Create(this.noteButtonPrefab, Vector3.zero, Quaternion.identity);
 				gameObject.GetComponentInChildren<Image>().sprite = tradeableItems[i].icon;
 				gameObject.GetComponent<MultirowMenuButton>().buttonHovered = new MultirowMenuButton.ButtonPressed(this.OnHoverLetter);
 				gameObject.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.OnClickLetter);
@@ -225,7 +224,7 @@ public class QuestList : MonoBehaviour
 			else
 			{
 				flag = true;
-				gameObject = IxnenexPoolManager.Create(this.closeItemButtonPrefab, Vector3.zero, Quaternion.identity);
+				gameObject = ColdwildPoolManager.Create(this.closeItemButtonPrefab, Vector3.zero, Quaternion.identity);
 				gameObject.GetComponent<MultirowMenuButton>().buttonHovered = null;
 				gameObject.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.CloseMenu);
 			}
@@ -254,7 +253,7 @@ public class QuestList : MonoBehaviour
 		{
 			for (int j = 0; j < QuestList.SPECIAL_ITEM_FLAGS[i].Length; j++)
 			{
-				GameObject gameObject = IxnenexPoolManager.Create(this.specialItemButtonPrefab, Vector3.zero, Quaternion.identity);
+				GameObject gameObject = ColdwildPoolManager.Create(this.specialItemButtonPrefab, Vector3.zero, Quaternion.identity);
 				gameObject.GetComponent<MultirowMenuButton>().buttonHovered = new MultirowMenuButton.ButtonPressed(this.OnHoverLetter);
 				gameObject.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.OnClickLetter);
 				gameObject.GetComponent<MultirowMenuButton>().buttonSelected = new MultirowMenuButton.ButtonPressed(this.OnHoverLetter);
@@ -290,7 +289,7 @@ public class QuestList : MonoBehaviour
 				this.menu.Add(gameObject.GetComponent<Button>(), i);
 			}
 		}
-		GameObject gameObject2 = IxnenexPoolManager.Create(this.closeItemButtonPrefab, Vector3.zero, Quaternion.identity);
+		GameObject gameObject2 = ColdwildPoolManager.Create(this.closeItemButtonPrefab, Vector3.zero, Quaternion.identity);
 		gameObject2.GetComponent<MultirowMenuButton>().buttonHovered = null;
 		gameObject2.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.CloseMenu);
 		gameObject2.transform.SetParent(this.questListContainer);
@@ -380,7 +379,7 @@ public class QuestList : MonoBehaviour
 				{
 					list.Add(i);
 				}
-				GameObject gameObject = IxnenexPoolManager.Create(this.questButtonPrefab, Vector3.zero, Quaternion.identity);
+				GameObject gameObject = ColdwildPoolManager.Create(this.questButtonPrefab, Vector3.zero, Quaternion.identity);
 				gameObject.transform.SetParent(this.questListContainer);
 				gameObject.transform.localScale = Vector3.one;
 				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, (float)(-100 - 50 * num));
@@ -461,7 +460,7 @@ public class QuestList : MonoBehaviour
 		List<QuestGenerator.Quest> questList = Profile.getInstance().activeSession.questList;
 		for (int i = 0; i < questList.Count + 1; i++)
 		{
-			GameObject gameObject = IxnenexPoolManager.Create(this.questButtonPrefab, Vector3.zero, Quaternion.identity);
+			GameObject gameObject = ColdwildPoolManager.Create(this.questButtonPrefab, Vector3.zero, Quaternion.identity);
 			gameObject.transform.SetParent(this.questListContainer);
 			gameObject.transform.localScale = Vector3.one;
 			gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, (float)(-100 - 50 * i));

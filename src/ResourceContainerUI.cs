@@ -1,4 +1,4 @@
-using ObserverEngine;
+using static ObserverEngine;
 using Rewired;
 using System.Collections.Generic;
 using TMPro;
@@ -174,7 +174,7 @@ public class ResourceContainerUI : MonoBehaviour, ObserverListener {
                 if (x + w * y >= currentContainer.storageCapacity) {
                     break;
                 }
-                GameObject r = IxnenexPoolManager.Create(resourceSlotPrefab, transform.position, Quaternion.identity);
+                GameObject r = ColdwildPoolManager.Create(resourceSlotPrefab, transform.position, Quaternion.identity);
                 r.transform.SetParent(slotContainer);
 
                 if (currentContainer.currentItems.Count > (x + w * y) && currentContainer.currentItems[x + w * y] != null && currentContainer.currentItems[x + w * y].amount > 0) {

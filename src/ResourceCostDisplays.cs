@@ -22,7 +22,7 @@ public class ResourceCostDisplays : MonoBehaviour {
         int curRec = 0;
         for (int i = 0; i < costs.Length; ++i) {
             ResourceCostHint.ResourceCostRecord record = costs[i];
-            GameObject ng = IxnenexPoolManager.Create(resourceDescPrefab, Vector3.zero, Quaternion.identity);
+            GameObject ng = ColdwildPoolManager.Create(resourceDescPrefab, Vector3.zero, Quaternion.identity);
             if(record.rType == ResourceCostHint.ResourceCostRecord.resType.item) {
                 ng.GetComponent<InfoDayDisplay>().Set(ResourceLoader.activeLoader.GetResource(record.id).icon);
             } else {

@@ -72,17 +72,17 @@ public class ResourceGatheringPoint : MonoBehaviour
             Human.CarriedItem crateObj = human.TakeItem();
             if (crateObj != null)
             {
-                GameObject flyingTextObj = IxnenexPoolManager.Create(EffectDirector.activeDirector.flyingTextPrefab, Camera.main.WorldToScreenPoint(crewMan.transform.position));//flying text
+                GameObject flyingTextObj = ColdwildPoolManager.Create(EffectDirector.activeDirector.flyingTextPrefab, Camera.main.WorldToScreenPoint(crewMan.transform.position));//flying text
                 flyingTextObj.GetComponent<FlyUpText>().Init("+" + crateObj.itemData.amount.ToString(), ResourceLoader.activeLoader.GetResource(crateObj.itemData.key).icon, false);
                 flyingTextObj.transform.SetParent(EffectDirector.activeDirector.uiEffectHolder.transform);
                 flyingTextObj.transform.localScale = Vector3.one * 2;
 
                 targetContainer.Add(crateObj.itemData.key, crateObj.itemData.amount, ResourceLoader.GetMaxStackSize(crateObj.itemData.key));
                 MusicHolder.instance.PlayItemPlacedSound();
-                IxnenexPoolManager.Return(crateObj.crateObject);
+                ColdwildPoolManager.Return(crateObj.crateObject);
             }
         }
-        IxnenexPoolManager.Return(crewMan);
+        ColdwildPoolManager.Return(crewMan);
         if (crewInUse == 0 && !canGather())
         {
 			Profile.getInstance().activeSession.captain.captainExp.GainExp(50);
@@ -146,7 +146,7 @@ public class ResourceGatheringPoint : MonoBehaviour
             Human worker = potentialGatherer.GetComponent<Human>();
             if (worker != null && worker.carriedItem == null)
             {
-                IxnenexPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, worker.transform.position + new Vector3(0, 10), Quaternion.identity);
+                ColdwildPoolManager.Create(EffectDirector.activeDirector.thinkingPrefab, worker.transform.position + new Vector3(0, 10), Quaternion.identity);
 
                 if (gatheringSounds.Length > 0)
                 {
@@ -167,7 +167,7 @@ public class ResourceGatheringPoint : MonoBehaviour
                         {
                             var preGatheredResource = preDefinedGatherContainer.RemoveAt(randomIndex, 1);
                             Human.CarriedItem itemToCarry = new Human.CarriedItem();
-                            itemToCarry.crateObject = IxnenexPoolManager.Create(resourcePrefab, worker.transform.position + new Vector3(0, 3.5f), Quaternion.identity);
+                            itemToCarry.crateObject = ColdwildPoolManager.Create(resourcePrefab, worker.transform.position + new Vector3(0, 3.5f), Quaternion.identity);
                             itemToCarry.itemData = preGatheredResource;
                             human.GetComponent<Human>().Take(itemToCarry);
                         }
@@ -176,7 +176,7 @@ public class ResourceGatheringPoint : MonoBehaviour
                     {//give random
                         var randomResource = new ResourceContainer.StoredItem(resourceType, UnityEngine.Random.Range(amountPerPieceMin, amountPerPieceMax + 1));
                         Human.CarriedItem randomItemToPickUp = new Human.CarriedItem();
-                        randomItemToPickUp.crateObject = IxnenexPoolManager.Create(resourcePrefab, worker.transform.position + new Vector3(0, 3.5f), Quaternion.identity);
+                        randomItemToPickUp.crateObject = ColdwildPoolManager.Create(resourcePrefab, worker.transform.position + new Vector3(0, 3.5f), Quaternion.identity);
                         randomItemToPickUp.itemData = randomResource;
                         human.GetComponent<Human>().Take(randomItemToPickUp);
                     }

@@ -20,12 +20,12 @@ public class ShipFleetMenu : MonoBehaviour
     public void Refresh(){
         menu.ClearButtons();
         foreach (GameObject i in addedObjects){
-            IxnenexPoolManager.Return(i);
+            ColdwildPoolManager.Return(i);
         }
         addedObjects.Clear();
         caravanWindowHeader.text = string.Format(TranslationHandler.Translate("caravan_header"),shippingOffice.availableShipList.Count,shippingOffice.GetMaxShips());
         for(int i = 0; i < shippingOffice.availableShipList.Count; ++i){
-            GameObject shipMenuButton = IxnenexPoolManager.CreateAndRescale(shiphandlingButtonPrefab,Vector3.zero,Quaternion.identity);
+            GameObject shipMenuButton = ColdwildPoolManager.CreateAndRescale(shiphandlingButtonPrefab,Vector3.zero,Quaternion.identity);
             shipMenuButton.transform.SetParent(menuContainer);
             shipMenuButton.transform.localScale = Vector3.one;
             ShipFleetMenuButton shipMenuScript = shipMenuButton.GetComponent<ShipFleetMenuButton>();

@@ -101,8 +101,8 @@ public class ShipPurchaseMenu : MonoBehaviour {
 	}
 
 	public int getShipPriceFromStruct (ShipData shipStruct) {
-		if (Profile.getInstance ().activeSession.currentMap.factions.availableFactions.ContainsKey ("ixnenex_shipshop")) {
-			FactionRelationship.Faction faction = Profile.getInstance ().activeSession.currentMap.factions.availableFactions ["ixnenex_shipshop"];
+		if (Profile.getInstance ().activeSession.currentMap.factions.availableFactions.ContainsKey ("coldwild_shipshop")) {
+			FactionRelationship.Faction faction = Profile.getInstance ().activeSession.currentMap.factions.availableFactions ["coldwild_shipshop"];
 			if (faction.relationshipLevel == (short)FactionRelationship.FACTION_RELATIONSHIP.FRIEND) {
 				return Mathf.RoundToInt (shipStruct.shipPrice * 0.7f);
 			}
@@ -120,10 +120,10 @@ public class ShipPurchaseMenu : MonoBehaviour {
 	public void ConfirmPurchase () {
 		GameSession session = Profile.getInstance ().activeSession;
 		if (session.resources.HasMoney (getShipPrice (index))) {
-			List<IslandMapStruct> caravanOffices = session.currentMap.getIslandsWithBuilding ("ixnenex_caravan_office", -1);
+			List<IslandMapStruct> caravanOffices = session.currentMap.getIslandsWithBuilding ("coldwild_caravan_office", -1);
 			bool hasShipSpace = false;
 			for (int t = 0; t < caravanOffices.Count; ++t) {
-				ShippingOfficeTileStruct officeStruct = caravanOffices [t].GetFirstTileWithType ("ixnenex_caravan_office") as ShippingOfficeTileStruct;
+				ShippingOfficeTileStruct officeStruct = caravanOffices [t].GetFirstTileWithType ("coldwild_caravan_office") as ShippingOfficeTileStruct;
 				if (officeStruct.GetFreeShipSlots () > 0) {
 					hasShipSpace = true;
 					break;
@@ -153,9 +153,9 @@ public class ShipPurchaseMenu : MonoBehaviour {
 		GameSession session = Profile.getInstance ().activeSession;
 		ShippingOfficeTileStruct shippingOffice = null;
 
-		List<IslandMapStruct> caravanOffices = session.currentMap.getIslandsWithBuilding ("ixnenex_caravan_office", -1);
+		List<IslandMapStruct> caravanOffices = session.currentMap.getIslandsWithBuilding ("coldwild_caravan_office", -1);
 		for (int t = 0; t < caravanOffices.Count; ++t) {
-			ShippingOfficeTileStruct officeStruct = caravanOffices [t].GetFirstTileWithType ("ixnenex_caravan_office") as ShippingOfficeTileStruct;
+			ShippingOfficeTileStruct officeStruct = caravanOffices [t].GetFirstTileWithType ("coldwild_caravan_office") as ShippingOfficeTileStruct;
 			if (officeStruct.GetFreeShipSlots () > 0) {
 				shippingOffice = officeStruct;
 			}

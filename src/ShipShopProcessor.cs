@@ -31,7 +31,7 @@ public class ShipShopProcessor : BuildingProcessor, BuildingProcessor.BuildingIn
 	public BuildingProcessor.BuildingOptionList getBuildingOptions () {
 		bool abandoned = (tile as ShipVendorTileStruct).abandoned;
 		var options = new BuildingOptionList (
-			!abandoned ? TranslationHandler.Translate("ixnenex_shipshop") : TranslationHandler.Translate("abandoned_shipshop"), tile
+			!abandoned ? TranslationHandler.Translate("coldwild_shipshop") : TranslationHandler.Translate("abandoned_shipshop"), tile
 		);
 		if (abandoned) {
 			options.options.Add (
@@ -66,10 +66,10 @@ public class ShipShopProcessor : BuildingProcessor, BuildingProcessor.BuildingIn
 		);
 	}
 	public GameObject getDescriptor () {
-        var newBuildingInfo = IxnenexPoolManager.Create (shipShopDescPrefab, Vector3.zero, Quaternion.identity);
+        var newBuildingInfo = ColdwildPoolManager.Create (shipShopDescPrefab, Vector3.zero, Quaternion.identity);
 
 		bool abandoned = (tile as ShipVendorTileStruct).abandoned;
-		newBuildingInfo.GetComponentInChildren<TextMeshProUGUI> ().text = !abandoned ? TranslationHandler.Translate("ixnenex_shipshop") : TranslationHandler.Translate("abandoned_shipshop");
+		newBuildingInfo.GetComponentInChildren<TextMeshProUGUI> ().text = !abandoned ? TranslationHandler.Translate("coldwild_shipshop") : TranslationHandler.Translate("abandoned_shipshop");
 
 		return newBuildingInfo;
 	}

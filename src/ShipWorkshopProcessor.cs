@@ -1,4 +1,3 @@
-using LitJson;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +17,7 @@ public class ShipWorkshopProcessor : BuildingProcessor, BuildingProcessor.Buildi
     }
 
     public BuildingOptionList getBuildingOptions() {
-        BuildingOptionList bOL = new BuildingOptionList(TranslationHandler.Translate("ixnenex_ship_workshop"), this.tile);
+        BuildingOptionList bOL = new BuildingOptionList(TranslationHandler.Translate("coldwild_ship_workshop"), this.tile);
 
         if (YvaOraQuestAvailable()) {
             bOL.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.QUEST, TranslationHandler.Translate("quest_8_name_menu"), YvoOraQuestOffer, ExplainYvoOra));
@@ -58,8 +57,8 @@ public class ShipWorkshopProcessor : BuildingProcessor, BuildingProcessor.Buildi
     }
 
     public GameObject getDescriptor() {
-        GameObject hoverDescriptor = IxnenexPoolManager.Create(shipWorkshopDescPrefab, Vector3.zero, Quaternion.identity);
-        hoverDescriptor.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("ixnenex_ship_workshop");
+        GameObject hoverDescriptor = ColdwildPoolManager.Create(shipWorkshopDescPrefab, Vector3.zero, Quaternion.identity);
+        hoverDescriptor.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_ship_workshop");
 
         return hoverDescriptor;
     }

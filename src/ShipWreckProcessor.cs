@@ -110,17 +110,17 @@ public class ShipWreckProcessor : BuildingProcessor, BuildingProcessor.BuildingI
         GameObject hoverDescriptor = null;
 
         if (shipwreckTile.status == ShipWreckChickenTileStruct.ISLAND_STATUS.NORMAL) {
-            hoverDescriptor = IxnenexPoolManager.Create(shipwreckDescPrefab, Vector3.zero, Quaternion.identity);
+            hoverDescriptor = ColdwildPoolManager.Create(shipwreckDescPrefab, Vector3.zero, Quaternion.identity);
             hoverDescriptor.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("empty_island");
         } else if (shipwreckTile.status == ShipWreckChickenTileStruct.ISLAND_STATUS.SHIPWRECKED) {
-            hoverDescriptor = IxnenexPoolManager.Create(shipwreckDescPrefab, Vector3.zero, Quaternion.identity);
+            hoverDescriptor = ColdwildPoolManager.Create(shipwreckDescPrefab, Vector3.zero, Quaternion.identity);
             hoverDescriptor.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("shipwreck");
         } else if (shipwreckTile.status == ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN || shipwreckTile.status == ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN) {
             if (Profile.getInstance().activeSession.GetQuest("swq") != null) {
-                hoverDescriptor = IxnenexPoolManager.Create(shipwreckDescPrefab, Vector3.zero, Quaternion.identity);
+                hoverDescriptor = ColdwildPoolManager.Create(shipwreckDescPrefab, Vector3.zero, Quaternion.identity);
                 hoverDescriptor.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("shipwreck");
             } else {
-                hoverDescriptor = IxnenexPoolManager.Create(chickenDescPrefab, Vector3.zero, Quaternion.identity);
+                hoverDescriptor = ColdwildPoolManager.Create(chickenDescPrefab, Vector3.zero, Quaternion.identity);
                 hoverDescriptor.GetComponentInChildren<ChickenInfoDisplay>().Init(this.shipwreckTile);
             }            
         }
@@ -188,7 +188,7 @@ public class ShipWreckProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 
     public void PetChicken() {
         BuildingInteractionMenu.activeMenu.CloseMenu(delegate () {
-            GameObject heart = IxnenexPoolManager.Create(EffectDirector.activeDirector.heartEffect, LocalMapScene.instance.islandRenderer.islandList[0].GetComponent<ShipwreckChicken>().walkingChicken.transform.position + new Vector3(0, 24), Quaternion.identity);
+            GameObject heart = ColdwildPoolManager.Create(EffectDirector.activeDirector.heartEffect, LocalMapScene.instance.islandRenderer.islandList[0].GetComponent<ShipwreckChicken>().walkingChicken.transform.position + new Vector3(0, 24), Quaternion.identity);
         });
     }
 }

@@ -63,7 +63,7 @@ public class ShipwreckChicken : MonoBehaviour {
                         variant--;
                     }
 
-                    GameObject newChick = IxnenexPoolManager.Create(this.chickenPrefabVariants[variant],this.transform.position, Quaternion.identity);
+                    GameObject newChick = ColdwildPoolManager.Create(this.chickenPrefabVariants[variant],this.transform.position, Quaternion.identity);
                     newChick.transform.SetParent(this.transform);
                     newChick.GetComponent<ChickenCharacter>().Init(this.sr);
                     walkingChicken = newChick;
@@ -78,7 +78,7 @@ public class ShipwreckChicken : MonoBehaviour {
             sr.sprite = chickenPrep;
             targetIcon.pressedSprite = chickenPressed;
             targetIcon.unpressedSprite = chickenNormal;
-            GameObject newChick2 = IxnenexPoolManager.Create(this.chickenPrefabVariants[this.chickenPrefabVariants.Length - 1], this.transform.position, Quaternion.identity);
+            GameObject newChick2 = ColdwildPoolManager.Create(this.chickenPrefabVariants[this.chickenPrefabVariants.Length - 1], this.transform.position, Quaternion.identity);
             newChick2.transform.SetParent(this.transform);
             newChick2.GetComponent<ChickenCharacter>().Init(this.sr);
             walkingChicken = newChick2;

@@ -37,8 +37,8 @@ public class StoneMineProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 
     public GameObject getDescriptor()
     {
-        GameObject result = IxnenexPoolManager.Create(StoneMineProcessor.stoneMineDescriptionPrefab, Vector3.zero, Quaternion.identity);
-        result.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("ixnenex_stone");
+        GameObject result = ColdwildPoolManager.Create(StoneMineProcessor.stoneMineDescriptionPrefab, Vector3.zero, Quaternion.identity);
+        result.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_stone");
         return result;
     }
 

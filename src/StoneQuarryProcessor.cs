@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets._DeliveryScripts;
 
 public class StoneQuarryProcessor : BuildingProcessor, BuildingProcessor.BuildingInteractor 
 {
@@ -17,7 +16,7 @@ public class StoneQuarryProcessor : BuildingProcessor, BuildingProcessor.Buildin
 
 	public GameObject getDescriptor()
 	{
-		GameObject result = IxnenexPoolManager.Create(StoneQuarryProcessor.stoneQuarryDescPrefab, Vector3.zero, Quaternion.identity);
+		GameObject result = ColdwildPoolManager.Create(StoneQuarryProcessor.stoneQuarryDescPrefab, Vector3.zero, Quaternion.identity);
 		result.GetComponentInChildren<ProductionBuildingDisplay>().Init(BuildingProcessor.FormatTitle(tile), tile.getGoodsProduced());
 		return result;
 	}

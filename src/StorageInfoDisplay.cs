@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets._DeliveryScripts;
 using TMPro;
 
 public class StorageInfoDisplay : MonoBehaviour 
@@ -24,7 +23,7 @@ public class StorageInfoDisplay : MonoBehaviour
             ResourceContainer.StoredItem item = inventory.GetItemAt(i);
             if(item != null)
             {
-				GameObject resultObj = IxnenexPoolManager.Create(descriptionPrefab, Vector3.zero, Quaternion.identity);
+				GameObject resultObj = ColdwildPoolManager.Create(descriptionPrefab, Vector3.zero, Quaternion.identity);
                 resultObj.GetComponent<InfoDayDisplay>().Set(ResourceLoader.activeLoader.GetResource(item.key).icon);
                 resultObj.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate(item.amount.ToString());
 			    resultObj.transform.SetParent(this.transform);

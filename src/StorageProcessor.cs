@@ -1,6 +1,4 @@
 using UnityEngine;
-using Assets._DeliveryScripts;
-using IJ;
 
 public class StorageProcessor : BuildingProcessor, BuildingProcessor.BuildingInteractor 
 {
@@ -22,7 +20,7 @@ public class StorageProcessor : BuildingProcessor, BuildingProcessor.BuildingInt
 
 	public GameObject getDescriptor()
 	{
-		GameObject result = IxnenexPoolManager.Create(StorageProcessor.storageDescPrefab, Vector3.zero, Quaternion.identity);
+		GameObject result = ColdwildPoolManager.Create(StorageProcessor.storageDescPrefab, Vector3.zero, Quaternion.identity);
 		result.GetComponent<StorageInfoDisplay>().Init(((StorageTileStruct)tile).inventory, BuildingProcessor.FormatTitle(tile));
 		return result;
 	}

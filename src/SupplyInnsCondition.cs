@@ -9,7 +9,7 @@ public class SupplyInnsCondition : Wincondition
 
     public override string getProgress(GameSession session)
     {
-        List<IslandMapStruct> relatedIslands = session.currentMap.getIslandsWithBuilding("ixnenex_inn");
+        List<IslandMapStruct> relatedIslands = session.currentMap.getIslandsWithBuilding("coldwild_inn");
         if (relatedIslands.Count <= 0)
             return "Not found";
         if (this.triggered)
@@ -29,7 +29,7 @@ public class SupplyInnsCondition : Wincondition
 
     public void RefreshProgress(GameSession session)
     {
-        List<IslandMapStruct> relatedIslands = session.currentMap.getIslandsWithBuilding("ixnenex_inn");
+        List<IslandMapStruct> relatedIslands = session.currentMap.getIslandsWithBuilding("coldwild_inn");
         if (relatedIslands.Count > 0)
         {
             int alreadySuppliedInns = 0;
@@ -37,7 +37,7 @@ public class SupplyInnsCondition : Wincondition
 			{
 				if (relatedIslands[i].visited)
 				{
-					InnTileStruct innStruct = relatedIslands[i].GetFirstTileWithType("ixnenex_inn") as InnTileStruct;
+					InnTileStruct innStruct = relatedIslands[i].GetFirstTileWithType("coldwild_inn") as InnTileStruct;
 					if (innStruct.trustRating == 4)
 						alreadySuppliedInns += 1;
 				}
@@ -49,8 +49,8 @@ public class SupplyInnsCondition : Wincondition
 	public override bool IsGoalIsland(GameSession session, IslandMapStruct its, bool trueIfRevealed)
 	{
         if (trueIfRevealed)
-            return revealed && its.HasTile("ixnenex_inn");
+            return revealed && its.HasTile("coldwild_inn");
 
-        return its.HasTile("ixnenex_inn");
+        return its.HasTile("coldwild_inn");
 	}
 }

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Assets._DeliveryScripts;
-using IJ;
 
 public class TeaFieldProcessor : BuildingProcessor, BuildingProcessor.BuildingInteractor 
 {
@@ -21,7 +19,7 @@ public class TeaFieldProcessor : BuildingProcessor, BuildingProcessor.BuildingIn
 
     public BuildingOptionList getBuildingOptions()
     {
-        BuildingOptionList result = new BuildingOptionList(TranslationHandler.Translate("ixnenex_tea_isle"), tile);
+        BuildingOptionList result = new BuildingOptionList(TranslationHandler.Translate("coldwild_tea_isle"), tile);
 
         if(canScout())
         {
@@ -39,8 +37,8 @@ public class TeaFieldProcessor : BuildingProcessor, BuildingProcessor.BuildingIn
 
     public GameObject getDescriptor()
     {
-        GameObject result = IxnenexPoolManager.Create(TeaFieldProcessor.teaFieldDescriptorPrefab, Vector3.zero, Quaternion.identity);
-        result.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("ixnenex_tea_isle");
+        GameObject result = ColdwildPoolManager.Create(TeaFieldProcessor.teaFieldDescriptorPrefab, Vector3.zero, Quaternion.identity);
+        result.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_tea_isle");
         return result;
     }
 

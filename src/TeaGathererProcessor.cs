@@ -1,6 +1,4 @@
 using UnityEngine;
-using Assets._DeliveryScripts;
-using IJ;
 
 public class TeaGathererProcessor : BuildingProcessor, BuildingProcessor.BuildingInteractor 
 {
@@ -18,7 +16,7 @@ public class TeaGathererProcessor : BuildingProcessor, BuildingProcessor.Buildin
 
 	public GameObject getDescriptor()
 	{
-		GameObject result = IxnenexPoolManager.Create(TeaGathererProcessor.teaGathererDescPrefab, Vector3.zero, Quaternion.identity);
+		GameObject result = ColdwildPoolManager.Create(TeaGathererProcessor.teaGathererDescPrefab, Vector3.zero, Quaternion.identity);
 		result.GetComponentInChildren<ProductionBuildingDisplay>().Init(BuildingProcessor.FormatTitle(tile), tile.getGoodsProduced());
 		return result;
 	}

@@ -144,8 +144,8 @@ public class TradeGuildProcessor:BuildingProcessor, BuildingProcessor.BuildingIn
     }
     public GameObject getDescriptor()
     {
-        GameObject mayor = IxnenexPoolManager.Create(tradeGuildDescriptorPrefab, Vector3.zero, Quaternion.identity);
-        mayor.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("ixnenex_tradeguild");
+        GameObject mayor = ColdwildPoolManager.Create(tradeGuildDescriptorPrefab, Vector3.zero, Quaternion.identity);
+        mayor.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_tradeguild");
         return mayor;
     }
 
@@ -154,17 +154,17 @@ public class TradeGuildProcessor:BuildingProcessor, BuildingProcessor.BuildingIn
         GameMap map = Profile.getInstance().activeSession.currentMap;
         int linkedIslandId = relatedStruct.islandId;
         int relationshipLevel = map.factions.availableFactions[tile.getFactionKey()].relationshipLevel;
-        List<IslandMapStruct> candidates = map.getUnvisitedIslandsWithBuilding("ixnenex_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, -1f, tile.biome);
+        List<IslandMapStruct> candidates = map.getUnvisitedIslandsWithBuilding("coldwild_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, -1f, tile.biome);
         if (candidates.Count < 2)
         {
-            candidates = map.getIslandsWithBuilding("ixnenex_tradeguild", tile.biome);
+            candidates = map.getIslandsWithBuilding("coldwild_tradeguild", tile.biome);
         }
         if (candidates.Count < 2)
         {
-            candidates = map.getIslandsWithBuilding("ixnenex_tradeguild", -1);
+            candidates = map.getIslandsWithBuilding("coldwild_tradeguild", -1);
         }
         linkedIslandId = candidates[Random.Range(0, candidates.Count)].islandId;
-        int tileIdOnTarget = map.GetIslandWithId(linkedIslandId).GetFirstTileWithType("ixnenex_tradeguild").tileId;
+        int tileIdOnTarget = map.GetIslandWithId(linkedIslandId).GetFirstTileWithType("coldwild_tradeguild").tileId;
         if (relationshipLevel == 1)
         {
             proposedQuest = GenerateDeliveryQuest(linkedIslandId, tileIdOnTarget, new string[] { "res_spices", "res_tea", "res_dyes", "res_iron_ingot" }, QuestGenerator.COMPLEXITY.MEDIUM);
@@ -185,17 +185,17 @@ public class TradeGuildProcessor:BuildingProcessor, BuildingProcessor.BuildingIn
         GameMap map = Profile.getInstance().activeSession.currentMap;
         int linkedIslandId = relatedStruct.islandId;
         int relationshipLevel = map.factions.availableFactions[tile.getFactionKey()].relationshipLevel;
-        List<IslandMapStruct> candidates = map.getUnvisitedIslandsWithBuilding("ixnenex_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, -1f, tile.biome);
+        List<IslandMapStruct> candidates = map.getUnvisitedIslandsWithBuilding("coldwild_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, -1f, tile.biome);
         if (candidates.Count < 2)
         {
-            candidates = map.getIslandsWithBuilding("ixnenex_tradeguild", tile.biome);
+            candidates = map.getIslandsWithBuilding("coldwild_tradeguild", tile.biome);
         }
         if (candidates.Count < 2)
         {
-            candidates = map.getIslandsWithBuilding("ixnenex_tradeguild", -1);
+            candidates = map.getIslandsWithBuilding("coldwild_tradeguild", -1);
         }
         linkedIslandId = candidates[Random.Range(0, candidates.Count)].islandId;
-        int tileIdOnTarget = map.GetIslandWithId(linkedIslandId).GetFirstTileWithType("ixnenex_tradeguild").tileId;
+        int tileIdOnTarget = map.GetIslandWithId(linkedIslandId).GetFirstTileWithType("coldwild_tradeguild").tileId;
         if (relationshipLevel == 1)
         {
             proposedQuest = GenerateDeliveryQuest(linkedIslandId, tileIdOnTarget, new string[] { "res_spices", "res_wheat", "res_gem", "res_dyes" }, QuestGenerator.COMPLEXITY.MEDIUM);
@@ -224,17 +224,17 @@ public class TradeGuildProcessor:BuildingProcessor, BuildingProcessor.BuildingIn
         GameMap map = Profile.getInstance().activeSession.currentMap;
         int linkedIslandId = relatedStruct.islandId;
         int relationshipLevel = map.factions.availableFactions[tile.getFactionKey()].relationshipLevel;
-        List<IslandMapStruct> candidates = map.getUnvisitedIslandsWithBuilding("ixnenex_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, -1f, tile.biome);
+        List<IslandMapStruct> candidates = map.getUnvisitedIslandsWithBuilding("coldwild_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, -1f, tile.biome);
         if (candidates.Count < 2)
         {
-            candidates = map.getIslandsWithBuilding("ixnenex_tradeguild", tile.biome);
+            candidates = map.getIslandsWithBuilding("coldwild_tradeguild", tile.biome);
         }
         if (candidates.Count < 2)
         {
-            candidates = map.getIslandsWithBuilding("ixnenex_tradeguild", -1);
+            candidates = map.getIslandsWithBuilding("coldwild_tradeguild", -1);
         }
         linkedIslandId = candidates[Random.Range(0, candidates.Count)].islandId;
-        int tileIdOnTarget = map.GetIslandWithId(linkedIslandId).GetFirstTileWithType("ixnenex_tradeguild").tileId;
+        int tileIdOnTarget = map.GetIslandWithId(linkedIslandId).GetFirstTileWithType("coldwild_tradeguild").tileId;
         if (relationshipLevel == 1)
         {
             proposedQuest = GenerateDeliveryQuest(linkedIslandId, tileIdOnTarget, new string[] { "res_wheat", "res_flour" ,},QuestGenerator.COMPLEXITY.MEDIUM);
@@ -258,7 +258,7 @@ public class TradeGuildProcessor:BuildingProcessor, BuildingProcessor.BuildingIn
         List<IslandMapStruct> candidates;
         if (relationshipLevel == 0)
         {
-            candidates = map.getUnvisitedIslandsWithBuilding("ixnenex_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, 990f, -1);
+            candidates = map.getUnvisitedIslandsWithBuilding("coldwild_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, 990f, -1);
             for (int i = candidates.Count - 1; i >= 0; i--)
             {
                 if (candidates[i].tiles[0].biome != relatedStruct.biome)
@@ -268,26 +268,26 @@ public class TradeGuildProcessor:BuildingProcessor, BuildingProcessor.BuildingIn
             }
         }else if (Profile.getInstance().activeSession.getPlayerShip().isBeginnerShip())
         {
-            candidates = map.getUnvisitedIslandsWithBuilding("ixnenex_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, tile.biome, -1);
+            candidates = map.getUnvisitedIslandsWithBuilding("coldwild_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, tile.biome, -1);
         }
         else
         {
-            candidates = map.getUnvisitedIslandsWithBuilding("ixnenex_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, -1f, -1);
+            candidates = map.getUnvisitedIslandsWithBuilding("coldwild_tradeguild", Profile.getInstance().activeSession.getPlayerShip().mapPosition, -1f, -1);
         }
         if (Profile.getInstance().activeSession.getPlayerShip().isBeginnerShip())
         {
-            candidates = map.getIslandsWithBuilding("ixnenex_tradeguild",tile.biome);
+            candidates = map.getIslandsWithBuilding("coldwild_tradeguild",tile.biome);
         }
         if (candidates.Count < 2)
         {
             Debug.Log(" No relevant unvisited islands found ");
-            candidates = map.getIslandsWithBuilding("ixnenex_tradeguild", -1);
+            candidates = map.getIslandsWithBuilding("coldwild_tradeguild", -1);
         }
         while(linkedIslandId == relatedStruct.islandId)
         {
             linkedIslandId = candidates[Random.Range(0, candidates.Count)].islandId;
         }
-        int tileIdOnTarget = map.GetIslandWithId(linkedIslandId).GetFirstTileWithType("ixnenex_tradeguild").tileId;
+        int tileIdOnTarget = map.GetIslandWithId(linkedIslandId).GetFirstTileWithType("coldwild_tradeguild").tileId;
         if (relationshipLevel == 0)
         {
             proposedQuest = QuestGenerator.GenerateLetterQuest(relatedStruct.islandId, relatedStruct.tileId, linkedIslandId, tileIdOnTarget);

@@ -53,7 +53,7 @@ public class WindmillProcessor : BuildingProcessor, BuildingProcessor.BuildingIn
 
 	public GameObject getDescriptor()
 	{
-		GameObject retVal = IxnenexPoolManager.Create(windmillDescPrefab, Vector3.zero, Quaternion.identity);
+		GameObject retVal = ColdwildPoolManager.Create(windmillDescPrefab, Vector3.zero, Quaternion.identity);
 
 		retVal.GetComponentInChildren<ProductionBuildingDisplay>().Init(FormatTitle(tile), tile.getGoodsProduced());
 
