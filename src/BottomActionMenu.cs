@@ -86,7 +86,7 @@ public class BottomActionMenu : MonoBehaviour
                         }
 
                         break;
-                    case IslandMapStruct.Ownership.ByNoone:
+                    case IslandMapStruct.Ownership.Purchasable:
                         ownsIsland = false;
                         manageIslandButton.gameObject.SetActive(true);
                         manageIslandButton.GetComponent<Image>().sprite = buyIslandSprite;

@@ -13,6 +13,8 @@ public class BuildLighthouseWincondition : Wincondition {
     {
     }
 
+    public BuildLighthouseWincondition() : this(MAX_LIGHTHOUSE_STEP_PROGRESS, true) { }
+
     public override string getProgress(GameSession session)
     {
         List<IslandMapStruct> lighthouseIsles =

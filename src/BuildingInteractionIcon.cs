@@ -60,7 +60,7 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("get_the_postoffice_task_first_new"));
             return;
         }
-        else if (p.activeSession.tutorialStep >= GameSession.TUTORIAL_STEP.TASK_SELL_WAITING && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.SELL_ONION && this.islandTile.buildingType != "coldwild_tradepost")
+        else if (p.activeSession.tutorialStep >= GameSession.TUTORIAL_STEP.TASK_SELL_WAITING && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TASK_SELL_DONE && this.islandTile.buildingType != "coldwild_tradepost")
         {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("purchase_wood_at_the_trade_post"));
             return;
@@ -202,7 +202,7 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
             {
                 for (var i = 0; i < quests.Count; i++)
                 {
-                    if (quests[i].CanComplete(p) != QuestGenerator.Quest.CompleteState.NOT_COMPLETABLE)
+                    if (quests[i].CanComplete(p) != QuestGenerator.Quest.COMPLETION_STATUS.NONE)
                     {
                         glow.gameObject.SetActive(true);
                         glow.color = new Color(1, 1, 1, sr.color.a * (0.25f + 0.75f * (Mathf.Abs(Mathf.Sin(Time.realtimeSinceStartup * 4)))));
@@ -229,7 +229,7 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
 
     bool glowNeeded(Profile p)
     {
-        if (p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TUTORIAL_DONE)
+        if (p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TUTORIAL_OVER_COMPLETELY)
         {
             if ((p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT && this.islandTile.buildingType == "coldwild_postoffice") ||
                 (p.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && this.islandTile.buildingType == "coldwild_fueldepot") ||

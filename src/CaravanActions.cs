@@ -204,7 +204,7 @@ public static class CaravanActions
             }
         }
 
-        if (trp.pointType == ShipRoute.PointType.NONE)
+        if (trp.pointType == ShipRoute.PointType.LOAD)
         {
             return true;
         }

@@ -42,7 +42,7 @@ public class CharacterSkillWindow : MonoBehaviour, ObserverListener
 
 	private void Awake()
 	{
-		SingletonTemplate<ObserverEngine.ObserverEngine>.instance.AddListener("EXP_GAINED", this);
+		SingletonTemplate<ObserverEngine>.instance.AddListener("EXP_GAINED", this);
 	}
 
 	private void Update()

@@ -49,12 +49,12 @@ public class IntroDialogMenu : MonoBehaviour
         header.text = headerMsg;
         message.text = string.Empty;
 
-        choiceMenu.selectionIndicator.rectTransform.transform.localScale = Vector3.zero;
+        choiceMenu.selectionIndicator.transform.localScale = Vector3.zero;
 
 		MenuManager.OpenWithOverlay(gameObject, choiceMenu.gameObject, choiceMenu, HiddenPos, delegate
 		{
             choiceMenu.interactable = false;
-            choiceMenu.selectionIndicator.rectTransform.transform.localScale = Vector3.zero;
+            choiceMenu.selectionIndicator.transform.localScale = Vector3.zero;
 		}, new Vector2(-60, 140));
 
         charPortrait.Show(charKey);
@@ -95,7 +95,7 @@ public class IntroDialogMenu : MonoBehaviour
                 if (activeSymbol >= plannedText.Length)
                 {
                     choiceMenu.selectionIndicator.gameObject.SetActive(true);
-					choiceMenu.selectionIndicator.rectTransform.transform.localScale = Vector3.one;
+					choiceMenu.selectionIndicator.transform.localScale = Vector3.one;
                     choiceMenu.interactable = true;
                     choiceMenu.RefreshIndicator();
                     closeButton.SetActive(true);
@@ -108,7 +108,7 @@ public class IntroDialogMenu : MonoBehaviour
     {
         if (!actionTaken && activeSymbol >= plannedText.Length)
         {
-            choiceMenu.selectionIndicator.rectTransform.transform.localScale = Vector3.zero;
+            choiceMenu.selectionIndicator.transform.localScale = Vector3.zero;
             choiceMenu.interactable = false;
             actionTaken = true;
 

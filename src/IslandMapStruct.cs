@@ -186,13 +186,13 @@ public class IslandMapStruct {
         {
             if(tiles[i].buildingType == islandIndicator)
             {
-                if (islandIndicator == TradePostTileStruct.INDICATOR)
+                if (islandIndicator == TradePostTileStruct.TRADEPOST_IDENTIFICATOR)
                     return !((TradePostTileStruct)tiles[i]).abandoned;
-                else if (islandIndicator == HouseTileStruct.INDICATOR)
+                else if (islandIndicator == HouseTileStruct.HOUSE_IDENTIFICATOR)
                 {
                     return !((HouseTileStruct)tiles[i]).abandoned;
                 }
-                else if (islandIndicator == ShipVendorTileStruct.INDICATOR)
+                else if (islandIndicator == ShipVendorTileStruct.SHIP_SHOP_IDENTIFICATOR)
                 {
                     return !((ShipVendorTileStruct)tiles[i]).abandoned;
                 }
@@ -214,7 +214,7 @@ public class IslandMapStruct {
             if (tiles[i].buildingType == buildingType)
             {
                 
-                if (tiles[i].buildingType == TradePostTileStruct.INDICATOR)
+                if (tiles[i].buildingType == TradePostTileStruct.TRADEPOST_IDENTIFICATOR)
                 {
                     if (((TradePostTileStruct)tiles[i]).abandoned && !includeAbandoned)
                     {
@@ -227,7 +227,7 @@ public class IslandMapStruct {
                     }
                     
                 }
-                else if (tiles[i].buildingType == HouseTileStruct.INDICATOR)
+                else if (tiles[i].buildingType == HouseTileStruct.HOUSE_IDENTIFICATOR)
                 {
                     if (((HouseTileStruct)tiles[i]).abandoned && !includeAbandoned)
                     {
@@ -239,7 +239,7 @@ public class IslandMapStruct {
                         return tiles[i];
                     }
                 }
-                else if (tiles[i].buildingType == ShipVendorTileStruct.INDICATOR)
+                else if (tiles[i].buildingType == ShipVendorTileStruct.SHIP_SHOP_IDENTIFICATOR)
                 {
                     if (((ShipVendorTileStruct)tiles[i]).abandoned && !includeAbandoned)
                     {
@@ -322,49 +322,49 @@ public class IslandMapStruct {
          {
              switch (tiles[i].buildingType)
              {
-                 case TradePostTileStruct.INDICATOR:
-                     points.Add(ShipRoute.PointType.TRADE);
-                    points.Add(ShipRoute.PointType.BUY_SELL_AUTO);
-                    points.Add(ShipRoute.PointType.COLLECT);
-                    points.Add(ShipRoute.PointType.PLUNDER_COLLECT);
+                 case TradePostTileStruct.TRADEPOST_IDENTIFICATOR:
+                     points.Add(ShipRoute.PointType.SELL);
+                    points.Add(ShipRoute.PointType.BUY);
+                    points.Add(ShipRoute.PointType.BUY_UP_TO);
+                    points.Add(ShipRoute.PointType.SELL_DONT_WAIT);
                      AddIfUnique(points, ShipRoute.PointType.WAIT);
                      break;
 
-                 case StorageTileStruct.INDICATOR:
-                     points.Add(ShipRoute.PointType.COLLECT_AT_WAREHOUSE);
-                     points.Add(ShipRoute.PointType.ADD_COMMODITY);
-                     points.Add(ShipRoute.PointType.ADD_CRAFTING);
-                     points.Add(ShipRoute.PointType.ADD_CHEST);
+                 case StorageTileStruct.STORAGE_IDENTIFICATOR:
+                     points.Add(ShipRoute.PointType.LOAD);
+                     points.Add(ShipRoute.PointType.UNLOAD);
+                     points.Add(ShipRoute.PointType.LOAD_WAIT_FOR_X);
+                     points.Add(ShipRoute.PointType.UNLOAD_SPECIFIC);
                      AddIfUnique(points, ShipRoute.PointType.WAIT);
                      break;
 
-                 case InnTileStruct.INDICATOR:
-                     points.Add(ShipRoute.PointType.ADD_PASSENGERS);
+                 case InnTileStruct.INN_IDENTIFICATOR:
+                     points.Add(ShipRoute.PointType.UNLOAD_BREAD_AND_JUICE);
                      
                      AddIfUnique(points, ShipRoute.PointType.WAIT);
                      break;
 
-                 case MarketTileStruct.INDICATOR:
-                     points.Add(ShipRoute.PointType.COLLECT_ISLAND);
+                 case MarketTileStruct.MARKET_IDENTIFICATOR:
+                     points.Add(ShipRoute.PointType.BAZAAR_SELL);
                      AddIfUnique(points, ShipRoute.PointType.WAIT);
                      break;
 
 				 case "coldwild_mansion":
-					points.Add(ShipRoute.PointType.ADD_COMMODITY);
-					points.Add(ShipRoute.PointType.COLLECT_AT_WAREHOUSE);
+					points.Add(ShipRoute.PointType.UNLOAD);
+					points.Add(ShipRoute.PointType.UNLOAD_SPECIFIC);
 					break;
 
 					case "coldwild_shipwreck":
 					if ((tiles[i] as ShipWreckChickenTileStruct).status == ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN)
-						points.Add(ShipRoute.PointType.COLLECT_FISH);
+						points.Add(ShipRoute.PointType.UNLOAD_WHEAT);
 					break;
 
 				 case "coldwild_lake_island":
-					 points.Add(ShipRoute.PointType.LAKE);
+					 points.Add(ShipRoute.PointType.TAKE_WATER);
 					 break;
 
 				 case "coldwild_watertower":
-					 points.Add(ShipRoute.PointType.LAKE);
+					 points.Add(ShipRoute.PointType.DELIVER_WATER);
 					 points.Add(ShipRoute.PointType.TAKE_WATER);
 					 break;
              }

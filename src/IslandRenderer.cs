@@ -60,7 +60,7 @@ public class IslandRenderer : MonoBehaviour
         //set last X dimension
 		GameObject prefab = GetTileBuilding(tile.buildingType, tile.biome);
 		float myXDim = lastX;
-        if (tile.buildingType == MansionTileStruct.INDICATOR)
+        if (tile.buildingType == MansionTileStruct.MANSION_IDENTIFICATOR)
         {
             myXDim += 60f;
         }
@@ -85,7 +85,7 @@ public class IslandRenderer : MonoBehaviour
 
 		islandBase.GetComponentInChildren<BuildingInteractionIcon>().Init(tile);
 
-		if (tile.buildingType == MansionTileStruct.INDICATOR)
+		if (tile.buildingType == MansionTileStruct.MANSION_IDENTIFICATOR)
 		{
 			lastX = myXDim + islandBase.GetComponent<MansionDisplay>().GetWidth();
 		}

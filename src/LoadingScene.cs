@@ -91,7 +91,7 @@ public class LoadingScene : MonoBehaviour
 
                     if (anyButtonPanel.gameObject.activeInHierarchy)
                     {
-                        if (SingletonTemplate<ControllerEngine>.instance.activeControllerType[0] != RUIController.ControllerType.MOUSE && !loadInProgress) //Don't care about mouse
+                        if (SingletonTemplate<ControllerEngine>.instance.activeControllerType[0] != ControllerEngine.CONTROL_TYPE.MOUSE_AND_KEYBOARD && !loadInProgress) //Don't care about mouse
                         {
                             LoadingIndicator.Show();
                             anyButtonPanel.gameObject.SetActive(false);

@@ -288,7 +288,7 @@ public class LocalMapScene : MonoBehaviour
         {
             CheckShowNewTradepost();
             CheckShowTutorial();
-            if(!Profile.getInstance().islandPurchaseTipShown && activeIslandStruct.ownership == IslandMapStruct.Ownership.NOBODY)
+            if(!Profile.getInstance().islandPurchaseTipShown && activeIslandStruct.ownership == IslandMapStruct.Ownership.Purchasable)
             {
                 Profile.getInstance().islandPurchaseTipShown = true;
                 gameTip.Show();
@@ -314,7 +314,7 @@ public class LocalMapScene : MonoBehaviour
 
     private void PlayProperSoundtrack()
     {
-        if(activeIslandStruct.ownership == IslandMapStruct.Ownership.NOBODY||activeIslandStruct.ownership== IslandMapStruct.Ownership.ByPlayer)
+        if(activeIslandStruct.ownership == IslandMapStruct.Ownership.Purchasable||activeIslandStruct.ownership== IslandMapStruct.Ownership.ByPlayer)
         {
             MusicHandler.currentHandler.PlayMusic(MusicHolder.instance.purchasableIslandSoundtracks[UnityEngine.Random.Range(0,MusicHolder.instance.purchasableIslandSoundtracks.Length)], 1f, true, 0.5f);
         }
@@ -416,7 +416,7 @@ public class LocalMapScene : MonoBehaviour
         {
             CheckShowNewTradepost();
             CheckShowTutorial();
-            if(!Profile.getInstance().islandPurchaseTipShown && activeIslandStruct.ownership == IslandMapStruct.Ownership.NOBODY)
+            if(!Profile.getInstance().islandPurchaseTipShown && activeIslandStruct.ownership == IslandMapStruct.Ownership.Purchasable)
             {
                 Profile.getInstance().islandPurchaseTipShown = true;
                 gameTip.Show();
@@ -730,7 +730,7 @@ public class LocalMapScene : MonoBehaviour
     {
         SingletonTemplate<ObserverEngine>.instance.SendGameMessage("fuel", new ObserverEngine.ObserverMessage("module_used"));
         Profile.getInstance().activeSession.dailyActionTaken = true;
-        if (moduleResponse.brokenModule != ShipData.SHIP_MODULE.NONE)
+        if (moduleResponse.brokenModule != ShipData.SHIP_ADDON.NONE)
         {
             string moduleNiceName = TranslationHandler.Translate(ShipData.MODULE_PURCHASE_REQUIREMENTS[moduleResponse.brokenModule].name);
             ToastPanel.activeToastPanel.Show(string.Format(TranslationHandler.Translate("module_broke"), moduleNiceName), false, false);

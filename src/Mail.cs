@@ -124,7 +124,7 @@ public class Mail {
 
         ShipWreckChickenTileStruct nea = Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("coldwild_shipwreck")[0].tiles[0] as ShipWreckChickenTileStruct;
         // 11 - New mail in X amount of days. Talk to Nea Weaver
-        if(!activeSession.HasMail(11) && activeSession.hasFlag("SE") && nea.status == ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN && nea.chickenStage <= ShipWreckChickenTileStruct.CHICKEN_STAGE.EGG_INCUBATOR_2)
+        if(!activeSession.HasMail(11) && activeSession.hasFlag("SE") && nea.status == ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN && nea.chickenStage <= ShipWreckChickenTileStruct.CHICKEN_STAGE.NEEDS_EGG)
             activeSession.ReceiveMail(new Mail(11));
         // 12 - It's growing
         if(!activeSession.HasMail(12) && (nea.status == ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN && nea.chickenStage == ShipWreckChickenTileStruct.CHICKEN_STAGE.GROWING || nea.status == ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN))

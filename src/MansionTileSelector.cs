@@ -343,7 +343,7 @@ public class MansionTileSelector : MonoBehaviour
 		menu.selectionIndicator.transform.SetParent(listContainer);
 		float num = 0f;
 		menu.ClearButtons();
-		Session activeSession = Profile.getInstance().activeSession;
+		GameSession activeSession = Profile.getInstance().activeSession;
 		int num2 = 0;
 		int num3 = 0;
 		int num4 = 0;

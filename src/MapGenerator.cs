@@ -46,30 +46,30 @@ public static class MapGenerator
     {
         switch (map.tileTypes[x][y])
         {
-            case GameMap.TILE_TYPE_RED:
+            case GameMap.TileType.RED_ZONE_BOTTOM_RIGHT:
                 return BIOME_RED;
 
-            case GameMap.TILE_TYPE_RED_EXTEND_RIGHT:
+            case GameMap.TileType.RED_ZONE_BORDER:
                 //extending left side
-                if (map.tileTypes[x - 1][y] == GameMap.TILE_TYPE_NORMAL)
+                if (map.tileTypes[x - 1][y] == GameMap.TileType.BASIC)
                     return BIOME_CENTRAL;
                 return BIOME_RED;
 
-            case GameMap.TILE_TYPE_YELLOW:
+            case GameMap.TileType.YELLOW_ZONE_TOP_LEFT:
                 return BIOME_YELLOW;
 
-            case GameMap.TILE_TYPE_YELLOW_EXTEND_RIGHT:
+            case GameMap.TileType.YELLOW_ZONE_BORDER:
                 //extending left side
-                if (map.tileTypes[x + 1][y] == GameMap.TILE_TYPE_NORMAL)
+                if (map.tileTypes[x + 1][y] == GameMap.TileType.BASIC)
                     return BIOME_CENTRAL;
                 return BIOME_YELLOW;
 
-            case GameMap.TILE_TYPE_LIGHTBLUE:
+            case GameMap.TileType.LIGHTBLUE_ZONE_TOP_RIGHT:
                 return BIOME_LIGHTBLUE;
 
-            case GameMap.TILE_TYPE_LIGHTBLUE_EXTEND_RIGHT:
+            case GameMap.TileType.LIGHTBLUE_ZONE_BORDER:
                 //extending left side
-                if (map.tileTypes[x - 1][y] == GameMap.TILE_TYPE_NORMAL)
+                if (map.tileTypes[x - 1][y] == GameMap.TileType.BASIC)
                     return BIOME_CENTRAL;
                 return BIOME_LIGHTBLUE;
 
@@ -442,7 +442,7 @@ public static class MapGenerator
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(3, 2, BORDER_X) }, new Vector2(W / 2, H / 2));
         AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.GemMine, IslandMapStruct.Ownership.ByAiNonPurchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * GEM_ISLAND_RATIO)), BIOME_ANY,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(H / 3 + W / 3, H / 3, BORDER_Y), new Util.DistanceWeight(W / 2 + H / 2, H /2, BORDER_Y*3) }, new Vector2(W / 2, H / 2));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Lake, IslandMapStruct.Ownership.Unowned, Mathf.Max(2, Mathf.RoundToInt(W * H * WATER_ISLAND_RATIO)), BIOME_ANY,
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Lake, IslandMapStruct.Ownership.Purchasable, Mathf.Max(2, Mathf.RoundToInt(W * H * WATER_ISLAND_RATIO)), BIOME_ANY,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(H / 3 + W / 3, H / 3, 10), new Util.DistanceWeight(W / 2 + H / 2, H / 2, 90) }, new Vector2(W / 2, H / 2));
 
 
@@ -483,7 +483,7 @@ public static class MapGenerator
 
         if (settings.wincondition != null && settings.wincondition.conditionType == Wincondition.ConditionType.STORY_CAMPAIGN_MULTIPLE)
         {
-            var abandonedCities = AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.AbandonedCity, IslandMapStruct.Ownership.Unowned, 1, BIOME_CENTRAL,
+            var abandonedCities = AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.City, IslandMapStruct.Ownership.Purchasable, 1, BIOME_CENTRAL,
                                                                    new List<Util.DistanceWeight>() { new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(2), Util.SqrtEvenSidedTriangle(0), 0),
                                                                                new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(3), Util.SqrtEvenSidedTriangle(2), BORDER_Y),
                                                                                new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(5), Util.SqrtEvenSidedTriangle(4), 45),
@@ -523,10 +523,10 @@ public static class MapGenerator
         if (Hhalf % 2 == 1)
             Hhalf += 1;
         //fill out bottom right corner starting at the right-most corner
-        currentMap.tileTypes[W - 1][Hhalf] = GameMap.TILE_TYPE_RED_EXTEND_RIGHT;
-        currentMap.tileTypes[W - 2][Hhalf] = GameMap.TILE_TYPE_RED_EXTEND_RIGHT;
-        currentMap.tileTypes[W - 1][Hhalf + 1] = GameMap.TILE_TYPE_RED_EXTEND_RIGHT;
-        currentMap.tileTypes[W - 2][Hhalf + 1] = GameMap.TILE_TYPE_RED_EXTEND_RIGHT;
+        currentMap.tileTypes[W - 1][Hhalf] = GameMap.TileType.RED_ZONE_BORDER;
+        currentMap.tileTypes[W - 2][Hhalf] = GameMap.TileType.RED_ZONE_BORDER;
+        currentMap.tileTypes[W - 1][Hhalf + 1] = GameMap.TileType.RED_ZONE_BORDER;
+        currentMap.tileTypes[W - 2][Hhalf + 1] = GameMap.TileType.RED_ZONE_BORDER;
 
         for (int y = 0; y < Hhalf; y++)
         {
@@ -536,18 +536,18 @@ public static class MapGenerator
                 {
                     if (x % 2 == 1)
                     {
-                        currentMap.tileTypes[W - Hhalf + x - 2][y] = GameMap.TILE_TYPE_RED_EXTEND_RIGHT;
-                        currentMap.tileTypes[W - Hhalf + x - 3][y] = GameMap.TILE_TYPE_RED_EXTEND_RIGHT;
+                        currentMap.tileTypes[W - Hhalf + x - 2][y] = GameMap.TileType.RED_ZONE_BORDER;
+                        currentMap.tileTypes[W - Hhalf + x - 3][y] = GameMap.TileType.RED_ZONE_BORDER;
                         currentMap.tileTypes[W - Hhalf + x - 1][y] = TILE_TYPE_RED_INVERTED; //right side inverted
                     }
                     else
                     {
-                        currentMap.tileTypes[W - Hhalf + x - 1][y] = GameMap.TILE_TYPE_RED_EXTEND_RIGHT;
-                        currentMap.tileTypes[W - Hhalf + x - 2][y] = GameMap.TILE_TYPE_RED_EXTEND_RIGHT;
+                        currentMap.tileTypes[W - Hhalf + x - 1][y] = GameMap.TileType.RED_ZONE_BORDER;
+                        currentMap.tileTypes[W - Hhalf + x - 2][y] = GameMap.TileType.RED_ZONE_BORDER;
                     }
                 }
 
-                currentMap.tileTypes[W - Hhalf + x][y] = GameMap.TILE_TYPE_RED;
+                currentMap.tileTypes[W - Hhalf + x][y] = GameMap.TileType.RED_ZONE_BOTTOM_RIGHT;
             }
         }
     }
@@ -559,10 +559,10 @@ public static class MapGenerator
         if (Hhalf % 2 == 1)
             Hhalf += 1;
         //fill out bottom left corner starting at the left-most corner
-        currentMap.tileTypes[0][H - Hhalf - 1] = GameMap.TILE_TYPE_YELLOW_EXTEND_RIGHT;
-        currentMap.tileTypes[1][H - Hhalf - 1] = GameMap.TILE_TYPE_YELLOW_EXTEND_RIGHT;
-        currentMap.tileTypes[0][H - Hhalf - 2] = GameMap.TILE_TYPE_YELLOW_EXTEND_RIGHT;
-        currentMap.tileTypes[1][H - Hhalf - 2] = GameMap.TILE_TYPE_YELLOW_EXTEND_RIGHT;
+        currentMap.tileTypes[0][H - Hhalf - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
+        currentMap.tileTypes[1][H - Hhalf - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
+        currentMap.tileTypes[0][H - Hhalf - 2] = GameMap.TileType.YELLOW_ZONE_BORDER;
+        currentMap.tileTypes[1][H - Hhalf - 2] = GameMap.TileType.YELLOW_ZONE_BORDER;
 
         for (int y = 0; y < Hhalf; y++)
         {
@@ -572,18 +572,18 @@ public static class MapGenerator
                 {
                     if (y % 2 == 1)
                     {
-                        currentMap.tileTypes[x + 2][H - y - 1] = GameMap.TILE_TYPE_YELLOW_EXTEND_RIGHT;
-                        currentMap.tileTypes[x + 3][H - y - 1] = GameMap.TILE_TYPE_YELLOW_EXTEND_RIGHT;
+                        currentMap.tileTypes[x + 2][H - y - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
+                        currentMap.tileTypes[x + 3][H - y - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
                         currentMap.tileTypes[x + 1][H - y - 1] = TILE_TYPE_YELLOW_INVERTED; //right side inverted
                     }
                     else
                     {
-                        currentMap.tileTypes[x + 1][H - y - 1] = GameMap.TILE_TYPE_YELLOW_EXTEND_RIGHT;
-                        currentMap.tileTypes[x + 2][H - y - 1] = GameMap.TILE_TYPE_YELLOW_EXTEND_RIGHT;
+                        currentMap.tileTypes[x + 1][H - y - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
+                        currentMap.tileTypes[x + 2][H - y - 1] = GameMap.TileType.YELLOW_ZONE_BORDER;
                     }
                 }
 
-                currentMap.tileTypes[x][H - y - 1] = GameMap.TILE_TYPE_YELLOW;
+                currentMap.tileTypes[x][H - y - 1] = GameMap.TileType.YELLOW_ZONE_TOP_LEFT;
             }
         }
     }
@@ -603,10 +603,10 @@ public static class MapGenerator
         }
         else
         {
-            currentMap.tileTypes[W - 1][H - Hhalf - 1] = GameMap.TILE_TYPE_LIGHTBLUE_EXTEND_RIGHT;
-            currentMap.tileTypes[W - 2][H - Hhalf - 1] = GameMap.TILE_TYPE_LIGHTBLUE_EXTEND_RIGHT;
-            currentMap.tileTypes[W - 1][H - Hhalf - 2] = GameMap.TILE_TYPE_LIGHTBLUE_EXTEND_RIGHT;
-            currentMap.tileTypes[W - 2][H - Hhalf - 2] = GameMap.TILE_TYPE_LIGHTBLUE_EXTEND_RIGHT;
+            currentMap.tileTypes[W - 1][H - Hhalf - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+            currentMap.tileTypes[W - 2][H - Hhalf - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+            currentMap.tileTypes[W - 1][H - Hhalf - 2] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+            currentMap.tileTypes[W - 2][H - Hhalf - 2] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
         }
 
         for (int y = 0; y < Hhalf; y++)
@@ -630,17 +630,17 @@ public static class MapGenerator
                     }
                     else if (x % 2 == 1)
                     {
-                        currentMap.tileTypes[W - Hhalf + x - 2][H - y - 1] = GameMap.TILE_TYPE_LIGHTBLUE_EXTEND_RIGHT;
-                        currentMap.tileTypes[W - Hhalf + x - 3][H - y - 1] = GameMap.TILE_TYPE_LIGHTBLUE_EXTEND_RIGHT;
+                        currentMap.tileTypes[W - Hhalf + x - 2][H - y - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+                        currentMap.tileTypes[W - Hhalf + x - 3][H - y - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
                         currentMap.tileTypes[W - Hhalf + x - 1][H - y - 1] = TILE_TYPE_LIGHTBLUE_INVERTED;
                     }
                     else
                     {
-                        currentMap.tileTypes[W - Hhalf + x - 1][H - y - 1] = GameMap.TILE_TYPE_LIGHTBLUE_EXTEND_RIGHT;
-                        currentMap.tileTypes[W - Hhalf + x - 2][H - y - 1] = GameMap.TILE_TYPE_LIGHTBLUE_EXTEND_RIGHT;
+                        currentMap.tileTypes[W - Hhalf + x - 1][H - y - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
+                        currentMap.tileTypes[W - Hhalf + x - 2][H - y - 1] = GameMap.TileType.LIGHTBLUE_ZONE_BORDER;
                     }
                 }
-                currentMap.tileTypes[W - Hhalf + x][H - y - 1] = GameMap.TILE_TYPE_LIGHTBLUE;
+                currentMap.tileTypes[W - Hhalf + x][H - y - 1] = GameMap.TileType.LIGHTBLUE_ZONE_TOP_RIGHT;
             }
         }
     }
@@ -907,8 +907,6 @@ public static class MapGenerator
                         //Add destiny result tile
                         tileStruct = new BankTileStruct("coldwild_bank", 0, islandData.islandId);
                         islandTileStructList.Add(tileStruct);
-                        break;
-                    case IslandMapStruct.IslandType.AbandonedCity:
                         break;
                     case IslandMapStruct.IslandType.Shipwreck:
                         tileStruct = new ShipWreckChickenTileStruct("coldwild_shipwreck", 0, islandData.islandId);

@@ -11,7 +11,7 @@ public class ObjectiveInfoDisplay : MonoBehaviour, ObserverEngine.ObserverListen
 
     public void Refresh() {
         Profile p = Profile.getInstance();
-        if ((int)p.activeSession.tutorialStep < (int)GameSession.TUTORIAL_STEP.TOWN_DONE)
+        if ((int)p.activeSession.tutorialStep < (int)GameSession.TUTORIAL_STEP.TUTORIAL_OVER_COMPLETELY)
         {
             displayText.text = TranslationHandler.Translate(p.activeSession.GetTutorialStepName());
         }

@@ -24,7 +24,7 @@ public class OraWorkshopProcessor : BuildingProcessor, BuildingProcessor.Buildin
 
         if ((tile as OrasWorkshopTileStruct).isBuilt)
         {
-            IslandTileGridStruct island = Profile.getInstance().activeSession.currentMap.islands[tile.islandId];
+            IslandMapStruct island = Profile.getInstance().activeSession.currentMap.islands[tile.islandId];
             options.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.ADD_MODULE, TranslationHandler.Translate("start_ship_upgrade"), StartPurchase));
         }
         else

@@ -95,7 +95,7 @@ public class ParallaxBackground : MonoBehaviour {
             }
             newBGElement.transform.SetParent(this.transform);
             //The element returns its width, which gets added to current x along with the gap
-            currentX += newBGElement.GetComponent<FloatingElement>().PreGenerate(this, getTopLeftVector(), getBottomRightVector()) + gap;
+            currentX += newBGElement.GetComponent<BGElement>().PreGenerate(this, getTopLeftVector(), getBottomRightVector()) + gap;
         }
         
     }

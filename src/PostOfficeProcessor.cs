@@ -104,7 +104,7 @@ public class PostOfficeProcessor : BuildingProcessor, BuildingProcessor.Building
 
                 while (islandId == tile.islandId)
                 {
-                    if (p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.INIT)
+                    if (p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TUTORIAL_OVER_COMPLETELY)
                     {
                         bool islandFound = true;
                         for (int i = 0; i < guildIslands.Count; i++)

@@ -42,7 +42,7 @@ public class ResourceContainerUI : MonoBehaviour, ObserverListener {
     /// <param name="isDisplay">Should this be a display-only thing?</param>
     public void Init(string _header, ResourceContainer baseContainer, ResourceLoader _assetList, List<string> _markedItems, int _maxW, ResourceContainerAction onClickCallback, ResourceContainerAction onRightClickCallback, ResourceContainerAction _hoverCallback, 
         NormalButtonCallback _confirmCallback, NormalButtonCallback _cancelCallback, NormalButtonCallback _moveCallback, bool _enableButtons, bool isDisplay = false, bool _hideText = false) {
-        SingletonTemplate<ObserverEngine.ObserverEngine>.instance.AddListener(RC_UI_CHANNEL, this);
+        SingletonTemplate<ObserverEngine>.instance.AddListener(RC_UI_CHANNEL, this);
         this.header.text = _header;
         markedList = _markedItems;
         hideText = _hideText;

@@ -48,7 +48,7 @@ public class ResourceGatherEvent : MapRandomEvent {
                         MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.chargeUpParticleCollisionSound);
                         EffectDirector.activeDirector.LoadToShip(EffectDirector.activeDirector.gainedResourcePrefab, window.mainCanvas.transform as RectTransform, gameObject, window.shipImage.gameObject, ResourceLoader.activeLoader.GetResource(res_key).icon);
                         if (playerShip.RestoreMostDamagedAddon(rep_amount)) {
-                            SingletonTemplate<ObserverEngine.ObserverEngine>.instance.SendGameMessage("fuel", new ObserverEngine.ObserverMessage("module_used"));
+                            SingletonTemplate<ObserverEngine>.instance.SendGameMessage("fuel", new ObserverEngine.ObserverMessage("module_used"));
                         } else {
                             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("cant_gather_scrap_all_modules_fully_repaired"), true);
                             interacting = false;
@@ -65,14 +65,14 @@ public class ResourceGatherEvent : MapRandomEvent {
                     Profile.getInstance().activeSession.getPlayerShip().mainShipContainer.Add(res_key, 1, ResourceLoader.GetMaxStackSize(res_key));
                 }
 
-                if (necessaryAddon != ShipData.SHIP_ADDON.NONE_GIVEN) {
+                if (necessaryAddon != ShipData.SHIP_ADDON.NONE) {
                     ShipData toUpdate = Profile.getInstance().activeSession.getPlayerShip();
                     var moddedModule = toUpdate.takeModuleDurability(necessaryAddon, this.module_wearoff_per_piece);
-                    if(moddedModule.brokenModule != ShipData.SHIP_ADDON.NONE_GIVEN) { //if ship module destroyed
+                    if(moddedModule.brokenModule != ShipData.SHIP_ADDON.NONE) { //if ship module destroyed
                         ToastPanel.activeToastPanel.Show(string.Format(TranslationHandler.Translate("module_broke"), TranslationHandler.Translate(ShipData.MODULE_PURCHASE_REQUIREMENTS[necessaryAddon].name)), false);
                         interacting = false;
                     }
-                    SingletonTemplate<ObserverEngine.ObserverEngine>.instance.SendGameMessage("fuel", new ObserverEngine.ObserverMessage("module_used"));
+                    SingletonTemplate<ObserverEngine>.instance.SendGameMessage("fuel", new ObserverEngine.ObserverMessage("module_used"));
                 }
                 if (charge <= 0) {
                     finished = true;
@@ -106,7 +106,7 @@ public class ResourceGatherEvent : MapRandomEvent {
                 ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("cant_gather_scrap_all_modules_fully_repaired"), false);
                 HideInteractionButton();
             }
-        } else if (necessaryAddon == ShipData.SHIP_ADDON.NONE_GIVEN || playerShip.hasAddon(necessaryAddon)) {
+        } else if (necessaryAddon == ShipData.SHIP_ADDON.NONE || playerShip.hasAddon(necessaryAddon)) {
             if (playerShip.mainShipContainer.CanAddItem(res_key, 1, ResourceLoader.GetMaxStackSize(res_key))) {
                 interacting = true;
                 base.InteractStart();

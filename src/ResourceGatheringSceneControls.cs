@@ -357,11 +357,11 @@ public class ResourceGatheringSceneControls : MonoBehaviour, ObserverEngine.Obse
     {
 
         Profile p = Profile.getInstance();
-        if (p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TASK_COMPLETED || (p.activeSession.tutorialStep > GameSession.TUTORIAL_STEP.TASK_COMPLETED_WAIT_AGAIN && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.FINISHED))
+        if (p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.COMPLETE_QUEST || (p.activeSession.tutorialStep > GameSession.TUTORIAL_STEP.COMPLETE_QUEST_WAITING && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TUTORIAL_OVER_COMPLETELY))
         {
             bottomActionMenu.Refresh(false, p.activeSession.currentMap.islands[p.activeSession.islandId].ownership, false, false, p.activeSession.currentMap.islands[p.activeSession.islandId].islandType != IslandMapStruct.IslandType.Mansion);
         }
-        else if (p.activeSession.tutorialStep > GameSession.TUTORIAL_STEP.TASK_COMPLETED && p.activeSession.tutorialStep <= GameSession.TUTORIAL_STEP.TASK_COMPLETED_WAIT_AGAIN && p.activeSession.questList.Count > 0 && p.activeSession.islandId == p.activeSession.questList[0].targetIslandId)
+        else if (p.activeSession.tutorialStep > GameSession.TUTORIAL_STEP.COMPLETE_QUEST && p.activeSession.tutorialStep <= GameSession.TUTORIAL_STEP.COMPLETE_QUEST_WAITING && p.activeSession.questList.Count > 0 && p.activeSession.islandId == p.activeSession.questList[0].targetIslandId)
         {
             bottomActionMenu.Refresh(false, p.activeSession.currentMap.islands[p.activeSession.islandId].ownership, false, false, p.activeSession.currentMap.islands[p.activeSession.islandId].islandType != IslandMapStruct.IslandType.Mansion);
         }

@@ -41,16 +41,15 @@ public class ShipWorkshopProcessor : BuildingProcessor, BuildingProcessor.Buildi
         BuildingInteractionMenu.activeMenu.CloseMenu(delegate () {
             int islandId = this.tile.tileId;
             List<ShipData.SHIP_ADDON> addons = new List<ShipData.SHIP_ADDON>();
-            addons.Add(ShipData.SHIP_ADDON.EQUIPMENT_PLATING);
-            addons.Add(ShipData.SHIP_ADDON.GUNS);
-            addons.Add(ShipData.SHIP_ADDON.ENGINE);
-            addons.Add(ShipData.SHIP_ADDON.SAIL);
-            addons.Add(ShipData.SHIP_ADDON.REPAIRS);
-            addons.Add(ShipData.SHIP_ADDON.SUPPLIES);
-            addons.Add(ShipData.SHIP_ADDON.CARGO_1);
-            addons.Add(ShipData.SHIP_ADDON.CABIN);
-            addons.Add(ShipData.SHIP_ADDON.EQUIPMENT_BALANCED);
-            addons.Add(ShipData.SHIP_ADDON.EQUIPMENT_REPAIR);
+            addons.Add(ShipData.SHIP_ADDON.NONE);
+            addons.Add(ShipData.SHIP_ADDON.AXES);
+            addons.Add(ShipData.SHIP_ADDON.BASKETS);
+            addons.Add(ShipData.SHIP_ADDON.IRON_PICKAXES);
+            addons.Add(ShipData.SHIP_ADDON.STEEL_PICKAXES);
+            addons.Add(ShipData.SHIP_ADDON.SAILS);
+            addons.Add(ShipData.SHIP_ADDON.SHOVELS);
+            addons.Add(ShipData.SHIP_ADDON.CRANE);
+            addons.Add(ShipData.SHIP_ADDON.SCYTHES);
 
             LocalMapScene.instance.OpenShipUpgrade(islandId, addons);
         });

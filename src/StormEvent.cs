@@ -9,7 +9,7 @@ public class StormEvent : MapRandomEvent
 
     private float SLOW_FACTOR = 0.25f;
     private bool speedApplied = false;
-    public ShipData.SHIP_ADDON necessaryAddon = ShipData.SHIP_ADDON.CHARGED_GRIDS;
+    public ShipData.SHIP_ADDON necessaryAddon = ShipData.SHIP_ADDON.LIGHTNING_CATCHER;
     public float module_wearoff_per_piece = 0.001f;
     public static float lastStormSound = float.MinValue;
 

@@ -7,6 +7,13 @@ public class SupplyInnsCondition : Wincondition
 
     public SupplyInnsCondition(int targetAmount, bool _revealed) : base(ConditionType.SUPPLY_INNS, targetAmount, _revealed) { }
 
+    public SupplyInnsCondition() : base(ConditionType.SUPPLY_INNS, new List<KeyValuePair<ConditionLength, int>> {
+        new KeyValuePair<ConditionLength, int>(ConditionLength.SHORT, 2),
+        new KeyValuePair<ConditionLength, int>(ConditionLength.MEDIUM, 3),
+        new KeyValuePair<ConditionLength, int>(ConditionLength.LONG, 4),
+        new KeyValuePair<ConditionLength, int>(ConditionLength.VERY_LONG, 5)
+    }) { }
+
     public override string getProgress(GameSession session)
     {
         List<IslandMapStruct> relatedIslands = session.currentMap.getIslandsWithBuilding("coldwild_inn");
