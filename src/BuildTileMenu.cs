@@ -71,7 +71,7 @@ public class BuildTileMenu : MonoBehaviour {
             counter++;
         }
         buildingMenu.Add(exitButton, row+1);
-        MenuManager.OpenWithOverlay(gameObject, buildingMenu.gameObject, buildingMenu, HiddenPos, onActionDone: () =>
+        MenuManager.OpenWithOverlay(gameObject, buildingMenu.gameObject, buildingMenu, HiddenPos, openCallback: () =>
         {
             buildingMenu.selectionIndicator.transform.localScale = Vector3.one; });
 

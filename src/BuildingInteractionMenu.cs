@@ -242,7 +242,7 @@ public class BuildingInteractionMenu : MonoBehaviour
                         default:
                             if (quest.qType != QUEST_TYPE.MULTILAYER || (quest as MultiLayerQuest).specialIndex != "yv1")
                             {
-                                options.options.Insert(0, new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.TRADE, string.Format(TranslationHandler.Translate("requirements_not_met"), quest.GetName()), null, null, blankText: true));
+                                options.options.Insert(0, new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.TRADE, string.Format(TranslationHandler.Translate("requirements_not_met"), quest.GetName()), null, null, _blankText: true));
                             }
                             break;
                     }
@@ -267,7 +267,7 @@ public class BuildingInteractionMenu : MonoBehaviour
         else
         {
             GameSession activeSession = Profile.getInstance().activeSession;
-            AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, string.Format(TranslationHandler.Translate("island_needs_x_crew"), options.tile.peopleToOperate - options.tile.peopleAssigned), null, null, blankText: true), new Vector2(33f, -96f - (float)i2 * num4), i2++);
+            AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, string.Format(TranslationHandler.Translate("island_needs_x_crew"), options.tile.peopleToOperate - options.tile.peopleAssigned), null, null, _blankText: true), new Vector2(33f, -96f - (float)i2 * num4), i2++);
             if (activeSession.getPlayerShip().crew > 1)
             {
                 AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.RECRUIT, TranslationHandler.Translate("send_one_worker"), SendOneWorker), new Vector2(33f, -96f - (float)i2 * num4), i2++);
@@ -285,7 +285,7 @@ public class BuildingInteractionMenu : MonoBehaviour
             }
             else
             {
-                AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, TranslationHandler.Translate("island_and_ship_need_crew"), null, null, blankText: true), new Vector2(33f, -96f - (float)i2 * num4), i2++);
+                AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, TranslationHandler.Translate("island_and_ship_need_crew"), null, null, _blankText: true), new Vector2(33f, -96f - (float)i2 * num4), i2++);
             }
         }
         if (BuildingRequirements.POSSIBLE_BUILDINGS.ContainsKey(options.tile.buildingType) && Profile.getInstance().activeSession.currentMap.islands[options.tile.islandId].ownership == IslandMapStruct.Ownership.ByPlayer)
@@ -328,7 +328,7 @@ public class BuildingInteractionMenu : MonoBehaviour
         for (int i = 0; i < hiredCrew; i++)
         {
             GameObject tileWithType = LocalMapScene.instance.islandRenderer.getTileWithType(options.tile.buildingType);
-            List<Waypoint> path = LocalMapScene.instance.islandRenderer.waypointConnector.GetPathTo(LocalMapScene.instance.dockingShip.gameObject, tileWithType, left: false, "visitLeft");
+            List<Waypoint> path = LocalMapScene.instance.islandRenderer.waypointConnector.GetPathTo(LocalMapScene.instance.dockingShip.gameObject, tileWithType, isReturnPath: false, "visitLeft");
             sequence.AppendInterval(0.2f).AppendCallback(delegate
             {
                 LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position, delegate (GameObject obj)

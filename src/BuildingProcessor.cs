@@ -57,7 +57,7 @@ public class BuildingProcessor {
 		public string name;
 		public Callback clickCallback;
 		public HoverCallback hoverCallback;
-        public BuildingOption(ICON_TYPE _icon, string _name, Callback _clickCallback, HoverCallback _hoverCallback, bool _blankText = false){
+        public BuildingOption(ICON_TYPE _icon, string _name, Callback _clickCallback, HoverCallback _hoverCallback = null, bool _blankText = false){
 			this.name = _name;
 			this.icon = _icon;
 			this.clickCallback = _clickCallback;
@@ -77,7 +77,7 @@ public class BuildingProcessor {
 		
 		return gatheringValiditypassed (options, resourceName, new ShipData.SHIP_ADDON[]{ addon });
 	}
-	public bool gatheringValiditypassed(BuildingProcessor.BuildingOptionList options, string resourceName, ShipData.SHIP_ADDON[] addons) {
+	public bool gatheringValiditypassed(BuildingProcessor.BuildingOptionList options, string resourceName, params ShipData.SHIP_ADDON[] addons) {
 		bool hasAll = false;
 		for (int i = 0; i < addons.Length; i++) {
 			hasAll = hasAll || Profile.getInstance ().activeSession.getPlayerShip ().hasAddon (addons[i]);

@@ -65,7 +65,7 @@ public class CarrotMinigameMenu : MonoBehaviour
 	{
 		MenuManager.CloseWithOverlay(base.gameObject, choiceMenu.gameObject, choiceMenu, new Vector2(0f, -1500f), delegate
 		{
-		}, 0.33f, resetWhenInputHasBeenDone: false);
+		}, 0.33f);
 	}
 
 	public void ButtonPress(int num)

@@ -32,7 +32,7 @@ public class CarrotProcessor : BuildingProcessor, BuildingProcessor.BuildingInte
 		}
 		else
 		{
-			buildingOptionList.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.TRADE, string.Format(TranslationHandler.Translate("come_back_in_x_days"), (tile as CarrotTileStruct).daysLeft), null, null, disabled: true));
+			buildingOptionList.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.TRADE, string.Format(TranslationHandler.Translate("come_back_in_x_days"), (tile as CarrotTileStruct).daysLeft), null, null, _blankText: true));
 		}
 		return buildingOptionList;
 	}

@@ -30,7 +30,7 @@ public class CharacterSkillWindow : MonoBehaviour, ObserverListener
 		MenuManager.OpenWithOverlay(base.gameObject, characterMenu.gameObject, characterMenu, HiddenPos, delegate
 		{
 			characterMenu.selectionIndicator.transform.localScale = Vector3.one;
-		}, new Vector2(0f, -10f), resetWhenInputHasBeenDone: true, isBigFade: true);
+		}, new Vector2(0f, -10f));
 		SkillUpgradeButton[] componentsInChildren = GetComponentsInChildren<SkillUpgradeButton>();
 		Debug.Log("Showing skill window. Amount of buttons found?" + componentsInChildren.Length);
 		for (int i = 0; i < componentsInChildren.Length; i++)

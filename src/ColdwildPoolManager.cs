@@ -35,6 +35,10 @@ public class ColdwildPoolManager : SingletonTemplate<ColdwildPoolManager>
 		return gameObject;
 	}
 
+	public static GameObject CreateAndRescale(GameObject prefab) => CreateAndRescale(prefab, Vector3.zero, Quaternion.identity);
+
+	public static GameObject Create(GameObject prefab, Vector3 position = default) => Create(prefab, position, Quaternion.identity);
+
 	public static GameObject Create(GameObject prefab, Vector3 position, Quaternion rotation)
 	{
 		if (!activePool.turnedOn)

@@ -21,8 +21,8 @@ public class CompanyOfficeProcessor : BuildingProcessor, BuildingProcessor.Build
 		if (obj.GetFreeShipSlots() == obj.GetMaxShips())
 		{
 			_ = Profile.getInstance().activeSession.currentMap.islands[tile.islandId];
-			buildingOptionList.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.CARAVAN, TranslationHandler.Translate("no_ships_assigned"), null, null, disabled: true));
-			buildingOptionList.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.STORE, TranslationHandler.Translate("buy_ships_at_shipwright"), null, null, disabled: true));
+			buildingOptionList.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.CARAVAN, TranslationHandler.Translate("no_ships_assigned"), null, null, _blankText: true));
+			buildingOptionList.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.STORE, TranslationHandler.Translate("buy_ships_at_shipwright"), null, null, _blankText: true));
 		}
 		else
 		{

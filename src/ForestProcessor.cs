@@ -66,7 +66,7 @@ public class ForestProcessor : BuildingProcessor, BuildingProcessor.BuildingInte
 		
 				if (response.modulefound)
 				{
-					LocalMapScene.instance.GatherResources(tile.tileId, ResourceHolder.RESOURCE_TYPE.GOLD, "res_wood", 4, 1, 2, response);
+					LocalMapScene.instance.GatherResources(tile.tileId, 0, "res_wood", 4, 1, 2, response);
 				}
 			}
 		});

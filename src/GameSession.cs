@@ -191,7 +191,7 @@ public class GameSession
 
     public ShipData getPlayerShip() => this.ships[0];
 
-    public void SetPlayerShip(ShipData ship, bool transferItems)
+    public void SetPlayerShip(ShipData ship, bool transferItems = true)
     {
         UnityEngine.Vector2 mapPosition = this.ships[0].mapPosition;
         ShipData ship1 = this.ships[0];
@@ -462,7 +462,7 @@ public class GameSession
 
     public bool hasFlag(string flag) => this.flagList.Contains(flag);
 
-    public void ReceiveMail(Mail mail, bool unique, bool isNote)
+    public void ReceiveMail(Mail mail, bool unique = true, bool isNote = false)
     {
         System.Collections.Generic.List<Mail> playerMail = this.playerMail;
         if (isNote)

@@ -551,7 +551,7 @@ public class GamepadMultiRowMenu : MonoBehaviour, MenuManager.Menu
         }
     }
 
-    public void ClearButtons(bool actuallyRemoveButtons, bool returnToPool)
+    public void ClearButtons(bool actuallyRemoveButtons = false, bool returnToPool = false)
     {
         for (int y = 0; y < rows.Length; y++)
         {

@@ -16,7 +16,7 @@ public class GraduallyFillingText : MonoBehaviour {
 	private GraduallyFillingText.OnDone onDone;
 	public GraduallyFillingText opposingText;
 
-	public void Init(string _plannedText, bool _disableOnDone, GraduallyFillingText.OnDone _onDone, float _charDelay = 0.0625f) {
+	public void Init(string _plannedText, bool _disableOnDone = false, GraduallyFillingText.OnDone _onDone = null, float _charDelay = 0.0625f) {
 		this.activeSymbol = 0;
 		this.plannedText = _plannedText;
 		this.SetText(string.Empty);

@@ -72,7 +72,7 @@ public class InnTileStruct : IslandTileStruct
 
             float moneyMult = 0.25f + (trustRating / 2f);
 
-            MakeMoney(Mathf.RoundToInt(moneyMult * (BREAD_PRICE + JUICE_PRICE)));
+            MakeMoney(Mathf.RoundToInt(moneyMult * (BREAD_PRICE + JUICE_PRICE)), true);
         }
         else
         {

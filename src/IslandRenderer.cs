@@ -212,7 +212,7 @@ public class IslandRenderer : MonoBehaviour
        
     }
 
-    internal void AddTile(IslandTileStruct tile, bool justBuilt)
+    internal void AddTile(IslandTileStruct tile, bool justBuilt = true)
     {
         AddBridge(justBuilt);
         AddTileToChain(tile, justBuilt);

@@ -379,7 +379,7 @@ public class IslandTileStruct {
   /// <param name="_buildingLevel">The building level.</param>
   /// <param name="_islandId">The island identifier.</param>
   /// <param name="_peopleToOperate">The people to operate.</param>
-  public IslandTileStruct(string _buildingType, int _buildingLevel, int _islandId, int _peopleToOperate) {
+  public IslandTileStruct(string _buildingType, int _buildingLevel, int _islandId, int _peopleToOperate = 0) {
 		buildingType = _buildingType;
 		buildingLevel = _buildingLevel;
     peopleToOperate = _peopleToOperate;
@@ -527,7 +527,7 @@ public class IslandTileStruct {
 	/// <param name="key">Key.</param>
 	/// <param name="amount">Amount.</param>
 	/// <param name="addToStorage">Whether to add to storage.</param>
-  public void ProduceResource(string key, int amount, bool addToStorage) {
+  public void ProduceResource(string key, int amount, bool addToStorage = true) {
     ObserverEngine.ObserverMessage message = new ObserverEngine.ObserverMessage(RESOURCE_PRODUCED_MESSAGE);
     message.data.Add(RESOURCE_NAME_KEY, key);
     message.data.Add(RESOURCE_AMOUNT_KEY, amount);
@@ -542,7 +542,7 @@ public class IslandTileStruct {
 	/// Makes the money.
 	/// </summary>
 	/// <param name="amount">Amount.</param>
-	public void MakeMoney(int amount, bool addToBalance) {
+	public void MakeMoney(int amount, bool addToBalance = false) {
     ObserverEngine.ObserverMessage message = new ObserverEngine.ObserverMessage(MONEY_MADE_MESSAGE);
     message.data.Add(RESOURCE_AMOUNT_KEY, amount);
     message.data.Add(RESOURCE_PRODUCED_WHERE_ISLAND_KEY, islandId);

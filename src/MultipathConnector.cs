@@ -13,7 +13,7 @@ public class MultipathConnector : MonoBehaviour {
 		
 	}
 
-	public List<Waypoint> GetPathTo(GameObject from, GameObject to, bool isReturnPath, string pathName = "")
+	public List<Waypoint> GetPathTo(GameObject from, GameObject to, bool isReturnPath = false, string pathName = "")
 	{
 		int fromI = -1;
 		int toI = -1;

@@ -61,7 +61,7 @@ public class PlayerInputAxes
         return "Scroll Vertical";
     }
 
-    public static string GetConfirmButtonName(int playerNum)
+    public static string GetConfirmButtonName(int playerNum = 0)
     {
         return "Confirm";
     }

@@ -324,7 +324,7 @@ public class PriceComparer : MonoBehaviour
     }
 
 
-    public void Show(Vector2 _measurableCenterPoint, MapWindow window)
+    public void Show(Vector2 _measurableCenterPoint, MapWindow window = null)
     {
         menu.selectionIndicator.transform.localScale = Vector3.zero;
         MenuManager.OpenWithOverlay(gameObject, menu.transform.GetChild(0).gameObject, menu, new Vector2(0, -1500), delegate() {

@@ -311,7 +311,7 @@ public class QuestGenerator
         return null;
     }
 
-    public static Quest GenerateFetchQuest(int fromIsland, int fromTile, int targetIsland, int targetTile, COMPLEXITY complexity, ResourceContainer.StoredItem[] requiredItems )
+    public static Quest GenerateFetchQuest(int fromIsland, int fromTile, int targetIsland, int targetTile, COMPLEXITY complexity, params ResourceContainer.StoredItem[] requiredItems )
     {
         var gameMap = Profile.getInstance().activeSession.currentMap;
         int goldReward = 20 * requiredItems.Length;
