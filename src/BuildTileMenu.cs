@@ -48,7 +48,7 @@ public class BuildTileMenu : MonoBehaviour {
                 continue;
             }
 
-            Button obj = IxnenexPoolManager.Create(buildingButtonPrefab, Vector3.zero, Quaternion.identity).GetComponent<Button>();
+            Button obj = ColdwildPoolManager.Create(buildingButtonPrefab, Vector3.zero, Quaternion.identity).GetComponent<Button>();
 
             row = counter / buttons_per_row;
             buildingMenu.Add(obj, row);
@@ -71,7 +71,7 @@ public class BuildTileMenu : MonoBehaviour {
             counter++;
         }
         buildingMenu.Add(exitButton, row+1);
-        MenuManager.OpenWithOverlay(gameObject, buildingMenu.gameObject, buildingMenu, HiddenPos, onActionDone: () =>
+        MenuManager.OpenWithOverlay(gameObject, buildingMenu.gameObject, buildingMenu, HiddenPos, openCallback: () =>
         {
             buildingMenu.selectionIndicator.transform.localScale = Vector3.one; });
 

@@ -1,4 +1,4 @@
-using ObserverEngine;
+using static ObserverEngine;
 using Rewired;
 using TMPro;
 using UnityEngine;
@@ -30,7 +30,7 @@ public class CharacterSkillWindow : MonoBehaviour, ObserverListener
 		MenuManager.OpenWithOverlay(base.gameObject, characterMenu.gameObject, characterMenu, HiddenPos, delegate
 		{
 			characterMenu.selectionIndicator.transform.localScale = Vector3.one;
-		}, new Vector2(0f, -10f), resetWhenInputHasBeenDone: true, isBigFade: true);
+		}, new Vector2(0f, -10f));
 		SkillUpgradeButton[] componentsInChildren = GetComponentsInChildren<SkillUpgradeButton>();
 		Debug.Log("Showing skill window. Amount of buttons found?" + componentsInChildren.Length);
 		for (int i = 0; i < componentsInChildren.Length; i++)
@@ -42,7 +42,7 @@ public class CharacterSkillWindow : MonoBehaviour, ObserverListener
 
 	private void Awake()
 	{
-		SingletonTemplate<ObserverEngine.ObserverEngine>.instance.AddListener("EXP_GAINED", this);
+		SingletonTemplate<ObserverEngine>.instance.AddListener("EXP_GAINED", this);
 	}
 
 	private void Update()

@@ -23,7 +23,7 @@ public class ForestProcessor : BuildingProcessor, BuildingProcessor.BuildingInte
 	/// <inheritdoc />
 	public BuildingOptionList getBuildingOptions()
 	{
-		BuildingOptionList retVal = new BuildingOptionList(TranslationHandler.Translate("ixnenex_forest"), tile);
+		BuildingOptionList retVal = new BuildingOptionList(TranslationHandler.Translate("coldwild_forest"), tile);
 
 		if (canScout())
 		{
@@ -50,8 +50,8 @@ public class ForestProcessor : BuildingProcessor, BuildingProcessor.BuildingInte
 	/// <inheritdoc />
 	public GameObject getDescriptor()
 	{
-		GameObject retVal = IxnenexPoolManager.Create(forestDescriptionPrefab, Vector3.zero, Quaternion.identity);
-		retVal.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("ixnenex_forest");
+		GameObject retVal = ColdwildPoolManager.Create(forestDescriptionPrefab, Vector3.zero, Quaternion.identity);
+		retVal.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_forest");
 
 		return retVal;
 	}
@@ -66,7 +66,7 @@ public class ForestProcessor : BuildingProcessor, BuildingProcessor.BuildingInte
 		
 				if (response.modulefound)
 				{
-					LocalMapScene.instance.GatherResources(tile.tileId, ResourceHolder.RESOURCE_TYPE.GOLD, "res_wood", 4, 1, 2, response);
+					LocalMapScene.instance.GatherResources(tile.tileId, 0, "res_wood", 4, 1, 2, response);
 				}
 			}
 		});

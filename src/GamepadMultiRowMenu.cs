@@ -551,7 +551,7 @@ public class GamepadMultiRowMenu : MonoBehaviour, MenuManager.Menu
         }
     }
 
-    public void ClearButtons(bool actuallyRemoveButtons, bool returnToPool)
+    public void ClearButtons(bool actuallyRemoveButtons = false, bool returnToPool = false)
     {
         for (int y = 0; y < rows.Length; y++)
         {
@@ -560,7 +560,7 @@ public class GamepadMultiRowMenu : MonoBehaviour, MenuManager.Menu
                 if (actuallyRemoveButtons)
                 {
                     if (returnToPool)
-                        IxnenexPoolManager.Return(rows[y].buttons[x].gameObject);
+                        ColdwildPoolManager.Return(rows[y].buttons[x].gameObject);
                     else
                         Destroy(rows[y].buttons[x].gameObject);
                 }

@@ -60,7 +60,7 @@ public class IslandRenderer : MonoBehaviour
         //set last X dimension
 		GameObject prefab = GetTileBuilding(tile.buildingType, tile.biome);
 		float myXDim = lastX;
-        if (tile.buildingType == MansionTileStruct.INDICATOR)
+        if (tile.buildingType == MansionTileStruct.MANSION_IDENTIFICATOR)
         {
             myXDim += 60f;
         }
@@ -81,11 +81,11 @@ public class IslandRenderer : MonoBehaviour
             myXDim -= coordinates.adjustedDrawCoordinates.x;
             coordinates.tileId = tile.tileId;
         }
-		GameObject islandBase = IxnenexPoolManager.Create(prefab,new Vector3(myXDim, yDim), Quaternion.identity);
+		GameObject islandBase = ColdwildPoolManager.Create(prefab,new Vector3(myXDim, yDim), Quaternion.identity);
 
 		islandBase.GetComponentInChildren<BuildingInteractionIcon>().Init(tile);
 
-		if (tile.buildingType == MansionTileStruct.INDICATOR)
+		if (tile.buildingType == MansionTileStruct.MANSION_IDENTIFICATOR)
 		{
 			lastX = myXDim + islandBase.GetComponent<MansionDisplay>().GetWidth();
 		}
@@ -175,7 +175,7 @@ public class IslandRenderer : MonoBehaviour
 			lastX += b.adjustedDrawCoordinatesAfter.x;
 		}
 
-		GameObject bridge = IxnenexPoolManager.Create(prefab, new Vector3(lastX,-11f), Quaternion.identity);
+		GameObject bridge = ColdwildPoolManager.Create(prefab, new Vector3(lastX,-11f), Quaternion.identity);
 
         SpriteRenderer sr = bridge.GetComponent<SpriteRenderer>();
         sr.sortingOrder = islandOrderGenerator.RequestNewOrder();
@@ -212,7 +212,7 @@ public class IslandRenderer : MonoBehaviour
        
     }
 
-    internal void AddTile(IslandTileStruct tile, bool justBuilt)
+    internal void AddTile(IslandTileStruct tile, bool justBuilt = true)
     {
         AddBridge(justBuilt);
         AddTileToChain(tile, justBuilt);

@@ -7,9 +7,16 @@ public class SupplyInnsCondition : Wincondition
 
     public SupplyInnsCondition(int targetAmount, bool _revealed) : base(ConditionType.SUPPLY_INNS, targetAmount, _revealed) { }
 
+    public SupplyInnsCondition() : base(ConditionType.SUPPLY_INNS, new List<KeyValuePair<ConditionLength, int>> {
+        new KeyValuePair<ConditionLength, int>(ConditionLength.SHORT, 2),
+        new KeyValuePair<ConditionLength, int>(ConditionLength.MEDIUM, 3),
+        new KeyValuePair<ConditionLength, int>(ConditionLength.LONG, 4),
+        new KeyValuePair<ConditionLength, int>(ConditionLength.VERY_LONG, 5)
+    }) { }
+
     public override string getProgress(GameSession session)
     {
-        List<IslandMapStruct> relatedIslands = session.currentMap.getIslandsWithBuilding("ixnenex_inn");
+        List<IslandMapStruct> relatedIslands = session.currentMap.getIslandsWithBuilding("coldwild_inn");
         if (relatedIslands.Count <= 0)
             return "Not found";
         if (this.triggered)
@@ -29,7 +36,7 @@ public class SupplyInnsCondition : Wincondition
 
     public void RefreshProgress(GameSession session)
     {
-        List<IslandMapStruct> relatedIslands = session.currentMap.getIslandsWithBuilding("ixnenex_inn");
+        List<IslandMapStruct> relatedIslands = session.currentMap.getIslandsWithBuilding("coldwild_inn");
         if (relatedIslands.Count > 0)
         {
             int alreadySuppliedInns = 0;
@@ -37,7 +44,7 @@ public class SupplyInnsCondition : Wincondition
 			{
 				if (relatedIslands[i].visited)
 				{
-					InnTileStruct innStruct = relatedIslands[i].GetFirstTileWithType("ixnenex_inn") as InnTileStruct;
+					InnTileStruct innStruct = relatedIslands[i].GetFirstTileWithType("coldwild_inn") as InnTileStruct;
 					if (innStruct.trustRating == 4)
 						alreadySuppliedInns += 1;
 				}
@@ -49,8 +56,8 @@ public class SupplyInnsCondition : Wincondition
 	public override bool IsGoalIsland(GameSession session, IslandMapStruct its, bool trueIfRevealed)
 	{
         if (trueIfRevealed)
-            return revealed && its.HasTile("ixnenex_inn");
+            return revealed && its.HasTile("coldwild_inn");
 
-        return its.HasTile("ixnenex_inn");
+        return its.HasTile("coldwild_inn");
 	}
 }
