@@ -63,7 +63,7 @@ namespace DG.Tweening
 			onComplete?.Invoke();
 		}
 
-		public void Complete()
+		public void Complete(bool withCallbacks = false)
 		{
 			Finish();
 		}
@@ -180,7 +180,7 @@ namespace DG.Tweening
 			return Equals(t.target, targetOrId) || Equals(t.id, targetOrId);
 		}
 
-		public static int Complete(object targetOrId)
+		public static int Complete(object targetOrId, bool withCallbacks = false)
 		{
 			int n = 0;
 			foreach (Tween t in active.ToArray())

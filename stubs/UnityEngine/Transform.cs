@@ -133,6 +133,15 @@ namespace UnityEngine
 			localRotation = localRotation * Quaternion.Euler(euler);
 		}
 
+		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+
+		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+
+		public void DetachChildren()
+		{
+			foreach (Transform child in children.ToArray()) child.SetParent(null);
+		}
+
 		public IEnumerator GetEnumerator()
 		{
 			return children.ToArray().GetEnumerator();
