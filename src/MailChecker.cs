@@ -1,5 +1,4 @@
 using UnityEngine;
-using Util;
 
 public class MailChecker : MonoBehaviour, ObserverEngine.ObserverListener {
     public SpriteRenderer newMailSprite;
