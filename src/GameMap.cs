@@ -303,6 +303,14 @@ public class GameMap : ObserverListener
         if(message.key == "IN_GAME_TIMER_NEW_DAY")
         {
             this.NewDay((int)message.data[0]);
+            Profile.getInstance().activeSession.dailyActionTaken = false;
+            Profile.getInstance().activeSession.economy.DriveDemandUp();
+        }
+        else if(message.key == "IN_GAME_TIMER_NEW_WEEK")
+        {
+            GameSession session = Profile.getInstance().activeSession;
+            session.resources.ChangeMoneyBy(-(session.getCrewSalary() + session.getCaravanMaintenance() + session.getBaseMaintenance()));
+            session.caravanFuelConsumed = 0f;
         }
         else if(message.key == "IN_GAME_TIMER_NEW_MONTH")
         {

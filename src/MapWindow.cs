@@ -262,6 +262,8 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 				"ISLAND_DATA", this);
 		}
 		SingletonTemplate<ObserverEngine>.instance.AddListener("IN_GAME_DAY_TIMER", this);
+		if (connectToResourceProduction)
+			profile.activeSession.currentMap.ConnectToTimeEvents();
 
 		shipImage.rectTransform.anchoredPosition = Profile.getInstance().activeSession.getPlayerShip().mapPosition;
 		FocusMap(shipImage.rectTransform.anchoredPosition, true, true);

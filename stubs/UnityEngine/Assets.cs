@@ -63,3 +63,22 @@ namespace UnityEngine
 		RGBA32 = 4
 	}
 }
+
+namespace UnityEngine
+{
+	/// <summary>Stand-in for the engine's audio player: no sound device, it only keeps what it would play.</summary>
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+
+		public float volume = 1f;
+
+		public bool loop;
+
+		public bool isPlaying { get; private set; }
+
+		public void Play() => isPlaying = clip != null;
+
+		public void Stop() => isPlaying = false;
+	}
+}
