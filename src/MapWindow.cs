@@ -263,7 +263,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 		}
 		SingletonTemplate<ObserverEngine>.instance.AddListener("IN_GAME_DAY_TIMER", this);
 		if (connectToResourceProduction)
-			profile.activeSession.currentMap.ConnectToTimeEvents();
+			Profile.getInstance().activeSession.currentMap.ConnectToTimeEvents();
 
 		shipImage.rectTransform.anchoredPosition = Profile.getInstance().activeSession.getPlayerShip().mapPosition;
 		FocusMap(shipImage.rectTransform.anchoredPosition, true, true);
