@@ -218,6 +218,8 @@ namespace DG.Tweening
 
 	public static class TweenSettingsExtensions
 	{
+		public static Sequence AppendInterval(this Sequence s, float interval) => s.AppendInterval(interval);
+
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
 		{
 			t.onComplete = action;

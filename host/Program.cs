@@ -1,0 +1,217 @@
+// The start: does the engine's part for the game's scripts. It builds each scene the game asks for (the objects the
+// scene would hold, art as blank placeholders), plays frames, and reads key presses from standard input.
+using System;
+using System.Reflection;
+using System.Text.Json;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public static class Program
+{
+	private const float FRAME = 1f / 60f;
+
+	private const int FRAMES_PER_PRESS = 45;
+
+	public static int Main()
+	{
+		Console.WriteLine("Keys, one a line: confirm, cancel, up, down, left, right, wait. End of input quits.");
+		BuildScene("LoadingScene");
+		Play(120);
+		string line;
+		while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
+		{
+			Press(line.Trim().ToLowerInvariant());
+			Play(FRAMES_PER_PRESS);
+		}
+		if (!Engine.quitRequested) Quit();
+		return 0;
+	}
+
+	/// <summary>The game's own quit path: the main menu's exit, else the profile's quit (both save).</summary>
+	private static void Quit()
+	{
+		Console.WriteLine("Quitting");
+		if (MainMenuScene.instance != null) MainMenuScene.instance.ExitGame();
+		else Profile.Quit();
+		Play(2);
+	}
+
+	private static void Press(string key)
+	{
+		Rewired.Player player = Rewired.ReInput.players.GetPlayer(0);
+		switch (key)
+		{
+			case "confirm": player.Press(PlayerInputAxes.GetConfirmButtonName(0)); break;
+			case "cancel": player.Press(PlayerInputAxes.GetCancelButtonName()); break;
+			case "up": player.SetAxis(PlayerInputAxes.GetVMovementAxis(), 1f); break;
+			case "down": player.SetAxis(PlayerInputAxes.GetVMovementAxis(), -1f); break;
+			case "left": player.SetAxis(PlayerInputAxes.GetHMovementAxis(), -1f); break;
+			case "right": player.SetAxis(PlayerInputAxes.GetHMovementAxis(), 1f); break;
+			case "wait": case "": break;
+			default: Console.WriteLine("Unknown key: " + key); break;
+		}
+	}
+
+	/// <summary>Plays frames; builds the scene the game asks for once it may be activated.</summary>
+	private static void Play(int frames)
+	{
+		for (int i = 0; i < frames && !Engine.quitRequested; i++)
+		{
+			Engine.Step(FRAME);
+			if (Engine.requestedScene != null && Engine.requestedSceneOperation.allowSceneActivation)
+			{
+				BuildScene(Engine.requestedScene);
+			}
+		}
+	}
+
+	private static void BuildScene(string scene)
+	{
+		Console.WriteLine("Loading scene " + scene);
+		switch (scene)
+		{
+			case "LoadingScene":
+				Engine.BeginScene(scene);
+				LoadingScene();
+				Engine.EndScene();
+				break;
+			case "MainMenuScene":
+				Engine.BeginScene(scene);
+				MainMenuScene();
+				Engine.EndScene();
+				break;
+			default:
+				Engine.requestedScene = null;
+				Console.WriteLine("The game asked for " + scene + ", which this start program does not build; ending here.");
+				Quit();
+				break;
+		}
+	}
+
+	#region Scenes
+	private static void LoadingScene()
+	{
+		Camera();
+		Component<ControllerEngine>("ControllerEngine");
+		Component<Fader>("Fader");
+		Component<MenuManager>("MenuManager").destroyDuplicates = true;
+		Canvas canvas = Component<Canvas>("Canvas");
+		LoadingIndicator indicator = Component<LoadingIndicator>("LoadingIndicator", canvas.transform);
+		indicator.parentCanvas = canvas;
+		indicator.loadingIcon = Object("Icon", indicator.transform);
+		indicator.loadingText = Component<TextMeshProUGUI>("Text", indicator.transform);
+
+		LoadingScene loading = Component<LoadingScene>("LoadingScene", canvas.transform);
+		loading.mainCanvas = canvas;
+		loading.gameCursor = new Texture2D(1, 1);
+		loading.referencePixel = Object("ReferencePixel", canvas.transform).transform as RectTransform;
+		loading.progressBarFront = Component<Image>("ProgressBarFront", Object("ProgressBar", canvas.transform).transform);
+		loading.anyButtonPanel = Object("AnyButtonPanel", canvas.transform, false);
+		loading.backgrounds = new ParallaxBackground[0];
+		loading.cloudLayers = new ParallaxBackground[0];
+
+		LanguageChoiceMenu languages = Component<LanguageChoiceMenu>("LanguageChoiceMenu", canvas.transform, false);
+		languages.menu = Menu("Languages", languages.transform, ("English", () => languages.SelectLanguage("en")));
+		languages.container = languages.menu.gameObject;
+		loading.languageChoiceMenu = languages;
+	}
+
+	private static void MainMenuScene()
+	{
+		Camera();
+		ResourceLoader loader = Component<ResourceLoader>("ResourceLoader");
+		loader.defaultResources = JsonSerializer.Deserialize<ResourceLoader.Resource[]>(Resources.Load<TextAsset>("resources").text, new JsonSerializerOptions { IncludeFields = true });
+		MusicHandler music = Component<MusicHandler>("MusicHandler");
+		music.musicSource = music.gameObject.AddComponent<AudioSource>();
+		Component<MusicHolder>("MusicHolder");
+		Canvas canvas = Component<Canvas>("Canvas");
+
+		ModalMenu modal = Component<ModalMenu>("ModalMenu", canvas.transform, false);
+		modal.dialogMenu = Object("Dialog", modal.transform).transform as RectTransform;
+		modal.desc = Component<TextMeshProUGUI>("Text", modal.dialogMenu);
+		modal.yesButton = Component<Button>("Yes", modal.dialogMenu);
+		modal.yesButton.onClick.AddListener(modal.Confirm);
+		modal.yesText = Component<TextMeshProUGUI>("Text", modal.yesButton.transform);
+		modal.noButton = Component<Button>("No", modal.dialogMenu);
+		modal.noButton.onClick.AddListener(modal.Cancel);
+		modal.noText = Component<TextMeshProUGUI>("Text", modal.noButton.transform);
+
+		MainMenuScene main = Component<MainMenuScene>("MainMenuScene", canvas.transform);
+		main.mainCanvas = canvas;
+		main.languageText = Component<TextMeshProUGUI>("LanguageText", canvas.transform);
+		main.verticalAdjustableElements = new[]
+		{
+			Component<SamePositionRandomFloat>("Ship", canvas.transform),
+			Component<SamePositionRandomFloat>("Cloud", canvas.transform),
+			Component<SamePositionRandomFloat>("Island", canvas.transform)
+		};
+		main.mainMenu = Menu("MainMenu", canvas.transform, ("Play", main.SelectSession), ("Settings", main.OpenSettings), ("Exit", main.ExitGame));
+		main.mainMenu.gameObject.SetActive(false);
+		GameObject sessions = Object("SessionSelection", canvas.transform, false);
+		SessionChoiceMenu choice = Component<SessionChoiceMenu>("SessionChoiceMenu", sessions.transform);
+		main.sessionSelectionMenu = Menu("Slots", choice.transform, ("Slot 1", () => choice.SelectSlot(0)), ("Slot 2", () => choice.SelectSlot(1)), ("Slot 3", () => choice.SelectSlot(2)));
+		main.sessionSelectionMenu.transform.SetParent(sessions.transform, false);
+		choice.profileSelectionMenu = main.sessionSelectionMenu;
+		SettingsMenu settings = Component<SettingsMenu>("SettingsMenu", canvas.transform, false);
+		settings.menu = Menu("Settings", settings.transform, ("Back", main.CloseSettings));
+		main.settingsMenu = settings;
+		LanguageChoiceMenu languages = Component<LanguageChoiceMenu>("LanguageChoiceMenu", canvas.transform, false);
+		languages.menu = Menu("Languages", languages.transform, ("English", () => languages.SelectLanguage("en")));
+		languages.container = languages.menu.gameObject;
+		main.languageMenu = languages;
+	}
+	#endregion
+
+	#region Building blocks
+	private static void Camera()
+	{
+		UnityEngine.Camera camera = Component<UnityEngine.Camera>("Main Camera");
+		camera.tag = "MainCamera";
+	}
+
+	/// <summary>A gamepad menu: the object holds the menu, child 0 is its container, one button a row, a selection indicator.</summary>
+	private static GamepadMultiRowMenu Menu(string name, Transform parent, params (string label, UnityAction onClick)[] buttons)
+	{
+		GamepadMultiRowMenu menu = Component<GamepadMultiRowMenu>(name, parent);
+		menu.gameObject.AddComponent<Image>();
+		Transform container = Object("Container", menu.transform).transform;
+		menu.rows = new GamepadMultiRowMenu.ButtonRow[buttons.Length];
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			Button button = Component<Button>(buttons[i].label, container);
+			button.gameObject.AddComponent<Image>();
+			button.onClick.AddListener(buttons[i].onClick);
+			Component<TextMeshProUGUI>("Text", button.transform).text = buttons[i].label;
+			button.gameObject.AddComponent<MultirowMenuButton>().button = button;
+			menu.rows[i] = new GamepadMultiRowMenu.ButtonRow { buttons = new Selectable[] { button } };
+		}
+		menu.selectionIndicator = Component<Selector>("SelectionIndicator", container).transform as RectTransform;
+		return menu;
+	}
+
+	private static GameObject Object(string name, Transform parent = null, bool active = true)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		go.SetActive(active);
+		return go;
+	}
+
+	/// <summary>A new object holding a component, its inspector art filled with blank placeholders.</summary>
+	private static T Component<T>(string name, Transform parent = null, bool active = true) where T : Component
+	{
+		T component = Object(name, parent, active).AddComponent<T>();
+		foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			if (field.GetValue(component) != null) continue;
+			if (field.FieldType == typeof(AudioClip)) field.SetValue(component, new AudioClip());
+			else if (field.FieldType == typeof(AudioClip[])) field.SetValue(component, new[] { new AudioClip() });
+			else if (field.FieldType == typeof(Sprite)) field.SetValue(component, new Sprite());
+			else if (field.FieldType == typeof(Sprite[])) field.SetValue(component, new[] { new Sprite() });
+		}
+		return component;
+	}
+	#endregion
+}
