@@ -37,7 +37,7 @@ public class BuildTileButton : MonoBehaviour
             case BuildingRequirements.CheckResult.reasonType.OK:
                 hintObj = EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.resourceCostHintPrefab, transform.parent as RectTransform,
                     transform.parent.position, TranslationHandler.Translate(building_key), TranslationHandler.Translate("find_blueprints_first"), 
-                    useOverlay: true, relativeAnchor: new Vector2(0,.5f), viewport : (transform.parent.transform.parent).transform as RectTransform, toOffset: new Vector2(0.5f, 0f));
+                    closePrevious: true, pivot: new Vector2(0,.5f), outsideElement : (transform.parent.transform.parent).transform as RectTransform, outsideElementPositionMultipliers: new Vector2(0.5f, 0f));
                 break;
             case BuildingRequirements.CheckResult.reasonType.REQUIRED_BUILDING_MISSING:
                 content_message = string.Format(TranslationHandler.Translate("build_building_first"), TranslationHandler.Translate(reason.message));
@@ -53,7 +53,7 @@ public class BuildTileButton : MonoBehaviour
         {
             hintObj = EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.errorHintPrefab, transform.parent as RectTransform,
                 transform.parent.position, TranslationHandler.Translate(building_key), content_message ,
-                useOverlay: true, relativeAnchor: new Vector2(0,.5f), viewport : (transform.parent.transform.parent).transform as RectTransform, toOffset: new Vector2(0.5f, 0f));
+                closePrevious: true, pivot: new Vector2(0,.5f), outsideElement : (transform.parent.transform.parent).transform as RectTransform, outsideElementPositionMultipliers: new Vector2(0.5f, 0f));
         }
         
         else

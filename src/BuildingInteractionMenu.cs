@@ -378,7 +378,7 @@ public class BuildingInteractionMenu : MonoBehaviour
                 {
                     SceneManager.LoadScene("MapScene");
                 });
-            }, null, triggerExpectedWebEvent: true);
+            }, null, showNoBtn: true);
         }
     }
 
@@ -404,12 +404,12 @@ public class BuildingInteractionMenu : MonoBehaviour
 
     public void ShowHoverTooltip()
     {
-        (EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.resourceCostHintPrefab, menuContainer.transform as RectTransform, menuContainer.transform.position, TranslationHandler.Translate(options.tile.buildingType), string.Empty, fromSidePanel: true, new Vector2(0f, 0.5f), menuContainer.transform as RectTransform, new Vector2(0.5f, 0f), continuousUpdatePosition: false) as GameObject).GetComponent<ResourceCostHint>().Init(TranslationHandler.Translate(options.tile.buildingType), string.Format(TranslationHandler.Translate("upgrade_to_level"), TranslationHandler.Translate(options.tile.buildingType), options.tile.buildingLevel + 2), BuildingRequirements.POSSIBLE_BUILDINGS[options.tile.buildingType].getUpgradeCost(options.tile.buildingLevel + 1, Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.UPGRADE_EFFICIENCY_SKILL_ID].getPercentageBasedOnLevelEffects()), Profile.getInstance().activeSession.resources, Profile.getInstance().activeSession.getPlayerShip().mainShipContainer);
+        (EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.resourceCostHintPrefab, menuContainer.transform as RectTransform, menuContainer.transform.position, TranslationHandler.Translate(options.tile.buildingType), string.Empty, closePrevious: true, new Vector2(0f, 0.5f), menuContainer.transform as RectTransform, new Vector2(0.5f, 0f), setParentAsLastSibling: false) as GameObject).GetComponent<ResourceCostHint>().Init(TranslationHandler.Translate(options.tile.buildingType), string.Format(TranslationHandler.Translate("upgrade_to_level"), TranslationHandler.Translate(options.tile.buildingType), options.tile.buildingLevel + 2), BuildingRequirements.POSSIBLE_BUILDINGS[options.tile.buildingType].getUpgradeCost(options.tile.buildingLevel + 1, Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.UPGRADE_EFFICIENCY_SKILL_ID].getPercentageBasedOnLevelEffects()), Profile.getInstance().activeSession.resources, Profile.getInstance().activeSession.getPlayerShip().mainShipContainer);
     }
 
     public void ShowDemolishTooltip()
     {
-        EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.errorHintPrefab, menuContainer.transform as RectTransform, menuContainer.transform.position, TranslationHandler.Translate("demolish_building"), TranslationHandler.Translate("demolish_hint"), fromSidePanel: true, new Vector2(0f, 0.5f), menuContainer.transform as RectTransform, new Vector2(0.5f, 0f), continuousUpdatePosition: false);
+        EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.errorHintPrefab, menuContainer.transform as RectTransform, menuContainer.transform.position, TranslationHandler.Translate("demolish_building"), TranslationHandler.Translate("demolish_hint"), closePrevious: true, new Vector2(0f, 0.5f), menuContainer.transform as RectTransform, new Vector2(0.5f, 0f), setParentAsLastSibling: false);
     }
 
     public void ShowQuestInfo(Quest activeQuest)

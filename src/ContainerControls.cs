@@ -261,7 +261,7 @@ public class ContainerControls : MonoBehaviour {
 	}
 
 	public void OpenCaravanExchange(ResourceContainer originalStorage, ResourceContainer targetStorage, Vector3 originalStoragePos,
-		Vector3 targetStoragePos, string header_key, TradePostTileStruct _activeStorage, Util.VoidCallback _caravanActionDoneCallback, bool hideText) {
+		Vector3 targetStoragePos, string header_key, TradePostTileStruct _activeStorage, Util.VoidCallback _caravanActionDoneCallback, bool hideText = false) {
 		
 		MarkActive();
 		exchangeInfo.gameObject.SetActive(true);
@@ -289,7 +289,7 @@ public class ContainerControls : MonoBehaviour {
 
 	public void OpenInfiniteMerchantExchange(ResourceContainer originalStorage, ResourceContainer targetStorage,
 		Vector3 originalStoragePos, Vector3 targetStoragePos, string ship_header_key, string storage_header_key, 
-		TradePostTileStruct _activeStorage, Util.VoidCallback _caravanActionDoneCallback, bool shipInfinite) {
+		TradePostTileStruct _activeStorage, Util.VoidCallback _caravanActionDoneCallback, bool shipInfinite = false) {
 		
 		MarkActive();
 		exchangeInfo.gameObject.SetActive(true);
@@ -317,7 +317,7 @@ public class ContainerControls : MonoBehaviour {
 
 	public void OpenInfiniteStorageExchange(ResourceContainer originalStorage, ResourceContainer targetStorage, 
 		Vector3 originalStoragePos, Vector3 targetStoragePos, 
-		string ship_header_key, string storage_header_key, Util.VoidCallback _caravanActionDoneCallback, bool targetStorageInfinite) {
+		string ship_header_key, string storage_header_key, Util.VoidCallback _caravanActionDoneCallback, bool targetStorageInfinite = true) {
 		
 		MarkActive();
 		exchangeInfo.gameObject.SetActive(true);

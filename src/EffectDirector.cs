@@ -269,7 +269,7 @@ public class EffectDirector : MonoBehaviour
 
     
 
-    public void CreateFlyingText(string txt, Sprite sprite, Vector3 position, bool fixedSpeed, float localScale = 1f, FlyUpText.OnComplete onComplete = null, RectTransform uiEffectHolderOverride = null)
+    public void CreateFlyingText(string txt, Sprite sprite, Vector3 position, bool fixedSpeed = false, float localScale = 1f, FlyUpText.OnComplete onComplete = null, RectTransform uiEffectHolderOverride = null)
     {
         GameObject poptextGO = ColdwildPoolManager.Create(flyingTextPrefab, position, Quaternion.identity);
         poptextGO.GetComponent<FlyUpText>().Init(txt, sprite, fixedSpeed, onComplete);
@@ -290,7 +290,7 @@ public class EffectDirector : MonoBehaviour
         obj.GetComponent<ParticleSystem>().startColor = color;
         obj.transform.localScale = Vector3.one * scale;
     }
-    public void LoadToShip(GameObject objPrefab, RectTransform canvas, GameObject from, GameObject to, Sprite resourceSprite, int amount, AudioClip sound)
+    public void LoadToShip(GameObject objPrefab, RectTransform canvas, GameObject from, GameObject to, Sprite resourceSprite, int amount = 1, AudioClip sound = null)
     {
         float flyUpSpeed = 0.5f;
         float scale = 1f;

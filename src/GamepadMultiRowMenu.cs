@@ -515,7 +515,7 @@ public class GamepadMultiRowMenu : MonoBehaviour, MenuManager.Menu
         }
     }
 
-    public void Add(Selectable newButton, int rowIndex)
+    public void Add(Selectable newButton, int rowIndex = 0)
     {
         if (rows.Length <= rowIndex)
         {

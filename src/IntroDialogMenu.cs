@@ -30,7 +30,7 @@ public class IntroDialogMenu : MonoBehaviour
 
 	static readonly Vector2 HiddenPos = new Vector2(0, -1024);
 
-    public void Show(string charKey, string headerMsg, string bodyMsg, string buttonMsg, MenuManager.OnActionCallback _onClose)
+    public void Show(string charKey, string headerMsg, string bodyMsg, string buttonMsg, MenuManager.OnActionCallback _onClose = null)
     {
         charDelay = defaultCharDelay;
         activeSymbol = 0;

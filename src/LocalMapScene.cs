@@ -784,7 +784,7 @@ public class LocalMapScene : MonoBehaviour
         }
     }
 
-    public void OpenStorage(ResourceContainer inventory, int shipIndex)
+    public void OpenStorage(ResourceContainer inventory, int shipIndex = 0)
     {
 		sceneControls.shipInfoMenu.SetMode(false, false);
 		Profile pr = Profile.getInstance();

@@ -2247,7 +2247,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 	private const float FOCUS_TIME = 1;
 
 	public void FocusMap(
-		Vector2 point, bool centerOnPoint, bool instant, float focusTime = 0.0f, float scale = 1.0f) {
+		Vector2 point, bool centerOnPoint, bool instant = false, float focusTime = 0.0f, float scale = 1.0f) {
 		Vector2 targetPos = point;
 
 		if (centerOnPoint) {

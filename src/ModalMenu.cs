@@ -30,7 +30,7 @@ public class ModalMenu : MonoBehaviour, MenuManager.Menu
 
 	private bool available = false;
 
-	public void Show(string _text, string _yesBtnText, string _noBtnText, OnButtonPress yesBtn, OnButtonPress noBtn, bool showNoBtn = true)
+	public void Show(string _text, string _yesBtnText, string _noBtnText, OnButtonPress yesBtn, OnButtonPress noBtn = null, bool showNoBtn = true)
 	{
 		this.gameObject.SetActive(true);
 		MenuManager.AttemptOpen(this, false);

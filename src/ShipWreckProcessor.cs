@@ -177,13 +177,13 @@ public class ShipWreckProcessor : BuildingProcessor, BuildingProcessor.BuildingI
     }
 
     public void ExplainCosts() {
-        RectTransform hintObj = EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.resourceCostHintPrefab, BuildingInteractionMenu.activeMenu.menuContainer.transform as RectTransform, BuildingInteractionMenu.activeMenu.menuContainer.transform.position, TranslationHandler.Translate("deliver_wheat"), string.Empty, true, new Vector2(0, 0.5f), BuildingInteractionMenu.activeMenu.menuContainer.transform as RectTransform, new Vector2(0.5f, 0), false);
+        GameObject hintObj = EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.resourceCostHintPrefab, BuildingInteractionMenu.activeMenu.menuContainer.transform as RectTransform, BuildingInteractionMenu.activeMenu.menuContainer.transform.position, TranslationHandler.Translate("deliver_wheat"), string.Empty, true, new Vector2(0, 0.5f), BuildingInteractionMenu.activeMenu.menuContainer.transform as RectTransform, new Vector2(0.5f, 0), false);
 
         hintObj.GetComponent<ResourceCostHint>().Init(TranslationHandler.Translate("deliver_wheat"), string.Format(TranslationHandler.Translate("deliver_x_wheat_for_egg_prep"), costs[0].amount), costs, Profile.getInstance().activeSession.resources, Profile.getInstance().activeSession.getPlayerShip().mainShipContainer);
     }
 
     public void ExplainEgg() {
-        RectTransform hintObj = EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.errorHintPrefab, BuildingInteractionMenu.activeMenu.menuContainer.transform as RectTransform, BuildingInteractionMenu.activeMenu.menuContainer.transform.position, TranslationHandler.Translate("deliver_egg"), TranslationHandler.Translate("deliver_egg_explanation"), true, new Vector2(0, 0.5f), BuildingInteractionMenu.activeMenu.menuContainer.transform as RectTransform, new Vector2(0.5f, 0), false);
+        GameObject hintObj = EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.errorHintPrefab, BuildingInteractionMenu.activeMenu.menuContainer.transform as RectTransform, BuildingInteractionMenu.activeMenu.menuContainer.transform.position, TranslationHandler.Translate("deliver_egg"), TranslationHandler.Translate("deliver_egg_explanation"), true, new Vector2(0, 0.5f), BuildingInteractionMenu.activeMenu.menuContainer.transform as RectTransform, new Vector2(0.5f, 0), false);
     }
 
     public void PetChicken() {

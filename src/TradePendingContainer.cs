@@ -30,7 +30,7 @@ public class TradePendingContainer : MonoBehaviour
     public void SetValDisplay(int amnt) {
         display.text = amnt.ToString();
     }
-    public void Add(string key, int amount, int pricePerOne,bool isPurchasing)
+    public void Add(string key, int amount, int pricePerOne,bool isPurchasing = false)
     {
         if (isPurchasing)
         {
@@ -45,7 +45,7 @@ public class TradePendingContainer : MonoBehaviour
         }
         display.text = (-sum).ToString();
     }
-    public void Remove(string key, int amount, int pricePerOne,bool fromPurchasing)
+    public void Remove(string key, int amount, int pricePerOne,bool fromPurchasing = false)
     {
         int price = amount * pricePerOne;
         if (fromPurchasing)

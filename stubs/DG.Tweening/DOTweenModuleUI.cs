@@ -11,6 +11,11 @@ namespace DG.Tweening
 			return DOTween.To(target, () => { Color c = target.color; c.a = endValue; target.color = c; });
 		}
 
+		public static Tweener DOColor(this Graphic target, Color endValue, float duration)
+		{
+			return DOTween.To(target, () => target.color = endValue);
+		}
+
 		public static Tweener DOFillAmount(this Image target, float endValue, float duration)
 		{
 			return DOTween.To(target, () => target.fillAmount = Mathf.Clamp01(endValue));
