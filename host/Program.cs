@@ -74,12 +74,12 @@ public static class Program
 		{
 			case "LoadingScene":
 				Engine.BeginScene(scene);
-				LoadingScene();
+				BuildLoadingScene();
 				Engine.EndScene();
 				break;
 			case "MainMenuScene":
 				Engine.BeginScene(scene);
-				MainMenuScene();
+				BuildMainMenuScene();
 				Engine.EndScene();
 				break;
 			default:
@@ -91,7 +91,7 @@ public static class Program
 	}
 
 	#region Scenes
-	private static void LoadingScene()
+	private static void BuildLoadingScene()
 	{
 		Camera();
 		Component<ControllerEngine>("ControllerEngine");
@@ -113,12 +113,13 @@ public static class Program
 		loading.cloudLayers = new ParallaxBackground[0];
 
 		LanguageChoiceMenu languages = Component<LanguageChoiceMenu>("LanguageChoiceMenu", canvas.transform, false);
-		languages.menu = Menu("Languages", languages.transform, ("English", () => languages.SelectLanguage("en")));
+		languages.gameObject.AddComponent<Image>();
+		languages.menu = Menu("Languages", languages.transform, Button("English", () => languages.SelectLanguage("en")));
 		languages.container = languages.menu.gameObject;
 		loading.languageChoiceMenu = languages;
 	}
 
-	private static void MainMenuScene()
+	private static void BuildMainMenuScene()
 	{
 		Camera();
 		ResourceLoader loader = Component<ResourceLoader>("ResourceLoader");
@@ -131,10 +132,10 @@ public static class Program
 		ModalMenu modal = Component<ModalMenu>("ModalMenu", canvas.transform, false);
 		modal.dialogMenu = Object("Dialog", modal.transform).transform as RectTransform;
 		modal.desc = Component<TextMeshProUGUI>("Text", modal.dialogMenu);
-		modal.yesButton = Component<Button>("Yes", modal.dialogMenu);
+		modal.yesButton = Component<UnityEngine.UI.Button>("Yes", modal.dialogMenu);
 		modal.yesButton.onClick.AddListener(modal.Confirm);
 		modal.yesText = Component<TextMeshProUGUI>("Text", modal.yesButton.transform);
-		modal.noButton = Component<Button>("No", modal.dialogMenu);
+		modal.noButton = Component<UnityEngine.UI.Button>("No", modal.dialogMenu);
 		modal.noButton.onClick.AddListener(modal.Cancel);
 		modal.noText = Component<TextMeshProUGUI>("Text", modal.noButton.transform);
 
@@ -147,24 +148,42 @@ public static class Program
 			Component<SamePositionRandomFloat>("Cloud", canvas.transform),
 			Component<SamePositionRandomFloat>("Island", canvas.transform)
 		};
-		main.mainMenu = Menu("MainMenu", canvas.transform, ("Play", main.SelectSession), ("Settings", main.OpenSettings), ("Exit", main.ExitGame));
+		main.mainMenu = Menu("MainMenu", canvas.transform, Button("Play", main.SelectSession), Button("Settings", main.OpenSettings), Button("Exit", main.ExitGame));
 		main.mainMenu.gameObject.SetActive(false);
 		GameObject sessions = Object("SessionSelection", canvas.transform, false);
-		SessionChoiceMenu choice = Component<SessionChoiceMenu>("SessionChoiceMenu", sessions.transform);
-		main.sessionSelectionMenu = Menu("Slots", choice.transform, ("Slot 1", () => choice.SelectSlot(0)), ("Slot 2", () => choice.SelectSlot(1)), ("Slot 3", () => choice.SelectSlot(2)));
-		main.sessionSelectionMenu.transform.SetParent(sessions.transform, false);
+		sessions.AddComponent<Image>();
+		SessionChoiceMenu choice = null;
+		main.sessionSelectionMenu = Menu("Slots", sessions.transform, Button("Slot 1", () => choice.SelectSession(0)), Button("Slot 2", () => choice.SelectSession(1)),
+			Button("Slot 3", () => choice.SelectSession(2)), Button("Back", () => choice.Back()));
+		choice = main.sessionSelectionMenu.gameObject.AddComponent<SessionChoiceMenu>();
 		choice.profileSelectionMenu = main.sessionSelectionMenu;
+		choice.sessionInfos = new ProfileInfoDisplay[0];
+		ModeSetupMenu mode = Component<ModeSetupMenu>("ModeSetupMenu", canvas.transform, false);
+		mode.gameObject.AddComponent<Image>();
+		mode.mainCanvas = canvas;
+		mode.sessionChoiceMenu = choice;
+		mode.menu = Menu("Modes", mode.transform, Button("Mode", mode.SwapMode), Button("Length", mode.SwapLength), Button("Tutorial", mode.SwapTutorial),
+			Button("Start", mode.StartGame), Button("Back", mode.Back));
+		mode.modeDescription = Component<TextMeshProUGUI>("Description", mode.menu.transform);
+		mode.modeTypeText = Component<TextMeshProUGUI>("Type", mode.menu.transform);
+		mode.modeLengthText = Component<TextMeshProUGUI>("Length", mode.menu.transform);
+		mode.tutorialText = Component<TextMeshProUGUI>("Tutorial", mode.menu.transform);
+		choice.modeSetupMenu = mode;
 		SettingsMenu settings = Component<SettingsMenu>("SettingsMenu", canvas.transform, false);
-		settings.menu = Menu("Settings", settings.transform, ("Back", main.CloseSettings));
+		settings.gameObject.AddComponent<Image>();
+		settings.menu = Menu("Settings", settings.transform, Button("Back", settings.Close));
 		main.settingsMenu = settings;
 		LanguageChoiceMenu languages = Component<LanguageChoiceMenu>("LanguageChoiceMenu", canvas.transform, false);
-		languages.menu = Menu("Languages", languages.transform, ("English", () => languages.SelectLanguage("en")));
+		languages.gameObject.AddComponent<Image>();
+		languages.menu = Menu("Languages", languages.transform, Button("English", () => languages.SelectLanguage("en")));
 		languages.container = languages.menu.gameObject;
 		main.languageMenu = languages;
 	}
 	#endregion
 
 	#region Building blocks
+	private static (string, UnityAction) Button(string label, UnityAction onClick) => (label, onClick);
+
 	private static void Camera()
 	{
 		UnityEngine.Camera camera = Component<UnityEngine.Camera>("Main Camera");
@@ -172,7 +191,7 @@ public static class Program
 	}
 
 	/// <summary>A gamepad menu: the object holds the menu, child 0 is its container, one button a row, a selection indicator.</summary>
-	private static GamepadMultiRowMenu Menu(string name, Transform parent, params (string label, UnityAction onClick)[] buttons)
+	private static GamepadMultiRowMenu Menu(string name, Transform parent, params (string, UnityAction)[] buttons)
 	{
 		GamepadMultiRowMenu menu = Component<GamepadMultiRowMenu>(name, parent);
 		menu.gameObject.AddComponent<Image>();
@@ -180,10 +199,10 @@ public static class Program
 		menu.rows = new GamepadMultiRowMenu.ButtonRow[buttons.Length];
 		for (int i = 0; i < buttons.Length; i++)
 		{
-			Button button = Component<Button>(buttons[i].label, container);
+			UnityEngine.UI.Button button = Component<UnityEngine.UI.Button>(buttons[i].Item1, container);
 			button.gameObject.AddComponent<Image>();
-			button.onClick.AddListener(buttons[i].onClick);
-			Component<TextMeshProUGUI>("Text", button.transform).text = buttons[i].label;
+			button.onClick.AddListener(buttons[i].Item2);
+			Component<TextMeshProUGUI>("Text", button.transform).text = buttons[i].Item1;
 			button.gameObject.AddComponent<MultirowMenuButton>().button = button;
 			menu.rows[i] = new GamepadMultiRowMenu.ButtonRow { buttons = new Selectable[] { button } };
 		}

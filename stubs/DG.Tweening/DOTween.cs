@@ -172,7 +172,17 @@ namespace DG.Tweening
 		/// <summary>One frame: every tween made before it completes.</summary>
 		private static void Update()
 		{
-			foreach (Tween t in active.ToArray()) t.Finish();
+			foreach (Tween t in active.ToArray())
+			{
+				try
+				{
+					t.Finish();
+				}
+				catch (Exception e)
+				{
+					UnityEngine.Debug.LogError(e);
+				}
+			}
 		}
 
 		private static bool Matches(Tween t, object targetOrId)

@@ -22,8 +22,16 @@ namespace UnityEngine
 				m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
 			}
 			if (m == null) return;
-			object result = m.Invoke(this, null);
-			if (result is IEnumerator routine) StartCoroutine(routine);
+			try
+			{
+				object result = m.Invoke(this, null);
+				if (result is IEnumerator routine) StartCoroutine(routine);
+			}
+			catch (TargetInvocationException e)
+			{
+				// As the engine does: the exception is logged and the frame goes on.
+				Debug.LogError(e.InnerException);
+			}
 		}
 
 		internal bool HasMessage(string method)
@@ -124,7 +132,15 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines.ToArray())
 			{
 				if (!isActiveAndEnabled) break;
-				c.Step();
+				try
+				{
+					c.Step();
+				}
+				catch (Exception e)
+				{
+					Debug.LogError(e);
+					c.done = true;
+				}
 				if (c.done) coroutines.Remove(c);
 			}
 		}
