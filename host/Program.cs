@@ -29,12 +29,13 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>The game's own quit path: the main menu's exit, else the profile's quit (both save).</summary>
+	/// <summary>The game's own quit path: the main menu's exit, else the profile's quit (both save); the loading scene has nothing to save.</summary>
 	private static void Quit()
 	{
 		Console.WriteLine("Quitting");
 		if (MainMenuScene.instance != null) MainMenuScene.instance.ExitGame();
-		else Profile.Quit();
+		else if (ResourceLoader.activeLoader != null) Profile.Quit();
+		else Application.Quit();
 		Play(2);
 	}
 
@@ -201,6 +202,8 @@ public static class Program
 		{
 			UnityEngine.UI.Button button = Component<UnityEngine.UI.Button>(buttons[i].Item1, container);
 			button.gameObject.AddComponent<Image>();
+			string label = buttons[i].Item1;
+			button.onClick.AddListener(() => Console.WriteLine("Pressed " + label));
 			button.onClick.AddListener(buttons[i].Item2);
 			Component<TextMeshProUGUI>("Text", button.transform).text = buttons[i].Item1;
 			button.gameObject.AddComponent<MultirowMenuButton>().button = button;
