@@ -129,7 +129,7 @@ public static class Program
 		Component<MusicHolder>("MusicHolder");
 		Canvas canvas = Component<Canvas>("Canvas");
 
-		ModalMenu modal = Component<ModalMenu>("ModalMenu", canvas.transform, false);
+		ModalMenu modal = Component<ModalMenu>("ModalMenu", canvas.transform);
 		modal.dialogMenu = Object("Dialog", modal.transform).transform as RectTransform;
 		modal.desc = Component<TextMeshProUGUI>("Text", modal.dialogMenu);
 		modal.yesButton = Component<UnityEngine.UI.Button>("Yes", modal.dialogMenu);

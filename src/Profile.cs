@@ -248,8 +248,8 @@ public class Profile {
             if (hasSaveFile())
             {
                 Debug.Log("Has save file, trying to read it");
-                BinaryReader reader = new BinaryReader(new FileStream(GetFileSavePath(), FileMode.Open));
-                return LoadData(reader);
+                using (BinaryReader reader = new BinaryReader(new FileStream(GetFileSavePath(), FileMode.Open)))
+                    return LoadData(reader);
             }
         }
         catch (Exception ex)
