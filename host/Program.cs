@@ -170,6 +170,17 @@ public static class Program
 		mode.modeLengthText = Component<TextMeshProUGUI>("Length", mode.menu.transform);
 		mode.tutorialText = Component<TextMeshProUGUI>("Tutorial", mode.menu.transform);
 		choice.modeSetupMenu = mode;
+		SandboxSetupMenu sandbox = Component<SandboxSetupMenu>("SandboxSetupMenu", canvas.transform, false);
+		sandbox.gameObject.AddComponent<Image>();
+		sandbox.modeSetupMenu = mode;
+		sandbox.menu = Menu("Sandbox", sandbox.transform, Button("Ship", sandbox.SwapShip), Button("Gold", sandbox.SwapGold), Button("Stable prices", sandbox.SwapStablePrices),
+			Button("Maintenance", sandbox.SwapMaintenance), Button("Free fast-forward", sandbox.SwapFreeFF), Button("Start", sandbox.StartGame), Button("Back", sandbox.Back));
+		sandbox.shipText = Component<TextMeshProUGUI>("Ship", sandbox.menu.transform);
+		sandbox.goldText = Component<TextMeshProUGUI>("Gold", sandbox.menu.transform);
+		sandbox.stablePricesText = Component<TextMeshProUGUI>("StablePrices", sandbox.menu.transform);
+		sandbox.maintenanceText = Component<TextMeshProUGUI>("Maintenance", sandbox.menu.transform);
+		sandbox.freeFFText = Component<TextMeshProUGUI>("FreeFF", sandbox.menu.transform);
+		mode.sandboxMenu = sandbox;
 		SettingsMenu settings = Component<SettingsMenu>("SettingsMenu", canvas.transform, false);
 		settings.gameObject.AddComponent<Image>();
 		settings.menu = Menu("Settings", settings.transform, Button("Back", settings.Close));
