@@ -71,8 +71,19 @@ namespace UnityEngine
 			if (!IsAlive(target) || !target.gameObject.activeInHierarchy) return;
 			foreach (MonoBehaviour behaviour in target.gameObject.GetComponents<MonoBehaviour>())
 			{
-				MethodInfo m = behaviour.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { argument.GetType() }, null);
-				if (m != null && !behaviour.destroyed) m.Invoke(behaviour, new[] { argument });
+				MethodInfo m = null;
+				for (System.Type t = behaviour.GetType(); t != null && m == null && t != typeof(MonoBehaviour); t = t.BaseType)
+				{
+					m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { argument.GetType() }, null);
+				}
+				try
+				{
+					if (m != null && !behaviour.destroyed) m.Invoke(behaviour, new[] { argument });
+				}
+				catch (TargetInvocationException e)
+				{
+					Debug.LogError(e.InnerException);
+				}
 			}
 		}
 	}
