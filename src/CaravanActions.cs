@@ -115,8 +115,8 @@ public static class CaravanActions
             {
                 if (item != null && item.amount > 0)
                 {
-                    ship.mainShipContainer.RemoveItem(item.key, item.amount);
-                    ResourceContainer.AddRecord ar = sts.inventory.Add(item.key, item.amount, ResourceLoader.GetMaxStackSize(item.key));
+                    int removed = ship.mainShipContainer.RemoveItem(item.key, item.amount);
+                    ResourceContainer.AddRecord ar = sts.inventory.Add(item.key, removed, ResourceLoader.GetMaxStackSize(item.key));
                     if(ar.notAdded > 0)
                     {
                         ship.mainShipContainer.Add(item.key, ar.notAdded, ResourceLoader.GetMaxStackSize(item.key));
@@ -134,8 +134,8 @@ public static class CaravanActions
                 {
                     if (item != null && item.amount > 0)
                     {
-                        ship.mainShipContainer.RemoveItem(item.key, item.amount);
-                        ResourceContainer.AddRecord ar = sts.inventory.Add(item.key, item.amount, ResourceLoader.GetMaxStackSize(item.key));
+                        int removed = ship.mainShipContainer.RemoveItem(item.key, item.amount);
+                        ResourceContainer.AddRecord ar = sts.inventory.Add(item.key, removed, ResourceLoader.GetMaxStackSize(item.key));
                         if (ar.notAdded > 0)
                         {
                             ship.mainShipContainer.Add(item.key, ar.notAdded, ResourceLoader.GetMaxStackSize(item.key));

@@ -95,6 +95,10 @@ public class Job15CaravanTests : GameTest
 		Assert.True(CaravanActions.CaravanTake(caravan, load));
 		Assert.Equal(5, caravan.mainShipContainer.CountAmount("res_stone"));
 		Assert.Equal(3, storage.inventory.CountAmount("res_stone"));
+
+		CaravanActions.CaravanStoreSpecific(caravan, new ShipRoute.TradeRoutePoint(home.islandId, Point.UNLOAD_SPECIFIC, Goods("res_stone", 8)));
+		Assert.Equal(0, caravan.mainShipContainer.CountAmount("res_stone"));
+		Assert.Equal(8, storage.inventory.CountAmount("res_stone"));
 	}
 
 	[Fact]
