@@ -187,9 +187,9 @@ public class ShipData{
     }
     public bool RemoveFuel(float _fuel){
         bool enoughFuel = true;
-        if(_fuel > maxFuel){
+        if(_fuel > currentFuel){
             enoughFuel = false;
-            _fuel = maxFuel;
+            _fuel = currentFuel;
             currentFuel = 0;
         }
         else{
