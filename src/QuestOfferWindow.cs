@@ -39,7 +39,13 @@ public class QuestOfferWindow : MonoBehaviour
 		}
 		MusicHolder.instance.PlayButtonConfirm();
 		SingletonTemplate<ObserverEngine>.instance.SendGameMessage(QuestGenerator.QUEST_CHANNEL, new ObserverEngine.ObserverMessage(QuestGenerator.QUEST_ACCEPTED_KEY));
-		Close();
+		QuestGenerator.Quest quest = offeredQuest;
+		Close(delegate
+		{
+			QuestAnimator.AnimateQuestStart(quest);
+			if (quest is QuestGenerator.MultiLayerQuest multiLayerQuest)
+				QuestAnimator.OnQuestStartProcessor(multiLayerQuest.specialIndex);
+		});
 	}
 
 	public void Decline()
@@ -50,10 +56,10 @@ public class QuestOfferWindow : MonoBehaviour
 		Close();
 	}
 
-	private void Close()
+	private void Close(MenuManager.OnActionCallback onClosed = null)
 	{
 		actionTaken = true;
 		choiceMenu.interactable = false;
-		MenuManager.CloseWithOverlay(gameObject, choiceMenu.gameObject, choiceMenu, HiddenPos, null);
+		MenuManager.CloseWithOverlay(gameObject, choiceMenu.gameObject, choiceMenu, HiddenPos, onClosed);
 	}
 }
