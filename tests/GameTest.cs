@@ -18,6 +18,7 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", saveFolder);
 		if (Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
 		Directory.CreateDirectory(saveFolder);
+		foreach (MonoBehaviour kept in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()) UnityEngine.Object.DestroyImmediate(kept.gameObject);
 		Engine.BeginScene("Test");
 		ResourceLoader loader = new GameObject("ResourceLoader").AddComponent<ResourceLoader>();
 		loader.defaultResources = JsonSerializer.Deserialize<ResourceLoader.Resource[]>(Resources.Load<TextAsset>("resources").text, new JsonSerializerOptions { IncludeFields = true });

@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public string tag = "Untagged";
 
-		public int layer;
-
 		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name, params Type[] componentTypes)
@@ -33,8 +31,6 @@ namespace UnityEngine
 		public bool activeSelf => active;
 
 		public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -117,16 +113,6 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : default(T);
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				T found = t.gameObject.GetComponent<T>();
-				if (found != null) return found;
-			}
-			return default(T);
-		}
-
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -157,7 +143,6 @@ namespace UnityEngine
 			GameObject copy = new GameObject(name);
 			copy.active = active;
 			copy.tag = tag;
-			copy.layer = layer;
 			map[this] = copy;
 			Transform source = transform, target = copy.transform;
 			target.CopyFrom(source);
@@ -195,8 +180,6 @@ namespace UnityEngine
 			set { gameObject.tag = value; }
 		}
 
-		public bool CompareTag(string t) => gameObject.tag == t;
-
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 
 		public Component GetComponent(Type type) => gameObject.GetComponent(type);
@@ -210,8 +193,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
-
-		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 
 		internal virtual Component CloneFor(GameObject owner)
 		{

@@ -46,7 +46,7 @@ namespace UnityEngine
 				Camera[] cameras = FindObjectsOfType<Camera>();
 				foreach (Camera c in cameras)
 				{
-					if (c.enabled && c.CompareTag("MainCamera")) return c;
+					if (c.enabled && c.tag == "MainCamera") return c;
 				}
 				return cameras.Length > 0 ? cameras[0] : null;
 			}
