@@ -17,7 +17,8 @@ public class TradePostTileStruct : IslandTileStruct
         "res_lumber", "res_brick", "res_glass", "res_iron_ingot", "res_flour", "res_bread", "res_apple_juice",
         "res_dyes", "res_gear", "res_medicine", "res_bottle", "res_battery", "res_golden_egg" };
 
-    public const int TRADED_GOODS_AMOUNT = 6;
+    // Fewer than the stock's slots: goods sold to the post need room there
+    public const int TRADED_GOODS_AMOUNT = 4;
     // Map tiles of distance from a good's origin per step up the price ratios
     public const float TILES_PER_PRICE_STEP = 2f;
     public const int MONEY_PER_LEVEL = 500;

@@ -93,6 +93,8 @@ namespace UnityEngine
 			if (!Object.IsAlive(obj)) return;
 			if (obj is GameObject go)
 			{
+				// As the engine does: the whole hierarchy is disabled before any of it is destroyed.
+				if (go.activeInHierarchy) go.SleepHierarchy();
 				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
 				foreach (Component c in go.components.ToArray()) DestroyComponent(c);
 				go.destroyed = true;

@@ -56,7 +56,7 @@ namespace UnityEngine
 			foreach (Transform child in transform.children.ToArray()) child.gameObject.WakeHierarchy();
 		}
 
-		private void SleepHierarchy()
+		internal void SleepHierarchy()
 		{
 			foreach (Component c in components.ToArray())
 			{
