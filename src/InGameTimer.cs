@@ -65,7 +65,7 @@ public class InGameTimer
     {
         currentDayTime += time;
 
-        while (currentDayTime > timeInADay)
+        while (currentDayTime >= timeInADay)
         {
             currentDayTime -= timeInADay;
 
