@@ -164,8 +164,10 @@ public abstract class IslandViewTest : GameTest, IDisposable
 		SpriteRenderer building = Prefab<SpriteRenderer>(key);
 		building.sprite = new Sprite();
 		WaypointPathHolder paths = Path(building.gameObject);
-		building.gameObject.AddComponent<ResourceGatheringPoint>().chopWaypoint = paths.paths[0].pathWaypoints.Last();
-		building.gameObject.GetComponent<ResourceGatheringPoint>().gatheringSounds = new AudioClip[0];
+		ResourceGatheringPoint gathering = building.gameObject.AddComponent<ResourceGatheringPoint>();
+		gathering.chopWaypoint = paths.paths[0].pathWaypoints.Last();
+		gathering.gatheringSounds = new AudioClip[0];
+		gathering.resourcePrefab = Prefab<SpriteRenderer>("Crate").gameObject;
 		Make<SpriteRenderer>("Icon", building.transform).gameObject.AddComponent<BuildingInteractionIcon>();
 		return building.gameObject;
 	}
@@ -185,7 +187,7 @@ public abstract class IslandViewTest : GameTest, IDisposable
 		walker.gameObject.AddComponent<SpriteRenderer>();
 		walker.gameObject.AddComponent<WaypointFollower>();
 		if (walker.GetComponent<Human>() == null) walker.gameObject.AddComponent<Human>();
-		Add<BasicAnimation>(walker.gameObject);
+		Add<BasicAnimation>(walker.gameObject).returnOnFinish = false;
 		return walker;
 	}
 
