@@ -346,14 +346,15 @@ public class EffectDirector : MonoBehaviour
         int waterLeft = waterAmount;
         for (int i = 0; i < 5; i++)
         {
+            int part = i;
             sequence.AppendInterval(0.25f);
             sequence.AppendCallback(delegate () {
                 FeedingApple feedingApple = ColdwildPoolManager.Create(waterPrefab, from, Quaternion.identity).GetComponent<FeedingApple>();
                 feedingApple.Init(to, 0.9f);
                 feedingApple.rewardClip = MusicHolder.instance.gainSound;
 
+                playerShip.AddWater(part != 4 ? waterAmount / 5 : waterLeft);
                 waterLeft -= waterAmount / 5;
-                playerShip.AddWater(i != 4 ? waterAmount / 5 : waterLeft);
             });
         }
     }

@@ -100,7 +100,7 @@ public class ShipWreckProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 
             int toProvide = shipwreckTile.ProvideWheat(session.getPlayerShip().mainShipContainer);
 
-            BuildingInteractionMenu.activeMenu.Refresh(this.getBuildingOptions(), true);
+            BuildingInteractionMenu.activeMenu.Init(this.getBuildingOptions());
         });
     }
 

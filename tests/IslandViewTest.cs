@@ -51,11 +51,20 @@ public abstract class IslandViewTest : GameTest, IDisposable
 	{
 		Profile.getInstance().SetSession(0);
 		Session.SetStep(GameSession.TUTORIAL_STEP.TUTORIAL_OVER_COMPLETELY, false);
+		Profile.getInstance().islandPurchaseTipShown = true;
 		IslandMapStruct island = Session.currentMap.islands.First(i => i.islandType == type);
 		if (owned) island.ownership = IslandMapStruct.Ownership.ByPlayer;
 		Session.islandId = island.islandId;
 		Ship.mapPosition = island.mapPos;
 		return island;
+	}
+
+	/// <summary>Makes session 0 a new campaign on a generated 10×10 map.</summary>
+	protected static void Campaign()
+	{
+		UnityEngine.Random.InitState(3);
+		Profile.getInstance().PrepareNewSession(0, true, new GameSession.SessionSettings(ShipData.SHIP_TYPE.STARTER, 150, true));
+		Session.AssignMap(MapGenerator.Generate(10, 10, new GameMap.MapSettings { wincondition = new MultipleConditions(4) }));
 	}
 
 	/// <summary>Loads the island view of the island the session is at.</summary>
@@ -78,6 +87,7 @@ public abstract class IslandViewTest : GameTest, IDisposable
 		effects.errorHintPrefab = Hint<BasicHint>();
 		effects.resourceCostHintPrefab = Hint<ResourceCostHint>();
 		Prefab<FlyUpText>("FlyingText", effects.flyingTextPrefab);
+		Prefab<FeedingApple>("Water", effects.waterPrefab);
 		effects.uiBurstParticlePrefab = effects.uiSmallBurstParticlePrefab = effects.uiBurstParticlePrefabNoGlow = Prefab<BurstParticle>("Particle").gameObject;
 		Make<AmbientPlayer>("Ambient").gameObject.AddComponent<DictionaryHolder>().AMBIENT_LOOPS = new DictionaryHolder.LoopType[0];
 
@@ -147,7 +157,7 @@ public abstract class IslandViewTest : GameTest, IDisposable
 	}
 
 	/// <summary>The option of the open building menu showing this caption, if any.</summary>
-	protected static BuildingOptionUI Option(string caption) => BuildingInteractionMenu.activeMenu.menuContainer.GetComponentsInChildren<BuildingOptionUI>().FirstOrDefault(o => o.caption.text == caption);
+	protected static BuildingOptionUI Option(string caption) => BuildingInteractionMenu.activeMenu.menu.rows.SelectMany(r => r.buttons).Select(b => b.GetComponent<BuildingOptionUI>()).FirstOrDefault(o => o != null && o.caption.text == caption);
 
 	/// <summary>The player picks the option with this caption; the menu closes and its action runs.</summary>
 	protected void Choose(string caption)
@@ -168,7 +178,15 @@ public abstract class IslandViewTest : GameTest, IDisposable
 		gathering.chopWaypoint = paths.paths[0].pathWaypoints.Last();
 		gathering.gatheringSounds = new AudioClip[0];
 		gathering.resourcePrefab = Prefab<SpriteRenderer>("Crate").gameObject;
-		Make<SpriteRenderer>("Icon", building.transform).gameObject.AddComponent<BuildingInteractionIcon>();
+		BuildingInteractionIcon icon = Make<SpriteRenderer>("Icon", building.transform).gameObject.AddComponent<BuildingInteractionIcon>();
+		if (key == "coldwild_shipwreck")
+		{
+			ShipwreckChicken chicken = Add<ShipwreckChicken>(building.gameObject);
+			chicken.targetIcon = icon;
+			ChickenCharacter chick = Prefab<ChickenCharacter>("Chick");
+			chick.canWalk = false;
+			chicken.chickenPrefabVariants = new[] { chick.gameObject, chick.gameObject };
+		}
 		return building.gameObject;
 	}
 
