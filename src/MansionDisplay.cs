@@ -1159,12 +1159,12 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 				{
 					case "guild_ticket":
 					{
-						resources.ChangeResourceBy(ResourceHolder.RESOURCE_TYPE.GUILD_TICKET, pair.Value.amount);
+						resources.ChangeResourceBy(ResourceHolder.RESOURCE_TYPE.GUILD_TICKET, -pair.Value.amount);
 					}
 						break;
 					default:
 					{
-						resources.ChangeResourceBy(ResourceHolder.RESOURCE_TYPE.GOLD, pair.Value.amount);
+						resources.ChangeResourceBy(ResourceHolder.RESOURCE_TYPE.GOLD, -pair.Value.amount);
 					}
 						break;
 				}

@@ -41,11 +41,11 @@ public class MansionTileLoader : SingletonTemplate<MansionTileLoader>
 
     private void TryAdd(MansionTileImage tile, Dictionary<int, MansionTileImage> dict)
     {
-        if (dict.ContainsKey(tile.name.GetHashCode()))
+        if (dict.ContainsKey(UnlockableSkill.GetHashCode(tile.name)))
         {
             Debug.LogError("Key exists: " + tile.name);
         }
-        dict.Add(tile.name.GetHashCode(), tile);
+        dict.Add(UnlockableSkill.GetHashCode(tile.name), tile);
     }
 
     private void Start()

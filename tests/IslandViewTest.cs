@@ -68,7 +68,7 @@ public abstract class IslandViewTest : GameTest, IDisposable
 	}
 
 	/// <summary>Loads the island view of the island the session is at.</summary>
-	protected LocalMapScene OpenIsland()
+	protected LocalMapScene OpenIsland(Action<Transform> furnish = null)
 	{
 		Engine.BeginScene("MapScene");
 		prefabs = new GameObject("Prefabs");
@@ -144,6 +144,7 @@ public abstract class IslandViewTest : GameTest, IDisposable
 		scene.possibleDockingShips = new[] { new LocalMapScene.DockingShipSelector { dockingShipPrefab = ship.gameObject, dockingShipType = Ship.shipType } };
 		scene.backgrounds = new ParallaxBackground[0];
 		scene.cloudLayers = new ParallaxBackground[0];
+		furnish?.Invoke(canvas);
 		Engine.EndScene();
 		Play(1);
 		return scene;
@@ -216,7 +217,7 @@ public abstract class IslandViewTest : GameTest, IDisposable
 		return hint.gameObject;
 	}
 
-	private static GamepadMultiRowMenu Menu(string name, Transform parent)
+	protected static GamepadMultiRowMenu Menu(string name, Transform parent)
 	{
 		GamepadMultiRowMenu menu = Make<GamepadMultiRowMenu>(name, parent);
 		menu.rows = new GamepadMultiRowMenu.ButtonRow[0];
@@ -224,7 +225,7 @@ public abstract class IslandViewTest : GameTest, IDisposable
 		return menu;
 	}
 
-	private static T Prefab<T>(string name, GameObject existing = null) where T : Component
+	protected static T Prefab<T>(string name, GameObject existing = null) where T : Component
 	{
 		GameObject go = existing ?? new GameObject(name);
 		go.transform.SetParent(prefabs.transform, false);
@@ -263,7 +264,7 @@ public abstract class IslandViewTest : GameTest, IDisposable
 		return component;
 	}
 
-	private static Component MakeOf(Type type, string name, Transform parent)
+	protected static Component MakeOf(Type type, string name, Transform parent)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.SetParent(parent, false);
