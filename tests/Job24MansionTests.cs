@@ -5,6 +5,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using Cost = ResourceCostHint.ResourceCostRecord;
+using static IslandMapStruct;
 
 public class Job24MansionTests : IslandViewTest
 {
@@ -12,13 +14,13 @@ public class Job24MansionTests : IslandViewTest
 	{
 		Profile.getInstance().SetSession(0);
 		GameMap map = Session.currentMap;
-		IslandMapStruct island = new IslandMapStruct(new Vector2(99, 99), map.islands.Count, IslandMapStruct.IslandType.Mansion, IslandMapStruct.Ownership.ByPlayer) { name = "Mansion" };
+		IslandMapStruct island = new IslandMapStruct(new Vector2(99, 99), map.islands.Count, IslandType.Mansion, Ownership.ByPlayer) { name = "Mansion" };
 		island.AddTile(new MansionTileStruct("coldwild_mansion", 0, island.islandId));
 		map.AddIsland(island);
-		return (MansionTileStruct)Dock(IslandMapStruct.IslandType.Mansion).tiles[0];
+		return (MansionTileStruct)Dock(IslandType.Mansion).tiles[0];
 	}
 
-	/// <summary>The mansion's display on its building, the tile catalogue (one 2×2 wall for 100 gold and 2 bricks) and the design window.</summary>
+	// the mansion's display, its tile catalogue (a 2×2 wall for 100 gold and 2 bricks) and the design window
 	private void Furnish(Transform canvas)
 	{
 		if (Object.FindObjectOfType<MansionTileLoader>() == null)
@@ -26,7 +28,7 @@ public class Job24MansionTests : IslandViewTest
 			MansionTileLoader loader = Make<MansionTileLoader>("MansionTileLoader");
 			loader.gameObject.AddComponent<Terminal>();
 			loader.preloadtiles = new[] { new MansionTileLoader.PredefinedTile { name = "m_wall", icon = new Sprite { texture = new Texture2D(4, 4) }, groupIdx = "walls",
-				costs = new[] { new ResourceCostHint.ResourceCostRecord(100, ResourceCostHint.ResourceCostRecord.resType.resource, "gold"), new ResourceCostHint.ResourceCostRecord(2, ResourceCostHint.ResourceCostRecord.resType.item, "res_brick") } } };
+				costs = new[] { new Cost(100, Cost.resType.resource, "gold"), new Cost(2, Cost.resType.item, "res_brick") } } };
 		}
 		GameObject building = scene.islandRenderer.possibleIslandSprites.First(d => d.buildingType == "coldwild_mansion").buildingDisplay[0];
 		MansionDisplay display = Add<MansionDisplay>(building);
@@ -53,7 +55,7 @@ public class Job24MansionTests : IslandViewTest
 		MansionTileStruct mansion = Mansion();
 		OpenIsland(Furnish);
 		Tap(mansion);
-		Choose(TranslationHandler.Translate("build_mansion"));
+		Choose(T("build_mansion"));
 		MansionTileSelector selector = ResourceGatheringSceneControls.instance.mansionTileSelector;
 		selector.listContainer.GetComponentsInChildren<Button>().Single().onClick.Invoke();
 		ControllerEngine.instance.AssignNewControlType(0, ControllerEngine.CONTROL_TYPE.GAMEPAD);
@@ -67,13 +69,13 @@ public class Job24MansionTests : IslandViewTest
 		ModalMenu.currentMenu.Confirm();
 		Play(30);
 		Assert.Empty(mansion.layerTiles[0]);
-		Ship.mainShipContainer.Add("res_brick", 2, 20);
+		Load("res_brick", 2);
 		selector.Close();
 		Play(30);
 		ModalMenu.currentMenu.Confirm();
 		Play(30);
 		Assert.Equal(50, Gold);
-		Assert.Equal(0, Ship.mainShipContainer.CountAmount("res_brick"));
+		Assert.Equal(0, Cargo("res_brick"));
 		Assert.Single(mansion.layerTiles[0]);
 
 		Profile.getInstance().Save(true);
@@ -91,11 +93,11 @@ public class Job24MansionTests : IslandViewTest
 		MansionTileStruct mansion = Mansion();
 		OpenIsland(Furnish);
 		Tap(mansion);
-		Choose(TranslationHandler.Translate("expand_mansion"));
-		Assert.Equal(TranslationHandler.Translate("cant_afford_mansion_expansion"), ToastPanel.activeToastPanel.messageText.text);
+		Choose(T("expand_mansion"));
+		Assert.Equal(T("cant_afford_mansion_expansion"), Toast);
 		Session.resources.ChangeMoneyBy(15000);
 		Tap(mansion);
-		Choose(TranslationHandler.Translate("expand_mansion"));
+		Choose(T("expand_mansion"));
 		Assert.Equal(4, mansion.partsBought);
 		Assert.Equal(150, Gold);
 		Assert.Equal(20, mansion.inventory.storageCapacity);
