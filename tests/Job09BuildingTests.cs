@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static IslandMapStruct;
 
@@ -94,5 +95,42 @@ public class Job09BuildingTests : IslandViewTest
 		Button("coldwild_oven").OnPress();
 		Assert.Equal(T("cant_build_anymore_buildings_on_this_island"), Toast);
 		Assert.Equal(5, Island.tiles.Count);
+	}
+
+	private void Containers(Transform canvas)
+	{
+		(scene.sceneControls.shipInfoMenu = Make<ShipInfoMenu>("ShipInfo", canvas)).menu = Menu("Ship", canvas);
+		ContainerControls containers = scene.sceneControls.containerControls = Make<ContainerControls>("Containers", canvas);
+		containers.mainCanvas = canvas.gameObject;
+		containers.resourceAssets = Object.FindObjectOfType<ResourceLoader>();
+		containers.exchangeInfo = Make<StorageTooltip>("Info", canvas);
+		ResourceContainerUI ui = Prefab<ResourceContainerUI>("Container");
+		ui.gameObject.AddComponent<Image>();
+		ui.containerMenu = Menu("Slots", ui.transform);
+		ui.horizontalBorders = ui.verticalBorders = new RawImage[0];
+		ui.resourceSlotPrefab = Add<Button>(Prefab<Image>("Slot").gameObject).gameObject;
+		Add<ResourceSlotUI>(ui.resourceSlotPrefab);
+		containers.normalContainerPrefab = ui.gameObject;
+	}
+
+	[Fact]
+	public void The_storage_exchanges_goods_with_the_ship()
+	{
+		Dock(IslandType.Forest);
+		StorageTileStruct storage = Build<StorageTileStruct>(Island, "coldwild_storage");
+		storage.inventory.Add("res_stone", 3, 20);
+		Load("res_wood", 5);
+		OpenIsland(Containers);
+		Tap(storage);
+		Choose(T("start_item_exchange"));
+		ResourceContainerUI storageUi = Object.FindObjectsOfType<ResourceContainerUI>().Single(ui => ui.currentContainer == storage.inventory);
+		ResourceGatheringSceneControls.instance.containerControls.MoveIfPossibleShipToIsland();
+		storageUi.activeSlots[0].OnPress();
+		ResourceGatheringSceneControls.instance.containerControls.CloseStorage();
+		Play(30);
+		Assert.Equal(1, Cargo("res_stone"));
+		Assert.Equal(0, Cargo("res_wood"));
+		Assert.Equal(5, storage.inventory.CountAmount("res_wood"));
+		Assert.Equal(2, storage.inventory.CountAmount("res_stone"));
 	}
 }
