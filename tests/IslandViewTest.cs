@@ -235,10 +235,10 @@ public abstract class IslandViewTest : GameTest, IDisposable
 
 	protected static T Make<T>(string name, Transform parent = null) where T : Component => (T)MakeOf(typeof(T), name, parent);
 
-	protected static T Add<T>(GameObject go) where T : Component => Fill(go.AddComponent<T>());
+	protected static T Add<T>(GameObject go) where T : Component => (T)Fill(go.AddComponent<T>());
 
 	// fills unset inspector fields of engine types with blank art, children and empty prefabs
-	private static T Fill<T>(T component) where T : Component
+	private static Component Fill(Component component)
 	{
 		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 		{
@@ -259,6 +259,6 @@ public abstract class IslandViewTest : GameTest, IDisposable
 		GameObject go = new GameObject(name);
 		go.transform.SetParent(parent, false);
 		if (typeof(Selectable).IsAssignableFrom(type)) go.AddComponent<Image>();
-		return go.GetComponent(type) ?? (Component)typeof(IslandViewTest).GetMethod(nameof(Add), BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(type).Invoke(null, new object[] { go });
+		return go.GetComponent(type) ?? Fill(go.AddComponent(type));
 	}
 }

@@ -15,7 +15,7 @@ public class Job09BuildingTests : IslandViewTest
 	}
 
 	[Fact]
-	public void The_build_menu_builds_a_storage_then_a_lumberjack_on_an_owned_forest_for_gold_and_goods()
+	public void The_build_menu_builds_a_storage_and_a_lumberjack_for_their_cost()
 	{
 		Dock(IslandType.Forest);
 		Load("res_wood", 10);
@@ -36,7 +36,7 @@ public class Job09BuildingTests : IslandViewTest
 	}
 
 	[Fact]
-	public void A_lumberjack_is_staffed_from_the_ship_upgraded_for_its_cost_and_demolished_from_its_menu()
+	public void A_building_is_staffed_upgraded_and_demolished_from_its_menu()
 	{
 		Dock(IslandType.Forest);
 		IslandTileStruct jack = Build<LumberjackTileStruct>(Island, "coldwild_lumberjack", false);
@@ -71,7 +71,7 @@ public class Job09BuildingTests : IslandViewTest
 	}
 
 	[Fact]
-	public void Builds_are_refused_for_the_island_type_a_missing_flag_required_or_unique_building_resources_or_room()
+	public void Builds_are_refused_by_requirements_resources_or_room()
 	{
 		Dock(IslandType.Apples);
 		BuildingRequirements.CheckResult tower = BuildingRequirements.POSSIBLE_BUILDINGS["coldwild_watertower"].Check(Profile.getInstance());

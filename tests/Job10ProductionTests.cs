@@ -8,7 +8,7 @@ public class Job10ProductionTests : IslandViewTest
 	private static ResourceContainer Storage(IslandMapStruct island) => island.tiles.OfType<StorageTileStruct>().First().inventory;
 
 	[Fact]
-	public void A_day_brings_a_staffed_gatherers_output_and_a_workshops_crafts_as_toggled_into_the_island_storage()
+	public void A_day_brings_gatherer_output_and_toggled_crafts_into_the_storage()
 	{
 		IslandMapStruct forest = Dock(IslandType.Forest);
 		ResourceContainer storage = Build<StorageTileStruct>(forest, "coldwild_storage").inventory;
@@ -28,7 +28,7 @@ public class Job10ProductionTests : IslandViewTest
 	}
 
 	[Fact]
-	public void A_new_day_lets_the_daily_action_be_taken_again_pays_bank_interest_and_drives_bazaar_demand_back()
+	public void A_new_day_resets_the_daily_action_pays_interest_and_restores_demand()
 	{
 		BankTileStruct bank = Dock(IslandType.Bank, false).tiles.OfType<BankTileStruct>().First();
 		bank.investment = 1000;
@@ -42,7 +42,7 @@ public class Job10ProductionTests : IslandViewTest
 	}
 
 	[Fact]
-	public void A_new_week_charges_the_crew_salary_caravan_upkeep_and_base_maintenance()
+	public void A_new_week_charges_salary_caravan_and_base_upkeep()
 	{
 		IslandMapStruct forest = Dock(IslandType.Forest);
 		Build<LumberjackTileStruct>(forest, "coldwild_lumberjack");
@@ -57,7 +57,7 @@ public class Job10ProductionTests : IslandViewTest
 	}
 
 	[Fact]
-	public void Wheat_and_spice_farms_and_the_sand_mine_produce_the_tool_workshop_and_alchemist_craft_and_water_doubles_farming()
+	public void New_farms_and_mine_produce_workshops_craft_and_water_boosts_farming()
 	{
 		IslandMapStruct wheat = Dock(IslandType.Wheat);
 		ResourceContainer storage = Build<StorageTileStruct>(wheat, "coldwild_storage").inventory;

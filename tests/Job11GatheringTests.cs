@@ -6,7 +6,7 @@ using static ShipData;
 public class Job11GatheringTests : IslandViewTest
 {
 	[Fact]
-	public void A_first_visit_scouts_the_forest_then_the_next_days_chopping_with_axes_brings_wood_to_the_ship()
+	public void The_forest_is_scouted_then_chopped_with_axes_into_the_ship()
 	{
 		IslandTileStruct forest = Dock(IslandType.Forest, false).tiles[0];
 		OpenIsland();
@@ -32,7 +32,7 @@ public class Job11GatheringTests : IslandViewTest
 	}
 
 	[Fact]
-	public void Gathering_is_refused_without_the_tool_after_the_days_action_or_with_a_full_hold_and_a_worn_tool_breaks()
+	public void Gathering_is_refused_without_tool_action_or_room_and_a_worn_tool_breaks()
 	{
 		IslandTileStruct forest = Dock(IslandType.Forest, false).tiles[0];
 		forest.buildingFlags.Add(IslandTileStruct.GATHERING_HAPPENED_FLAG);

@@ -6,7 +6,7 @@ using static ShipData;
 public class Job23IslandSpecialsTests : IslandViewTest
 {
 	[Fact]
-	public void The_shipwreck_chicken_takes_wheat_and_an_egg_grows_up_in_fifteen_days_and_lays_golden_eggs_sooner_when_fed()
+	public void The_shipwreck_chicken_is_raised_fed_and_lays_golden_eggs()
 	{
 		Campaign();
 		ShipWreckChickenTileStruct wreck = (ShipWreckChickenTileStruct)Dock(IslandType.Shipwreck, false).tiles[0];
@@ -60,7 +60,7 @@ public class Job23IslandSpecialsTests : IslandViewTest
 	}
 
 	[Fact]
-	public void The_wisemen_point_the_scroll_to_the_giants_restock_their_remedies_weekly_and_circle_the_map()
+	public void The_wisemen_answer_restock_weekly_and_circle_the_map()
 	{
 		Campaign();
 		IslandMapStruct island = Dock(IslandType.Wisemen, false);
