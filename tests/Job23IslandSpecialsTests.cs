@@ -1,0 +1,83 @@
+using System.Linq;
+using Xunit;
+using static IslandMapStruct;
+using static ShipData;
+
+public class Job23IslandSpecialsTests : IslandViewTest
+{
+	[Fact]
+	public void The_shipwreck_chicken_is_raised_fed_and_lays_golden_eggs()
+	{
+		Campaign();
+		ShipWreckChickenTileStruct wreck = (ShipWreckChickenTileStruct)Dock(IslandType.Shipwreck, false).tiles[0];
+		wreck.status = ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN;
+		Session.flagList.Add("SE");
+		Load("res_wheat", 50);
+		OpenIsland();
+		Tap(wreck);
+		Choose(T("deliver_wheat"));
+		Assert.Equal(T("not_enough_wheat_in_the_storage"), Toast);
+		Load("res_wheat", 50);
+		Choose(T("deliver_wheat"));
+		Assert.Equal(0, Cargo("res_wheat"));
+		Choose(T("put_an_egg"));
+		Assert.Equal(ShipWreckChickenTileStruct.CHICKEN_STAGE.GROWING, wreck.chickenStage);
+
+		NewDays(14);
+		Assert.Equal(ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN, wreck.status);
+		NewDays(1);
+		Assert.Equal(ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN, wreck.status);
+
+		Load("res_wheat", 20);
+		Tap(wreck);
+		Choose(string.Format(T("provide_wheat"), 15));
+		Assert.Equal(15, wreck.wheatStored);
+		Choose(T("cancel_interaction"));
+		NewDays(5);
+		Assert.Equal(1, wreck.eggsStored);
+		Assert.Equal(10, wreck.wheatStored);
+		Tap(wreck);
+		Choose(string.Format(T("take_eggs"), 1));
+		Assert.Equal(1, Cargo("res_golden_egg"));
+		Assert.Equal(0, wreck.eggsStored);
+		Tap(wreck);
+		Choose(T("pet_chicken"));
+	}
+
+	[Fact]
+	public void The_lake_fills_a_water_barrel_only()
+	{
+		IslandTileStruct lake = Dock(IslandType.Lake, false).tiles[0];
+		string Only() => BuildingProcessorFactory.GetTileProcessor(lake).getBuildingOptions().options.Single().name;
+		Assert.Equal(T("need_barrel_module_installed"), Only());
+		Ship.InstallAddon(1, SHIP_ADDON.WATER_BARREL);
+		OpenIsland();
+		Tap(lake);
+		Choose(T("take_water"));
+		Play(120);
+		Assert.Equal(Ship.getMaxWaterStored(), Ship.waterStored);
+		Assert.Equal(T("water_barrel_full"), Only());
+	}
+
+	[Fact]
+	public void The_wisemen_answer_restock_weekly_and_circle_the_map()
+	{
+		Campaign();
+		IslandMapStruct island = Dock(IslandType.Wisemen, false);
+		WisemenTileStruct wisemen = (WisemenTileStruct)island.tiles[0];
+		Session.flagList.AddRange(new[] { "1", "SA" });
+		OpenIsland();
+		Tap(wisemen);
+		Assert.Contains(BuildingInteractionMenu.activeMenu.options.options, o => o.name == T("wisemen_sold_out"));
+		Choose(T("wisemen_ask_scroll"));
+		Assert.True(Session.hasFlag("10"));
+		Assert.Null(Option(T("wisemen_ask_scroll")));
+
+		UnityEngine.Vector2 start = island.mapPos;
+		NewDays(1);
+		Assert.NotEqual(start, island.mapPos);
+		Assert.True(wisemen.inventory.IsEmpty());
+		NewDays(4);
+		Assert.Equal(5, wisemen.inventory.CountAmount("res_medicine"));
+	}
+}
