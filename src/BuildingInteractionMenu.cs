@@ -182,7 +182,7 @@ public class BuildingInteractionMenu : MonoBehaviour
         }
         yIndex = 0;
         menu.selectionIndicator.gameObject.SetActive(value: true);
-        menu.ClearButtons();
+        menu.ClearButtons(true, true);
         for (int i = 0; i < otherElements.Count; i++)
         {
             ColdwildPoolManager.Return(otherElements[i].gameObject);

@@ -63,6 +63,7 @@ public class Job09BuildingTests : IslandViewTest
 		Assert.Equal(0, Cargo("res_wood") + Cargo("res_stone"));
 
 		Tap(jack);
+		Assert.Equal(BuildingInteractionMenu.activeMenu.menu.rows.Length, BuildingInteractionMenu.activeMenu.menuContainer.GetComponentsInChildren<BuildingOptionUI>().Length);
 		Choose(T("demolish_building"));
 		ModalMenu.currentMenu.Confirm();
 		Play(60);
