@@ -135,13 +135,20 @@ namespace UnityEngine
 					{
 						field.SetValue(component, Activator.CreateInstance(value.GetType()));
 					}
-					else if (value is IList list && !(value is string) && list.GetType().IsGenericType && typeof(Object).IsAssignableFrom(list.GetType().GetGenericArguments()[0]))
+					else if (value is IList list && list.GetType().IsGenericType)
 					{
+						// each copy gets its own list, as the engine gives each instance its own
 						IList copy = (IList)Activator.CreateInstance(list.GetType());
 						foreach (object item in list) copy.Add(item is Object io && map.TryGetValue(io, out Object m) ? m : item);
 						field.SetValue(component, copy);
 					}
-					else if (value is Array array && typeof(Object).IsAssignableFrom(array.GetType().GetElementType()))
+					else if (value is IDictionary dictionary && dictionary.GetType().IsGenericType)
+					{
+						IDictionary copy = (IDictionary)Activator.CreateInstance(dictionary.GetType());
+						foreach (DictionaryEntry entry in dictionary) copy[entry.Key] = entry.Value;
+						field.SetValue(component, copy);
+					}
+					else if (value is Array array)
 					{
 						Array copy = (Array)array.Clone();
 						for (int i = 0; i < copy.Length; i++)
