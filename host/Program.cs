@@ -113,11 +113,7 @@ public static class Program
 		loading.backgrounds = new ParallaxBackground[0];
 		loading.cloudLayers = new ParallaxBackground[0];
 
-		LanguageChoiceMenu languages = Component<LanguageChoiceMenu>("LanguageChoiceMenu", canvas.transform, false);
-		languages.gameObject.AddComponent<Image>();
-		languages.menu = Menu("Languages", languages.transform, Button("English", () => languages.SelectLanguage("en")));
-		languages.container = languages.menu.gameObject;
-		loading.languageChoiceMenu = languages;
+		loading.languageChoiceMenu = LanguageMenu(canvas.transform);
 	}
 
 	private static void BuildMainMenuScene()
@@ -159,8 +155,7 @@ public static class Program
 		choice = main.sessionSelectionMenu.gameObject.AddComponent<SessionChoiceMenu>();
 		choice.profileSelectionMenu = main.sessionSelectionMenu;
 		choice.sessionInfos = new ProfileInfoDisplay[0];
-		ModeSetupMenu mode = Component<ModeSetupMenu>("ModeSetupMenu", canvas.transform, false);
-		mode.gameObject.AddComponent<Image>();
+		ModeSetupMenu mode = Overlay<ModeSetupMenu>("ModeSetupMenu", canvas.transform);
 		mode.mainCanvas = canvas;
 		mode.sessionChoiceMenu = choice;
 		mode.menu = Menu("Modes", mode.transform, Button("Mode", mode.SwapMode), Button("Length", mode.SwapLength), Button("Tutorial", mode.SwapTutorial),
@@ -170,8 +165,7 @@ public static class Program
 		mode.modeLengthText = Component<TextMeshProUGUI>("Length", mode.menu.transform);
 		mode.tutorialText = Component<TextMeshProUGUI>("Tutorial", mode.menu.transform);
 		choice.modeSetupMenu = mode;
-		SandboxSetupMenu sandbox = Component<SandboxSetupMenu>("SandboxSetupMenu", canvas.transform, false);
-		sandbox.gameObject.AddComponent<Image>();
+		SandboxSetupMenu sandbox = Overlay<SandboxSetupMenu>("SandboxSetupMenu", canvas.transform);
 		sandbox.modeSetupMenu = mode;
 		sandbox.menu = Menu("Sandbox", sandbox.transform, Button("Ship", sandbox.SwapShip), Button("Gold", sandbox.SwapGold), Button("Stable prices", sandbox.SwapStablePrices),
 			Button("Maintenance", sandbox.SwapMaintenance), Button("Free fast-forward", sandbox.SwapFreeFF), Button("Start", sandbox.StartGame), Button("Back", sandbox.Back));
@@ -181,19 +175,30 @@ public static class Program
 		sandbox.maintenanceText = Component<TextMeshProUGUI>("Maintenance", sandbox.menu.transform);
 		sandbox.freeFFText = Component<TextMeshProUGUI>("FreeFF", sandbox.menu.transform);
 		mode.sandboxMenu = sandbox;
-		SettingsMenu settings = Component<SettingsMenu>("SettingsMenu", canvas.transform, false);
-		settings.gameObject.AddComponent<Image>();
+		SettingsMenu settings = Overlay<SettingsMenu>("SettingsMenu", canvas.transform);
 		settings.menu = Menu("Settings", settings.transform, Button("Back", settings.Close));
 		main.settingsMenu = settings;
-		LanguageChoiceMenu languages = Component<LanguageChoiceMenu>("LanguageChoiceMenu", canvas.transform, false);
-		languages.gameObject.AddComponent<Image>();
-		languages.menu = Menu("Languages", languages.transform, Button("English", () => languages.SelectLanguage("en")));
-		languages.container = languages.menu.gameObject;
-		main.languageMenu = languages;
+		main.languageMenu = LanguageMenu(canvas.transform);
 	}
 	#endregion
 
 	#region Building blocks
+	/// <summary>A menu overlay, hidden until opened: its Image is the background the menus fade.</summary>
+	private static T Overlay<T>(string name, Transform parent) where T : Component
+	{
+		T overlay = Component<T>(name, parent, false);
+		overlay.gameObject.AddComponent<Image>();
+		return overlay;
+	}
+
+	private static LanguageChoiceMenu LanguageMenu(Transform parent)
+	{
+		LanguageChoiceMenu languages = Overlay<LanguageChoiceMenu>("LanguageChoiceMenu", parent);
+		languages.menu = Menu("Languages", languages.transform, Button("English", () => languages.SelectLanguage("en")));
+		languages.container = languages.menu.gameObject;
+		return languages;
+	}
+
 	private static (string, UnityAction) Button(string label, UnityAction onClick) => (label, onClick);
 
 	private static void Camera()

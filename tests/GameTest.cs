@@ -21,10 +21,13 @@ public abstract class GameTest : IDisposable
 		foreach (MonoBehaviour kept in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()) UnityEngine.Object.DestroyImmediate(kept.gameObject);
 		Engine.BeginScene("Test");
 		ResourceLoader loader = new GameObject("ResourceLoader").AddComponent<ResourceLoader>();
-		loader.defaultResources = JsonSerializer.Deserialize<ResourceLoader.Resource[]>(Resources.Load<TextAsset>("resources").text, new JsonSerializerOptions { IncludeFields = true });
+		loader.defaultResources = ResourceDefinitions();
 		Engine.EndScene();
 		NewProfile();
 	}
+
+	/// <summary>The resource definitions the scenes' ResourceLoader holds, read from src/Resources/resources.json as the host reads them.</summary>
+	public static ResourceLoader.Resource[] ResourceDefinitions() => JsonSerializer.Deserialize<ResourceLoader.Resource[]>(Resources.Load<TextAsset>("resources").text, new JsonSerializerOptions { IncludeFields = true });
 
 	/// <summary>Forgets the profile in memory, as a new start of the program does; the next getInstance loads the save.</summary>
 	protected static Profile NewProfile()

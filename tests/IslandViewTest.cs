@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text.Json;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -84,7 +83,7 @@ public abstract class IslandViewTest : GameTest, IDisposable
 	{
 		Engine.BeginScene("MapScene");
 		(prefabs = new GameObject("Prefabs")).SetActive(false);
-		Make<ResourceLoader>("ResourceLoader").defaultResources = JsonSerializer.Deserialize<ResourceLoader.Resource[]>(Resources.Load<TextAsset>("resources").text, new JsonSerializerOptions { IncludeFields = true });
+		Make<ResourceLoader>("ResourceLoader").defaultResources = GameTest.ResourceDefinitions();
 		Make<Camera>("Main Camera").tag = "MainCamera";
 		Make<MusicHandler>("MusicHandler").musicSource = Make<AudioSource>("Source");
 		Make<MusicHolder>("MusicHolder");

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Text.Json;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -82,7 +81,7 @@ internal static class MenuScenes
 	{
 		Engine.BeginScene("MainMenuScene");
 		Common();
-		Make<ResourceLoader>("ResourceLoader").defaultResources = JsonSerializer.Deserialize<ResourceLoader.Resource[]>(Resources.Load<TextAsset>("resources").text, new JsonSerializerOptions { IncludeFields = true });
+		Make<ResourceLoader>("ResourceLoader").defaultResources = GameTest.ResourceDefinitions();
 		Canvas canvas = Make<Canvas>("Canvas");
 		ModalMenu modal = Make<ModalMenu>("ModalMenu", canvas.transform);
 		modal.yesButton.onClick.AddListener(modal.Confirm);

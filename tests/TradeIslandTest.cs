@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
-using System.Text.Json;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -47,7 +46,7 @@ public abstract class TradeIslandTest : GameTest
 		prefabs = Obj("Prefabs", null, false).transform;
 		Make<Camera>("Main Camera").tag = "MainCamera";
 		ResourceLoader loader = Make<ResourceLoader>("ResourceLoader");
-		loader.defaultResources = JsonSerializer.Deserialize<ResourceLoader.Resource[]>(Resources.Load<TextAsset>("resources").text, new JsonSerializerOptions { IncludeFields = true });
+		loader.defaultResources = GameTest.ResourceDefinitions();
 		Make<MenuManager>("MenuManager");
 		if (MusicHandler.currentHandler == null) Make<MusicHandler>("MusicHandler");
 		if (MusicHolder.instance == null) Make<MusicHolder>("MusicHolder");

@@ -64,7 +64,7 @@ namespace UnityEngine
 			return name;
 		}
 
-		/// <summary>Copies the object after it was shallow-cloned by Instantiate.</summary>
+		/// <summary>Gives a shallow copy made by Instantiate its own identity, alive.</summary>
 		internal void RenewIdentity()
 		{
 			instanceId = nextInstanceId++;
