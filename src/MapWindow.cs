@@ -57,6 +57,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 	private     bool   towing;
 
 	public ShipInfoMenu infomenu;
+	public DefeatMenu defeatMenu;
 
 	public List<GameObject> islands = new List<GameObject>();
 
@@ -239,6 +240,8 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 		if (!Profile.getInstance().activeSession.getPlayerShip().hasFuel()) {
 			TowToPortOffer();
 		}
+
+		if (SceneManager.GetActiveScene().name == "NavigationScene") Show(false, true, true, -1, null);
 	}
 
 	bool closing;
@@ -1453,6 +1456,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 		           .GetValue(ResourceHolder.RESOURCE_TYPE.GOLD) < 0) {
 			SingletonTemplate<ObserverEngine>.instance.SendGameMessage(
 				"GAME_STATE", new ObserverEngine.ObserverMessage("GAME_DEFEAT"));
+			defeatMenu.Show(true, 0);
 		}
 	}
 

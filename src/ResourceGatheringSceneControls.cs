@@ -70,6 +70,7 @@ public class ResourceGatheringSceneControls : MonoBehaviour, ObserverEngine.Obse
 
     Profile p;
     public BottomActionMenu bottomActionMenu;
+    public DefeatMenu defeatMenu;
     private void Awake()
     {
         p = Profile.getInstance();
@@ -551,6 +552,8 @@ public class ResourceGatheringSceneControls : MonoBehaviour, ObserverEngine.Obse
         else if (message.key == "GAME_VICTORY" || message.key == "GAME_DEFEAT")
         {
             selectedBuildingDisplay.gameObject.SetActive(false);
+            if (message.key == "GAME_DEFEAT") defeatMenu.Show(true, 0);
+            else LocalMapScene.instance.campaignVictoryMenu.Show();
         }
     }
 

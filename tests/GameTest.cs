@@ -1,24 +1,34 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>The game as the start program joins it: a fresh scene with the resource definitions, an empty save folder and a new profile.</summary>
+/// <summary>
+/// The game as the start program (host/) runs it: an empty save folder and a new profile; scenes are built by the start's
+/// own builders (Load), frames played and keys pressed as the start does (Play, Key). Fails on exceptions the engine logs.
+/// </summary>
 public abstract class GameTest : IDisposable
 {
 	/// <summary>One save folder for the run: the profile fixes its save path once.</summary>
 	protected static readonly string saveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
+	private readonly TextWriter console = Console.Out;
+
+	/// <summary>What the game and the start printed during the test.</summary>
+	protected readonly StringWriter log = new StringWriter();
+
 	protected GameTest()
 	{
+		Console.SetOut(log);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", saveFolder);
 		if (Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
 		Directory.CreateDirectory(saveFolder);
-		foreach (MonoBehaviour kept in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()) UnityEngine.Object.DestroyImmediate(kept.gameObject);
+		DG.Tweening.DOTween.Clear();
+		Time.timeScale = 1f;
+		foreach (Transform kept in UnityEngine.Object.FindObjectsOfType<Transform>()) if (kept.parent == null) UnityEngine.Object.DestroyImmediate(kept.gameObject);
 		Engine.BeginScene("Test");
 		ResourceLoader loader = new GameObject("ResourceLoader").AddComponent<ResourceLoader>();
 		loader.defaultResources = ResourceDefinitions();
@@ -26,8 +36,8 @@ public abstract class GameTest : IDisposable
 		NewProfile();
 	}
 
-	/// <summary>The resource definitions the scenes' ResourceLoader holds, read from src/Resources/resources.json as the host reads them.</summary>
-	public static ResourceLoader.Resource[] ResourceDefinitions() => JsonSerializer.Deserialize<ResourceLoader.Resource[]>(Resources.Load<TextAsset>("resources").text, new JsonSerializerOptions { IncludeFields = true });
+	/// <summary>The resource definitions the scenes' ResourceLoader holds, as the start reads them.</summary>
+	public static ResourceLoader.Resource[] ResourceDefinitions() => Scenes.ResourceDefinitions();
 
 	/// <summary>Forgets the profile in memory, as a new start of the program does; the next getInstance loads the save.</summary>
 	protected static Profile NewProfile()
@@ -44,8 +54,38 @@ public abstract class GameTest : IDisposable
 		for (int i = 0; i < count; i++) Engine.Step(1f / 60f);
 	}
 
-	public void Dispose()
+	/// <summary>Loads the scene as the start does, with its builder, and plays its first frame.</summary>
+	protected void Load(string scene)
 	{
+		Assert.True(Scenes.Build(scene), "the start builds no " + scene);
+		Play(1);
+	}
+
+	/// <summary>Plays frames as the start does: a scene the game asks for is loaded.</summary>
+	protected void Play(int frames = 60)
+	{
+		Program.Play(frames);
+		NoException();
+	}
+
+	/// <summary>Presses keys as the start reads them from standard input, one line each (`right 5` holds it five frames).</summary>
+	protected void Key(params string[] lines)
+	{
+		foreach (string line in lines) Program.Key(line);
+		NoException();
+	}
+
+	/// <summary>Fails on an exception the engine logged (it logs them and plays on).</summary>
+	protected void NoException()
+	{
+		string text = log.ToString();
+		int at = text.IndexOf("Error: System.");
+		Assert.True(at < 0, at < 0 ? "" : text.Substring(at, Math.Min(800, text.Length - at)));
+	}
+
+	public virtual void Dispose()
+	{
+		Console.SetOut(console);
 		Engine.BeginScene("None");
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Rewired: a Player's actions read a state the start program sets (nothing pressed by default); a press is held for the frames asked (one by default) and released on the frame after; an axis value lasts one frame.
+// Stand-in for Rewired: a Player's actions read a state the start program sets (nothing pressed by default); a press is held for the frames asked (one by default) and released on the frame after; an axis value lasts the frames asked (one by default).
 using System.Collections.Generic;
 
 namespace Rewired
@@ -11,6 +11,9 @@ namespace Rewired
 		private readonly HashSet<string> down = new HashSet<string>();
 
 		private readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+
+		/// <summary>Axes set: frames they keep their value after this one.</summary>
+		private readonly Dictionary<string, int> axisFrames = new Dictionary<string, int>();
 
 		internal Player(int id)
 		{
@@ -59,10 +62,11 @@ namespace Rewired
 			down.Add(actionName);
 		}
 
-		/// <summary>Stand-in only: the action's axis reads value (-1..1) during the next frame.</summary>
-		public void SetAxis(string actionName, float value)
+		/// <summary>Stand-in only: the action's axis reads value (-1..1) during the next frames (one by default).</summary>
+		public void SetAxis(string actionName, float value, int frames = 1)
 		{
 			axes[actionName] = value;
+			axisFrames[actionName] = frames - 1;
 		}
 
 		internal void EndFrame()
@@ -73,7 +77,12 @@ namespace Rewired
 				if (held[action] > 0) held[action]--;
 				else held.Remove(action);
 			}
-			axes.Clear();
+			foreach (string axis in new List<string>(axisFrames.Keys))
+			{
+				if (axisFrames[axis]-- > 0) continue;
+				axisFrames.Remove(axis);
+				axes.Remove(axis);
+			}
 		}
 
 		public sealed class ControllerHelper

@@ -1,4 +1,4 @@
-// Stand-in for Rewired: ReInput with its players and the controllers present (keyboard and mouse read UnityEngine.Input; no joysticks).
+// Stand-in for Rewired: ReInput with its players and the controllers present (keyboard and mouse read UnityEngine.Input; a joystick only when the start program connects one).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -89,12 +89,12 @@ namespace Rewired
 		public Vector2 screenPosition => Input.mousePosition;
 	}
 
-	/// <summary>A gamepad; none is connected in the stand-in.</summary>
+	/// <summary>A gamepad; none is connected unless the start program adds one to ReInput.controllers.Joysticks. Its buttons are the actions pressed for player 0.</summary>
 	public sealed class Joystick : Controller
 	{
 		public override ControllerType type => ControllerType.Joystick;
 
-		public override bool GetAnyButton() => false;
+		public override bool GetAnyButton() => ReInput.players.GetPlayer(0).GetAnyButton() || ReInput.players.GetPlayer(0).GetAnyNegativeButton();
 	}
 
 	/// <summary>A controller's map of actions to elements; the stand-in loads none.</summary>

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: UnityEngine.Events, events whose Invoke calls their listeners.
+// Stand-in for the Unity engine: UnityEngine.Events, events whose Invoke calls their listeners. Listeners added while a scene is built are the inspector's (persistent): Instantiate copies them, pointed at the copy's own components, and RemoveAllListeners keeps them, as in the engine.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -9,13 +10,28 @@ namespace UnityEngine.Events
 
 	public abstract class UnityEventBase
 	{
+		/// <summary>A new event of the same type holding the persistent listeners, each pointed at remap(its target).</summary>
+		internal abstract UnityEventBase CopyPersistent(Func<object, object> remap);
+
+		internal static List<T> Remapped<T>(List<T> calls, Func<object, object> remap) where T : Delegate
+		{
+			List<T> copy = new List<T>();
+			foreach (T call in calls)
+			{
+				object target = call.Target == null ? null : remap(call.Target);
+				copy.Add(ReferenceEquals(target, call.Target) ? call : (T)Delegate.CreateDelegate(typeof(T), target, call.Method));
+			}
+			return copy;
+		}
 	}
 
 	public class UnityEvent : UnityEventBase
 	{
+		private List<UnityAction> persistent = new List<UnityAction>();
+
 		private readonly List<UnityAction> listeners = new List<UnityAction>();
 
-		public void AddListener(UnityAction call) => listeners.Add(call);
+		public void AddListener(UnityAction call) => (Engine.loadingScene ? persistent : listeners).Add(call);
 
 		public void RemoveListener(UnityAction call) => listeners.Remove(call);
 
@@ -23,15 +39,25 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
+			foreach (UnityAction call in persistent.ToArray()) call();
 			foreach (UnityAction call in listeners.ToArray()) call();
+		}
+
+		internal override UnityEventBase CopyPersistent(Func<object, object> remap)
+		{
+			UnityEvent copy = (UnityEvent)Activator.CreateInstance(GetType());
+			copy.persistent = Remapped(persistent, remap);
+			return copy;
 		}
 	}
 
 	public class UnityEvent<T0> : UnityEventBase
 	{
+		private List<UnityAction<T0>> persistent = new List<UnityAction<T0>>();
+
 		private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
-		public void AddListener(UnityAction<T0> call) => listeners.Add(call);
+		public void AddListener(UnityAction<T0> call) => (Engine.loadingScene ? persistent : listeners).Add(call);
 
 		public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
 
@@ -39,7 +65,15 @@ namespace UnityEngine.Events
 
 		public void Invoke(T0 arg0)
 		{
+			foreach (UnityAction<T0> call in persistent.ToArray()) call(arg0);
 			foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0);
+		}
+
+		internal override UnityEventBase CopyPersistent(Func<object, object> remap)
+		{
+			UnityEvent<T0> copy = (UnityEvent<T0>)Activator.CreateInstance(GetType());
+			copy.persistent = Remapped(persistent, remap);
+			return copy;
 		}
 	}
 }

@@ -206,8 +206,15 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
+	public struct Scene
+	{
+		public string name;
+	}
+
 	public static class SceneManager
 	{
+		public static Scene GetActiveScene() => new Scene { name = Engine.activeScene };
+
 		public static void LoadScene(string sceneName)
 		{
 			Engine.requestedScene = sceneName;

@@ -131,9 +131,9 @@ namespace UnityEngine
 					{
 						field.SetValue(component, mapped);
 					}
-					else if (value is Events.UnityEventBase)
+					else if (value is Events.UnityEventBase unityEvent)
 					{
-						field.SetValue(component, Activator.CreateInstance(value.GetType()));
+						field.SetValue(component, unityEvent.CopyPersistent(target => target is Object t && map.TryGetValue(t, out Object m) ? m : target));
 					}
 					else if (value is IList list && list.GetType().IsGenericType)
 					{

@@ -1,0 +1,149 @@
+// The start's scenes: each builds the objects, components, inspector references and button wiring that the scene file
+// would hold, as the engine loads it; art is blank. The tests build their scenes through these too.
+using System.Text.Json;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Blocks;
+
+public static partial class Scenes
+{
+	/// <summary>Loads the scene as the engine does: the previous scene's objects go (those kept with DontDestroyOnLoad stay), the new ones wake. False for a scene the start does not know.</summary>
+	public static bool Build(string scene)
+	{
+		Engine.BeginScene(scene);
+		switch (scene)
+		{
+			case "LoadingScene": Loading(); break;
+			case "MainMenuScene": MainMenu(); break;
+			case "MapScene": Island(); break;
+			case "NavigationScene": Navigation(); break;
+			default: Engine.EndScene(); return false;
+		}
+		Engine.EndScene();
+		return true;
+	}
+
+	/// <summary>The resource definitions the scenes' ResourceLoader holds in the inspector, read from src/Resources/resources.json.</summary>
+	public static ResourceLoader.Resource[] ResourceDefinitions() => JsonSerializer.Deserialize<ResourceLoader.Resource[]>(Resources.Load<TextAsset>("resources").text, new JsonSerializerOptions { IncludeFields = true });
+
+	/// <summary>What every scene of the game holds: camera, menu manager, resource definitions, music (kept once made).</summary>
+	private static ResourceLoader Common()
+	{
+		Camera();
+		Component<MenuManager>("MenuManager");
+		ResourceLoader loader = Component<ResourceLoader>("ResourceLoader");
+		loader.defaultResources = ResourceDefinitions();
+		if (!MusicHandler.currentHandler)
+		{
+			MusicHandler music = Component<MusicHandler>("MusicHandler");
+			music.musicSource = music.gameObject.AddComponent<AudioSource>();
+		}
+		if (!MusicHolder.instance) Component<MusicHolder>("MusicHolder");
+		return loader;
+	}
+
+	private static void Loading()
+	{
+		Camera();
+		Component<MenuManager>("MenuManager");
+		Component<ControllerEngine>("ControllerEngine");
+		Component<Fader>("Fader");
+		Canvas canvas = Component<Canvas>("Canvas");
+		LoadingIndicator indicator = Component<LoadingIndicator>("LoadingIndicator", canvas.transform);
+		indicator.parentCanvas = canvas;
+		indicator.loadingIcon = Object("Icon", indicator.transform);
+		indicator.loadingText = Component<TextMeshProUGUI>("Text", indicator.transform);
+
+		LoadingScene loading = Component<LoadingScene>("LoadingScene", canvas.transform);
+		loading.mainCanvas = canvas;
+		loading.gameCursor = new Texture2D(1, 1);
+		loading.progressBarFront = Component<Image>("ProgressBarFront", Object("ProgressBar", canvas.transform).transform);
+		loading.anyButtonPanel.SetActive(false);
+		loading.languageChoiceMenu = LanguageMenu(canvas.transform);
+	}
+
+	private static void MainMenu()
+	{
+		Common();
+		Canvas canvas = Component<Canvas>("Canvas");
+		ModalMenu(canvas.transform);
+
+		MainMenuScene main = Component<MainMenuScene>("MainMenuScene", canvas.transform);
+		main.mainCanvas = canvas;
+		main.verticalAdjustableElements = new[]
+		{
+			Component<SamePositionRandomFloat>("Ship", canvas.transform),
+			Component<SamePositionRandomFloat>("Cloud", canvas.transform),
+			Component<SamePositionRandomFloat>("Island", canvas.transform)
+		};
+		main.mainMenu = Menu("MainMenu", canvas.transform, Button("Play", main.SelectSession), Button("Settings", main.OpenSettings), Button("Exit", main.ExitGame));
+		main.mainMenu.gameObject.SetActive(false);
+		GameObject sessions = Object("SessionSelection", canvas.transform, false);
+		sessions.AddComponent<Image>();
+		SessionChoiceMenu choice = null;
+		main.sessionSelectionMenu = Menu("Slots", sessions.transform, Button("Slot 1", () => choice.SelectSession(0)), Button("Slot 2", () => choice.SelectSession(1)),
+			Button("Slot 3", () => choice.SelectSession(2)), Button("Back", () => choice.Back()));
+		choice = main.sessionSelectionMenu.gameObject.AddComponent<SessionChoiceMenu>();
+		choice.profileSelectionMenu = main.sessionSelectionMenu;
+		choice.sessionInfos = new ProfileInfoDisplay[0];
+		ModeSetupMenu mode = Overlay<ModeSetupMenu>("ModeSetupMenu", canvas.transform);
+		mode.mainCanvas = canvas;
+		mode.sessionChoiceMenu = choice;
+		mode.menu = Menu("Modes", mode.transform, Button("Mode", mode.SwapMode), Button("Length", mode.SwapLength), Button("Tutorial", mode.SwapTutorial),
+			Button("Start", mode.StartGame), Button("Back", mode.Back));
+		mode.modeDescription = Component<TextMeshProUGUI>("Description", mode.menu.transform);
+		mode.modeTypeText = Component<TextMeshProUGUI>("Type", mode.menu.transform);
+		mode.modeLengthText = Component<TextMeshProUGUI>("Length", mode.menu.transform);
+		mode.tutorialText = Component<TextMeshProUGUI>("Tutorial", mode.menu.transform);
+		choice.modeSetupMenu = mode;
+		SandboxSetupMenu sandbox = Overlay<SandboxSetupMenu>("SandboxSetupMenu", canvas.transform);
+		sandbox.modeSetupMenu = mode;
+		sandbox.menu = Menu("Sandbox", sandbox.transform, Button("Ship", sandbox.SwapShip), Button("Gold", sandbox.SwapGold), Button("Stable prices", sandbox.SwapStablePrices),
+			Button("Maintenance", sandbox.SwapMaintenance), Button("Free fast-forward", sandbox.SwapFreeFF), Button("Start", sandbox.StartGame), Button("Back", sandbox.Back));
+		sandbox.shipText = Component<TextMeshProUGUI>("Ship", sandbox.menu.transform);
+		sandbox.goldText = Component<TextMeshProUGUI>("Gold", sandbox.menu.transform);
+		sandbox.stablePricesText = Component<TextMeshProUGUI>("StablePrices", sandbox.menu.transform);
+		sandbox.maintenanceText = Component<TextMeshProUGUI>("Maintenance", sandbox.menu.transform);
+		sandbox.freeFFText = Component<TextMeshProUGUI>("FreeFF", sandbox.menu.transform);
+		mode.sandboxMenu = sandbox;
+		main.settingsMenu = Settings(canvas.transform);
+		main.languageMenu = LanguageMenu(canvas.transform);
+	}
+
+	/// <summary>The settings hub with its game and graphics pages, as the main menu and the pause menu hold it.</summary>
+	internal static SettingsMenu Settings(Transform canvas)
+	{
+		SettingsMenu settings = Overlay<SettingsMenu>("SettingsMenu", canvas);
+		settings.menu = Menu("Settings", settings.transform, Button("Back", settings.Close));
+		return settings;
+	}
+
+	/// <summary>The defeat screen the island view and the world map hold: its one button goes back to the main menu.</summary>
+	internal static DefeatMenu Defeat(Canvas canvas)
+	{
+		DefeatMenu defeat = Overlay<DefeatMenu>("DefeatMenu", canvas.transform);
+		defeat.canvas = canvas;
+		defeat.defeatMenu = Menu("Defeat", defeat.transform, Button("Back to menu", defeat.BackToMenu));
+		defeat.defeatMenuContainer = defeat.defeatMenu.gameObject;
+		defeat.defeatMessage.transform.SetParent(defeat.defeatMenu.transform, false);
+		return defeat;
+	}
+
+	private static LanguageChoiceMenu LanguageMenu(Transform parent)
+	{
+		LanguageChoiceMenu languages = Overlay<LanguageChoiceMenu>("LanguageChoiceMenu", parent);
+		languages.menu = Menu("Languages", languages.transform, Button("English", () => languages.SelectLanguage("en")));
+		languages.container = languages.menu.gameObject;
+		return languages;
+	}
+
+	/// <summary>The yes/no dialog every scene holds.</summary>
+	private static ModalMenu ModalMenu(Transform canvas)
+	{
+		ModalMenu modal = Component<ModalMenu>("ModalMenu", canvas);
+		modal.yesButton.onClick.AddListener(modal.Confirm);
+		modal.noButton.onClick.AddListener(modal.Cancel);
+		return modal;
+	}
+}
