@@ -3,6 +3,7 @@
 using System.Text.Json;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using static Blocks;
 
@@ -77,7 +78,12 @@ public static partial class Scenes
 			Component<SamePositionRandomFloat>("Cloud", canvas.transform),
 			Component<SamePositionRandomFloat>("Island", canvas.transform)
 		};
-		main.mainMenu = Menu("MainMenu", canvas.transform, Button("Play", main.SelectSession), Button("Settings", main.OpenSettings), Button("Exit", main.ExitGame));
+		CreditsMenu credits = Overlay<CreditsMenu>("Credits", canvas.transform);
+		credits.creditMenu = Menu("CreditsMenu", credits.transform, Button("Back", credits.Close));
+		credits.creditMenu.onCancelButton.AddListener(credits.Close);
+		main.mainMenu = Menu("MainMenu", canvas.transform, Button("Play", main.SelectSession), Button("Settings", main.OpenSettings), Button("Exit", main.ExitGame),
+			Button("Language", main.ChooseLanguage), Button("Credits", credits.Open));
+		main.languageText = main.mainMenu.rows[3].buttons[0].GetComponentInChildren<TextMeshProUGUI>();
 		main.mainMenu.gameObject.SetActive(false);
 		GameObject sessions = Object("SessionSelection", canvas.transform, false);
 		sessions.AddComponent<Image>();
@@ -87,11 +93,15 @@ public static partial class Scenes
 		choice = main.sessionSelectionMenu.gameObject.AddComponent<SessionChoiceMenu>();
 		choice.profileSelectionMenu = main.sessionSelectionMenu;
 		choice.sessionInfos = new ProfileInfoDisplay[0];
+		main.sessionSelectionMenu.onCancelButton.AddListener(choice.Back);
 		ModeSetupMenu mode = Overlay<ModeSetupMenu>("ModeSetupMenu", canvas.transform);
 		mode.mainCanvas = canvas;
 		mode.sessionChoiceMenu = choice;
 		mode.menu = Menu("Modes", mode.transform, Button("Mode", mode.SwapMode), Button("Length", mode.SwapLength), Button("Tutorial", mode.SwapTutorial),
 			Button("Start", mode.StartGame), Button("Back", mode.Back));
+		mode.menu.onleftButton.AddListener(mode.OnLeft);
+		mode.menu.onRightButton.AddListener(mode.OnRight);
+		mode.menu.onCancelButton.AddListener(mode.Back);
 		mode.modeDescription = Component<TextMeshProUGUI>("Description", mode.menu.transform);
 		mode.modeTypeText = Component<TextMeshProUGUI>("Type", mode.menu.transform);
 		mode.modeLengthText = Component<TextMeshProUGUI>("Length", mode.menu.transform);
@@ -101,6 +111,7 @@ public static partial class Scenes
 		sandbox.modeSetupMenu = mode;
 		sandbox.menu = Menu("Sandbox", sandbox.transform, Button("Ship", sandbox.SwapShip), Button("Gold", sandbox.SwapGold), Button("Stable prices", sandbox.SwapStablePrices),
 			Button("Maintenance", sandbox.SwapMaintenance), Button("Free fast-forward", sandbox.SwapFreeFF), Button("Start", sandbox.StartGame), Button("Back", sandbox.Back));
+		sandbox.menu.onCancelButton.AddListener(sandbox.Back);
 		sandbox.shipText = Component<TextMeshProUGUI>("Ship", sandbox.menu.transform);
 		sandbox.goldText = Component<TextMeshProUGUI>("Gold", sandbox.menu.transform);
 		sandbox.stablePricesText = Component<TextMeshProUGUI>("StablePrices", sandbox.menu.transform);
@@ -108,6 +119,7 @@ public static partial class Scenes
 		sandbox.freeFFText = Component<TextMeshProUGUI>("FreeFF", sandbox.menu.transform);
 		mode.sandboxMenu = sandbox;
 		main.settingsMenu = Settings(canvas.transform);
+		Component<UILookup>("UILookup").customMouseCursor = new Texture2D(1, 1);
 		main.languageMenu = LanguageMenu(canvas.transform);
 	}
 
@@ -115,8 +127,57 @@ public static partial class Scenes
 	internal static SettingsMenu Settings(Transform canvas)
 	{
 		SettingsMenu settings = Overlay<SettingsMenu>("SettingsMenu", canvas);
-		settings.menu = Menu("Settings", settings.transform, Button("Back", settings.Close));
+		settings.menu = Menu("Settings", settings.transform, Button("Game", settings.OpenGameSettings), Button("Graphics", settings.OpenGraphicSettings), Button("Back", settings.Close));
+		settings.menu.onCancelButton.AddListener(settings.Close);
+
+		GameSettingsMenu game = settings.gameSettingsMenu = Overlay<GameSettingsMenu>("GameSettingsMenu", canvas);
+		game.menu = Menu("GameSettings", game.transform);
+		Rows(game.menu, Toggle(game.upgradeDisplayToggle, game.upgradeDisplayText, game.ChangeUpgradeInfoDisplay), Toggle(game.dockingAnimToggle, game.dockingText, game.ChangeDockingAnim),
+			Toggle(game.showWeeklySummaryToggle, game.weeklySummaryText, game.ChangeWeeklyStatus), Toggle(game.fixedIslandScrollToggle, game.fixedIslandScrollText, game.ChangeFixedScrollToggle),
+			Slider(game.mousewheelSensitivitySlider, game.mouseWheelText, 1, 20, game.ChangeMouseWheelSensitivity),
+			Slider(game.islandViewSensitivitySlider, game.islandSensitivityText, 1, 20, game.ChangeIslandScrollSensitivity), MenuButton("Back", game.transform, game.Close));
+		game.menu.onCancelButton.AddListener(game.Close);
+
+		GraphicSettingsMenu graphics = settings.graphicSettingsMenu = Overlay<GraphicSettingsMenu>("GraphicSettingsMenu", canvas);
+		graphics.menu = Menu("GraphicSettings", graphics.transform);
+		UnityEngine.Object.DestroyImmediate(graphics.resolutionButton.gameObject);
+		graphics.resolutionButton = MenuButton("Apply resolution", graphics.transform, graphics.ApplyResolution);
+		Rows(graphics.menu, Slider(graphics.resolutionSlider, graphics.selectedResolutionText, 0, 0, graphics.ChangeResolution), graphics.resolutionButton,
+			Slider(graphics.displaySlider, graphics.selectedDisplayText, 0, 0, graphics.ChangeDisplay), MenuButton("Apply display", graphics.transform, graphics.ApplyMonitor),
+			MenuButton("Fullscreen", graphics.transform, graphics.ToggleFullscreen), Slider(graphics.framerateCapSlider, graphics.selectedFramerateCapText, 0, 0, graphics.ChangeFramerateCap),
+			Slider(graphics.disableCustomCursorSlider, graphics.customCursorText, 0, 1, graphics.ChangeCustomCursor), MenuButton("Back", graphics.transform, graphics.Close));
+		graphics.menu.onCancelButton.AddListener(graphics.Close);
 		return settings;
+	}
+
+	/// <summary>Sets the menu's rows: one control a row in the order given, each moved into the menu's container.</summary>
+	private static void Rows(GamepadMultiRowMenu menu, params Selectable[] controls)
+	{
+		menu.rows = new GamepadMultiRowMenu.ButtonRow[controls.Length];
+		for (int i = 0; i < controls.Length; i++)
+		{
+			controls[i].transform.SetParent(menu.transform.GetChild(0), false);
+			menu.rows[i] = new GamepadMultiRowMenu.ButtonRow { buttons = new Selectable[] { controls[i] } };
+		}
+	}
+
+	/// <summary>A settings row: the toggle with its label on it; switching it (confirm) calls the handler.</summary>
+	private static Toggle Toggle(Toggle toggle, TMP_Text label, UnityAction changed)
+	{
+		label.transform.SetParent(toggle.transform, false);
+		toggle.onValueChanged.AddListener(on => changed());
+		return toggle;
+	}
+
+	/// <summary>A settings row: the slider (whole steps from min to max, left/right move it) with its label on it; a change calls the handler.</summary>
+	private static Slider Slider(Slider slider, TMP_Text label, float min, float max, UnityAction changed)
+	{
+		label.transform.SetParent(slider.transform, false);
+		slider.minValue = min;
+		slider.maxValue = max;
+		slider.wholeNumbers = true;
+		slider.onValueChanged.AddListener(value => changed());
+		return slider;
 	}
 
 	/// <summary>The defeat screen the island view and the world map hold: its one button goes back to the main menu.</summary>

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class Job02NewGameTests : GameTest
@@ -5,10 +6,10 @@ public class Job02NewGameTests : GameTest
 	[Fact]
 	public void The_first_play_starts_a_ten_by_ten_campaign_in_the_first_slot_and_loads_the_island()
 	{
-		MainMenuScene main = MenuScenes.MainMenu();
-		Frames(3);
-		main.SelectSession();
-		Assert.Equal("MapScene", MenuScenes.RequestedScene());
+		Load("MainMenuScene");
+		Play(60);
+		Key("confirm");
+		PlayUntil("MapScene");
 		Profile p = Profile.getInstance();
 		GameSession s = p.sessions[0];
 		Assert.Same(s, p.activeSession);
@@ -26,35 +27,23 @@ public class Job02NewGameTests : GameTest
 		Profile p = Profile.getInstance();
 		p.startedFirstGame = true;
 		p.sessions[0].gameStarted = true;
-		SessionChoiceMenu choice = OpenSlots();
-		ModeSetupMenu mode = choice.modeSetupMenu;
-		choice.SelectSession(1);
-		Frames(3);
-		Assert.True(MenuManager.currentManager.isOpen(mode.menu));
-		for (int i = 0; i < 4; i++) mode.SwapMode();
-		mode.SwapLength();
-		mode.StartGame();
-		Assert.Equal("MapScene", MenuScenes.RequestedScene());
+		OpenSlots();
+		Key("down", "confirm");
+		Assert.True(MenuManager.currentManager.isOpen(Object.FindObjectOfType<ModeSetupMenu>().menu));
+		Key("right", "right", "right", "right", "down", "right", "down", "down", "confirm");
+		PlayUntil("MapScene");
 		GameSession s = p.sessions[1];
 		Assert.Same(s, p.activeSession);
 		Assert.Equal(10000, s.GetMajorGoal(Wincondition.ConditionType.GET_RICH).targetProgress);
 		Assert.Equal(8, s.currentMap.mapTileWidth);
 		Assert.Equal(GameSession.TUTORIAL_STEP.TASK_SELL_DONE, s.tutorialStep);
 
-		choice = OpenSlots();
-		mode = choice.modeSetupMenu;
-		choice.SelectSession(2);
-		Frames(3);
-		for (int i = 0; i < 5; i++) mode.SwapMode();
-		mode.SwapLength();
-		mode.SwapTutorial();
-		mode.StartGame();
-		Frames(3);
-		Assert.True(MenuManager.currentManager.isOpen(mode.sandboxMenu.menu));
-		mode.sandboxMenu.SwapShip();
-		mode.sandboxMenu.SwapGold();
-		mode.sandboxMenu.StartGame();
-		Assert.Equal("MapScene", MenuScenes.RequestedScene());
+		OpenSlots();
+		Key("down", "down", "confirm");
+		Key("left", "down", "right", "down", "confirm", "down", "confirm");
+		Assert.True(MenuManager.currentManager.isOpen(Object.FindObjectOfType<SandboxSetupMenu>().menu));
+		Key("confirm", "down", "confirm", "down", "down", "down", "down", "confirm");
+		PlayUntil("MapScene");
 		s = p.sessions[2];
 		Assert.Equal(Wincondition.ConditionType.NONE, s.currentMap.gamemodeSettings.wincondition.conditionType);
 		Assert.Equal(8, s.currentMap.mapTileWidth);
@@ -62,18 +51,25 @@ public class Job02NewGameTests : GameTest
 		Assert.Equal(ShipData.SHIP_TYPE.SMOL, s.getPlayerShip().shipType);
 		Assert.Equal(GameSession.TUTORIAL_STEP.START_SHOW_INTRO, s.tutorialStep);
 
-		OpenSlots().SelectSession(0);
-		Assert.Equal("MapScene", MenuScenes.RequestedScene());
+		OpenSlots();
+		Key("confirm");
+		PlayUntil("MapScene");
 		Assert.Same(p.sessions[0], p.activeSession);
 	}
 
-	private static SessionChoiceMenu OpenSlots()
+	/// <summary>The main menu's Play once a game was started: the save slots.</summary>
+	private void OpenSlots()
 	{
-		MainMenuScene main = MenuScenes.MainMenu();
-		Frames(3);
-		main.SelectSession();
-		Frames(3);
-		Assert.True(MenuManager.currentManager.isOpen(main.sessionSelectionMenu));
-		return main.sessionSelectionMenu.GetComponent<SessionChoiceMenu>();
+		Load("MainMenuScene");
+		Play(60);
+		Key("confirm");
+		Assert.True(MenuManager.currentManager.isOpen(MainMenuScene.instance.sessionSelectionMenu));
+	}
+
+	/// <summary>Plays frames until the game has loaded the scene.</summary>
+	private void PlayUntil(string scene)
+	{
+		for (int i = 0; i < 300 && Engine.activeScene != scene; i++) Play(1);
+		Assert.Equal(scene, Engine.activeScene);
 	}
 }

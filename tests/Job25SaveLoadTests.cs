@@ -58,10 +58,10 @@ public class Job25SaveLoadTests : GameTest
 		Assert.True(p.restoreBackup);
 		Assert.True(File.Exists(Profile.SAVE_FILE_PATH + "1.bak"));
 		Assert.Equal(150, p.sessions[0].resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
-		MenuScenes.MainMenu();
-		Frames(30);
+		Load("MainMenuScene");
+		Play(60);
 		Assert.True(MenuManager.currentManager.isOpen(ModalMenu.currentMenu));
-		ModalMenu.currentMenu.yesButton.onClick.Invoke();
+		Key("confirm");
 		Assert.False(p.restoreBackup);
 		Assert.Equal(2150, p.sessions[0].resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
 	}

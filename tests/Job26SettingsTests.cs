@@ -6,40 +6,23 @@ public class Job26SettingsTests : GameTest
 	[Fact]
 	public void Settings_changed_in_the_menus_are_saved_on_closing_and_applied_at_the_next_start()
 	{
-		MainMenuScene main = MenuScenes.MainMenu();
-		Frames(3);
-		main.OpenSettings();
-		Frames(3);
-		SettingsMenu menu = main.settingsMenu;
-		Assert.True(MenuManager.currentManager.isOpen(menu.menu));
-		menu.OpenGameSettings();
-		Frames(3);
+		Load("MainMenuScene");
+		Play(60);
+		Key("down", "confirm", "confirm");
+		SettingsMenu menu = MainMenuScene.instance.settingsMenu;
 		GameSettingsMenu game = menu.gameSettingsMenu;
+		Assert.True(MenuManager.currentManager.isOpen(game.menu));
 		Assert.True(game.dockingAnimToggle.isOn && game.upgradeDisplayToggle.isOn);
 		Assert.Equal(10, game.islandViewSensitivitySlider.value);
-		game.dockingAnimToggle.isOn = false;
-		game.ChangeDockingAnim();
-		game.fixedIslandScrollToggle.isOn = true;
-		game.ChangeFixedScrollToggle();
-		game.mousewheelSensitivitySlider.value = 8;
-		game.ChangeMouseWheelSensitivity();
-		game.Close();
-		Frames(3);
-		menu.OpenGraphicSettings();
-		Frames(3);
-		GraphicSettingsMenu graphics = menu.graphicSettingsMenu;
-		graphics.framerateCapSlider.value = 3;
-		graphics.ChangeFramerateCap();
+		Key("down", "confirm", "down", "down", "confirm", "down", "right", "right", "right", "cancel");
+		Assert.Equal("Docking animation: Off", game.dockingText.text);
+		Assert.True(MenuManager.currentManager.isOpen(menu.menu) && !MenuManager.currentManager.isOpen(game.menu));
+
+		Key("down", "confirm", "left", "left", "down", "confirm", "down", "down", "down", "confirm", "down", "right", "right");
 		Assert.Equal(120, Application.targetFrameRate);
-		graphics.resolutionSlider.value = 0;
-		graphics.ChangeResolution();
-		graphics.ApplyResolution();
-		graphics.ToggleFullscreen();
-		graphics.Close();
-		Frames(3);
-		menu.Close();
-		Frames(3);
-		Assert.True(MenuManager.currentManager.isOpen(main.mainMenu));
+		Assert.Equal("1280x720", menu.graphicSettingsMenu.selectedResolutionText.text);
+		Key("cancel", "cancel");
+		Assert.True(MenuManager.currentManager.isOpen(MainMenuScene.instance.mainMenu));
 
 		Settings s = NewProfile().settings;
 		Assert.False(s.dockingAnimations || s.fullScreenMode);
@@ -48,8 +31,8 @@ public class Job26SettingsTests : GameTest
 		Assert.Equal(3, s.frameLimitIndex);
 		Assert.Equal(1280, s.screenW);
 		Application.targetFrameRate = -1;
-		MenuScenes.MainMenu();
-		Frames(3);
+		Load("MainMenuScene");
+		Play(60);
 		Assert.Equal(120, Application.targetFrameRate);
 	}
 }

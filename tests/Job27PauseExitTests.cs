@@ -34,22 +34,22 @@ public class Job27PauseExitTests : GameTest
 	[Fact]
 	public void The_credits_scroll_round_and_close_and_exiting_the_main_menu_saves_and_quits()
 	{
-		MainMenuScene main = MenuScenes.MainMenu();
-		Frames(3);
-		CreditsMenu credits = MenuScenes.Make<CreditsMenu>("Credits", main.transform, false);
-		credits.creditMenu = MenuScenes.Menu("CreditsMenu", credits.transform, 1);
-		credits.creditsText.rectTransform.sizeDelta = new Vector2(0f, 50f);
-		credits.Open();
-		Frames(61);
-		Assert.InRange(credits.creditsText.rectTransform.anchoredPosition.y, -75f, -65f);
-		Frames(250);
+		Load("MainMenuScene");
+		Play(60);
+		Key("up", "confirm");
+		CreditsMenu credits = Object.FindObjectOfType<CreditsMenu>();
+		Assert.True(MenuManager.currentManager.isOpen(credits.creditMenu));
+		float y = credits.creditsText.rectTransform.anchoredPosition.y;
+		Play(60);
+		Assert.InRange(credits.creditsText.rectTransform.anchoredPosition.y - y, 29f, 31f);
+		Play(Mathf.CeilToInt((credits.creditsText.rectTransform.sizeDelta.y - y - 30f) * 2f) + 10);
 		Assert.InRange(credits.creditsText.rectTransform.anchoredPosition.y, -100f, -90f);
-		credits.Close();
-		Frames(3);
+		Key("cancel");
 		Assert.False(credits.gameObject.activeSelf);
+		Assert.True(MenuManager.currentManager.isOpen(MainMenuScene.instance.mainMenu));
 
 		Profile.getInstance().sessions[1].resources.ChangeMoneyBy(42);
-		main.ExitGame();
+		Key("up", "up", "confirm");
 		bool quit = Engine.quitRequested;
 		Engine.quitRequested = false;
 		Assert.True(quit);

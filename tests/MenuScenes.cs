@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>Builds the loading and main-menu scenes' objects as host/Program.cs does; inspector UI parts and art are plain objects.</summary>
+/// <summary>Objects for the pause-menu and tutorial tests, until the start builds MapScene; inspector UI parts and art are plain objects.</summary>
 internal static class MenuScenes
 {
 	public static GameObject Obj(string name, Transform parent = null, bool active = true)
@@ -61,65 +61,6 @@ internal static class MenuScenes
 		MusicHandler music = Make<MusicHandler>("MusicHandler");
 		music.musicSource = music.gameObject.AddComponent<AudioSource>();
 		Make<MusicHolder>("MusicHolder");
-	}
-
-	public static LoadingScene Loading()
-	{
-		Engine.BeginScene("LoadingScene");
-		Common();
-		Canvas canvas = Make<Canvas>("Canvas");
-		LoadingScene loading = Make<LoadingScene>("LoadingScene", canvas.transform);
-		loading.mainCanvas = canvas;
-		loading.progressBarFront = Make<Image>("Front", Obj("ProgressBar", canvas.transform).transform);
-		loading.anyButtonPanel.SetActive(false);
-		loading.languageChoiceMenu = Languages(canvas);
-		Engine.EndScene();
-		return loading;
-	}
-
-	public static MainMenuScene MainMenu()
-	{
-		Engine.BeginScene("MainMenuScene");
-		Common();
-		Make<ResourceLoader>("ResourceLoader").defaultResources = GameTest.ResourceDefinitions();
-		Canvas canvas = Make<Canvas>("Canvas");
-		ModalMenu modal = Make<ModalMenu>("ModalMenu", canvas.transform);
-		modal.yesButton.onClick.AddListener(modal.Confirm);
-		modal.noButton.onClick.AddListener(modal.Cancel);
-
-		MainMenuScene main = Make<MainMenuScene>("MainMenuScene", canvas.transform);
-		main.mainCanvas = canvas;
-		main.verticalAdjustableElements = new[] { Make<SamePositionRandomFloat>("Ship", canvas.transform), Make<SamePositionRandomFloat>("Cloud", canvas.transform), Make<SamePositionRandomFloat>("Island", canvas.transform) };
-		main.mainMenu = Menu("MainMenu", canvas.transform, 3, false);
-		main.sessionSelectionMenu = Menu("Slots", Make<Image>("SessionSelection", canvas.transform, false).transform, 4);
-		SessionChoiceMenu choice = main.sessionSelectionMenu.gameObject.AddComponent<SessionChoiceMenu>();
-		choice.profileSelectionMenu = main.sessionSelectionMenu;
-		choice.sessionInfos = new[] { Make<ProfileInfoDisplay>("Slot1", choice.transform), Make<ProfileInfoDisplay>("Slot2", choice.transform), Make<ProfileInfoDisplay>("Slot3", choice.transform) };
-		ModeSetupMenu mode = choice.modeSetupMenu = Make<ModeSetupMenu>("ModeSetupMenu", canvas.transform, false);
-		mode.mainCanvas = canvas;
-		mode.sessionChoiceMenu = choice;
-		mode.menu = Menu("Modes", mode.transform, 5);
-		mode.sandboxMenu = Make<SandboxSetupMenu>("SandboxSetupMenu", canvas.transform, false);
-		mode.sandboxMenu.menu = Menu("Sandbox", mode.sandboxMenu.transform, 6);
-		mode.sandboxMenu.modeSetupMenu = mode;
-
-		SettingsMenu settings = main.settingsMenu = Make<SettingsMenu>("SettingsMenu", canvas.transform, false);
-		settings.menu = Menu("Settings", settings.transform, 3);
-		settings.gameSettingsMenu = Make<GameSettingsMenu>("GameSettingsMenu", canvas.transform, false);
-		settings.gameSettingsMenu.menu = Menu("Game", settings.gameSettingsMenu.transform, 6);
-		settings.graphicSettingsMenu = Make<GraphicSettingsMenu>("GraphicSettingsMenu", canvas.transform, false);
-		settings.graphicSettingsMenu.menu = Menu("Graphics", settings.graphicSettingsMenu.transform, 5);
-		main.languageMenu = Languages(canvas);
-		Engine.EndScene();
-		return main;
-	}
-
-	private static LanguageChoiceMenu Languages(Canvas canvas)
-	{
-		LanguageChoiceMenu languages = Make<LanguageChoiceMenu>("LanguageChoiceMenu", canvas.transform, false);
-		languages.menu = Menu("Languages", languages.transform, 1);
-		languages.container = languages.menu.gameObject;
-		return languages;
 	}
 
 	/// <summary>Plays frames until the engine is asked for a scene (or the frames run out); the scene's name.</summary>
