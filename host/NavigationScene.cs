@@ -1,5 +1,12 @@
 // NavigationScene, the world map: MapWindow and what it opens.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using static Blocks;
 
 public static partial class Scenes
@@ -7,11 +14,302 @@ public static partial class Scenes
 	private static void Navigation()
 	{
 		Common();
+		UILookup lookup = Component<UILookup>("UILookup");
+		lookup.caravanColors = new[] { Color.red, Color.green, Color.blue, Color.yellow, Color.white };
+		lookup.caravanSprites = lookup.caravanColors.Select(c => new Sprite()).ToArray();
+		lookup.daySprites = lookup.caravanColors.Select(c => new Sprite()).ToArray();
+		Component<AmbientPlayer>("AmbientPlayer");
+		Component<EventSystem>("EventSystem");
+		Canvas canvas = Component<Canvas>("Canvas");
+		Component<ToastPanel>("ToastPanel", canvas.transform);
+		EffectDirector effects = Component<EffectDirector>("EffectDirector", canvas.transform);
+		effects.flyingTextPrefab = Prefab<FlyUpText>("FlyingText").gameObject;
+		effects.gainedResourcePrefab = Prefab<Image>("GainedResource").gameObject;
+		effects.uiSmallBurstParticlePrefab = Prefab<BurstParticle>("SmallBurst").gameObject;
+		effects.uiSmallBurstParticlePrefab.AddComponent<Image>();
+		effects.errorHintPrefab = Hint("ErrorHint");
+		effects.priceHintPrefab = Hint("PriceHint");
+		ModalMenu(canvas.transform);
+		WorldMap(canvas);
 	}
 
 	/// <summary>The world map window with the objects and prefabs it uses, as NavigationScene holds it and MapScene holds a second one for caravan routes.</summary>
 	internal static MapWindow WorldMap(Canvas canvas)
 	{
-		return null;
+		CanvasScaler scaler = Add<CanvasScaler>(canvas.gameObject);
+		GameObject window = Object("MapWindow", canvas.transform);
+		window.AddComponent<Image>();
+		(window.transform as RectTransform).sizeDelta = scaler.referenceResolution;
+		MapWindow map = window.AddComponent<MapWindow>();
+		map.mapWindow = window.transform as RectTransform;
+		map.mainCanvas = canvas;
+		map.mapDisplay = Object("MapDisplay", window.transform).transform as RectTransform;
+		EventTrigger background = map.mapDisplay.gameObject.AddComponent<EventTrigger>();
+		Trigger(background, EventTriggerType.PointerDown, map.OnPointerDown);
+		Trigger(background, EventTriggerType.PointerUp, map.OnPointerUp);
+		map.tileContainer = Object("Tiles", map.mapDisplay).transform as RectTransform;
+		map.tilePrefabs = Enumerable.Repeat(Prefab<UIMapTile>("Tile").gameObject, 12).ToArray();
+		map.leftBorderPrefab = Prefab<Image>("LeftBorder").gameObject;
+		map.bottomBorderPrefab = Prefab<Image>("BottomBorder").gameObject;
+		map.cornerPrefab = Prefab<Image>("Corner").gameObject;
+
+		map.fogOfWar = Component<FogOfWar>("FogOfWar", map.mapDisplay);
+		map.fogOfWar.fogTileTexturePrefab = Prefab<RawImage>("FogTile").gameObject;
+		Texture2D clouds = new Texture2D(198, 198);
+		clouds.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), 198 * 198).ToArray());
+		map.fogOfWar.originalTextures = new[] { new FogOfWar.TextureRow { textures = new[] { clouds } } };
+		map.mapPointContainer = Object("MapPoints", map.mapDisplay);
+		map.mapPointOverlayContainer = Object("MapPointOverlay", map.mapDisplay).transform as RectTransform;
+		map.fogOverlayContainer = Object("FogOverlay", map.mapDisplay).transform as RectTransform;
+		map.caravanOverlayContainer = Object("Caravans", map.mapDisplay).transform as RectTransform;
+		map.playerPathRenderer = Component<AnimatedLineRenderer>("PlayerPath", map.mapDisplay);
+		map.playerPathRenderer.pointPrefab = Prefab<Image>("PathPoint").gameObject;
+		map.playerPathRenderer.pointPrefab.AddComponent<ScalePing>();
+		map.caravanLineRendererPrefab = Prefab<AnimatedLineRenderer>("CaravanRoute").gameObject;
+		map.caravanLineRendererPrefab.GetComponent<AnimatedLineRenderer>().pointPrefab = map.playerPathRenderer.pointPrefab;
+		map.caravanShipPrefab = Prefab<CaravanMapShip>("CaravanShip").gameObject;
+		map.caravanShipPrefab.AddComponent<Image>();
+		map.caravanShipPrefab.AddComponent<Button>().onClick.AddListener(map.caravanShipPrefab.GetComponent<CaravanMapShip>().OnClick);
+		map.shipImage = Component<Image>("Ship", map.mapDisplay);
+		map.shipImage.gameObject.tag = "ship";
+		map.shipImage.gameObject.AddComponent<Revealer>().sight = 60;
+		map.shipImage.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(16, 16);
+		typeof(FogOfWar).GetField("_revealers", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(map.fogOfWar, new List<Revealer> { map.shipImage.GetComponent<Revealer>() });
+		map.eventInteractButton = Component<Button>("EventInteraction", map.mapDisplay, false);
+		map.eventInteractButton.gameObject.AddComponent<Image>();
+		map.eventInteractButton.gameObject.AddComponent<EventInteractionButton>().button = map.eventInteractButton;
+		Add<EventInteractionButton>(map.eventInteractButton.gameObject);
+
+		MapIcon point = Prefab<MapIcon>("MapPoint");
+		(point.transform as RectTransform).sizeDelta = new Vector2(48, 48);
+		BoxCollider2D area = point.gameObject.AddComponent<BoxCollider2D>();
+		area.isTrigger = true;
+		area.size = new Vector2(48, 48);
+		area.offset = new Vector2(24, -24);
+		point.gameObject.AddComponent<Button>().onClick.AddListener(point.OnClick);
+		map.mapPoint = point.gameObject;
+		map.islandIcons = Enum.GetValues(typeof(IslandMapStruct.IslandType)).Cast<IslandMapStruct.IslandType>()
+			.Select(t => new MapWindow.MapPointImage { islandType = t, uiIcon = new Sprite() }).ToArray();
+		map.starMarkPrefab = Prefab<Image>("StarMark").gameObject;
+		map.starMarkPrefabFollowing = Prefab<ObjectFollower>("StarMarkFollowing").gameObject;
+		map.ownedIslandPrefab = Prefab<Image>("OwnedIsland").gameObject;
+		map.mainObjectiveIslandPrefab = Prefab<Image>("MainObjective").gameObject;
+		map.bankTargetPrefab = Prefab<Image>("BankTarget").gameObject;
+		map.objectivePointerPrefab = Prefab<ObjectivePointer>("ObjectivePointer").gameObject;
+		map.notVisitedYetPrefab = Prefab<Image>("NotVisitedYet").gameObject;
+
+		map.eventFactory = Component<EventFactory>("EventFactory", window.transform);
+		map.eventFactory.stormPrefab = MapEvent<StormEvent>("Storm", 80);
+		map.eventFactory.resourceEventPrefabs = new[] { Crate("ScrapCrate", "res_scrap"), Crate("WoodCrate", "res_wood"), Crate("BatteryCrate", "res_battery") };
+
+		map.islandInfoDisplay = Component<IslandDescriptor>("IslandInfo", window.transform, false);
+		map.islandInfoDisplay.gameObject.AddComponent<Image>();
+		map.islandInfoDisplay.islandDescriptorTransform.SetParent(map.islandInfoDisplay.scrollableRect.transform, false);
+		map.islandInfoDisplay.resourceCostPrefab = Prefab<ResourceCostDisplays>("UpgradeCost").gameObject;
+		map.islandInfoDisplay.resourceCostPrefab.GetComponent<ResourceCostDisplays>().resourceDescPrefab = BuildingInfo();
+		map.islandInfoDisplay.questDisplayPrefab = Prefab<QuestDataDisplay>("QuestInfo").gameObject;
+
+		map.ffButton = Component<Image>("FastForward", window.transform).gameObject;
+		EventTrigger ff = map.ffButton.AddComponent<EventTrigger>();
+		Trigger(ff, EventTriggerType.PointerDown, _ => map.FFEnable());
+		Trigger(ff, EventTriggerType.PointerUp, _ => map.FFDisable());
+		map.quickNavButton = MenuButton("Quick navigation", window.transform, map.ShowQuickNavMenu).gameObject;
+		map.mapNavMenu = QuickNav(canvas.transform);
+		map.caravanMenu = Caravans(canvas);
+		map.defeatMenu = Defeat(canvas);
+		Add<MapWindow>(window);
+		map.visitButton.onClick.AddListener(map.ConfirmVisit);
+		map.visitButton.gameObject.AddComponent<Image>();
+		Component<TextMeshProUGUI>("Text", map.visitButton.transform).text = "Visit";
+		map.towButton.onClick.AddListener(map.TowToPort);
+		map.towButton.gameObject.SetActive(false);
+		map.towButton.gameObject.AddComponent<Image>();
+		map.towButtonText.transform.SetParent(map.towButton.transform, false);
+		foreach (Component marker in new Component[] { map.islandSelector, map.caravanSelector, map.targetCross }) marker.transform.SetParent(map.mapDisplay, false);
+		map.indicator.transform.SetParent(map.mapDisplay, false);
+		return map;
+	}
+
+	/// <summary>The building descriptions the island info shows, as the game's Resources folder holds them under buildinginfo/: a title text, or the display the building fills. Gives their resource line prefab.</summary>
+	private static GameObject BuildingInfo()
+	{
+		foreach (string title in new[] { "appleGarden", "carrot", "forest", "gemMine", "giants", "hands", "house", "hubStatue", "hugeFish", "ironMine", "lake", "postOffice",
+			"sandpit", "shipShop", "shipWorkshop", "shipwreck", "spiceField", "stoneMine", "teaField", "tradeguild", "tradepost", "wheatField", "wisemen" }) Info<TextMeshProUGUI>(title);
+		GameObject resource = Prefab<InfoDayDisplay>("ResourceInfo").gameObject;
+		Component<TextMeshProUGUI>("Amount", resource.transform);
+		Info<ProductionBuildingDisplay>("genericProductionBuildingDisplay").resourceDescPrefab = resource;
+		Info<StorageInfoDisplay>("storage").descriptionPrefab = Info<StorageInfoDisplay>("mansion").descriptionPrefab = resource;
+		foreach (LighthouseInfoDisplay costs in new[] { Info<LighthouseInfoDisplay>("lighthouse"), Info<LighthouseInfoDisplay>("botanical") })
+			(costs.rc = Component<ResourceCostDisplays>("Costs", costs.transform)).resourceDescPrefab = resource;
+		MarketInfoDisplay market = Info<MarketInfoDisplay>("market");
+		market.days = Enumerable.Range(0, 5).Select(i => Component<TextMeshProUGUI>("Day" + i, market.transform).gameObject).ToArray();
+		Info<BankInfoDisplay>("bank");
+		Info<CompanyOfficeDisplay>("companyOffice");
+		Info<RefuelStationInfoDisplay>("fuelDepot");
+		Info<InnInfoDisplay>("inn");
+		Info<ChickenInfoDisplay>("chicken");
+		return resource;
+	}
+
+	private static T Info<T>(string name) where T : Component
+	{
+		T info = Prefab<T>(name);
+		Resources.prefabs["buildinginfo/" + name] = info.gameObject;
+		return info;
+	}
+
+	/// <summary>The quick navigation list of the map and its filter menu; Cancel closes each, Y (or its button) opens the filters.</summary>
+	private static MapQuickNavMenu QuickNav(Transform canvas)
+	{
+		MapQuickNavMenu nav = Overlay<MapQuickNavMenu>("MapQuickNavMenu", canvas);
+		nav.menu = Menu("QuickNav", nav.transform);
+		nav.listContainer = nav.menu.transform.GetChild(0) as RectTransform;
+		nav.menu.hideOnMinimize = false;
+		nav.menu.onCancelButton.AddListener(nav.Close);
+		nav.menu.onYButton.AddListener(nav.SelectFilter);
+		nav.menu.onUpButton.AddListener(nav.AdjustElement);
+		nav.menu.onDownButton.AddListener(nav.AdjustElement);
+		MenuButton("Filter", nav.transform, nav.SelectFilter);
+		nav.islandLinePrefab = Prefab<Image>("IslandLine").gameObject;
+		nav.cityIconPrefab = Prefab<Image>("CityIcon").gameObject;
+		nav.cityNamePrefab = Prefab<Button>("CityName").gameObject;
+		nav.cityNamePrefab.AddComponent<Image>();
+		nav.cityNamePrefab.AddComponent<EventTrigger>();
+		nav.cityNamePrefab.AddComponent<MultirowMenuButton>();
+		Component<TextMeshProUGUI>("Text", nav.cityNamePrefab.transform);
+		nav.cityDistancePrefab = Prefab<TextMeshProUGUI>("CityDistance").gameObject;
+		MapFilterMenu filter = nav.mapFilter = Overlay<MapFilterMenu>("MapFilterMenu", canvas);
+		filter.menu = Menu("Filters", filter.transform, Button("Cities", filter.SelectFilterCities), Button("Your islands", filter.SelectFilterYours),
+			Button("For sale", filter.SelectFilterPurchasable), Button("Specials", filter.SelectFilterSpecials),
+			Button("Fuel depots", () => filter.SelectBuildingFilter("coldwild_fueldepot")), Button("Trade posts", () => filter.SelectBuildingFilter("coldwild_tradepost")));
+		filter.menu.onCancelButton.AddListener(filter.Close);
+		return nav;
+	}
+
+	/// <summary>The caravan route editor of the map, its gamepad menu on its own object, with the price table and storage windows it opens.</summary>
+	private static CaravanMenu Caravans(Canvas canvas)
+	{
+		CaravanMenu caravans = Component<CaravanMenu>("CaravanMenu", canvas.transform, false);
+		caravans.gameObject.AddComponent<Image>();
+		caravans.contentTransform.SetParent(caravans.scrollableRect.transform, false);
+		caravans.menu = Add<GamepadMultiRowMenu>(caravans.gameObject);
+		caravans.menu.selectionIndicator.SetParent(caravans.contentTransform, false);
+		caravans.selector = caravans.menu.selectionIndicator.gameObject;
+		caravans.selector.AddComponent<Selector>();
+		caravans.menu.onUpButton.AddListener(caravans.AdjustElement);
+		caravans.menu.onDownButton.AddListener(caravans.AdjustElement);
+		caravans.actionButtonTemplate = Labelled("ActionButton");
+		caravans.actionButtonTemplate.AddComponent<CaravanHintButton>();
+		caravans.newObjectiveButtonTemplate = Labelled("NewObjectiveButton");
+		caravans.navMenuButtonTemplate = Labelled("QuickNavButton");
+		caravans.dayButtonTemplate = Labelled("DayButton");
+		Component<Image>("Day", caravans.dayButtonTemplate.transform);
+		caravans.caravanNoteTemplate = Labelled("Note");
+		Button existing = Prefab<Button>("ExistingAction");
+		existing.gameObject.AddComponent<Image>();
+		existing.gameObject.AddComponent<MultirowMenuButton>().button = existing;
+		CaravanActionButton action = Add<CaravanActionButton>(existing.gameObject);
+		caravans.existingActionTemplate = existing.gameObject;
+		action.addButton.onClick.AddListener(action.Add);
+		action.removeButton.onClick.AddListener(action.Remove);
+		caravans.priceComparer = PriceTable(canvas.transform);
+		caravans.containerControls = Containers(canvas);
+		return caravans;
+	}
+
+	/// <summary>The price table: sort buttons over one row a discovered town; Cancel closes it.</summary>
+	private static PriceComparer PriceTable(Transform canvas)
+	{
+		PriceComparer prices = Overlay<PriceComparer>("PriceComparer", canvas);
+		prices.menu = Menu("Prices", prices.transform);
+		prices.menu.onCancelButton.AddListener(prices.CloseNoCb);
+		prices.menu.onUpButton.AddListener(prices.AdjustElement);
+		prices.menu.onDownButton.AddListener(prices.AdjustElement);
+		prices.sortByDistanceButton.onClick.AddListener(prices.sortByDistance);
+		prices.cityNamePrefab = Labelled("TownName");
+		prices.cityNamePrefab.AddComponent<EventTrigger>();
+		prices.cityDistancePrefab = Prefab<TextMeshProUGUI>("TownDistance").gameObject;
+		prices.resourceIconPrefab = Labelled("ResourceIcon");
+		Component<Image>("Icon", prices.resourceIconPrefab.transform);
+		foreach (string prefab in new[] { "priceInfoPrefab", "dayInfoPrefab", "missingResourceIconPrefab", "activeCityMarkerPrefab", "darkBackgroundPrefab", "lineBackgroundPrefab", "overlayRowPrefab" })
+			typeof(PriceComparer).GetField(prefab).SetValue(prices, Prefab<Image>(prefab).gameObject);
+		return prices;
+	}
+
+	/// <summary>The storage windows: a window prefab (slots; Confirm/Close/Move buttons, on the gamepad Y/Cancel/X) for single and exchange views, the price setter and tooltip.</summary>
+	private static ContainerControls Containers(Canvas canvas)
+	{
+		ContainerControls containers = Component<ContainerControls>("ContainerControls", canvas.transform);
+		containers.mainCanvas = canvas.gameObject;
+		containers.containerOverlay.transform.SetParent(canvas.transform, false);
+		containers.resourceAssets = UnityEngine.Object.FindObjectOfType<ResourceLoader>();
+		containers.exchangeInfo = Component<StorageTooltip>("ExchangeInfo", canvas.transform, false);
+		PriceSetter setter = Component<PriceSetter>("PriceSetter", canvas.transform, false);
+		containers.priceSetter = setter.menu = Menu("PriceSetting", setter.transform);
+		ResourceContainerUI window = Prefab<ResourceContainerUI>("ContainerWindow");
+		window.gameObject.AddComponent<Image>();
+		window.containerMenu = Add<GamepadMultiRowMenu>(window.gameObject);
+		window.containerMenu.selectionIndicator.SetParent(window.slotContainer, false);
+		window.containerMenu.selectionIndicator.gameObject.AddComponent<Selector>();
+		window.containerMenu.hideOnMinimize = false;
+		window.containerMenu.onCancelButton.AddListener(window.CloseAction);
+		window.containerMenu.onYButton.AddListener(window.ConfirmAction);
+		window.containerMenu.onTravelButton.AddListener(window.MoveAction);
+		window.ConfirmButton.onClick.AddListener(window.ConfirmAction);
+		window.CloseButton.onClick.AddListener(window.CloseAction);
+		window.MoveButton.onClick.AddListener(window.MoveAction);
+		Add<TradePendingContainer>(window.gameObject);
+		ResourceSlotUI slot = Prefab<ResourceSlotUI>("Slot");
+		slot.gameObject.AddComponent<Image>();
+		slot.gameObject.AddComponent<Button>().onClick.AddListener(slot.OnPress);
+		window.resourceSlotPrefab = slot.gameObject;
+		containers.normalContainerPrefab = containers.exchangeContainerPrefab = window.gameObject;
+		return containers;
+	}
+
+	/// <summary>A button prefab with an Image and a text child, as the caravan menu's templates are.</summary>
+	private static GameObject Labelled(string name)
+	{
+		Button button = Prefab<Button>(name);
+		button.gameObject.AddComponent<Image>();
+		button.gameObject.AddComponent<MultirowMenuButton>().button = button;
+		Component<TextMeshProUGUI>("Text", button.transform);
+		return button.gameObject;
+	}
+
+	/// <summary>A hint prefab: the text box with its "Frame" child the hint is sized to.</summary>
+	private static GameObject Hint(string name)
+	{
+		BasicHint hint = Prefab<BasicHint>(name);
+		Object("Frame", hint.transform).transform.SetSiblingIndex(0);
+		return hint.gameObject;
+	}
+
+	/// <summary>A map event prefab: an icon with a trigger box of the side given.</summary>
+	private static T MapEvent<T>(string name, float side) where T : MapRandomEvent
+	{
+		GameObject prefab = Prefab<Image>(name).gameObject;
+		T mapEvent = prefab.AddComponent<T>();
+		mapEvent.icon = prefab.GetComponent<Image>();
+		mapEvent.collider = prefab.AddComponent<BoxCollider2D>();
+		mapEvent.collider.isTrigger = true;
+		mapEvent.collider.size = new Vector2(side, side);
+		return Add<T>(prefab);
+	}
+
+	private static ResourceGatherEvent Crate(string name, string resource)
+	{
+		ResourceGatherEvent crate = MapEvent<ResourceGatherEvent>(name, 40);
+		crate.res_key = resource;
+		crate.minCharge = 2;
+		crate.maxCharge = 5;
+		return crate;
+	}
+
+	private static void Trigger(EventTrigger trigger, EventTriggerType type, UnityEngine.Events.UnityAction<BaseEventData> call)
+	{
+		EventTrigger.Entry entry = new EventTrigger.Entry { eventID = type };
+		entry.callback.AddListener(call);
+		trigger.triggers.Add(entry);
 	}
 }

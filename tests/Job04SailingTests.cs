@@ -1,101 +1,13 @@
 using System.Linq;
-using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class Job04SailingTests : GameTest, ObserverEngine.ObserverListener
+public class Job04SailingTests : GameTest
 {
-	string gameState;
-
-	public void Receive(ObserverEngine.ObserverMessage message) => gameState = message.key;
-
-	static GameObject prefabs;
-
-	static T Make<T>(string name, Transform parent = null) where T : Component
-	{
-		T component = new GameObject(name).AddComponent<T>();
-		component.transform.SetParent(parent);
-		return component;
-	}
-
-	/// <summary>A prefab: an object kept out of play, as Unity keeps prefabs out of the scene.</summary>
-	internal static GameObject Prefab(string name, params System.Type[] components)
-	{
-		GameObject prefab = new GameObject(name, components);
-		prefab.transform.SetParent(prefabs.transform);
-		return prefab;
-	}
-
-	/// <summary>The navigation scene: the map window with the objects it uses (inspector sets more), one map point per island as Show places them, opened and played one frame.</summary>
-	internal static MapWindow NavigationScene(System.Action<MapWindow> inspector = null)
-	{
-		ResourceLoader.Resource[] resources = ResourceLoader.activeLoader.defaultResources;
-		Engine.BeginScene("NavigationScene");
-		Make<ResourceLoader>("ResourceLoader").defaultResources = resources;
-		prefabs = new GameObject("Prefabs");
-		prefabs.SetActive(false);
-		if (MusicHandler.currentHandler == null) Make<MusicHandler>("Music").musicSource = Make<AudioSource>("Source");
-		(MusicHolder.instance != null ? MusicHolder.instance : Make<MusicHolder>("MusicHolder")).mapEventStorm = new[] { new AudioClip() };
-		Make<MenuManager>("MenuManager");
-		Make<AmbientPlayer>("Ambient");
-		Make<ToastPanel>("Toast").messageText = Make<TextMeshProUGUI>("Text");
-		EffectDirector effects = Make<EffectDirector>("Effects");
-		effects.uiEffectHolder = new GameObject("EffectHolder");
-		effects.gainedResourcePrefab = Prefab("Gained", typeof(Image));
-		effects.uiSmallBurstParticlePrefab = Prefab("Burst", typeof(Image), typeof(BurstParticle));
-		UILookup lookup = Make<UILookup>("UILookup");
-		lookup.caravanColors = new Color[] { Color.red, Color.green };
-		lookup.caravanSprites = new Sprite[] { new Sprite(), new Sprite() };
-		MapWindow window = Make<MapWindow>("MapWindow", new GameObject("Canvas", typeof(Canvas), typeof(CanvasScaler)).transform);
-		window.mainCanvas = window.transform.parent.GetComponent<Canvas>();
-		window.mapWindow = window.transform as RectTransform;
-		window.mapDisplay = window.tileContainer = window.mapPointOverlayContainer = window.fogOverlayContainer = window.caravanOverlayContainer = Make<RectTransform>("Map", window.transform);
-		window.tilePrefabs = Enumerable.Repeat(Prefab("Tile", typeof(UIMapTile)), 12).ToArray();
-		window.leftBorderPrefab = window.bottomBorderPrefab = window.cornerPrefab = window.notVisitedYetPrefab = Prefab("Border");
-		window.visitButton = Make<Button>("Visit");
-		window.visitButton.image = window.visitButton.gameObject.AddComponent<Image>();
-		window.towButton = Make<Button>("Tow");
-		window.towButton.gameObject.SetActive(false);
-		window.towButtonText = Make<TextMeshProUGUI>("TowText");
-		window.ffButton = new GameObject("FF");
-		window.islandInfoDisplay = new GameObject("Info", typeof(Image)).AddComponent<IslandDescriptor>();
-		window.islandInfoDisplay.scrollableRect = Make<ScrollRect>("Scroll", window.islandInfoDisplay.transform);
-		window.islandInfoDisplay.islandDescriptorTransform = window.islandInfoDisplay.scrollableRect.transform as RectTransform;
-		window.islandInfoDisplay.buildingHeader = new GameObject("Header");
-		window.islandInfoDisplay.islandName = Make<TextMeshProUGUI>("Name");
-		window.islandSelector = Make<Image>("Selector");
-		window.eventInteractButton = Make<Button>("Interact", window.mapDisplay);
-		window.eventInteractButton.gameObject.SetActive(false);
-		EventInteractionButton interact = window.eventInteractButton.gameObject.AddComponent<EventInteractionButton>();
-		interact.progressFill = window.eventInteractButton.gameObject.AddComponent<Image>();
-		interact.button = window.eventInteractButton;
-		interact.actionText = Make<TextMeshProUGUI>("Action");
-		window.shipImage = Make<Image>("Ship", window.mapDisplay);
-		window.shipImage.gameObject.AddComponent<Revealer>();
-		window.shipImage.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(20, 20);
-		window.shipImage.gameObject.tag = "ship";
-		window.playerPathRenderer = Make<AnimatedLineRenderer>("Path");
-		window.playerPathRenderer.pointPrefab = Prefab("Point", typeof(Image), typeof(ScalePing));
-		window.caravanLineRendererPrefab = Prefab("Route", typeof(AnimatedLineRenderer));
-		window.caravanLineRendererPrefab.GetComponent<AnimatedLineRenderer>().pointPrefab = window.playerPathRenderer.pointPrefab;
-		window.caravanShipPrefab = Prefab("Caravan", typeof(Image), typeof(CaravanMapShip));
-		window.eventFactory = Make<EventFactory>("Events");
-		window.eventFactory.maxActiveEvents = 0;
-		inspector?.Invoke(window);
-		Engine.EndScene();
-		foreach (IslandMapStruct island in Session.currentMap.islands)
-		{
-			window.islands.Add(Make<RectTransform>(island.name, window.mapDisplay).gameObject);
-			(window.islands.Last().transform as RectTransform).anchoredPosition = island.mapPos;
-		}
-		window.messageYIndex = new int[window.islands.Count];
-		window.shipImage.rectTransform.anchoredPosition = Session.getPlayerShip().mapPosition;
-		window.UpdateCaravanInfo(true);
-		MenuManager.AttemptOpen(window, true);
-		Frames(1);
-		return window;
-	}
+	/// <summary>The world map of the loaded NavigationScene.</summary>
+	internal static MapWindow Map => Object.FindObjectOfType<MapWindow>();
 
 	/// <summary>A new game on a 6x6 map rolled from the seed, as a fresh profile starts it.</summary>
 	internal static void NewGame(int seed)
@@ -109,41 +21,66 @@ public class Job04SailingTests : GameTest, ObserverEngine.ObserverListener
 		for (int i = 0; i < max && !done(); i++) Frames(1);
 	}
 
+	/// <summary>A click on the island's point on the map.</summary>
+	internal static void Click(MapWindow map, IslandMapStruct island) => map.getIslandWithid(island.islandId).GetComponent<Button>().onClick.Invoke();
+
 	[Fact]
 	public void Fast_forward_and_sailing_burn_fuel_and_time_at_the_ship_speed_and_a_visit_docks_at_the_island()
 	{
 		NewGame(41);
 		ShipData ship = Session.getPlayerShip();
-		MapWindow window = NavigationScene();
+		Load("NavigationScene");
+		MapWindow map = Map;
 
 		float fuel = ship.currentFuel, perSecond = ship.getFuelConsumptionPerSecond(Profile.getInstance());
-		window.FFEnable();
-		Frames(151);
-		window.FFDisable();
+		EventTrigger ff = map.ffButton.GetComponent<EventTrigger>();
+		ff.OnPointerDown(new PointerEventData(EventSystem.current));
+		Play(151);
+		ff.OnPointerUp(new PointerEventData(EventSystem.current));
 		Assert.Equal(1, Session.timer.day);
 		Assert.Equal(fuel - perSecond * 151 * 4 / 60f, ship.currentFuel, 2);
 
 		IslandMapStruct target = Session.currentMap.islands.First(i => !i.visited && Vector2.Distance(i.mapPos, ship.mapPosition) > 300);
-		window.OnIslandClick(target.islandId);
-		Vector2 start = window.shipImage.rectTransform.anchoredPosition;
+		Click(map, target);
+		Vector2 start = map.shipImage.rectTransform.anchoredPosition;
 		fuel = ship.currentFuel;
-		Frames(60);
-		Assert.Equal(ship.shipSpeed, Vector2.Distance(start, window.shipImage.rectTransform.anchoredPosition), 0);
+		Play(60);
+		Assert.Equal(ship.shipSpeed, Vector2.Distance(start, map.shipImage.rectTransform.anchoredPosition), 0);
 		Assert.Equal(fuel - perSecond, ship.currentFuel, 2);
 		ship.InstallAddon(0, ShipData.SHIP_ADDON.SAILS);
-		start = window.shipImage.rectTransform.anchoredPosition;
-		Frames(60);
-		Assert.Equal(ship.shipSpeed * 1.25f, Vector2.Distance(start, window.shipImage.rectTransform.anchoredPosition), 0);
+		start = map.shipImage.rectTransform.anchoredPosition;
+		Play(60);
+		Assert.Equal(ship.shipSpeed * 1.25f, Vector2.Distance(start, map.shipImage.rectTransform.anchoredPosition), 0);
 
-		FramesUntil(() => !window.playerPathRenderer.gameObject.activeSelf);
-		window.OnMapPointEntry(target.islandId);
-		Frames(1);
-		Assert.True(window.visitButton.gameObject.activeSelf);
-		window.ConfirmVisit();
-		Frames(2);
-		Assert.Equal("MapScene", Engine.requestedScene);
+		FramesUntil(() => map.visitButton.gameObject.activeSelf && !map.playerPathRenderer.gameObject.activeSelf);
+		Key("confirm");
+		Play(30);
+		Assert.Equal("MapScene", Engine.activeScene);
 		Assert.Equal(target.islandId, Session.islandId);
 		Assert.True(target.visited);
+	}
+
+	[Fact]
+	public void Sailing_by_keys_is_held_within_the_map_and_passes_the_day_that_fills_owned_storages()
+	{
+		NewGame(44);
+		ShipData ship = Session.getPlayerShip();
+		IslandMapStruct forest = Session.currentMap.islands.First(i => i.islandType == IslandMapStruct.IslandType.Forest);
+		forest.ownership = IslandMapStruct.Ownership.ByPlayer;
+		StorageTileStruct storage = new StorageTileStruct("coldwild_storage", 0, forest.islandId);
+		forest.AddTile(storage);
+		IslandTileStruct lumberjack = BuildingProcessorFactory.CreateTileStruct("coldwild_lumberjack", 0, forest.islandId);
+		lumberjack.peopleAssigned = lumberjack.peopleToOperate;
+		forest.AddTile(lumberjack);
+		ship.mapPosition = new Vector2(100, 300);
+		Load("NavigationScene");
+
+		Key("left 120", "up 120");
+		Assert.Equal(32, ship.mapPosition.x, 0);
+		Assert.Equal(300 + ship.shipSpeed * 2, ship.mapPosition.y, 0);
+		Key("right 480");
+		Assert.Equal(1, Session.timer.day);
+		Assert.Equal(1, storage.inventory.CountAmount("res_wood"));
 	}
 
 	[Fact]
@@ -154,32 +91,37 @@ public class Job04SailingTests : GameTest, ObserverEngine.ObserverListener
 		IslandMapStruct depot = Session.currentMap.islands.First(i => i.HasTile("coldwild_fueldepot") && i != Session.currentMap.capitalIsland);
 		depot.visited = true;
 		ship.mapPosition = depot.mapPos + new Vector2(30, 0);
-		MapWindow window = NavigationScene();
-		SingletonTemplate<ObserverEngine>.instance.AddListener("GAME_STATE", this);
+		Load("NavigationScene");
+		MapWindow map = Map;
 
-		window.OnIslandClick(Session.currentMap.capitalIsland.islandId);
+		Click(map, Session.currentMap.capitalIsland);
 		ship.currentFuel = 0.001f;
-		Frames(1);
+		Play(1);
 		Assert.Equal(6, ship.mainShipContainer.CountAmount("res_battery"));
 		Assert.Equal(4f, ship.currentFuel, 0);
 		ship.mainShipContainer.RemoveItem("res_battery", 6);
 		ship.currentFuel = 0.001f;
-		Frames(1);
+		Play(1);
 		Assert.False(ship.hasFuel());
-		Assert.True(window.towButton.gameObject.activeSelf);
+		Assert.True(map.towButton.gameObject.activeSelf);
 
 		Session.resources.ChangeMoneyBy(300 - Session.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
-		window.TowToPort();
+		Key("x");
 		Assert.Equal(260, Session.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
-		FramesUntil(() => Engine.requestedScene != null);
-		Assert.Equal("MapScene", Engine.requestedScene);
+		Play(600);
+		Assert.Equal("MapScene", Engine.activeScene);
 		Assert.Equal(depot.islandId, Session.islandId);
-		Assert.Null(gameState);
 
 		Session.resources.ChangeMoneyBy(5 - 260);
-		window.TowToPort();
+		Load("NavigationScene");
+		Key("x");
 		Assert.Equal(-5, Session.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
-		Assert.Equal("GAME_DEFEAT", gameState);
+		Assert.True(Map.defeatMenu.defeatMessage.gameObject.activeInHierarchy);
+		Assert.Equal(TranslationHandler.Translate("defeat_message"), Map.defeatMenu.defeatMessage.text);
+		Key("confirm");
+		Play(60);
+		Assert.Contains("Pressed Back to menu", log.ToString());
+		Assert.Equal("MainMenuScene", Engine.activeScene);
 	}
 
 	[Fact]
@@ -187,24 +129,14 @@ public class Job04SailingTests : GameTest, ObserverEngine.ObserverListener
 	{
 		NewGame(43);
 		Session.getPlayerShip().InstallAddon(0, ShipData.SHIP_ADDON.SPYGLASS);
-		FogOfWar fog = null;
-		MapWindow window = NavigationScene(w =>
-		{
-			w.shipImage.GetComponent<Revealer>().sight = 60;
-			fog = w.fogOfWar = new GameObject("Fog").AddComponent<FogOfWar>();
-			fog.fogTileTexturePrefab = Prefab("FogTile", typeof(RawImage));
-			fog.fogTileContainer = Make<RectTransform>("FogTiles");
-			fog.originalTextures = new[] { new FogOfWar.TextureRow { textures = new[] { new Texture2D(198, 198) } } };
-			typeof(FogOfWar).GetField("_revealers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(fog, new System.Collections.Generic.List<Revealer> { w.shipImage.GetComponent<Revealer>() });
-		});
-		window.shipImage.rectTransform.anchoredPosition = new Vector2(400, 500);
-		fog.LoadRevealMap(ref Session.currentMap.revealMap);
-		Frames(30);
+		Session.getPlayerShip().mapPosition = new Vector2(400, 500);
+		Load("NavigationScene");
+		Play(30);
 
 		bool[][] seen = Session.currentMap.revealMap.revealedCoordinates;
 		Assert.True(seen[400][500] && seen[400 + 80][500]);
 		Assert.False(seen[400 + 100][500] || seen[900][900]);
-		Assert.True(window.canSeeIslandInfo(Session.currentMap.islands.First(i => !i.visited).islandId));
+		Assert.True(Map.canSeeIslandInfo(Session.currentMap.islands.First(i => !i.visited).islandId));
 		Profile.getInstance().Save(true);
 		NewProfile().SetSession(0);
 		Assert.True(Session.currentMap.revealMap.revealedCoordinates[480][500]);

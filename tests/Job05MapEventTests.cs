@@ -1,19 +1,22 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class Job05MapEventTests : GameTest
 {
-	static T EventPrefab<T>(string name) where T : MapRandomEvent
+	static Vector2 At(Component c) => (c.transform as RectTransform).anchoredPosition;
+
+	/// <summary>Sails by the held direction keys, one axis after the other, until the ship is at the point.</summary>
+	void SailTo(Vector2 target)
 	{
-		T prefab = Job04SailingTests.Prefab(name, typeof(Image), typeof(BoxCollider2D)).AddComponent<T>();
-		prefab.icon = prefab.GetComponent<Image>();
-		prefab.collider = prefab.GetComponent<BoxCollider2D>();
-		prefab.collider.isTrigger = true;
-		prefab.collider.size = new Vector2(40, 40);
-		if (prefab is ResourceGatherEvent crate) crate.minCharge = crate.maxCharge = 3;
-		return prefab;
+		MapWindow map = Job04SailingTests.Map;
+		for (int i = 0; i < 8 && Vector2.Distance(At(map.shipImage), target) > 3; i++)
+		{
+			Vector2 d = target - At(map.shipImage);
+			float step = Session.getPlayerShip().shipSpeed * map.speedFactor / 60f;
+			if (Mathf.Abs(d.x) > step) Key((d.x > 0 ? "right " : "left ") + (int)(Mathf.Abs(d.x) / step));
+			if (Mathf.Abs(d.y) > step) Key((d.y > 0 ? "up " : "down ") + (int)(Mathf.Abs(d.y) / step));
+		}
 	}
 
 	[Fact]
@@ -22,80 +25,63 @@ public class Job05MapEventTests : GameTest
 		Job04SailingTests.NewGame(51);
 		ShipData ship = Session.getPlayerShip();
 		ship.InstallAddon(0, ShipData.SHIP_ADDON.LIGHTNING_CATCHER);
-		MapWindow window = Job04SailingTests.NavigationScene(w =>
-		{
-			w.eventFactory.stormPrefab = EventPrefab<StormEvent>("Storm");
-			w.eventFactory.stormPrefab.minCharge = w.eventFactory.stormPrefab.maxCharge = 2;
-			w.eventFactory.resourceEventPrefabs = new ResourceGatherEvent[0];
-			w.eventFactory.maxActiveEvents = 1;
-			w.eventFactory.spawnInterval = 0.5f;
-			w.eventFactory.minSpawnDistance = w.eventFactory.maxSpawnDistance = 100;
-		});
-		Job04SailingTests.FramesUntil(() => Object.FindObjectOfType<StormEvent>() != null, 60);
+		ship.mapPosition = new Vector2(600, 600);
+		Load("NavigationScene");
+		MapWindow map = Job04SailingTests.Map;
+		Job04SailingTests.FramesUntil(() => Object.FindObjectOfType<StormEvent>() != null, 8 * 60);
 		StormEvent storm = Object.FindObjectOfType<StormEvent>();
-		Assert.NotNull(storm);
-		Assert.Equal(100, Vector2.Distance(window.shipImage.rectTransform.anchoredPosition, storm.icon.rectTransform.anchoredPosition), 0);
+		Assert.InRange(Vector2.Distance(At(map.shipImage), At(storm)), 150, 400);
 
-		window.MoveTowardsWithRouteDrawn(storm.icon.rectTransform.anchoredPosition);
-		Job04SailingTests.FramesUntil(() => window.speedFactor < 1f, 300);
-		Assert.Equal(0.25f, window.speedFactor);
-		Assert.True(window.eventInteractButton.gameObject.activeSelf);
-
-		int batteries = ship.mainShipContainer.CountAmount("res_battery");
-		Rewired.ReInput.players.GetPlayer(0).Press("Confirm", 63);
-		Frames(32);
+		SailTo(At(storm));
+		Assert.Equal(0.25f, map.speedFactor);
+		Assert.True(map.eventInteractButton.gameObject.activeSelf);
+		int batteries = ship.mainShipContainer.CountAmount("res_battery"), charge = storm.charge;
+		Key("confirm 32");
 		Assert.Equal(batteries + 1, ship.mainShipContainer.CountAmount("res_battery"));
 		Assert.Equal(1f - storm.module_wearoff_per_piece, ship.addonSlots[0].durability, 4);
-		window.eventFactory.stormChance = 0f;
-		window.eventFactory.resourceEventPrefabs = new[] { EventPrefab<ResourceGatherEvent>("Crate") };
-		Frames(32);
-		Assert.Equal(batteries + 2, ship.mainShipContainer.CountAmount("res_battery"));
+		Assert.Equal(charge - 1, storm.charge);
+		Key("confirm " + charge * 30);
 		Assert.False(storm.gameObject.activeSelf);
-		Assert.False(window.eventInteractButton.gameObject.activeSelf);
-		Assert.Equal(1f, window.speedFactor);
-		Assert.NotNull(Object.FindObjectOfType<ResourceGatherEvent>());
-	}
-
-	static ResourceGatherEvent SailIntoCrate(MapWindow window, string resource)
-	{
-		ResourceGatherEvent crate = Object.Instantiate(EventPrefab<ResourceGatherEvent>("Crate"), window.mapDisplay);
-		crate.res_key = resource;
-		crate.Init(window, e => e.gameObject.SetActive(false));
-		(crate.transform as RectTransform).anchoredPosition = window.shipImage.rectTransform.anchoredPosition + new Vector2(100, 0);
-		window.shipImage.rectTransform.anchoredPosition += new Vector2(50, 0);
-		Frames(4);
-		window.shipImage.rectTransform.anchoredPosition = (crate.transform as RectTransform).anchoredPosition;
-		Frames(1);
-		Rewired.ReInput.players.GetPlayer(0).Press("Confirm", 39);
-		Frames(40);
-		return crate;
+		Assert.False(map.eventInteractButton.gameObject.activeSelf);
+		Assert.Equal(1f, map.speedFactor);
 	}
 
 	[Fact]
 	public void Scrap_repairs_the_most_damaged_module_and_crates_refuse_when_nothing_needs_repair_or_the_hold_is_full()
 	{
-		Job04SailingTests.NewGame(52);
+		Job04SailingTests.NewGame(55);
 		ShipData ship = Session.getPlayerShip();
 		ship.addonSlots[0] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.AXES, 0.5f);
 		ship.addonSlots[1] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.BASKETS, 0.8f);
-		MapWindow window = Job04SailingTests.NavigationScene();
+		ship.mapPosition = new Vector2(600, 600);
+		Load("NavigationScene");
+		MapWindow map = Job04SailingTests.Map;
+		Job04SailingTests.FramesUntil(() => Object.FindObjectOfType<ResourceGatherEvent>() != null, 8 * 60);
+		ResourceGatherEvent scrap = Object.FindObjectOfType<ResourceGatherEvent>();
+		Assert.Equal("res_scrap", scrap.res_key);
 
-		ResourceGatherEvent crate = SailIntoCrate(window, "res_scrap");
+		SailTo(At(scrap));
+		int charge = scrap.charge;
+		Key("confirm 32");
 		Assert.Equal(0.5f + 1f / 10, ship.addonSlots[0].durability, 4);
 		Assert.Equal(0.8f, ship.addonSlots[1].durability, 4);
-		Assert.Equal(crate.maxCharge - 1, crate.charge);
-
+		Assert.Equal(charge - 1, scrap.charge);
 		ship.addonSlots[0].durability = ship.addonSlots[1].durability = 1f;
-		crate = SailIntoCrate(window, "res_scrap");
-		Assert.False(window.eventInteractButton.gameObject.activeSelf);
-		Assert.Equal(crate.maxCharge, crate.charge);
+		Key("confirm 32");
+		Assert.False(map.eventInteractButton.gameObject.activeSelf);
+		Assert.Equal(charge - 1, scrap.charge);
 
 		for (int i = 0; i < 6; i++) ship.mainShipContainer.currentItems[i] = new ResourceContainer.StoredItem("res_stone", ResourceLoader.GetMaxStackSize("res_stone"));
-		crate = SailIntoCrate(window, "res_wood");
-		Assert.False(window.eventInteractButton.gameObject.activeSelf);
-		Assert.Equal(0, ship.mainShipContainer.CountAmount("res_wood"));
+		Job04SailingTests.FramesUntil(() => Object.FindObjectsOfType<ResourceGatherEvent>().Any(c => c.res_key != "res_scrap"), 24 * 60);
+		ResourceGatherEvent crate = Object.FindObjectsOfType<ResourceGatherEvent>().First(c => c.res_key != "res_scrap");
+		SailTo(At(crate));
+		Key("confirm 32");
+		Assert.False(map.eventInteractButton.gameObject.activeSelf);
+		Assert.Equal(0, ship.mainShipContainer.CountAmount(crate.res_key));
 		ship.mainShipContainer.currentItems[5] = null;
-		crate = SailIntoCrate(window, "res_wood");
-		Assert.Equal(1, ship.mainShipContainer.CountAmount("res_wood"));
+		SailTo(At(crate) + new Vector2(100, 0));
+		SailTo(At(crate));
+		Key("confirm 32");
+		Assert.Equal(1, ship.mainShipContainer.CountAmount(crate.res_key));
 	}
 }

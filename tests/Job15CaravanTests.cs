@@ -41,7 +41,8 @@ public class Job15CaravanTests : GameTest
 		ShipData caravan = Caravan(home, new ShipRoute.TradeRoutePoint(town.islandId, Point.BUY, Goods(good, 1)),
 			new ShipRoute.WaitPoint(town.islandId, 3), new ShipRoute.RoutePoint(home.islandId, Point.UNLOAD));
 
-		MapWindow window = Job04SailingTests.NavigationScene();
+		Load("NavigationScene");
+		MapWindow window = Job04SailingTests.Map;
 		Assert.Equal(0, window.CountUnusedCaravans());
 		window.FFEnable();
 		Job04SailingTests.FramesUntil(() => caravan.activeCaravanRoute.currentPointTarget == 2);

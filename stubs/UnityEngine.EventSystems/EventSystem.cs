@@ -83,12 +83,14 @@ namespace UnityEngine.EventSystems
 		PointerEnter,
 		PointerExit,
 		PointerClick,
+		PointerDown,
+		PointerUp,
 		Select,
 		Deselect
 	}
 
 	/// <summary>Calls the callbacks of its entries for the events sent to it.</summary>
-	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler, ISelectHandler, IDeselectHandler
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
 	{
 		public class TriggerEvent : UnityEvent<BaseEventData>
 		{
@@ -117,6 +119,10 @@ namespace UnityEngine.EventSystems
 
 		public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
 
+		public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+
+		public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+
 		public virtual void OnSelect(BaseEventData eventData) => Execute(EventTriggerType.Select, eventData);
 
 		public virtual void OnDeselect(BaseEventData eventData) => Execute(EventTriggerType.Deselect, eventData);
@@ -139,6 +145,16 @@ namespace UnityEngine.EventSystems
 	public interface IPointerClickHandler : IEventSystemHandler
 	{
 		void OnPointerClick(PointerEventData eventData);
+	}
+
+	public interface IPointerDownHandler : IEventSystemHandler
+	{
+		void OnPointerDown(PointerEventData eventData);
+	}
+
+	public interface IPointerUpHandler : IEventSystemHandler
+	{
+		void OnPointerUp(PointerEventData eventData);
 	}
 
 	public interface ISelectHandler : IEventSystemHandler

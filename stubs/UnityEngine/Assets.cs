@@ -1,11 +1,15 @@
-// Stand-in for the Unity engine: Resources (text assets read from the Resources folder next to the program; no art or prefabs ship), TextAsset, AudioClip and texture settings.
+// Stand-in for the Unity engine: Resources (text assets read from the Resources folder next to the program; prefabs the start program puts in; no art ships), TextAsset, AudioClip and texture settings.
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
 {
 	public static class Resources
 	{
+		/// <summary>The prefabs of the game's Resources folder by path, as a build ships them; the start program (host/) puts them here.</summary>
+		public static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
+
 		private static readonly string[] textExtensions = { ".xml", ".json", ".txt" };
 
 		public static Object Load(string path)
@@ -18,9 +22,10 @@ namespace UnityEngine
 			return (T)Load(path, typeof(T));
 		}
 
-		/// <summary>A TextAsset when AppContext.BaseDirectory/Resources/path.(xml|json|txt) exists; null otherwise.</summary>
+		/// <summary>The prefab put in for the path; else a TextAsset when AppContext.BaseDirectory/Resources/path.(xml|json|txt) exists; null otherwise.</summary>
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			if (prefabs.TryGetValue(path, out Object prefab) && systemTypeInstance.IsInstanceOfType(prefab)) return prefab;
 			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
 			foreach (string extension in textExtensions)
 			{
