@@ -5,17 +5,23 @@ using UnityEngine;
 
 public static class Keys
 {
-	public const string HELP = "Keys, one a line, a number after a word holds it that many frames (right 5): confirm, cancel, up, down, left, right, "
-		+ "x, y, pause, r1, r2, l1, l2, scrollup, scrolldown, scrollleft, scrollright, caravan, escape, space; wait [frames]. End of input quits.";
+	public const string HELP = "Keys, one a line, a number after a word holds it that many frames (right 5), keys joined by + are held together (l1+r1 60): "
+		+ "confirm, cancel, up, down, left, right, x, y, pause, r1, r2, l1, l2, scrollup, scrolldown, scrollleft, scrollright, caravan, escape, space; wait [frames]. End of input quits.";
 
-	/// <summary>Presses the key the line names, held for the frames it gives (one by default); false for a word that is no key.</summary>
+	/// <summary>Presses the keys the line names, held for the frames it gives (one by default); false for a word that is no key.</summary>
 	public static bool Press(string line)
 	{
 		string[] words = line.Trim().ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-		int frames = Frames(line);
+		bool known = true;
+		foreach (string key in (words.Length > 0 ? words[0] : "").Split('+')) known &= Press(key, Frames(line));
+		return known;
+	}
+
+	private static bool Press(string key, int frames)
+	{
 		if (ReInput.controllers.Joysticks.Count == 0) ReInput.controllers.Joysticks.Add(new Joystick());
 		Player player = ReInput.players.GetPlayer(0);
-		switch (words.Length > 0 ? words[0] : "")
+		switch (key)
 		{
 			case "confirm": player.Press(PlayerInputAxes.GetConfirmButtonName(0), frames); break;
 			case "cancel": player.Press(PlayerInputAxes.GetCancelButtonName(), frames); break;
