@@ -50,12 +50,12 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
     {
         Profile p = Profile.getInstance();
 
-        if(p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && this.islandTile.buildingType != "coldwild_fueldepot")
+        if(p.activeSession.tutorialStep <= GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && this.islandTile.buildingType != "coldwild_fueldepot")
         {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("fuel_the_ship_first"));
             return;
         }
-        else if (p.activeSession.tutorialStep >= GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TASK_SELL && this.islandTile.buildingType != "coldwild_postoffice")
+        else if (p.activeSession.tutorialStep > GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TASK_SELL && this.islandTile.buildingType != "coldwild_postoffice")
         {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("get_the_postoffice_task_first_new"));
             return;

@@ -91,7 +91,7 @@ public class ContainerControls : MonoBehaviour {
 	}
 
 	public void CloseContainer(ResourceContainerUI rcui) {
-		MenuManager.AttemptOpen(rcui.containerMenu);
+		MenuManager.AttemptOpen(rcui.containerMenu, true);
 		MenuManager.AttemptClose(rcui.containerMenu);
 	}
 

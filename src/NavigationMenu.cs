@@ -61,7 +61,7 @@ public class NavigationMenu : MonoBehaviour
 			line.transform.SetParent(listContainer);
 			line.transform.localScale = Vector3.one;
 			(line.transform as RectTransform).anchoredPosition = new Vector2(0f, -lineHeight * i);
-			line.GetComponentInChildren<TextMeshProUGUI>().text = BuildingProcessor.FormatTitle(island.tiles[i]);
+			line.GetComponentInChildren<TextMeshProUGUI>(true).text = BuildingProcessor.FormatTitle(island.tiles[i]);
 			Button lineButton = line.GetComponent<Button>();
 			menu.Add(lineButton, i);
 			int tileIdx = i;

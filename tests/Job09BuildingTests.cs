@@ -4,32 +4,30 @@ using UnityEngine.UI;
 using Xunit;
 using static IslandMapStruct;
 
-public class Job09BuildingTests : IslandViewTest
+public class Job09BuildingTests : IslandTest
 {
-	private static BuildTileButton Button(string key) => ResourceGatheringSceneControls.instance.buildTileMenu.buildingButtonContainer.GetComponentsInChildren<BuildTileButton>().FirstOrDefault(b => b.building_key == key);
+	private static BuildTileButton Building(string key) => ResourceGatheringSceneControls.instance.buildTileMenu.buildingMenu.rows.SelectMany(r => r.buttons).Select(b => b.GetComponent<BuildTileButton>()).FirstOrDefault(b => b != null && b.building_key == key);
 
-	private void OpenBuildMenu()
+	private void Press(string key)
 	{
-		ResourceGatheringSceneControls.instance.OpenIslandManagement();
-		Play(30);
+		Building(key).GetComponent<Button>().onClick.Invoke();
+		Play(120);
 	}
 
 	[Fact]
 	public void The_build_menu_builds_a_storage_and_a_lumberjack_for_their_cost()
 	{
 		Dock(IslandType.Forest);
-		Load("res_wood", 10);
-		Load("res_stone", 2);
-		OpenIsland();
-		OpenBuildMenu();
-		Button("coldwild_storage").OnPress();
-		Play(120);
-		OpenBuildMenu();
-		Button("coldwild_lumberjack").OnPress();
-		Play(120);
+		Stow("res_wood", 10);
+		Stow("res_stone", 2);
+		Open();
+		Key("y", "left", "confirm");
+		Press("coldwild_storage");
+		Key("confirm");
+		Press("coldwild_lumberjack");
 		Assert.IsType<StorageTileStruct>(Island.tiles[1]);
 		Assert.IsType<LumberjackTileStruct>(Island.tiles[2]);
-		Assert.Equal(3, scene.islandRenderer.islandList.Count);
+		Assert.Equal(3, Scene.islandRenderer.islandList.Count);
 		Assert.Equal(100, Gold);
 		Assert.Equal(3, Cargo("res_wood"));
 		Assert.Equal(0, Cargo("res_stone"));
@@ -40,8 +38,8 @@ public class Job09BuildingTests : IslandViewTest
 	{
 		Dock(IslandType.Forest);
 		IslandTileStruct jack = Build<LumberjackTileStruct>(Island, "coldwild_lumberjack", false);
-		Load("res_wood", 10);
-		OpenIsland();
+		Stow("res_wood", 10);
+		Open();
 		string upgrade = string.Format(T("upgrade_to_level"), T(jack.buildingType), 2);
 		Tap(jack);
 		Assert.Null(Option(upgrade));
@@ -56,7 +54,7 @@ public class Job09BuildingTests : IslandViewTest
 		Tap(jack);
 		Choose(upgrade);
 		Assert.Equal(T("cant_afford_building_upgrade"), Toast);
-		Load("res_stone", 4);
+		Stow("res_stone", 4);
 		Tap(jack);
 		Choose(upgrade);
 		Assert.Equal(1, jack.buildingLevel);
@@ -65,10 +63,9 @@ public class Job09BuildingTests : IslandViewTest
 		Tap(jack);
 		Assert.Equal(BuildingInteractionMenu.activeMenu.menu.rows.Length, BuildingInteractionMenu.activeMenu.menuContainer.GetComponentsInChildren<BuildingOptionUI>().Length);
 		Choose(T("demolish_building"));
-		ModalMenu.currentMenu.Confirm();
-		Play(60);
+		Key("confirm", "wait 60");
 		Assert.DoesNotContain(jack, Island.tiles);
-		Assert.Equal("MapScene", Engine.requestedScene);
+		Assert.Single(Scene.islandRenderer.islandList);
 	}
 
 	[Fact]
@@ -79,39 +76,23 @@ public class Job09BuildingTests : IslandViewTest
 		Assert.Equal("coldwild_apple_garden", tower.message);
 
 		Dock(IslandType.Forest);
-		OpenIsland();
-		OpenBuildMenu();
-		Assert.Null(Button("coldwild_sand_digging"));
-		Assert.Equal(BuildingRequirements.CheckResult.reasonType.QUEST_FLAG_MISSING, Button("coldwild_fueldepot").reason.reason);
-		Assert.Equal(BuildingRequirements.CheckResult.reasonType.REQUIRED_BUILDING_MISSING, Button("coldwild_lumberjack").reason.reason);
-		Button("coldwild_lumberjack").OnPress();
-		Button("coldwild_storage").OnPress();
+		Open();
+		Key("y", "left", "confirm");
+		Assert.Null(Building("coldwild_sand_digging"));
+		Assert.Equal(BuildingRequirements.CheckResult.reasonType.QUEST_FLAG_MISSING, Building("coldwild_fueldepot").reason.reason);
+		Assert.Equal(BuildingRequirements.CheckResult.reasonType.REQUIRED_BUILDING_MISSING, Building("coldwild_lumberjack").reason.reason);
+		Press("coldwild_lumberjack");
+		Press("coldwild_storage");
 		Assert.Equal(T("cant_afford_building"), Toast);
 		Assert.Single(Island.tiles);
 		Assert.Equal(150, Gold);
 
 		for (int i = 0; i < 4; i++) Build<IslandTileStruct>(Island, i == 0 ? "coldwild_storage" : "coldwild_oven");
-		OpenBuildMenu();
-		Assert.Equal(BuildingRequirements.CheckResult.reasonType.ALREADY_PRESENT, Button("coldwild_storage").reason.reason);
-		Button("coldwild_oven").OnPress();
+		Key("y", "confirm");
+		Assert.Equal(BuildingRequirements.CheckResult.reasonType.ALREADY_PRESENT, Building("coldwild_storage").reason.reason);
+		Press("coldwild_oven");
 		Assert.Equal(T("cant_build_anymore_buildings_on_this_island"), Toast);
 		Assert.Equal(5, Island.tiles.Count);
-	}
-
-	private void Containers(Transform canvas)
-	{
-		(scene.sceneControls.shipInfoMenu = Make<ShipInfoMenu>("ShipInfo", canvas)).menu = Menu("Ship", canvas);
-		ContainerControls containers = scene.sceneControls.containerControls = Make<ContainerControls>("Containers", canvas);
-		containers.mainCanvas = canvas.gameObject;
-		containers.resourceAssets = Object.FindObjectOfType<ResourceLoader>();
-		containers.exchangeInfo = Make<StorageTooltip>("Info", canvas);
-		ResourceContainerUI ui = Prefab<ResourceContainerUI>("Container");
-		ui.gameObject.AddComponent<Image>();
-		ui.containerMenu = Menu("Slots", ui.transform);
-		ui.horizontalBorders = ui.verticalBorders = new RawImage[0];
-		ui.resourceSlotPrefab = Add<Button>(Prefab<Image>("Slot").gameObject).gameObject;
-		Add<ResourceSlotUI>(ui.resourceSlotPrefab);
-		containers.normalContainerPrefab = ui.gameObject;
 	}
 
 	[Fact]
@@ -120,15 +101,12 @@ public class Job09BuildingTests : IslandViewTest
 		Dock(IslandType.Forest);
 		StorageTileStruct storage = Build<StorageTileStruct>(Island, "coldwild_storage");
 		storage.inventory.Add("res_stone", 3, 20);
-		Load("res_wood", 5);
-		OpenIsland(Containers);
+		Stow("res_wood", 5);
+		Open();
 		Tap(storage);
 		Choose(T("start_item_exchange"));
-		ResourceContainerUI storageUi = Object.FindObjectsOfType<ResourceContainerUI>().Single(ui => ui.currentContainer == storage.inventory);
-		ResourceGatheringSceneControls.instance.containerControls.MoveIfPossibleShipToIsland();
-		storageUi.activeSlots[0].OnPress();
-		ResourceGatheringSceneControls.instance.containerControls.CloseStorage();
-		Play(30);
+		Key("x", "confirm", "cancel");
+		Assert.False(MenuManager.currentManager.hasMenuOpen());
 		Assert.Equal(1, Cargo("res_stone"));
 		Assert.Equal(0, Cargo("res_wood"));
 		Assert.Equal(5, storage.inventory.CountAmount("res_wood"));

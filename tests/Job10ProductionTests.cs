@@ -3,7 +3,7 @@ using Xunit;
 using static IslandMapStruct;
 using static ShipData;
 
-public class Job10ProductionTests : IslandViewTest
+public class Job10ProductionTests : IslandTest
 {
 	private static ResourceContainer Storage(IslandMapStruct island) => island.tiles.OfType<StorageTileStruct>().First().inventory;
 
@@ -15,7 +15,7 @@ public class Job10ProductionTests : IslandViewTest
 		Build<LumberjackTileStruct>(forest, "coldwild_lumberjack");
 		OvenTileStruct oven = Build<OvenTileStruct>(forest, "coldwild_oven");
 		foreach (var (res, amount) in new[] { ("res_sand", 2), ("res_stone", 1), ("res_flour", 1) }) storage.Add(res, amount, 20);
-		OpenIsland();
+		Open();
 		Tap(oven);
 		Choose(string.Format(T("brick_production_status"), T("on")));
 		Assert.False(oven.brickProductionOn);

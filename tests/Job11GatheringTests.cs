@@ -3,13 +3,13 @@ using Xunit;
 using static IslandMapStruct;
 using static ShipData;
 
-public class Job11GatheringTests : IslandViewTest
+public class Job11GatheringTests : IslandTest
 {
 	[Fact]
 	public void The_forest_is_scouted_then_chopped_with_axes_into_the_ship()
 	{
 		IslandTileStruct forest = Dock(IslandType.Forest, false).tiles[0];
-		OpenIsland();
+		Open();
 		Tap(forest);
 		Choose(T("scout_gather_resources"));
 		Play(1200);
@@ -17,7 +17,7 @@ public class Job11GatheringTests : IslandViewTest
 		Assert.InRange(wood, 2, 5);
 		Assert.Contains(IslandTileStruct.GATHERING_HAPPENED_FLAG, forest.buildingFlags);
 		Assert.True(Session.dailyActionTaken);
-		Assert.True(scene.canLeave);
+		Assert.True(Scene.canLeave);
 		Assert.Equal(50f, Session.captain.captainExp.getExp());
 
 		Session.dailyActionTaken = false;
@@ -28,7 +28,7 @@ public class Job11GatheringTests : IslandViewTest
 		Assert.InRange(Cargo("res_wood") - wood, 4, 8);
 		Assert.Equal(1f - 0.34f, Ship.addonSlots[0].durability, 4);
 		Assert.Equal(1, Session.captain.captainExp.getLevel());
-		Assert.True(Session.dailyActionTaken && scene.canLeave);
+		Assert.True(Session.dailyActionTaken && Scene.canLeave);
 	}
 
 	[Fact]
@@ -44,11 +44,11 @@ public class Job11GatheringTests : IslandViewTest
 		Session.dailyActionTaken = true;
 		Assert.Equal(T("come_back_tomorrow"), Refusal());
 		Session.dailyActionTaken = false;
-		Load("res_stone", 1000);
+		Stow("res_stone", 1000);
 		Assert.Equal(T("storage_full"), Refusal());
 		Ship.mainShipContainer.RemoveItem("res_stone", 1000, true);
 
-		OpenIsland();
+		Open();
 		Tap(forest);
 		Choose(T("start_lumberjacking"));
 		Play(1500);
@@ -70,7 +70,7 @@ public class Job11GatheringTests : IslandViewTest
 			field.buildingFlags.Add(IslandTileStruct.GATHERING_HAPPENED_FLAG);
 			Session.dailyActionTaken = false;
 			Ship.InstallAddon(0, tool);
-			OpenIsland();
+			Open();
 			Tap(field);
 			Choose(BuildingInteractionMenu.activeMenu.options.options.Single(o => o.clickCallback != null).name);
 			Play(1500);

@@ -3,21 +3,20 @@ using Xunit;
 using static IslandMapStruct;
 using static ShipData;
 
-public class Job23IslandSpecialsTests : IslandViewTest
+public class Job23IslandSpecialsTests : IslandTest
 {
 	[Fact]
 	public void The_shipwreck_chicken_is_raised_fed_and_lays_golden_eggs()
 	{
-		Campaign();
 		ShipWreckChickenTileStruct wreck = (ShipWreckChickenTileStruct)Dock(IslandType.Shipwreck, false).tiles[0];
 		wreck.status = ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN;
 		Session.flagList.Add("SE");
-		Load("res_wheat", 50);
-		OpenIsland();
+		Stow("res_wheat", 50);
+		Open();
 		Tap(wreck);
 		Choose(T("deliver_wheat"));
 		Assert.Equal(T("not_enough_wheat_in_the_storage"), Toast);
-		Load("res_wheat", 50);
+		Stow("res_wheat", 50);
 		Choose(T("deliver_wheat"));
 		Assert.Equal(0, Cargo("res_wheat"));
 		Choose(T("put_an_egg"));
@@ -28,7 +27,7 @@ public class Job23IslandSpecialsTests : IslandViewTest
 		NewDays(1);
 		Assert.Equal(ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN, wreck.status);
 
-		Load("res_wheat", 20);
+		Stow("res_wheat", 20);
 		Tap(wreck);
 		Choose(string.Format(T("provide_wheat"), 15));
 		Assert.Equal(15, wreck.wheatStored);
@@ -51,7 +50,7 @@ public class Job23IslandSpecialsTests : IslandViewTest
 		string Only() => BuildingProcessorFactory.GetTileProcessor(lake).getBuildingOptions().options.Single().name;
 		Assert.Equal(T("need_barrel_module_installed"), Only());
 		Ship.InstallAddon(1, SHIP_ADDON.WATER_BARREL);
-		OpenIsland();
+		Open();
 		Tap(lake);
 		Choose(T("take_water"));
 		Play(120);
@@ -62,11 +61,10 @@ public class Job23IslandSpecialsTests : IslandViewTest
 	[Fact]
 	public void The_wisemen_answer_restock_weekly_and_circle_the_map()
 	{
-		Campaign();
 		IslandMapStruct island = Dock(IslandType.Wisemen, false);
 		WisemenTileStruct wisemen = (WisemenTileStruct)island.tiles[0];
 		Session.flagList.AddRange(new[] { "1", "SA" });
-		OpenIsland();
+		Open();
 		Tap(wisemen);
 		Assert.Contains(BuildingInteractionMenu.activeMenu.options.options, o => o.name == T("wisemen_sold_out"));
 		Choose(T("wisemen_ask_scroll"));
