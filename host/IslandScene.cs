@@ -67,7 +67,7 @@ public static partial class Scenes
 		controls.mainCanvas = canvas;
 		controls.selectedBuildingDisplay = Component<CurrentBuildingInfoDisplay>("BuildingInfo", ui);
 		controls.quickNavButton = MenuButton("QuickNav", ui, controls.ShowQuickNavMenu).gameObject;
-		controls.navMenu = QuickNav(ui);
+		controls.navMenu = IslandNav(ui);
 		controls.pauseMenu = Pause(canvas);
 		controls.tutorialIntroMenu = IntroDialog(ui);
 		controls.shipInfoMenu = ShipInfo(ui);
@@ -603,7 +603,7 @@ public static partial class Scenes
 	}
 
 	/// <summary>The island's building list: choosing a line moves the camera there; Cancel closes.</summary>
-	private static NavigationMenu QuickNav(Transform ui)
+	private static NavigationMenu IslandNav(Transform ui)
 	{
 		NavigationMenu nav = Overlay<NavigationMenu>("NavigationMenu", ui);
 		nav.menu = Menu("QuickNav", nav.transform);

@@ -18,7 +18,7 @@ public class Job02NewGameTests : GameTest
 		Assert.Equal(Wincondition.ConditionType.STORY_CAMPAIGN_MULTIPLE, s.currentMap.gamemodeSettings.wincondition.conditionType);
 		Assert.Equal(s.currentMap.capitalIsland.islandId, s.islandId);
 		Assert.Equal(150, s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
-		Assert.Equal(GameSession.TUTORIAL_STEP.START_SHOW_INTRO, s.tutorialStep);
+		Assert.Equal(GameSession.TUTORIAL_STEP.FUEL_THE_SHIP, s.tutorialStep);
 	}
 
 	[Fact]
@@ -36,7 +36,7 @@ public class Job02NewGameTests : GameTest
 		Assert.Same(s, p.activeSession);
 		Assert.Equal(10000, s.GetMajorGoal(Wincondition.ConditionType.GET_RICH).targetProgress);
 		Assert.Equal(8, s.currentMap.mapTileWidth);
-		Assert.Equal(GameSession.TUTORIAL_STEP.TASK_SELL_DONE, s.tutorialStep);
+		Assert.Equal(GameSession.TUTORIAL_STEP.TUTORIAL_OVER_COMPLETELY, s.tutorialStep);
 
 		OpenSlots();
 		Key("down", "down", "confirm");
@@ -49,7 +49,7 @@ public class Job02NewGameTests : GameTest
 		Assert.Equal(8, s.currentMap.mapTileWidth);
 		Assert.Equal(500, s.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
 		Assert.Equal(ShipData.SHIP_TYPE.SMOL, s.getPlayerShip().shipType);
-		Assert.Equal(GameSession.TUTORIAL_STEP.START_SHOW_INTRO, s.tutorialStep);
+		Assert.Equal(GameSession.TUTORIAL_STEP.FUEL_THE_SHIP, s.tutorialStep);
 
 		OpenSlots();
 		Key("confirm");
