@@ -6,6 +6,7 @@ using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Blocks
@@ -117,5 +118,13 @@ public static class Blocks
 		Component<TextMeshProUGUI>("Text", button.transform).text = label;
 		button.gameObject.AddComponent<MultirowMenuButton>().button = button;
 		return button;
+	}
+
+	/// <summary>An entry of an EventTrigger: the pointer or selection event calls the handler.</summary>
+	public static void Trigger(EventTrigger trigger, EventTriggerType type, UnityAction<BaseEventData> call)
+	{
+		EventTrigger.Entry entry = new EventTrigger.Entry { eventID = type };
+		entry.callback.AddListener(call);
+		trigger.triggers.Add(entry);
 	}
 }

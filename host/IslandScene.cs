@@ -66,6 +66,9 @@ public static partial class Scenes
 		ResourceGatheringSceneControls controls = scene.sceneControls = Component<ResourceGatheringSceneControls>("SceneControls", ui);
 		controls.mainCanvas = canvas;
 		controls.selectedBuildingDisplay = Component<CurrentBuildingInfoDisplay>("BuildingInfo", ui);
+		EventTrigger fastForward = controls.ffButton.gameObject.AddComponent<EventTrigger>();
+		Trigger(fastForward, EventTriggerType.PointerDown, _ => controls.OnFFDown());
+		Trigger(fastForward, EventTriggerType.PointerUp, _ => controls.ONFFUp());
 		controls.quickNavButton = MenuButton("QuickNav", ui, controls.ShowQuickNavMenu).gameObject;
 		controls.navMenu = IslandNav(ui);
 		controls.pauseMenu = Pause(canvas);

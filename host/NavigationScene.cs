@@ -106,7 +106,7 @@ public static partial class Scenes
 		map.islandInfoDisplay.gameObject.AddComponent<Image>();
 		map.islandInfoDisplay.islandDescriptorTransform.SetParent(map.islandInfoDisplay.scrollableRect.transform, false);
 		map.islandInfoDisplay.resourceCostPrefab = Prefab<ResourceCostDisplays>("UpgradeCost").gameObject;
-		map.islandInfoDisplay.resourceCostPrefab.GetComponent<ResourceCostDisplays>().resourceDescPrefab = BuildingInfo();
+		map.islandInfoDisplay.resourceCostPrefab.GetComponent<ResourceCostDisplays>().resourceDescPrefab = resourceLine;
 		map.islandInfoDisplay.questDisplayPrefab = Prefab<QuestDataDisplay>("QuestInfo").gameObject;
 
 		map.ffButton = Component<Image>("FastForward", window.transform).gameObject;
@@ -128,34 +128,6 @@ public static partial class Scenes
 		foreach (Component marker in new Component[] { map.islandSelector, map.caravanSelector, map.targetCross }) marker.transform.SetParent(map.mapDisplay, false);
 		map.indicator.transform.SetParent(map.mapDisplay, false);
 		return map;
-	}
-
-	/// <summary>The building descriptions the island info shows, as the game's Resources folder holds them under buildinginfo/: a title text, or the display the building fills. Gives their resource line prefab.</summary>
-	private static GameObject BuildingInfo()
-	{
-		foreach (string title in new[] { "appleGarden", "carrot", "forest", "gemMine", "giants", "hands", "house", "hubStatue", "hugeFish", "ironMine", "lake", "postOffice",
-			"sandpit", "shipShop", "shipWorkshop", "shipwreck", "spiceField", "stoneMine", "teaField", "tradeguild", "tradepost", "wheatField", "wisemen" }) Info<TextMeshProUGUI>(title);
-		GameObject resource = Prefab<InfoDayDisplay>("ResourceInfo").gameObject;
-		Component<TextMeshProUGUI>("Amount", resource.transform);
-		Info<ProductionBuildingDisplay>("genericProductionBuildingDisplay").resourceDescPrefab = resource;
-		Info<StorageInfoDisplay>("storage").descriptionPrefab = Info<StorageInfoDisplay>("mansion").descriptionPrefab = resource;
-		foreach (LighthouseInfoDisplay costs in new[] { Info<LighthouseInfoDisplay>("lighthouse"), Info<LighthouseInfoDisplay>("botanical") })
-			(costs.rc = Component<ResourceCostDisplays>("Costs", costs.transform)).resourceDescPrefab = resource;
-		MarketInfoDisplay market = Info<MarketInfoDisplay>("market");
-		market.days = Enumerable.Range(0, 5).Select(i => Component<TextMeshProUGUI>("Day" + i, market.transform).gameObject).ToArray();
-		Info<BankInfoDisplay>("bank");
-		Info<CompanyOfficeDisplay>("companyOffice");
-		Info<RefuelStationInfoDisplay>("fuelDepot");
-		Info<InnInfoDisplay>("inn");
-		Info<ChickenInfoDisplay>("chicken");
-		return resource;
-	}
-
-	private static T Info<T>(string name) where T : Component
-	{
-		T info = Prefab<T>(name);
-		Resources.prefabs["buildinginfo/" + name] = info.gameObject;
-		return info;
 	}
 
 	/// <summary>The quick navigation list of the map and its filter menu; Cancel closes each, Y (or its button) opens the filters.</summary>
@@ -304,12 +276,4 @@ public static partial class Scenes
 		crate.minCharge = 2;
 		crate.maxCharge = 5;
 		return crate;
-	}
-
-	private static void Trigger(EventTrigger trigger, EventTriggerType type, UnityEngine.Events.UnityAction<BaseEventData> call)
-	{
-		EventTrigger.Entry entry = new EventTrigger.Entry { eventID = type };
-		entry.callback.AddListener(call);
-		trigger.triggers.Add(entry);
-	}
-}
+	}}

@@ -1,5 +1,6 @@
 // The start's scenes: each builds the objects, components, inspector references and button wiring that the scene file
 // would hold, as the engine loads it; art is blank. The tests build their scenes through these too.
+using System.Linq;
 using System.Text.Json;
 using TMPro;
 using UnityEngine;
@@ -13,6 +14,7 @@ public static partial class Scenes
 	public static bool Build(string scene)
 	{
 		Engine.BeginScene(scene);
+		ResourcesFolder();
 		switch (scene)
 		{
 			case "LoadingScene": Loading(); break;
@@ -23,6 +25,41 @@ public static partial class Scenes
 		}
 		Engine.EndScene();
 		return true;
+	}
+
+	private static GameObject resourcesFolder;
+
+	/// <summary>The line a building description shows a resource on (Resources folder).</summary>
+	private static GameObject resourceLine;
+
+	/// <summary>The game's Resources folder as a build ships it, made once and kept: blank resource icons (icons/resources/), and the building descriptions the island info shows (buildinginfo/: a title text, or the display the building fills).</summary>
+	private static void ResourcesFolder()
+	{
+		if (resourcesFolder) return;
+		UnityEngine.Object.DontDestroyOnLoad(resourcesFolder = Object("Resources", null, false));
+		foreach (ResourceLoader.Resource definition in ResourceDefinitions()) Resources.prefabs["icons/resources/" + definition.resourceIconPath] = new Sprite();
+		foreach (string title in new[] { "appleGarden", "carrot", "forest", "gemMine", "giants", "hands", "house", "hubStatue", "hugeFish", "ironMine", "lake", "postOffice",
+			"sandpit", "shipShop", "shipWorkshop", "shipwreck", "spiceField", "stoneMine", "teaField", "tradeguild", "tradepost", "wheatField", "wisemen" }) Info<TextMeshProUGUI>(title);
+		GameObject resource = resourceLine = Component<InfoDayDisplay>("ResourceInfo", resourcesFolder.transform).gameObject;
+		Component<TextMeshProUGUI>("Amount", resource.transform);
+		Info<ProductionBuildingDisplay>("genericProductionBuildingDisplay").resourceDescPrefab = resource;
+		Info<StorageInfoDisplay>("storage").descriptionPrefab = Info<StorageInfoDisplay>("mansion").descriptionPrefab = resource;
+		foreach (LighthouseInfoDisplay costs in new[] { Info<LighthouseInfoDisplay>("lighthouse"), Info<LighthouseInfoDisplay>("botanical") })
+			(costs.rc = Component<ResourceCostDisplays>("Costs", costs.transform)).resourceDescPrefab = resource;
+		MarketInfoDisplay market = Info<MarketInfoDisplay>("market");
+		market.days = Enumerable.Range(0, 5).Select(i => Component<TextMeshProUGUI>("Day" + i, market.transform).gameObject).ToArray();
+		Info<BankInfoDisplay>("bank");
+		Info<CompanyOfficeDisplay>("companyOffice");
+		Info<RefuelStationInfoDisplay>("fuelDepot");
+		Info<InnInfoDisplay>("inn");
+		Info<ChickenInfoDisplay>("chicken");
+	}
+
+	private static T Info<T>(string name) where T : Component
+	{
+		T info = Component<T>(name, resourcesFolder.transform);
+		Resources.prefabs["buildinginfo/" + name] = info.gameObject;
+		return info;
 	}
 
 	/// <summary>The resource definitions the scenes' ResourceLoader holds in the inspector, read from src/Resources/resources.json.</summary>

@@ -1,4 +1,4 @@
-// Makes a new ship of a type with that type's stats, full of fuel and with one crew member.
+// Makes a new ship of a type with that type's stats, half a tank of fuel (as ShipPurchaseMenu hands over a bought ship) and one crew member.
 public static class ShipGenerator
 {
     public static ShipData GenerateShip(ShipData.SHIP_TYPE shipType)
@@ -31,6 +31,6 @@ public static class ShipGenerator
 
     private static ShipData Make(ShipData.SHIP_TYPE shipType, int storage, int optimalCrew, int maxCrew, int maintenance, float maxFuel, float consumption, int addonSlots, int price, float speed)
     {
-        return new ShipData(shipType, storage, 1, optimalCrew, maxCrew, maintenance, maxFuel, maxFuel, consumption, addonSlots, price, speed);
+        return new ShipData(shipType, storage, 1, optimalCrew, maxCrew, maintenance, maxFuel / 2f, maxFuel, consumption, addonSlots, price, speed);
     }
 }

@@ -54,6 +54,7 @@ public class Job05MapEventTests : GameTest
 		ship.addonSlots[0] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.AXES, 0.5f);
 		ship.addonSlots[1] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.BASKETS, 0.8f);
 		ship.mapPosition = new Vector2(600, 600);
+		ship.TotalRefill();
 		Load("NavigationScene");
 		MapWindow map = Job04SailingTests.Map;
 		Job04SailingTests.FramesUntil(() => Object.FindObjectOfType<ResourceGatherEvent>() != null, 8 * 60);

@@ -96,6 +96,7 @@ namespace UnityEngine.EventSystems
 		{
 		}
 
+		[System.Serializable]
 		public class Entry
 		{
 			public EventTriggerType eventID = EventTriggerType.PointerClick;

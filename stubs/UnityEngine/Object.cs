@@ -126,40 +126,52 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					object value = field.GetValue(component);
-					if (value is Object o && map.TryGetValue(o, out Object mapped))
-					{
-						field.SetValue(component, mapped);
-					}
-					else if (value is Events.UnityEventBase unityEvent)
-					{
-						field.SetValue(component, unityEvent.CopyPersistent(target => target is Object t && map.TryGetValue(t, out Object m) ? m : target));
-					}
-					else if (value is IList list && list.GetType().IsGenericType)
-					{
-						// each copy gets its own list, as the engine gives each instance its own
-						IList copy = (IList)Activator.CreateInstance(list.GetType());
-						foreach (object item in list) copy.Add(item is Object io && map.TryGetValue(io, out Object m) ? m : item);
-						field.SetValue(component, copy);
-					}
-					else if (value is IDictionary dictionary && dictionary.GetType().IsGenericType)
-					{
-						IDictionary copy = (IDictionary)Activator.CreateInstance(dictionary.GetType());
-						foreach (DictionaryEntry entry in dictionary) copy[entry.Key] = entry.Value;
-						field.SetValue(component, copy);
-					}
-					else if (value is Array array)
-					{
-						Array copy = (Array)array.Clone();
-						for (int i = 0; i < copy.Length; i++)
-						{
-							if (copy.GetValue(i) is Object io && map.TryGetValue(io, out Object m)) copy.SetValue(m, i);
-						}
-						field.SetValue(component, copy);
-					}
+					field.SetValue(component, Copy(field.GetValue(component), map, 0));
 				}
 			}
 		}
+
+		/// <summary>
+		/// A field's value in the copy, as the engine copies it: references into the copied hierarchy point at the copy's own
+		/// objects, events keep their inspector listeners (pointed likewise), each copy gets its own lists, dictionaries and
+		/// arrays, and its own [Serializable] entries of the engine's or of a component's own nested types.
+		/// </summary>
+		private static object Copy(object value, Dictionary<Object, Object> map, int depth)
+		{
+			if (value is Object o) return map.TryGetValue(o, out Object mapped) ? mapped : value;
+			if (value is Events.UnityEventBase unityEvent) return unityEvent.CopyPersistent(target => target is Object t && map.TryGetValue(t, out Object m) ? m : target);
+			if (value == null || depth > 8) return value;
+			if (value is Array array)
+			{
+				Array copy = (Array)array.Clone();
+				for (int i = 0; i < copy.Length; i++) copy.SetValue(Copy(copy.GetValue(i), map, depth + 1), i);
+				return copy;
+			}
+			Type type = value.GetType();
+			if (value is IList list && type.IsGenericType)
+			{
+				IList copy = (IList)Activator.CreateInstance(type);
+				foreach (object item in list) copy.Add(Copy(item, map, depth + 1));
+				return copy;
+			}
+			if (value is IDictionary dictionary && type.IsGenericType)
+			{
+				IDictionary copy = (IDictionary)Activator.CreateInstance(type);
+				foreach (DictionaryEntry entry in dictionary) copy[entry.Key] = Copy(entry.Value, map, depth + 1);
+				return copy;
+			}
+			if (type.IsClass && type.IsSerializable && (type.Assembly == typeof(Object).Assembly || type.DeclaringType != null && typeof(Component).IsAssignableFrom(type.DeclaringType)))
+			{
+				object copy = MemberwiseCloneOf(value);
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) field.SetValue(copy, Copy(field.GetValue(copy), map, depth + 1));
+				return copy;
+			}
+			return value;
+		}
+
+		private static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		private static object MemberwiseCloneOf(object value) => memberwiseClone.Invoke(value, null);
 
 		public static void Destroy(Object obj)
 		{
