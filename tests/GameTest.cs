@@ -75,10 +75,14 @@ public abstract class GameTest : IDisposable
 		NoException();
 	}
 
-	/// <summary>Fails on an exception the engine logged (it logs them and plays on).</summary>
+	private int checkedLog;
+
+	/// <summary>Fails on an exception the engine logged (it logs them and plays on) since the last check.</summary>
 	protected void NoException()
 	{
-		string text = log.ToString();
+		System.Text.StringBuilder written = log.GetStringBuilder();
+		string text = written.ToString(checkedLog, written.Length - checkedLog);
+		checkedLog = written.Length;
 		int at = text.IndexOf("Error: System.");
 		Assert.True(at < 0, at < 0 ? "" : text.Substring(at, Math.Min(800, text.Length - at)));
 	}

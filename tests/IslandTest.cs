@@ -73,11 +73,15 @@ public abstract class IslandTest : GameTest
 		Play(30);
 	}
 
-	// the day tick of a session's timer reaches the map as MapWindow.Show(..., connectToResourceProduction: true) joins them; the world map is not built yet
-	protected static void NewDays(int days)
+	/// <summary>Days pass as in play: at sea, the world map fast-forwards while L1 and R1 are held (free in this session, so the tank lasts).</summary>
+	protected void PassDays(int days)
 	{
-		if (!SingletonTemplate<ObserverEngine>.instance.listeners.TryGetValue("IN_GAME_DAY_TIMER", out var joined) || !joined.Contains(Session.currentMap))
-			Session.currentMap.ConnectToTimeEvents();
-		for (int day = 0; day < days; day++) Session.timer.AdvanceByDay();
+		Session.sessionSettings.freeFF = true;
+		Load("NavigationScene");
+		for (int day = Session.timer.day; days > 0; day = Session.timer.day)
+		{
+			Key("l1+r1 30");
+			if (Session.timer.day != day) days--;
+		}
 	}
 }

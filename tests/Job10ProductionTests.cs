@@ -20,7 +20,7 @@ public class Job10ProductionTests : IslandTest
 		Choose(string.Format(T("brick_production_status"), T("on")));
 		Assert.False(oven.brickProductionOn);
 
-		NewDays(1);
+		PassDays(1);
 		Assert.Equal(1, storage.CountAmount("res_wood"));
 		Assert.Equal(4, storage.CountAmount("res_bread"));
 		Assert.Equal(0, storage.CountAmount("res_flour"));
@@ -35,7 +35,7 @@ public class Job10ProductionTests : IslandTest
 		float rate = bank.interestRate;
 		Session.dailyActionTaken = true;
 		Session.economy.IncreaseSupply("res_wood", 50);
-		NewDays(1);
+		PassDays(1);
 		Assert.False(Session.dailyActionTaken);
 		Assert.Equal(1000 * (1 + (rate - 1f) / 5f), bank.investment, 3);
 		Assert.Equal(55 - 8, Session.economy.bazaarSupply["res_wood"]);
@@ -49,9 +49,9 @@ public class Job10ProductionTests : IslandTest
 		Build<ShippingOfficeTileStruct>(forest, "coldwild_caravan_office", false).AddShip(ShipGenerator.GenerateShip(SHIP_TYPE.STARTER));
 		Session.caravanFuelConsumed = 3.4f;
 		int gold = Gold;
-		NewDays(4);
+		PassDays(4);
 		Assert.Equal(gold, Gold);
-		NewDays(1);
+		PassDays(1);
 		Assert.Equal(gold - (5 + 3 + 10 + 2 * 2 + 2 + 2 * 3), Gold);
 		Assert.Equal(0f, Session.caravanFuelConsumed);
 	}
@@ -76,7 +76,7 @@ public class Job10ProductionTests : IslandTest
 		Build<StorageTileStruct>(sand, "coldwild_storage");
 		Build<SandMineTileStruct>(sand, "coldwild_sand_digging");
 
-		NewDays(1);
+		PassDays(1);
 		Assert.Equal(14, storage.CountAmount("res_wheat"));
 		Assert.Equal(3, storage.CountAmount("res_gear"));
 		Assert.Equal(1, storage.CountAmount("res_bottle"));
@@ -85,7 +85,7 @@ public class Job10ProductionTests : IslandTest
 		Assert.Equal(3, Storage(spices).CountAmount("res_spices"));
 		Assert.Equal(5, Storage(sand).CountAmount("res_sand"));
 		Assert.Equal(0, tower.waterLeft);
-		NewDays(1);
+		PassDays(1);
 		Assert.Equal(21, storage.CountAmount("res_wheat"));
 	}
 }

@@ -5,6 +5,12 @@ using static ShipData;
 
 public class Job11GatheringTests : IslandTest
 {
+	/// <summary>Plays until the crew is back from gathering (the ship may leave again).</summary>
+	private void Gather()
+	{
+		for (int i = 0; i < 60 && (i == 0 || !Scene.canLeave); i++) Play(30);
+	}
+
 	[Fact]
 	public void The_forest_is_scouted_then_chopped_with_axes_into_the_ship()
 	{
@@ -12,7 +18,7 @@ public class Job11GatheringTests : IslandTest
 		Open();
 		Tap(forest);
 		Choose(T("scout_gather_resources"));
-		Play(1200);
+		Gather();
 		int wood = Cargo("res_wood");
 		Assert.InRange(wood, 2, 5);
 		Assert.Contains(IslandTileStruct.GATHERING_HAPPENED_FLAG, forest.buildingFlags);
@@ -24,7 +30,7 @@ public class Job11GatheringTests : IslandTest
 		Ship.InstallAddon(0, SHIP_ADDON.AXES);
 		Tap(forest);
 		Choose(T("start_lumberjacking"));
-		Play(1500);
+		Gather();
 		Assert.InRange(Cargo("res_wood") - wood, 4, 8);
 		Assert.Equal(1f - 0.34f, Ship.addonSlots[0].durability, 4);
 		Assert.Equal(1, Session.captain.captainExp.getLevel());
@@ -51,7 +57,7 @@ public class Job11GatheringTests : IslandTest
 		Open();
 		Tap(forest);
 		Choose(T("start_lumberjacking"));
-		Play(1500);
+		Gather();
 		Assert.Equal(string.Format(T("module_broke"), T(MODULE_PURCHASE_REQUIREMENTS[SHIP_ADDON.AXES].name)), Toast);
 		Assert.True(Session.HasMail(16));
 		Assert.True(Cargo("res_wood") >= 4);
@@ -73,7 +79,7 @@ public class Job11GatheringTests : IslandTest
 			Open();
 			Tap(field);
 			Choose(BuildingInteractionMenu.activeMenu.options.options.Single(o => o.clickCallback != null).name);
-			Play(1500);
+			Gather();
 			Assert.True(Cargo(resource) > 0, resource);
 			Assert.True(Ship.addonSlots[0].durability < 1f, resource);
 			Ship.mainShipContainer.RemoveItem(resource, 1000, true);

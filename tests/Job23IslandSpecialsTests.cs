@@ -22,19 +22,21 @@ public class Job23IslandSpecialsTests : IslandTest
 		Choose(T("put_an_egg"));
 		Assert.Equal(ShipWreckChickenTileStruct.CHICKEN_STAGE.GROWING, wreck.chickenStage);
 
-		NewDays(14);
+		PassDays(14);
 		Assert.Equal(ShipWreckChickenTileStruct.ISLAND_STATUS.WAITING_FOR_CHICKEN, wreck.status);
-		NewDays(1);
+		PassDays(1);
 		Assert.Equal(ShipWreckChickenTileStruct.ISLAND_STATUS.CHICKEN, wreck.status);
 
 		Stow("res_wheat", 20);
+		Open();
 		Tap(wreck);
 		Choose(string.Format(T("provide_wheat"), 15));
 		Assert.Equal(15, wreck.wheatStored);
 		Choose(T("cancel_interaction"));
-		NewDays(5);
+		PassDays(5);
 		Assert.Equal(1, wreck.eggsStored);
 		Assert.Equal(10, wreck.wheatStored);
+		Open();
 		Tap(wreck);
 		Choose(string.Format(T("take_eggs"), 1));
 		Assert.Equal(1, Cargo("res_golden_egg"));
@@ -72,10 +74,10 @@ public class Job23IslandSpecialsTests : IslandTest
 		Assert.Null(Option(T("wisemen_ask_scroll")));
 
 		UnityEngine.Vector2 start = island.mapPos;
-		NewDays(1);
+		PassDays(1);
 		Assert.NotEqual(start, island.mapPos);
 		Assert.True(wisemen.inventory.IsEmpty());
-		NewDays(4);
+		PassDays(4);
 		Assert.Equal(5, wisemen.inventory.CountAmount("res_medicine"));
 	}
 }

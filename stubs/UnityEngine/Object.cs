@@ -160,7 +160,7 @@ namespace UnityEngine
 				foreach (DictionaryEntry entry in dictionary) copy[entry.Key] = Copy(entry.Value, map, depth + 1);
 				return copy;
 			}
-			if (type.IsClass && type.IsSerializable && (type.Assembly == typeof(Object).Assembly || type.DeclaringType != null && typeof(Component).IsAssignableFrom(type.DeclaringType)))
+			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && (type.Assembly == typeof(Object).Assembly || type.DeclaringType != null && typeof(Component).IsAssignableFrom(type.DeclaringType)))
 			{
 				object copy = MemberwiseCloneOf(value);
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) field.SetValue(copy, Copy(field.GetValue(copy), map, depth + 1));

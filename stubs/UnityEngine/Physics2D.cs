@@ -19,11 +19,17 @@ namespace UnityEngine
 
 		internal virtual Vector2 Size => Vector2.zero;
 
-		private bool Overlaps(Collider2D other)
+		/// <summary>The box in world space: centre and size.</summary>
+		private Rect Bounds()
 		{
-			Vector3 a = transform.position + Vector3.Scale(offset, transform.lossyScale), b = other.transform.position + Vector3.Scale(other.offset, other.transform.lossyScale);
-			Vector2 sa = Vector2.Scale(Size, transform.lossyScale), sb = Vector2.Scale(other.Size, other.transform.lossyScale);
-			return Mathf.Abs(a.x - b.x) * 2f <= Mathf.Abs(sa.x) + Mathf.Abs(sb.x) && Mathf.Abs(a.y - b.y) * 2f <= Mathf.Abs(sa.y) + Mathf.Abs(sb.y);
+			Vector3 centre = transform.position + Vector3.Scale(offset, transform.lossyScale);
+			Vector2 size = Vector2.Scale(Size, transform.lossyScale);
+			return new Rect(centre.x, centre.y, Mathf.Abs(size.x), Mathf.Abs(size.y));
+		}
+
+		private static bool Overlaps(Rect a, Rect b)
+		{
+			return Mathf.Abs(a.x - b.x) * 2f <= a.width + b.width && Mathf.Abs(a.y - b.y) * 2f <= a.height + b.height;
 		}
 
 		private static void Step()
@@ -34,12 +40,13 @@ namespace UnityEngine
 				if (go.activeInHierarchy) all.AddRange(go.GetComponents<Collider2D>());
 			}
 			all.RemoveAll(c => !c.enabled);
+			Rect[] bounds = all.ConvertAll(c => c.Bounds()).ToArray();
 			List<KeyValuePair<Collider2D, Collider2D>> now = new List<KeyValuePair<Collider2D, Collider2D>>();
 			for (int i = 0; i < all.Count; i++)
 			{
 				for (int j = i + 1; j < all.Count; j++)
 				{
-					if (all[i].gameObject != all[j].gameObject && all[i].Overlaps(all[j])) now.Add(new KeyValuePair<Collider2D, Collider2D>(all[i], all[j]));
+					if (Overlaps(bounds[i], bounds[j]) && all[i].gameObject != all[j].gameObject) now.Add(new KeyValuePair<Collider2D, Collider2D>(all[i], all[j]));
 				}
 			}
 			List<KeyValuePair<Collider2D, Collider2D>> before = touching;
