@@ -518,6 +518,7 @@ public static partial class Scenes
 		containers.exchangeContainerPrefab = Container("ExchangeContainer", slot.gameObject);
 		GamepadMultiRowMenu price = Menu("PriceSetter", canvas.transform);
 		PriceSetter setter = Add<PriceSetter>(price.gameObject);
+		setter.menu = price;
 		price.Add(setter.priceSlider, 0);
 		Row(price, 1, "Confirm", setter.ValueConfirmed);
 		price.onCancelButton.AddListener(setter.ValueCancelled);

@@ -1,35 +1,43 @@
 using System;
 using Xunit;
+using static IslandMapStruct;
 
-public class Job16BankTests : TradeIslandTest
+public class Job16BankTests : IslandTest
 {
 	private BankTileStruct bank;
+
+	/// <summary>The player taps the bank and presses the option, which closes its menu.</summary>
+	private void Bank(string key, int amount)
+	{
+		Tap(bank);
+		Choose(string.Format(T(key), amount));
+	}
 
 	[Fact]
 	public void Invested_gold_earns_a_fifth_of_the_rate_each_day_the_rate_is_rerolled_each_week_and_all_can_be_withdrawn()
 	{
-		StartCampaign();
-		bank = (BankTileStruct)Dock("coldwild_bank");
+		bank = (BankTileStruct)Dock(IslandType.Bank, false).tiles[0];
 		Session.resources.ChangeMoneyBy(1000 - Gold);
-		Choose(bank, "InvestTenPercent");
-		Choose(bank, "InvestFiftyPercent");
+		Open();
+		Bank("invest_ten_percent", 100);
+		Bank("invest_fifty_percent", 450);
 		Assert.Equal(450, Gold);
 		Assert.Equal(550, bank.investment);
 
 		float rate = bank.interestRate;
 		Assert.InRange(rate, 1.01f, 1.05f);
-		Session.currentMap.ConnectToTimeEvents();
-		Session.timer.Advance(10.01f);
+		PassDays(1);
 		Assert.Equal(550 * (1 + (rate - 1) / 5), bank.investment, 3);
-		Session.timer.Advance(40f);
+		PassDays(4);
 		Assert.Equal(0, Session.timer.day);
 		Assert.Equal(550 * Math.Pow(1 + (rate - 1) / 5, 5), bank.investment, 2);
 		Assert.NotEqual(rate, bank.interestRate);
 		Assert.InRange(bank.interestRate, 1.01f, 1.05f);
 
+		Open();
 		int gold = Gold;
 		double invested = bank.investment;
-		Choose(bank, "WithdrawAll");
+		Bank("withdraw_all", (int)Math.Floor(invested));
 		Assert.Equal(gold + (int)Math.Floor(invested), Gold);
 		Assert.InRange(bank.investment, 0, 1);
 	}
@@ -37,20 +45,21 @@ public class Job16BankTests : TradeIslandTest
 	[Fact]
 	public void A_negative_investment_is_a_debt_without_interest_repaid_in_part_or_in_full()
 	{
-		StartCampaign();
-		bank = (BankTileStruct)Dock("coldwild_bank");
+		bank = (BankTileStruct)Dock(IslandType.Bank, false).tiles[0];
 		bank.investment = -300;
-		Session.currentMap.ConnectToTimeEvents();
-		Session.timer.Advance(10.01f);
+		PassDays(1);
 		Assert.Equal(-300, bank.investment);
-		Assert.False(Offers(bank, "Invest"));
 
 		Session.resources.ChangeMoneyBy(200 - Gold);
-		Choose(bank, "getBuildingOptions");
+		Open();
+		Tap(bank);
+		Assert.Null(Option(string.Format(T("invest_ten_percent"), 20)));
+		Assert.Null(Option(string.Format(T("repay_part"), 300)));
+		Choose(string.Format(T("repay_part"), 40));
 		Assert.Equal(160, Gold);
 		Assert.Equal(-260, bank.investment);
 		Session.resources.ChangeMoneyBy(840);
-		Choose(bank, "getBuildingOptions");
+		Bank("repay_part", 260);
 		Assert.Equal(740, Gold);
 		Assert.Equal(0, bank.investment);
 	}

@@ -1,33 +1,37 @@
+using System.Linq;
 using Xunit;
 
-public class Job17InnTests : TradeIslandTest
+public class Job17InnTests : IslandTest
 {
 	private InnTileStruct inn;
-	private ResourceContainer hold => Session.getPlayerShip().mainShipContainer;
 
-	private void Days(int days)
+	/// <summary>The ship at the first island with an inn, which is not the player's, visited as the world map's ConfirmVisit marks it.</summary>
+	private static InnTileStruct DockAtInn()
 	{
-		for (int i = 0; i < days; i++) Session.timer.Advance(10f + 0.001f);
+		IslandMapStruct island = Dock(Session.currentMap.islands.First(i => i.HasTile("coldwild_inn")), false);
+		island.visited = true;
+		return (InnTileStruct)island.GetFirstTileWithType("coldwild_inn");
 	}
 
 	[Fact]
 	public void A_supplied_inn_consumes_its_stock_gains_trust_and_income_daily_and_counts_towards_the_inn_goal()
 	{
-		StartCampaign();
-		inn = (InnTileStruct)Dock("coldwild_inn");
-		hold.Add("res_bread", 30, 20);
-		hold.Add("res_apple_juice", 5, 20);
-		Choose(inn, "ProvideBread");
-		Choose(inn, "ProvideJuice");
+		inn = DockAtInn();
+		Stow("res_bread", 30);
+		Stow("res_apple_juice", 5);
+		Open();
+		Tap(inn);
+		Choose(string.Format(T("provide_bread"), 20));
+		Choose(string.Format(T("provide_juice"), 5));
 		Assert.Equal(20, inn.breadStored);
 		Assert.Equal(5, inn.juiceStored);
-		Assert.Equal(10, hold.CountAmount("res_bread"));
-		Assert.Equal(0, hold.CountAmount("res_apple_juice"));
-		Assert.False(Offers(inn, "Provide"));
+		Assert.Equal(10, Cargo("res_bread"));
+		Assert.Equal(0, Cargo("res_apple_juice"));
+		Assert.Null(Option(string.Format(T("provide_bread"), 10)));
+		Assert.Null(Option(string.Format(T("provide_juice"), 5)));
 
 		int gold = Gold;
-		Session.currentMap.ConnectToTimeEvents();
-		Days(4);
+		PassDays(4);
 		Assert.Equal(4, inn.trustRating);
 		Assert.Equal(12, inn.breadStored);
 		Assert.Equal(1, inn.juiceStored);
@@ -38,22 +42,22 @@ public class Job17InnTests : TradeIslandTest
 	[Fact]
 	public void Without_bread_and_juice_trust_falls_day_by_day_to_zero_without_income()
 	{
-		StartCampaign();
-		inn = (InnTileStruct)Dock("coldwild_inn");
+		inn = DockAtInn();
 		inn.trustRating = 2;
 		inn.breadStored = 6;
-		hold.Add("res_apple_juice", 1, 20);
-		Choose(inn, "ProvideJuice");
-		Session.currentMap.ConnectToTimeEvents();
+		Stow("res_apple_juice", 1);
+		Open();
+		Tap(inn);
+		Choose(string.Format(T("provide_juice"), 1));
 		int gold = Gold;
-		Days(1);
+		PassDays(1);
 		Assert.Equal(3, inn.trustRating);
 		Assert.Equal(gold + 175, Gold);
-		Days(3);
+		PassDays(3);
 		Assert.Equal(0, inn.trustRating);
 		Assert.Equal(4, inn.breadStored);
 		Assert.Equal(gold + 175, Gold);
-		Days(1);
+		PassDays(1);
 		Assert.Equal(0, inn.trustRating);
 	}
 }

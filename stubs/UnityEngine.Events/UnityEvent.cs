@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.Events, events whose Invoke calls their listeners. Listeners added while a scene is built are the inspector's (persistent): Instantiate copies them, pointed at the copy's own components, and RemoveAllListeners keeps them, as in the engine.
+// Stand-in for the Unity engine: UnityEngine.Events, events whose Invoke calls their listeners (not those of destroyed objects). Listeners added while a scene is built are the inspector's (persistent): Instantiate copies them, pointed at the copy's own components, and RemoveAllListeners keeps them, as in the engine.
 using System;
 using System.Collections.Generic;
 
@@ -23,6 +23,9 @@ namespace UnityEngine.Events
 			}
 			return copy;
 		}
+
+		/// <summary>As the engine's calls: a listener whose target is a destroyed object is not called.</summary>
+		internal static bool Allowed(Delegate call) => !(call.Target is Object target) || Object.IsAlive(target);
 	}
 
 	public class UnityEvent : UnityEventBase
@@ -39,8 +42,8 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
-			foreach (UnityAction call in persistent.ToArray()) call();
-			foreach (UnityAction call in listeners.ToArray()) call();
+			foreach (UnityAction call in persistent.ToArray()) if (Allowed(call)) call();
+			foreach (UnityAction call in listeners.ToArray()) if (Allowed(call)) call();
 		}
 
 		internal override UnityEventBase CopyPersistent(Func<object, object> remap)
@@ -65,8 +68,8 @@ namespace UnityEngine.Events
 
 		public void Invoke(T0 arg0)
 		{
-			foreach (UnityAction<T0> call in persistent.ToArray()) call(arg0);
-			foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0);
+			foreach (UnityAction<T0> call in persistent.ToArray()) if (Allowed(call)) call(arg0);
+			foreach (UnityAction<T0> call in listeners.ToArray()) if (Allowed(call)) call(arg0);
 		}
 
 		internal override UnityEventBase CopyPersistent(Func<object, object> remap)
