@@ -1,100 +1,106 @@
-using System.Collections.Generic;
 using Xunit;
+using static IslandMapStruct;
 using static ResourceHolder;
 
-public class Job12QuestsTests : DockedIslandTest
+public class Job12QuestsTests : IslandTest
 {
+	/// <summary>The ship at the first island with the building (not the player's), the island view open, the building tapped.</summary>
+	private IslandTileStruct Visit(string building, int biome = -1)
+	{
+		return Visit(Session.currentMap.getIslandsWithBuilding(building, biome)[0], building);
+	}
+
+	private IslandTileStruct Visit(IslandMapStruct island, string building)
+	{
+		IslandTileStruct tile = Dock(island, false).GetFirstTileWithType(building);
+		Open();
+		Tap(tile);
+		return tile;
+	}
+
+	private static string Complete(QuestGenerator.Quest quest) => string.Format(T("complete_quest"), quest.GetName());
+
 	[Fact]
 	public void A_guild_task_accepted_and_delivered_pays_gold_tickets_exp_and_guild_reputation()
 	{
-		GameSession s = StartCampaign();
-		Dock(IslandWith("coldwild_tradeguild", 0));
-		List<string> heard = Listen(QuestGenerator.QUEST_CHANNEL);
-		Choose(Processor<TradeGuildProcessor>("coldwild_tradeguild"), "OfferQuest");
-		scene.questWindow.Accept();
-		Frames(3);
-		QuestGenerator.Quest quest = Assert.Single(s.questList);
-		Assert.Contains(QuestGenerator.QUEST_ACCEPTED_KEY, heard);
+		Visit("coldwild_tradeguild", 0);
+		Choose(T("take_guild_task"));
+		Key("confirm");
+		QuestGenerator.Quest quest = Assert.Single(Session.questList);
 
-		int gold = s.resources.GetValue(RESOURCE_TYPE.GOLD);
-		Dock(s.currentMap.islands[quest.GetTargetIslandId()]);
-		Choose(Processor<TradeGuildProcessor>("coldwild_tradeguild"), 0);
-		Assert.Empty(s.questList);
+		Visit(Session.currentMap.islands[quest.GetTargetIslandId()], "coldwild_tradeguild");
+		Choose(Complete(quest));
+		Assert.Empty(Session.questList);
 		Assert.True(quest.wasCompleted());
-		Assert.Contains(QuestGenerator.QUEST_COMPLETED_KEY, heard);
-		Assert.Equal(gold + quest.goldReward, s.resources.GetValue(RESOURCE_TYPE.GOLD));
-		Assert.Equal(quest.ticketReward, s.resources.GetValue(RESOURCE_TYPE.GUILD_TICKET));
-		Assert.Equal(quest.expReward, s.captain.captainExp.getExp());
-		Assert.Equal(quest.expReward, s.currentMap.factions.availableFactions["coldwild_tradeguild_0"].reputation);
+		Assert.Equal(150 + quest.goldReward, Gold);
+		Assert.Equal(quest.ticketReward, Session.resources.GetValue(RESOURCE_TYPE.GUILD_TICKET));
+		Assert.Equal(quest.expReward, Session.captain.captainExp.getExp());
+		Assert.Equal(quest.expReward, Session.currentMap.factions.availableFactions["coldwild_tradeguild_0"].reputation);
 	}
 
 	[Fact]
 	public void Every_quest_giver_offers_through_the_window_declined_offers_stay_out_and_a_fifth_quest_is_refused()
 	{
-		GameSession s = StartCampaign();
-		Dock(IslandWith("coldwild_ship_workshop"));
-		Choose(Processor<ShipWorkshopProcessor>("coldwild_ship_workshop"), "YvoOraQuestOffer");
-		scene.questWindow.Decline();
-		Frames(3);
-		Assert.Empty(s.questList);
-		Choose(Processor<ShipWorkshopProcessor>("coldwild_ship_workshop"), "YvoOraQuestOffer");
-		scene.questWindow.Accept();
-		Frames(3);
-		QuestGenerator.MultiLayerQuest yvoOra = s.GetQuest("yv1");
+		Visit("coldwild_ship_workshop");
+		Choose(T("quest_8_name_menu"));
+		Key("down", "confirm");
+		Assert.Empty(Session.questList);
+		Assert.False(Scene.questWindow.gameObject.activeSelf);
+		Tap(Island.GetFirstTileWithType("coldwild_ship_workshop"));
+		Choose(T("quest_8_name_menu"));
+		Key("confirm");
+		QuestGenerator.MultiLayerQuest yvoOra = Session.GetQuest("yv1");
 		Assert.NotNull(yvoOra);
-		Assert.True(s.currentMap.islands[yvoOra.targetIslandId].HasTile("coldwild_ora_workshop"));
+		Assert.True(Session.currentMap.islands[yvoOra.targetIslandId].HasTile("coldwild_ora_workshop"));
 
-		Dock(IslandWith("coldwild_house"));
-		Choose(Processor<HouseProcessor>("coldwild_house"), "OfferQuest");
-		scene.questWindow.Accept();
-		Dock(IslandWith("coldwild_tradeguild", 0));
-		Choose(Processor<TradeGuildProcessor>("coldwild_tradeguild"), "OfferQuest");
-		scene.questWindow.Accept();
-		Dock(s.currentMap.capitalIsland);
-		Choose(Processor<ShipShopProcessor>("coldwild_shipshop"), "OfferQuest");
-		scene.questWindow.Accept();
-		Frames(3);
-		Assert.Equal(4, s.questList.Count);
-		Assert.DoesNotContain(null, s.questList);
-		Assert.False(s.CanAddQuest());
+		Visit("coldwild_house");
+		Choose(T("take_tourist_onboard"));
+		Key("confirm");
+		Visit("coldwild_tradeguild", 0);
+		Choose(T("take_guild_task"));
+		Key("confirm");
+		Visit(Session.currentMap.capitalIsland, "coldwild_shipshop");
+		Choose(T("resource_delivery_order"));
+		Key("confirm");
+		Assert.Equal(4, Session.questList.Count);
+		Assert.DoesNotContain(null, Session.questList);
+		Assert.False(Session.CanAddQuest());
 
-		s.SetStep(GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT, false);
-		Choose(Processor<PostOfficeProcessor>("coldwild_postoffice"), "OfferQuest");
-		scene.questWindow.Accept();
-		Frames(3);
-		Assert.Equal(4, s.questList.Count);
-		Assert.True(ToastPanel.activeToastPanel.messageText.gameObject.activeSelf);
-		Assert.True(scene.questWindow.gameObject.activeSelf);
+		Session.SetStep(GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT, false);
+		Tap(Island.GetFirstTileWithType("coldwild_postoffice"));
+		Choose(T("letter_delivery_task"));
+		Key("confirm");
+		Assert.Equal(4, Session.questList.Count);
+		Assert.Equal(T("complete_quest_first"), Toast);
+		Assert.True(Scene.questWindow.gameObject.activeSelf);
 	}
 
 	[Fact]
-	public void Plot_steps_advance_on_island_purchase_and_buildings_and_the_delivery_needs_the_goods_aboard()
+	public void Plot_steps_advance_on_docking_as_the_island_and_buildings_are_owned_and_the_delivery_needs_the_goods_aboard()
 	{
-		GameSession s = StartCampaign();
-		IslandTileStruct guild = Dock(IslandWith("coldwild_tradeguild", 0)).GetFirstTileWithType("coldwild_tradeguild");
-		QuestGenerator.MultiLayerQuest ash = (QuestGenerator.MultiLayerQuest)QuestGenerator.GenerateAshIslandBuyQuest(guild.islandId, guild.tileId, s);
-		s.AddQuest(ash);
-		IslandMapStruct sandpit = IslandWith("coldwild_sandpit");
-		s.CheckPlotQuests(QuestGenerator.QUEST_ISLAND_PURCHASED);
+		IslandTileStruct guild = Visit("coldwild_tradeguild", 0);
+		Choose(T("quest_5_name_menu"));
+		Key("confirm");
+		QuestGenerator.MultiLayerQuest ash = Assert.IsType<QuestGenerator.MultiLayerQuest>(Assert.Single(Session.questList));
 		Assert.Equal(0, ash.currentStep);
-		sandpit.ownership = IslandMapStruct.Ownership.ByPlayer;
-		s.CheckPlotQuests(QuestGenerator.QUEST_ISLAND_PURCHASED);
+
+		IslandMapStruct sandpit = Session.currentMap.getIslandsWithBuilding("coldwild_sandpit")[0];
+		sandpit.ownership = Ownership.ByPlayer;
+		Open();
 		Assert.Equal(1, ash.currentStep);
-		foreach (string building in new[] { "coldwild_sand_digging", "coldwild_forge", "coldwild_tool_workshop" })
-			sandpit.AddTile(BuildingProcessorFactory.CreateTileStruct(building, 0, sandpit.islandId));
-		s.CheckPlotQuests(QuestGenerator.QUEST_BUILDING_BUILT);
+		foreach (string building in new[] { "coldwild_sand_digging", "coldwild_forge", "coldwild_tool_workshop" }) Build<IslandTileStruct>(sandpit, building);
+		Open();
 		Assert.Equal(4, ash.currentStep);
 
-		Assert.Equal(QuestGenerator.Quest.COMPLETION_STATUS.NONE, ash.CanComplete(Profile.getInstance()));
-		BuildingProcessor.BuildingOptionList options = Processor<TradeGuildProcessor>("coldwild_tradeguild").getBuildingOptions();
-		BuildingInteractionMenu.activeMenu.Init(options);
-		Assert.True(options.options[0].blankText);
-		s.getPlayerShip().mainShipContainer.Add("res_bottle", 10, ResourceLoader.GetMaxStackSize("res_bottle"));
-		int gold = s.resources.GetValue(RESOURCE_TYPE.GOLD);
-		Choose(Processor<TradeGuildProcessor>("coldwild_tradeguild"), 0);
-		Assert.Empty(s.questList);
-		Assert.Equal(0, s.getPlayerShip().mainShipContainer.CountAmount("res_bottle"));
-		Assert.Equal(gold + 2000, s.resources.GetValue(RESOURCE_TYPE.GOLD));
-		Assert.True(s.hasFlag("SB") && s.hasFlag("6"));
+		Tap(guild);
+		Assert.Null(Option(Complete(ash)));
+		Stow("res_bottle", 10);
+		Choose(T("cancel_interaction"));
+		Tap(guild);
+		Choose(Complete(ash));
+		Assert.Empty(Session.questList);
+		Assert.Equal(0, Cargo("res_bottle"));
+		Assert.Equal(150 + 2000, Gold);
+		Assert.True(Session.hasFlag("SB") && Session.hasFlag("6"));
 	}
 }

@@ -1,12 +1,12 @@
 using System.Linq;
 using Xunit;
 
-public class Job18FactionsTests : DockedIslandTest
+public class Job18FactionsTests : IslandTest
 {
 	[Fact]
 	public void Factions_are_found_from_their_tiles_rank_up_with_reputation_and_survive_a_save()
 	{
-		GameSession s = StartCampaign();
+		GameSession s = Session;
 		FactionRelationship factions = s.currentMap.factions;
 		Assert.Equal(new[] { "coldwild_carrot", "coldwild_shipshop", "coldwild_tradeguild_0", "coldwild_tradeguild_1", "coldwild_tradeguild_2", "coldwild_tradeguild_3" }, factions.availableFactions.Keys.OrderBy(k => k));
 		string[] tileKeys = s.currentMap.islands.SelectMany(i => i.tiles).Select(t => t.getFactionKey()).Where(k => k != string.Empty).Distinct().ToArray();
