@@ -35,6 +35,7 @@ public static partial class Scenes
 		ModalMenu(ui);
 		Component<FactionPanel>("FactionPanel", ui);
 		Effects(ui);
+		Component<ObjectiveInfoDisplay>("ObjectiveInfo", ui);
 		BuildingMenu(ui);
 		Carrot(ui);
 
@@ -330,7 +331,7 @@ public static partial class Scenes
 				garden.levelAnimations = Enumerable.Range(0, 4).Select(i => Anim(go, true)).ToArray();
 				garden.highlighterAnimations = Enumerable.Range(0, 4).Select(i => Anim(go, false)).ToArray();
 				garden.trees = Enumerable.Range(0, 4).Select(i => Component<BotanicalTree>("Tree", building.transform)).ToArray();
-				foreach (BotanicalTree tree in garden.trees) tree.revealAnimation = Anim(tree.gameObject, false);
+				foreach (BotanicalTree tree in garden.trees) (tree.revealAnimation = Anim(tree.gameObject, false)).disableGameObjectOnFinish = true;
 				garden.grietteSprite.gameObject.SetActive(false);
 				garden.finalText = Component<GraduallyFillingText>("FinalText", building.transform);
 				garden.finalText.message = null;

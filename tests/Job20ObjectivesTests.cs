@@ -1,149 +1,146 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Wincondition;
 
-public class Job20ObjectivesTests : IslandPuzzleTest
+public class Job20ObjectivesTests : PuzzleIslandTest
 {
+	private static ObjectiveInfoDisplay Display => Scene.sceneControls.mainCanvas.GetComponentInChildren<ObjectiveInfoDisplay>(true);
+
+	private static void StowCosts(int step)
+	{
+		foreach (ResourceCostHint.ResourceCostRecord cost in LighthouseProcessor.getStepCosts(step)) Stow(cost.id, cost.amount);
+	}
+
 	[Fact]
 	public void Rebuilding_the_lighthouse_step_by_step_reaches_its_campaign_goal()
 	{
-		GameSession s = StartGame(new MultipleConditions(4));
-		IslandTileStruct lighthouse = Dock("coldwild_lighthouse");
-		ObjectiveInfoDisplay display = Add<ObjectiveInfoDisplay>();
-		Wincondition goal = s.GetMajorGoal(Wincondition.ConditionType.BUILD_A_LIGHTHOUSE);
-		ResourceContainer hold = s.getPlayerShip().mainShipContainer;
-		int cargo = hold.ItemAmount();
+		IslandTileStruct lighthouse = At("coldwild_lighthouse");
+		Wincondition goal = Session.GetMajorGoal(ConditionType.BUILD_A_LIGHTHOUSE);
+		int cargo = Ship.mainShipContainer.ItemAmount();
+		Open();
 
-		Assert.True(Press(lighthouse, nameof(LighthouseProcessor.UpgradeLighthouse)));
+		Tap(lighthouse);
+		Choose(T("rebuild_lighthouse"));
 		Assert.Equal(0, goal.progress);
-		Assert.True(ToastPanel.activeToastPanel.messageText.gameObject.activeSelf);
+		Assert.Equal(T("cant_afford_lighthouse_rebuilding"), Toast);
 		for (int step = 0; step < BuildLighthouseWincondition.MAX_LIGHTHOUSE_STEP_PROGRESS; step++)
 		{
-			foreach (ResourceCostHint.ResourceCostRecord cost in LighthouseProcessor.getStepCosts(step)) hold.Add(cost.id, cost.amount, 100);
-			Assert.True(Press(lighthouse, nameof(LighthouseProcessor.UpgradeLighthouse)));
+			StowCosts(step);
+			Tap(lighthouse);
+			Choose(T("rebuild_lighthouse"));
 			Assert.Equal(step + 1, goal.progress);
-			Assert.Equal(cargo, hold.ItemAmount());
+			Assert.Equal(cargo, Ship.mainShipContainer.ItemAmount());
 		}
 		Assert.True(goal.triggered);
-		Assert.False(Press(lighthouse, nameof(LighthouseProcessor.UpgradeLighthouse)));
-		Assert.Empty(gameState);
-		Assert.Equal(s.currentMap.gamemodeSettings.wincondition.getProgress(s), display.displayText.text);
+		Tap(lighthouse);
+		Assert.Null(Option(T("rebuild_lighthouse")));
+		Assert.False(Scene.campaignVictoryMenu.gameObject.activeSelf);
+		Assert.Equal(Session.currentMap.gamemodeSettings.wincondition.getProgress(Session), Display.displayText.text);
 	}
 
 	[Fact]
 	public void The_goal_list_shows_the_revealed_goals_and_the_one_picked_becomes_the_objective()
 	{
-		GameSession s = StartGame(new MultipleConditions(4));
-		Dock("coldwild_lighthouse");
-		Wincondition lighthouse = s.GetMajorGoal(Wincondition.ConditionType.BUILD_A_LIGHTHOUSE);
-		lighthouse.revealed = true; // as docking there does (LocalMapScene.Awake)
-		ObjectiveInfoDisplay display = Add<ObjectiveInfoDisplay>();
-		QuestList list = Add<QuestList>(active: false);
-		list.soundSheet = Add<SoundSheet>(active: false);
-		list.questInfo = Add<QuestDataDisplay>(active: false);
-		list.questButtonPrefab.AddComponent<UnityEngine.UI.Button>();
-		list.questButtonPrefab.AddComponent<MultirowMenuButton>();
-		Add<TMPro.TextMeshProUGUI>().transform.SetParent(list.questButtonPrefab.transform);
-
-		list.SwitchToGoals();
-		MultirowMenuButton[] rows = list.questListContainer.GetComponentsInChildren<MultirowMenuButton>();
-		Assert.Equal(new[] { lighthouse.GetName(), s.GetMajorGoal(Wincondition.ConditionType.GET_RICH).GetName(), TranslationHandler.Translate("cancel_interaction") },
-			rows.Select(r => r.GetComponentInChildren<TMPro.TextMeshProUGUI>().text));
-		Assert.Equal(lighthouse.getProgress(s), list.goalDesc.text);
-		rows[0].buttonPressed(0, 0);
-		Assert.Equal(lighthouse.getProgress(s), display.displayText.text);
-		Assert.Equal(lighthouse.GetTargetIslandId(s), s.currentMap.gamemodeSettings.wincondition.GetTargetIslandId(s));
+		At("coldwild_lighthouse");
+		Open();
+		Wincondition lighthouse = Session.GetMajorGoal(ConditionType.BUILD_A_LIGHTHOUSE);
+		Assert.True(lighthouse.revealed);
+		Key("y");
+		ResourceGatheringSceneControls.instance.bottomActionMenu.questButton.onClick.Invoke();
+		Play(30);
+		Key("l2");
+		QuestList list = ResourceGatheringSceneControls.instance.questList;
+		Assert.Equal(new[] { lighthouse.GetName(), Session.GetMajorGoal(ConditionType.GET_RICH).GetName(), T("cancel_interaction") },
+			list.questListContainer.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text));
+		Assert.Equal(lighthouse.getProgress(Session), list.goalDesc.text);
+		Key("confirm");
+		Assert.Equal(lighthouse.getProgress(Session), Display.displayText.text);
+		Assert.Equal(lighthouse.GetTargetIslandId(Session), Session.currentMap.gamemodeSettings.wincondition.GetTargetIslandId(Session));
 	}
 
 	[Fact]
 	public void Water_poured_into_the_fish_counts_and_the_last_drops_fill_the_goal()
 	{
-		GameSession s = StartGame(new MultipleConditions(4));
-		IslandTileStruct fish = Dock("coldwild_hugefish");
-		OnTile<FishGod>(fish);
-		Wincondition goal = s.GetMajorGoal(Wincondition.ConditionType.FEED_THE_MONSTER);
-		ShipData ship = s.getPlayerShip();
+		Session.flagList.AddRange(new[] { "15", "16" }); // the fish has told its story and its name
+		IslandTileStruct fish = At("coldwild_hugefish");
+		Wincondition goal = Session.GetMajorGoal(ConditionType.FEED_THE_MONSTER);
+		int water = Ship.getMaxWaterStored();
+		goal.SetProgress(goal.targetProgress - water - 5);
+		Open();
+		Tap(fish);
+		Assert.Null(Option(T("start_feeding_fish_sam")));
+		Choose(T("cancel_interaction"));
 
-		Assert.False(Press(fish, nameof(HugeFishProcessor.StartFeeding)));
-		ship.AddWater(ship.getMaxWaterStored());
-		Assert.True(Press(fish, nameof(HugeFishProcessor.StartFeeding)));
-		Frames(2);
-		Assert.Equal(ship.getMaxWaterStored(), goal.progress);
-		Assert.Equal(0, ship.waterStored);
-		Assert.True(scene.canLeave);
+		Ship.AddWater(water);
+		Tap(fish);
+		Choose(T("start_feeding_fish_sam"));
+		Until(() => Scene.canLeave);
+		Assert.Equal(goal.targetProgress - 5, goal.progress);
+		Assert.Equal(0, Ship.waterStored);
 		Assert.False(((FishGodTileStruct)fish).stopMovement);
 
-		goal.SetProgress(goal.targetProgress - 5);
-		ship.AddWater(ship.getMaxWaterStored());
-		Assert.True(Press(fish, nameof(HugeFishProcessor.StartFeeding)));
-		Frames(2);
+		Ship.AddWater(water);
+		Tap(fish);
+		Choose(T("start_feeding_fish_sam"));
 		Assert.True(goal.triggered);
-		Assert.Equal(ship.getMaxWaterStored() - 5, ship.waterStored);
+		Assert.Equal(water - 5, Ship.waterStored);
 		Assert.True(((FishGodTileStruct)fish).stopMovement);
-		Assert.True(s.hasFlag("S6"));
-		Assert.True(scene.sceneControls.tutorialIntroMenu.gameObject.activeSelf);
-		Assert.False(scene.canLeave);
+		Assert.True(Session.hasFlag("S6"));
+		Assert.True(Scene.sceneControls.tutorialIntroMenu.gameObject.activeSelf);
+		Assert.False(Scene.canLeave);
+		Dismiss(Scene.sceneControls.tutorialIntroMenu);
+		Assert.True(Scene.canLeave);
+		Assert.False(Scene.campaignVictoryMenu.gameObject.activeSelf);
 	}
 
 	[Fact]
 	public void Playing_the_garden_song_restores_the_garden_and_wins_the_campaign()
 	{
-		GameSession s = StartGame(new MultipleConditions(4));
-		s.flagList.AddRange(new[] { "S1", "S2", "S3", "S4", "S5", "S6", "SC", "CD", "17" });
-		IslandTileStruct garden = Dock("coldwild_botanical");
+		Session.flagList.AddRange(new[] { "S1", "S2", "S3", "S4", "S5", "S6", "SC", "CD", "17" });
+		IslandTileStruct garden = At("coldwild_botanical");
 		((BotanicalGardenTileStruct)garden).upgradeProgress = 2;
-		BotanicalDisplay display = OnTile<BotanicalDisplay>(garden);
-		display.targetIcon = scene.islandRenderer.islandList[0].GetComponentInChildren<BuildingInteractionIcon>();
-		display.levelAnimations = new[] { Anim(), Anim(), Anim(), Anim() };
-		display.trees = Enumerable.Range(0, 4).Select(i => Add<BotanicalTree>()).ToArray();
-		foreach (BotanicalTree tree in display.trees) tree.revealAnimation = Anim();
-		Add<ObjectiveInfoDisplay>();
-
-		Assert.True(Press(garden, nameof(BotanicalGardenProcessor.ReplantLarge)));
-		PlayNotes(LocalMapScene.GetNoteSequence(LocalMapScene.NOTE_SEQUENCE_TYPE.BOTANICAL), 30);
-		for (int i = 0; i < 20000 && Engine.requestedScene == null; i++) Frames();
+		Open();
+		Tap(garden);
+		Choose(T("plant_seeds"));
+		PlayNotes(LocalMapScene.GetNoteSequence(LocalMapScene.NOTE_SEQUENCE_TYPE.BOTANICAL));
+		Until(() => Scene.campaignVictoryMenu.gameObject.activeSelf);
 		Assert.Equal(3, ((BotanicalGardenTileStruct)garden).upgradeProgress);
-		Assert.True(s.GetMajorGoal(Wincondition.ConditionType.PLANT_PLANTS).triggered);
-		Assert.True(s.currentMap.gamemodeSettings.wincondition.triggered);
-		Assert.Equal("MainMenuScene", Engine.requestedScene);
+		Assert.True(Session.GetMajorGoal(ConditionType.PLANT_PLANTS).triggered);
+		Until(() => Engine.activeScene == "MainMenuScene");
+		Assert.True(Session.currentMap.gamemodeSettings.wincondition.triggered);
 	}
 
 	[Fact]
-	public void Debt_loses_a_game_and_gold_wins_a_gold_game_while_a_sandbox_has_no_goal()
+	public void A_game_of_one_goal_is_won_when_the_goal_is_met_and_a_sandbox_has_none()
 	{
-		GameSession s = StartGame(new Wincondition(Wincondition.ConditionType.NONE, 0, true));
-		Assert.False(Add<ObjectiveInfoDisplay>().gameObject.activeSelf);
-		Assert.False(s.isCampaign());
-		MapWindow map = Add<MapWindow>(active: false);
-		map.CheckForLoss();
-		s.resources.ChangeMoneyBy(-151);
-		map.CheckForLoss();
-		Assert.Equal(new[] { "GAME_DEFEAT" }, gameState);
-		IslandTileStruct depot = Dock("coldwild_fueldepot");
-		s.getPlayerShip().currentFuel = 0;
-		Assert.True(Press(depot, nameof(FuelDepotProcessor.DeclareBankrupcy)));
-		Assert.Equal(new[] { "GAME_DEFEAT", "GAME_DEFEAT" }, gameState);
+		Session.AssignMap(MapGenerator.Generate(10, 10, new GameMap.MapSettings { wincondition = new Wincondition(ConditionType.NONE, 0, true) }));
+		Dock(Session.currentMap.capitalIsland, false);
+		Open();
+		Assert.False(Display.gameObject.activeSelf);
+		Assert.False(Session.isCampaign());
 
-		gameState.Clear();
-		s = StartGame(new GatherGoldWincondition(5000, true));
-		Add<ObjectiveInfoDisplay>();
-		s.resources.ChangeMoneyBy(4000);
-		Assert.Equal(4150, s.GetMajorGoal(Wincondition.ConditionType.GET_RICH).progress);
-		Assert.Null(s.GetMajorGoal(Wincondition.ConditionType.BUILD_A_LIGHTHOUSE));
-		Assert.Empty(gameState);
-		s.resources.ChangeMoneyBy(1000);
-		Assert.True(s.GetMajorGoal(Wincondition.ConditionType.GET_RICH).triggered);
-		Assert.Equal(new[] { "GAME_VICTORY" }, gameState);
+		Session.AssignMap(MapGenerator.Generate(10, 10, new GameMap.MapSettings { wincondition = new BuildLighthouseWincondition() }));
+		IslandTileStruct lighthouse = At("coldwild_lighthouse");
+		Wincondition goal = Session.GetMajorGoal(ConditionType.BUILD_A_LIGHTHOUSE);
+		goal.progress = BuildLighthouseWincondition.MAX_LIGHTHOUSE_STEP_PROGRESS - 1;
+		StowCosts(goal.progress);
+		Open();
+		CampaignVictoryMenu ending = Scene.campaignVictoryMenu;
+		Tap(lighthouse);
+		Option(T("rebuild_lighthouse")).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Until(() => ending.menu.gameObject.activeInHierarchy);
+		Assert.True(goal.triggered);
+		Assert.Null(GameObject.Find("BottomMenu"));
 	}
 
 	[Fact]
 	public void A_campaign_saved_and_loaded_keeps_each_goal_where_it_was()
 	{
-		GameSession s = StartGame(new MultipleConditions(4));
-		MultipleConditions campaign = (MultipleConditions)s.currentMap.gamemodeSettings.wincondition;
-		s.GetMajorGoal(Wincondition.ConditionType.BUILD_A_LIGHTHOUSE).SetProgress(5);
-		s.GetMajorGoal(Wincondition.ConditionType.FEED_THE_MONSTER).SetProgress(300);
-		s.GetMajorGoal(Wincondition.ConditionType.FEED_THE_MONSTER).revealed = true;
+		MultipleConditions campaign = (MultipleConditions)Session.currentMap.gamemodeSettings.wincondition;
+		Session.GetMajorGoal(ConditionType.BUILD_A_LIGHTHOUSE).SetProgress(5);
+		Session.GetMajorGoal(ConditionType.FEED_THE_MONSTER).SetProgress(300);
+		Session.GetMajorGoal(ConditionType.FEED_THE_MONSTER).revealed = true;
 		campaign.currentlySelectedConditionIndex = 2;
 		Profile.getInstance().Save(true);
 

@@ -1,49 +1,44 @@
 using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine;
 using Xunit;
 
-public class Job21CarrotSongTests : IslandPuzzleTest
+public class Job21CarrotSongTests : PuzzleIslandTest
 {
-	private GameSession s;
-	private IslandTileStruct carrot;
-	private SingingCarrot singer;
-	private FactionRelationship.Faction faction;
+	private readonly IslandTileStruct carrot;
+	private readonly FactionRelationship.Faction faction;
 
-	private void AtTheCarrot()
+	public Job21CarrotSongTests()
 	{
-		s = StartGame(new MultipleConditions(4));
-		s.flagList.Add("12");
-		carrot = Dock("coldwild_carrot");
-		singer = OnTile<SingingCarrot>(carrot);
-		singer.noteColors = new[] { Color.red, Color.green, Color.blue, Color.white };
-		singer.noteClips = new[] { new AudioClip(), new AudioClip(), new AudioClip(), new AudioClip() };
-		faction = s.currentMap.factions.availableFactions[SingingCarrot.CARROT_FACTION];
+		Session.flagList.Add("12");
+		carrot = At("coldwild_carrot");
+		faction = Session.currentMap.factions.availableFactions[SingingCarrot.CARROT_FACTION];
 	}
 
-	/// <summary>What the carrot has just sung (the notes the player hears).</summary>
-	private List<int> Song()
+	/// <summary>The song the carrot has sung, once the buttons are back up for the player to repeat it.</summary>
+	private List<int> Heard()
 	{
-		Frames(2);
+		SingingCarrot singer = On<SingingCarrot>(carrot);
+		Until(() => (bool)typeof(SingingCarrot).GetField("listening", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(singer));
 		return new List<int>((List<int>)typeof(SingingCarrot).GetField("song", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(singer));
 	}
 
 	[Fact]
 	public void Repeating_the_three_carrot_songs_earns_carrot_reputation()
 	{
-		AtTheCarrot();
-		Assert.True(Press(carrot, nameof(CarrotProcessor.StartSinging)));
+		Open();
+		Tap(carrot);
+		Choose(T("start_carrot_song"));
 		Assert.Equal(CarrotTileStruct.RELOAD_TIME, ((CarrotTileStruct)carrot).daysLeft);
-		Assert.False(scene.canLeave);
+		Assert.False(Scene.canLeave);
 		int notes = 0;
 		for (int song = 0; song < 3; song++)
 		{
-			List<int> heard = Song();
+			List<int> heard = Heard();
 			Assert.Equal(2 + song, heard.Count);
 			PlayNotes(heard);
 			notes += heard.Count;
 		}
-		Assert.True(scene.canLeave);
+		Assert.True(Scene.canLeave);
 		Assert.Equal(notes * SingingCarrot.REPUTATION_PER_NOTE, faction.reputation);
 		Assert.True(FactionPanel.activeFactionPanel.gameObject.activeSelf);
 	}
@@ -51,36 +46,47 @@ public class Job21CarrotSongTests : IslandPuzzleTest
 	[Fact]
 	public void Friendship_lengthens_the_song_a_wrong_note_ends_it_and_the_carrot_rests_three_days()
 	{
-		AtTheCarrot();
 		faction.relationshipLevel = 1;
-		Assert.True(Press(carrot, nameof(CarrotProcessor.StartSinging)));
-		List<int> heard = Song();
+		Open();
+		Tap(carrot);
+		Choose(T("start_carrot_song"));
+		List<int> heard = Heard();
 		Assert.Equal(3, heard.Count);
 		PlayNotes(new[] { heard[0], (heard[1] + 1) % 4, heard[2] });
-		Assert.True(scene.canLeave);
+		Assert.True(Scene.canLeave);
 		Assert.Equal(0, faction.reputation);
 		Assert.False(CarrotMinigameMenu.carrotMenu.gameObject.activeSelf);
 
-		for (int day = 1; day <= CarrotTileStruct.RELOAD_TIME; day++)
-		{
-			Assert.False(Press(carrot, nameof(CarrotProcessor.StartSinging)));
-			s.currentMap.NewDay(day);
-		}
-		Assert.True(Press(carrot, nameof(CarrotProcessor.StartSinging)));
-		CarrotMinigameMenu.carrotMenu.CancelInput();
-		Assert.True(scene.canLeave);
+		Tap(carrot);
+		Assert.Null(Option(T("start_carrot_song")));
+		Assert.Contains(BuildingInteractionMenu.activeMenu.options.options, o => o.name == string.Format(T("come_back_in_x_days"), CarrotTileStruct.RELOAD_TIME));
+		PassDays(CarrotTileStruct.RELOAD_TIME);
+		Open();
+		Tap(carrot);
+		Choose(T("start_carrot_song"));
+		Key("escape");
+		Play(30);
+		Assert.True(Scene.canLeave);
+		Assert.False(CarrotMinigameMenu.carrotMenu.gameObject.activeSelf);
 	}
 
 	[Fact]
 	public void At_the_highest_friendship_the_carrot_gives_its_seed_once()
 	{
-		AtTheCarrot();
 		faction.relationshipLevel = (short)(faction.relationshipTiers.Count - 1);
-		Assert.False(Press(carrot, nameof(CarrotProcessor.ReceiveSeed)));
+		Open();
+		Tap(carrot);
+		Assert.Null(Option(T("friendship_award")));
+		Choose(T("cancel_interaction"));
 		faction.relationshipLevel++;
-		Assert.True(Press(carrot, nameof(CarrotProcessor.ReceiveSeed)));
-		Assert.True(s.hasFlag("S4"));
-		Assert.True(scene.sceneControls.tutorialIntroMenu.gameObject.activeSelf);
-		Assert.False(Press(carrot, nameof(CarrotProcessor.ReceiveSeed)));
+		Tap(carrot);
+		Choose(T("friendship_award"));
+		Assert.True(Session.hasFlag("S4"));
+		Assert.True(Scene.sceneControls.tutorialIntroMenu.gameObject.activeSelf);
+		Dismiss(Scene.sceneControls.tutorialIntroMenu);
+		Assert.True(Scene.itemMenu.gameObject.activeSelf);
+		Dismiss(Scene.itemMenu);
+		Tap(carrot);
+		Assert.Null(Option(T("friendship_award")));
 	}
 }

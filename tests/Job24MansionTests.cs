@@ -36,6 +36,7 @@ public class Job24MansionTests : IslandTest
 		Assert.Single(mansion.layerTiles[0]);
 
 		Profile.getInstance().Save(true);
+		Load("MainMenuScene");
 		NewProfile().SetSession(0);
 		mansion = (MansionTileStruct)Island.tiles[0];
 		Assert.Equal(UnlockableSkill.GetHashCode("m_wall"), mansion.layerTiles[0].Values.Single());
