@@ -165,6 +165,7 @@ public static partial class Scenes
 		caravans.gameObject.AddComponent<Image>();
 		caravans.contentTransform.SetParent(caravans.scrollableRect.transform, false);
 		caravans.menu = Add<GamepadMultiRowMenu>(caravans.gameObject);
+		caravans.menu.hideOnMinimize = false;
 		caravans.menu.selectionIndicator.SetParent(caravans.contentTransform, false);
 		caravans.selector = caravans.menu.selectionIndicator.gameObject;
 		caravans.selector.AddComponent<Selector>();
@@ -224,6 +225,7 @@ public static partial class Scenes
 		window.containerMenu.selectionIndicator.SetParent(window.slotContainer, false);
 		window.containerMenu.selectionIndicator.gameObject.AddComponent<Selector>();
 		window.containerMenu.hideOnMinimize = false;
+		window.containerMenu.circular = false;
 		window.containerMenu.onCancelButton.AddListener(window.CloseAction);
 		window.containerMenu.onYButton.AddListener(window.ConfirmAction);
 		window.containerMenu.onTravelButton.AddListener(window.MoveAction);

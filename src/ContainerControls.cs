@@ -255,7 +255,7 @@ public class ContainerControls : MonoBehaviour {
 	private UnityEvent PrepareNavigationEvent(GamepadMultiRowMenu targetMenu) {
 		var e = new UnityEvent();
 		e.AddListener(() => {
-			MenuManager.AttemptOpen(targetMenu);
+			MenuManager.AttemptOpen(targetMenu, true);
 		});
 		return e;
 	}

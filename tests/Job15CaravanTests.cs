@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Point = ShipRoute.PointType;
 
-public class Job15CaravanTests : GameTest
+public class Job15CaravanTests : IslandTest
 {
 	static ResourceContainer Goods(string key, int amount)
 	{
@@ -13,56 +13,119 @@ public class Job15CaravanTests : GameTest
 		return goods;
 	}
 
+	/// <summary>The player's island (another town than the capital, visited) with a storage and a caravan office holding a caravan.</summary>
 	static ShipData Caravan(IslandMapStruct home, params ShipRoute.RoutePoint[] points)
 	{
 		home.ownership = IslandMapStruct.Ownership.ByPlayer;
-		home.AddTile(new StorageTileStruct("coldwild_storage", 0, home.islandId));
-		ShippingOfficeTileStruct office = new ShippingOfficeTileStruct("coldwild_caravan_office", 0, home.islandId);
-		home.AddTile(office);
+		home.visited = true;
+		Build<StorageTileStruct>(home, "coldwild_storage");
 		ShipData caravan = ShipGenerator.GenerateShip(ShipData.SHIP_TYPE.VERY_SMOL);
 		caravan.mapPosition = home.mapPos;
 		caravan.activeCaravanRoute = new ShipRoute();
 		caravan.activeCaravanRoute.routePoints.AddRange(points);
-		office.AddShip(caravan);
+		Build<ShippingOfficeTileStruct>(home, "coldwild_caravan_office").AddShip(caravan);
 		return caravan;
 	}
 
-	[Fact]
-	public void A_caravan_sails_its_route_buying_at_a_trade_post_waiting_for_its_day_and_unloading_into_the_home_storage()
+	static IslandMapStruct Town => Session.currentMap.capitalIsland;
+
+	/// <summary>The town nearest to the capital.</summary>
+	static IslandMapStruct Home => Session.currentMap.islands.Where(i => i.islandType == IslandMapStruct.IslandType.City && i != Town).OrderBy(i => Vector2.Distance(i.mapPos, Town.mapPos)).First();
+
+	/// <summary>Presses down as often as given.</summary>
+	void Down(int times)
 	{
-		Job04SailingTests.NewGame(151);
-		GameMap map = Session.currentMap;
-		IslandMapStruct town = map.capitalIsland, home = map.islands.First(i => i.islandType == IslandMapStruct.IslandType.City && i != town);
+		for (int i = 0; i < times; i++) Key("down");
+	}
+
+	/// <summary>Opens the route editor of the office's first caravan: the office's option, then Routes in the fleet list.</summary>
+	void Routes(IslandMapStruct home)
+	{
+		Open();
+		Tap(home.GetFirstTileWithType("coldwild_caravan_office"));
+		Choose(T("navigate_caravans"));
+		Key("confirm");
+	}
+
+	/// <summary>In the route editor: a new stop (the caravan key) at the island chosen from the list of visited towns (X, Y filters by towns), and its action.</summary>
+	void Stop(IslandMapStruct island, Point action, bool atTheEnd = true)
+	{
+		if (atTheEnd) Key("caravan");
+		Key("x", "y", "confirm");
+		Down(Object.FindObjectOfType<MapQuickNavMenu>().selectedIslands.IndexOf(island));
+		Key("confirm");
+		Down(island.getPossibleActions().IndexOf(action));
+		Key("confirm");
+	}
+
+	/// <summary>At sea the world map fast-forwards while L1 and R1 are held (free in this session, so the tank lasts) until the condition holds.</summary>
+	void FastForwardUntil(System.Func<bool> done)
+	{
+		Session.sessionSettings.freeFF = true;
+		for (int i = 0; i < 200 && !done(); i++) Key("l1+r1 30");
+	}
+
+	[Fact]
+	public void A_route_made_in_the_route_editor_buys_at_a_trade_post_waits_for_its_day_and_unloads_into_the_home_storage()
+	{
+		IslandMapStruct town = Town, home = Dock(Home);
+		ShipData caravan = Caravan(home);
 		TradePostTileStruct post = (TradePostTileStruct)town.GetFirstTileWithType("coldwild_tradepost");
-		string good = post.tradeableItems.First(t => post.getPrice(t.key) > 0).key;
+		string good = post.tradeableItems[0].key;
 		int stock = post.tileItems.CountAmount(good), price = post.getPrice(good);
 		Session.resources.ChangeMoneyBy(5000);
-		int gold = Session.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD);
-		ShipData caravan = Caravan(home, new ShipRoute.TradeRoutePoint(town.islandId, Point.BUY, Goods(good, 1)),
-			new ShipRoute.WaitPoint(town.islandId, 3), new ShipRoute.RoutePoint(home.islandId, Point.UNLOAD));
+		int gold = Gold;
+		Routes(home);
+		Stop(town, Point.BUY);
+		Key("left", "confirm", "y");                     // from the order to the merchant's window, its first good into the order, done
+		Stop(town, Point.WAIT);
+		Down(3);
+		Key("confirm");                                  // Thursday
+		Stop(home, Point.UNLOAD);
+		Key("up", "confirm", "wait 60", "up", "confirm", "up", "confirm", "y", "confirm"); // close the editor, the fleet list, the office; travel
+		Assert.Equal(new[] { Point.BUY, Point.WAIT, Point.UNLOAD }, caravan.activeCaravanRoute.routePoints.Select(r => r.pointType));
+		Assert.Equal(1, ((ShipRoute.TradeRoutePoint)caravan.activeCaravanRoute.routePoints[0]).resourcesInvolved.CountAmount(good));
+		Assert.Equal("NavigationScene", Engine.activeScene);
 
-		Load("NavigationScene");
 		MapWindow window = Job04SailingTests.Map;
 		Assert.Equal(0, window.CountUnusedCaravans());
-		window.FFEnable();
-		Job04SailingTests.FramesUntil(() => caravan.activeCaravanRoute.currentPointTarget == 2);
-		Assert.Equal(3, Session.timer.day);
-		Job04SailingTests.FramesUntil(() => !caravan.HasRoute());
-
-		Assert.False(caravan.HasRoute());
-		Assert.True(Vector2.Distance(home.mapPos, caravan.mapPosition) < 2f);
-		Assert.Equal(gold - stock * price, Session.resources.GetValue(ResourceHolder.RESOURCE_TYPE.GOLD));
+		FastForwardUntil(() => caravan.activeCaravanRoute.currentPointTarget == 1);
+		Assert.Equal(gold - stock * price, Gold);
 		Assert.Equal(0, post.tileItems.CountAmount(good));
+		Assert.Equal(stock, caravan.mainShipContainer.CountAmount(good));
+		FastForwardUntil(() => caravan.activeCaravanRoute.currentPointTarget == 2);
+		Assert.Equal(3, Session.timer.day);
+		FastForwardUntil(() => !caravan.HasRoute());
+
+		Assert.True(Vector2.Distance(home.mapPos, caravan.mapPosition) < 2f);
 		Assert.Equal(stock, ((StorageTileStruct)home.GetFirstTileWithType("coldwild_storage")).inventory.CountAmount(good));
+		Assert.Equal(0, caravan.mainShipContainer.CountAmount(good));
 		Assert.True(Session.caravanFuelConsumed > 0f);
 		Assert.Equal(1, window.CountUnusedCaravans());
 	}
 
 	[Fact]
+	public void A_stop_is_removed_and_another_inserted_before_a_stop_and_the_route_set_to_repeat()
+	{
+		IslandMapStruct town = Town, home = Dock(Home);
+		ShipData caravan = Caravan(home, new ShipRoute.TradeRoutePoint(town.islandId, Point.BUY, Goods("res_wood", 1)), new ShipRoute.RoutePoint(home.islandId, Point.UNLOAD));
+		Routes(home);
+		Key("right", "right", "confirm");                // the first stop's Remove
+		Assert.Equal(new[] { Point.UNLOAD }, caravan.activeCaravanRoute.routePoints.Select(r => r.pointType));
+		Key("right", "confirm");                         // Add before the remaining stop
+		Stop(town, Point.WAIT, false);
+		Down(2);
+		Key("confirm", "down", "down", "confirm");       // Wednesday, then Repeat
+		Assert.Equal(new[] { Point.WAIT, Point.UNLOAD }, caravan.activeCaravanRoute.routePoints.Select(r => r.pointType));
+		Assert.Equal(new[] { town.islandId, home.islandId }, caravan.activeCaravanRoute.routePoints.Select(r => r.targetIslandId));
+		Assert.Equal(2, ((ShipRoute.WaitPoint)caravan.activeCaravanRoute.routePoints[0]).waitDay);
+		Assert.True(caravan.activeCaravanRoute.repeating);
+	}
+
+	[Fact]
 	public void Selling_waits_for_a_purse_that_can_pay_buying_up_to_tops_up_and_loading_waits_for_the_goods()
 	{
-		Job04SailingTests.NewGame(152);
-		IslandMapStruct town = Session.currentMap.capitalIsland, home = Session.currentMap.islands.First(i => i.islandType == IslandMapStruct.IslandType.City && i != town);
+		IslandMapStruct town = Town, home = Home;
 		TradePostTileStruct post = (TradePostTileStruct)town.GetFirstTileWithType("coldwild_tradepost");
 		string good = post.tradeableItems.First(t => post.getPrice(t.key) > 0).key;
 		int price = post.getPrice(good);
@@ -105,10 +168,7 @@ public class Job15CaravanTests : GameTest
 	[Fact]
 	public void Islands_offer_the_route_actions_of_their_buildings_and_a_caravan_route_survives_a_save()
 	{
-		Job04SailingTests.NewGame(153);
-		GameMap map = Session.currentMap;
-		IslandMapStruct town = map.capitalIsland, home = map.islands.First(i => i.islandType == IslandMapStruct.IslandType.City && i != town);
-		IslandMapStruct lake = map.islands.First(i => i.islandType == IslandMapStruct.IslandType.Lake);
+		IslandMapStruct town = Town, home = Home, lake = Session.currentMap.islands.First(i => i.islandType == IslandMapStruct.IslandType.Lake);
 		ShipData caravan = Caravan(home, new ShipRoute.TradeRoutePoint(town.islandId, Point.BUY_UP_TO, Goods("res_wood", 4)),
 			new ShipRoute.WaitPoint(town.islandId, 3), new ShipRoute.RoutePoint(lake.islandId, Point.TAKE_WATER), new ShipRoute.RoutePoint(home.islandId, Point.UNLOAD));
 		caravan.activeCaravanRoute.repeating = true;
