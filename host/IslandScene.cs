@@ -534,6 +534,7 @@ public static partial class Scenes
 		container.gameObject.AddComponent<Image>();
 		container.resourceSlotPrefab = slot;
 		container.containerMenu = Menu(name, container.transform);
+		container.containerMenu.circular = false;
 		container.containerMenu.onCancelButton.AddListener(container.CloseAction);
 		container.containerMenu.onYButton.AddListener(container.ConfirmAction);
 		container.containerMenu.onTravelButton.AddListener(container.MoveAction);

@@ -55,7 +55,7 @@ public class BuildingInteractionIcon : MonoBehaviour, ObserverEngine.ObserverLis
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("fuel_the_ship_first"));
             return;
         }
-        else if (p.activeSession.tutorialStep > GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && p.activeSession.tutorialStep < GameSession.TUTORIAL_STEP.TASK_SELL && this.islandTile.buildingType != "coldwild_postoffice")
+        else if (p.activeSession.tutorialStep > GameSession.TUTORIAL_STEP.FUEL_THE_SHIP_WAIT && p.activeSession.tutorialStep <= GameSession.TUTORIAL_STEP.GET_GUILD_TASK_WAIT && this.islandTile.buildingType != "coldwild_postoffice")
         {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("get_the_postoffice_task_first_new"));
             return;

@@ -1,33 +1,33 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
-public class Job27PauseExitTests : GameTest
+public class Job27PauseExitTests : IslandTest
 {
 	[Fact]
-	public void Pausing_stops_time_until_continued_and_quitting_returns_to_the_main_menu_with_time_running()
+	public void Pausing_stops_time_until_continued_the_settings_lead_back_to_it_and_quitting_returns_to_the_main_menu_with_time_running()
 	{
-		Engine.BeginScene("MapScene");
-		MenuScenes.Common();
-		MenuScenes.Make<EffectDirector>("EffectDirector");
-		Canvas canvas = MenuScenes.Make<Canvas>("Canvas");
-		PauseMenu pause = MenuScenes.Make<PauseMenu>("PauseMenu", canvas.transform, false);
-		pause.canvas = canvas;
-		pause.menu = MenuScenes.Menu("Pause", pause.transform, 3);
-		Engine.EndScene();
-
-		pause.Show();
-		pause.Continue();
-		Frames(3);
+		Open();
+		PauseMenu pause = Scene.sceneControls.pauseMenu;
+		Key("y");                                        // the bottom bar; a click on its Pause and at once on Continue, while the menu slides in
+		Scene.sceneControls.bottomActionMenu.pauseButton.onClick.Invoke();
+		((Button)pause.menu.rows[0].buttons[0]).onClick.Invoke();
+		Play(3);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(MenuManager.currentManager.isOpen(pause.menu));
-		pause.Continue();
-		Frames(3);
+		Key("confirm");                                  // Continue
 		Assert.Equal(1f, Time.timeScale);
+		Assert.False(MenuManager.currentManager.isOpen(pause.menu));
+		Key("cancel");
 		Assert.False(MenuManager.currentManager.hasMenuOpen());
-		pause.Show();
-		Frames(3);
-		pause.Quit();
-		Assert.Equal("MainMenuScene", MenuScenes.RequestedScene());
+
+		Key("pause", "down", "confirm");                 // Settings
+		Assert.Same(pause.settingsMenu.menu, MenuManager.currentManager.getCurrentMenu());
+		Key("cancel");
+		Assert.Same(pause.menu, MenuManager.currentManager.getCurrentMenu());
+		Assert.Equal(0f, Time.timeScale);
+		Key("down", "down", "confirm");                  // Main menu
+		Assert.Equal("MainMenuScene", Engine.activeScene);
 		Assert.Equal(1f, Time.timeScale);
 	}
 

@@ -1,95 +1,104 @@
-using TMPro;
+using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static GameSession.TUTORIAL_STEP;
 
-public class Job28TutorialTests : GameTest
+/// <summary>The first campaign's tutorial as the island view runs it: the uncle's dialogs (closed by keys) and the buildings each step opens.</summary>
+public class Job28TutorialTests : IslandTest
 {
-	[Fact]
-	public void Refuelling_taking_the_task_and_completing_it_advance_the_tutorial_steps()
+	static IslandMapStruct Capital => Session.currentMap.capitalIsland;
+
+	static IslandTileStruct Tile(IslandMapStruct island, string key) => island.GetFirstTileWithType(key);
+
+	/// <summary>The tutorial's dialog: the first confirm shows the whole text, the second closes it.</summary>
+	void Dialog() => Key("confirm", "confirm");
+
+	/// <summary>The tutorial's letter quest taken at the capital's post office, the ship docked at the town it goes to (one whose trade post deals in wood, as the post office picks it) with the wood given.</summary>
+	IslandMapStruct Delivering(int wood)
 	{
-		Profile p = Profile.getInstance();
-		p.SetSession(0);
-		GameSession s = p.activeSession;
-		Engine.BeginScene("MapScene");
-		ResourceGatheringSceneControls controls = MenuScenes.Make<ResourceGatheringSceneControls>("Controls");
-		controls.bottomActionMenu = MenuScenes.Make<BottomActionMenu>("BottomActionMenu");
-		Engine.EndScene();
-
-		s.SetStep(FUEL_THE_SHIP_WAIT);
-		Assert.Equal("tutorial_fuel_the_ship_objective", s.GetTutorialStepName());
-		s.getPlayerShip().AddFuel(5f);
-		Assert.Equal(GET_GUILD_TASK, s.tutorialStep);
-		Assert.Equal("tutorial_visit_post_office", s.GetTutorialStepName());
-		s.SetStep(GET_GUILD_TASK_WAIT);
-		s.getPlayerShip().AddFuel(5f);
-		Assert.Equal(GET_GUILD_TASK_WAIT, s.tutorialStep);
-		ObserverEngine.instance.SendGameMessage(QuestGenerator.QUEST_CHANNEL, new ObserverEngine.ObserverMessage(QuestGenerator.QUEST_ACCEPTED_KEY));
-		Assert.Equal(GOT_GUILD_TASK, s.tutorialStep);
-
-		QuestGenerator.Quest quest = new QuestGenerator.TravelQuest(s.islandId, 0, 1, 0, 100, 10, 0);
-		s.SetStep(COMPLETE_QUEST_WAITING);
-		s.getPlayerShip().mainShipContainer.Add("res_wood", 2, 50);
-		quest.Complete(p);
-		Assert.Equal(TASK_SELL, s.tutorialStep);
-		Assert.Equal("tutorial_sell_objective", s.GetTutorialStepName());
-		s.SetStep(COMPLETE_QUEST_WAITING);
-		s.getPlayerShip().mainShipContainer.RemoveAt(s.getPlayerShip().mainShipContainer.getRawItems().FindIndex(i => i != null && i.key == "res_wood"), 2);
-		quest.Complete(p);
-		Assert.Equal(TASK_SELL_DONE, s.tutorialStep);
-		s.SetStep(TUTORIAL_OVER_COMPLETELY);
-		Assert.Equal(string.Empty, s.GetTutorialStepName());
+		IslandMapStruct town = Session.currentMap.islands.First(i => i != Capital && i.HasTile("coldwild_tradeguild") && Tile(i, "coldwild_tradepost") is TradePostTileStruct post && post.tradeableItems.Any(t => t.key == "res_wood"));
+		Session.questList.Add(QuestGenerator.GenerateLetterQuest(Capital.islandId, Tile(Capital, "coldwild_postoffice").tileId, town.islandId, Tile(town, "coldwild_tradeguild").tileId));
+		Session.SetStep(COMPLETE_QUEST_LANDED, false);
+		Stow("res_wood", wood);
+		Dock(town, false);
+		Open();
+		Assert.Equal(COMPLETE_QUEST_WAITING, Session.tutorialStep);
+		Dialog();
+		Tap(Tile(town, "coldwild_tradeguild"));
+		Key("confirm");
+		return town;
 	}
 
 	[Fact]
-	public void During_the_tutorial_only_the_building_of_the_current_task_opens_its_menu()
+	public void On_the_capital_the_tutorial_leads_from_refuelling_to_the_post_office_task_and_buying_at_the_trade_post_to_travelling()
 	{
-		Profile p = Profile.getInstance();
-		p.SetSession(0);
-		GameSession s = p.activeSession;
-		Engine.BeginScene("MapScene");
-		MenuScenes.Common();
-		ToastPanel toast = MenuScenes.Make<ToastPanel>("Toast");
-		BuildingInteractionMenu menu = MenuScenes.Make<BuildingInteractionMenu>("BuildingInteractionMenu");
-		menu.menu = MenuScenes.Menu("Options", menu.transform, 0);
-		menu.menuContainer = menu.menu.transform.GetChild(0);
-		menu.leftBorder.gameObject.AddComponent<RawImage>();
-		menu.rightBorder.gameObject.AddComponent<RawImage>();
-		menu.fillingText = MenuScenes.Make<GraduallyFillingText>("Text", menu.transform);
-		menu.producedGoods = MenuScenes.Make<ProductionBuildingDisplay>("Goods", MenuScenes.Obj("GoodsPanel", menu.transform).transform);
-		menu.characterPortrait = MenuScenes.Make<CharacterPortrait>("Portrait", menu.transform);
-		BuildingOptionUI option = MenuScenes.Make<BuildingOptionUI>("OptionPrefab");
-		option.gameObject.AddComponent<Button>();
-		menu.optionPrefab = option.gameObject;
-		MenuScenes.Make<TextMeshProUGUI>("Text", menu.blankTextPrefab.transform);
-		Engine.EndScene();
+		Dock(Capital, false);
+		Session.SetStep(START_SHOW_INTRO, false);
+		Open();
+		Dialog();
+		Dialog();
+		Assert.Equal(FUEL_THE_SHIP_WAIT, Session.tutorialStep);
+		Assert.Equal("tutorial_fuel_the_ship_objective", Session.GetTutorialStepName());
+		Tap(Tile(Capital, "coldwild_postoffice"));
+		Assert.Equal(T("fuel_the_ship_first"), Toast);
+		Assert.False(MenuManager.currentManager.hasMenuOpen());
 
-		BuildingInteractionIcon depot = Icon(s, "coldwild_fueldepot"), post = Icon(s, "coldwild_postoffice"), trade = Icon(s, "coldwild_tradepost");
-		s.SetStep(FUEL_THE_SHIP);
-		post.ShowMenu();
-		Assert.Equal(TranslationHandler.Translate("fuel_the_ship_first"), toast.messageText.text);
-		Assert.Null(menu.options.tile);
-		depot.ShowMenu();
-		Assert.Same(depot.islandTile, menu.options.tile);
-		s.SetStep(GET_GUILD_TASK_WAIT);
-		trade.ShowMenu();
-		Assert.Equal(TranslationHandler.Translate("get_the_postoffice_task_first_new"), toast.messageText.text);
-		s.SetStep(TASK_SELL_WAITING);
-		post.ShowMenu();
-		Assert.Equal(TranslationHandler.Translate("purchase_wood_at_the_trade_post"), toast.messageText.text);
-		Assert.Same(depot.islandTile, menu.options.tile);
-		s.SetStep(TUTORIAL_OVER_COMPLETELY);
-		post.ShowMenu();
-		Assert.Same(post.islandTile, menu.options.tile);
+		Tap(Tile(Capital, "coldwild_fueldepot"));
+		Key("confirm");
+		Assert.Equal(GET_GUILD_TASK_WAIT, Session.tutorialStep);
+		Assert.Equal("tutorial_visit_post_office", Session.GetTutorialStepName());
+		Dialog();
+		Tap(Tile(Capital, "coldwild_tradepost"));
+		Assert.Equal(T("get_the_postoffice_task_first_new"), Toast);
+
+		Tap(Tile(Capital, "coldwild_postoffice"));
+		Choose(T("letter_delivery_task"));
+		Key("confirm");
+		Assert.Equal(VISIT_MARKET, Session.tutorialStep);
+		Assert.Single(Session.questList);
+		Dialog();
+		Assert.False(Scene.sceneControls.bottomActionMenu.gameObject.activeSelf);
+
+		Tap(Tile(Capital, "coldwild_tradepost"));
+		Choose(T("start_trading"));
+		Key("right", "right", "right", "right", "right", "right", "confirm", "y"); // from the ship's window over the purchase to the merchant's, his first good, done
+		Assert.Equal(COMPLETE_QUEST_LANDED, Session.tutorialStep);
+		Dialog();
+		Key("y", "confirm");
+		Assert.Equal("NavigationScene", Engine.activeScene);
 	}
 
-	private static BuildingInteractionIcon Icon(GameSession s, string building)
+	[Fact]
+	public void Delivering_the_letter_with_wood_aboard_leads_to_selling_it_at_the_trade_post_which_ends_the_tutorial()
 	{
-		BuildingInteractionIcon icon = MenuScenes.Obj(building).AddComponent<BuildingInteractionIcon>();
-		icon.gameObject.AddComponent<SpriteRenderer>();
-		icon.glow = MenuScenes.Obj("Glow", icon.transform).AddComponent<SpriteRenderer>();
-		icon.Init(s.currentMap.capitalIsland.tiles.Find(t => t.buildingType == building));
-		return icon;
+		IslandMapStruct town = Delivering(2);
+		Assert.Equal(TASK_SELL_WAITING, Session.tutorialStep);
+		Assert.Equal("tutorial_sell_objective", Session.GetTutorialStepName());
+		Dialog();
+		Dialog();
+		Tap(Tile(town, "coldwild_tradeguild"));
+		Assert.Equal(T("purchase_wood_at_the_trade_post"), Toast);
+		Assert.False(MenuManager.currentManager.hasMenuOpen());
+
+		Tap(Tile(town, "coldwild_tradepost"));
+		Choose(T("start_trading"));
+		Key("x", "y");                                  // sell all that can be sold, done
+		Assert.Equal(0, Cargo("res_wood"));
+		Assert.Equal(TUTORIAL_OVER_COMPLETELY, Session.tutorialStep);
+		Assert.True(Session.hasFlag("SD"));
+		Dialog();
+		Dialog();
+		Assert.True(MenuManager.currentManager.isOpen(Scene.itemMenu.choiceMenu));
+		Key("confirm");                                 // the grandmother's duduk
+		Assert.Equal(string.Empty, Session.GetTutorialStepName());
+		Tap(Tile(town, "coldwild_tradeguild"));
+		Assert.Same(Tile(town, "coldwild_tradeguild"), BuildingInteractionMenu.activeMenu.options.tile);
+	}
+
+	[Fact]
+	public void Delivering_the_letter_without_wood_ends_the_tutorial()
+	{
+		Delivering(0);
+		Assert.Equal(TUTORIAL_OVER_COMPLETELY, Session.tutorialStep);
 	}
 }
