@@ -7,7 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The game as the start program (host/) runs it: an empty save folder and a new profile; scenes are built by the start's
+/// The game as the start program (host/) runs it: an empty save folder, the main menu scene, a new profile; scenes are built by the start's
 /// own builders (Load), frames played and keys pressed as the start does (Play, Key). Fails on exceptions the engine logs.
 /// </summary>
 public abstract class GameTest : IDisposable
@@ -29,15 +29,9 @@ public abstract class GameTest : IDisposable
 		DG.Tweening.DOTween.Clear();
 		Time.timeScale = 1f;
 		foreach (Transform kept in UnityEngine.Object.FindObjectsOfType<Transform>()) if (kept.parent == null) UnityEngine.Object.DestroyImmediate(kept.gameObject);
-		Engine.BeginScene("Test");
-		ResourceLoader loader = new GameObject("ResourceLoader").AddComponent<ResourceLoader>();
-		loader.defaultResources = ResourceDefinitions();
-		Engine.EndScene();
+		Scenes.Build("MainMenuScene");
 		NewProfile();
 	}
-
-	/// <summary>The resource definitions the scenes' ResourceLoader holds, as the start reads them.</summary>
-	public static ResourceLoader.Resource[] ResourceDefinitions() => Scenes.ResourceDefinitions();
 
 	/// <summary>Forgets the profile in memory, as a new start of the program does; the next getInstance loads the save.</summary>
 	protected static Profile NewProfile()
