@@ -109,13 +109,14 @@ public static class Blocks
 		return menu;
 	}
 
-	/// <summary>A labelled button for a gamepad menu; pressing it prints its label, then runs the handler.</summary>
+	/// <summary>A labelled button for a gamepad menu; pressing it prints its caption, then runs the handler.</summary>
 	public static UnityEngine.UI.Button MenuButton(string label, Transform parent, UnityAction onClick)
 	{
 		UnityEngine.UI.Button button = Component<UnityEngine.UI.Button>(label, parent);
-		button.onClick.AddListener(() => Console.WriteLine("Pressed " + label));
+		TextMeshProUGUI caption = Component<TextMeshProUGUI>("Text", button.transform);
+		caption.text = label;
+		button.onClick.AddListener(() => Console.WriteLine("Pressed " + caption.text));
 		if (onClick != null) button.onClick.AddListener(onClick);
-		Component<TextMeshProUGUI>("Text", button.transform).text = label;
 		button.gameObject.AddComponent<MultirowMenuButton>().button = button;
 		return button;
 	}

@@ -83,7 +83,7 @@ public static partial class Scenes
 		controls.shipPurchaseMenu = ShipShop(canvas);
 		controls.shipUpgradeMenu = ShipWorkshop(ui);
 		controls.mansionTileSelector = MansionSelector(ui, scene);
-		controls.shipFleetMenu = Fleet(canvas, controls.mapWindow = WorldMap(canvas));
+		controls.shipFleetMenu = Fleet(canvas, controls.mapWindow = WorldMap(canvas, controls.priceComparer, controls.containerControls));
 		controls.defeatMenu = Defeat(canvas);
 		controls.bottomActionMenu = BottomActions(ui, controls);
 	}

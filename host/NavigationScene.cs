@@ -13,7 +13,7 @@ public static partial class Scenes
 {
 	private static void Navigation()
 	{
-		Common();
+		ResourceLoader loader = Common();
 		UILookup lookup = Component<UILookup>("UILookup");
 		lookup.caravanColors = new[] { Color.red, Color.green, Color.blue, Color.yellow, Color.white };
 		lookup.caravanSprites = lookup.caravanColors.Select(c => new Sprite()).ToArray();
@@ -30,11 +30,11 @@ public static partial class Scenes
 		effects.errorHintPrefab = Hint("ErrorHint");
 		effects.priceHintPrefab = Hint("PriceHint");
 		ModalMenu(canvas.transform);
-		WorldMap(canvas);
+		WorldMap(canvas, Prices(canvas.transform), Containers(canvas, loader));
 	}
 
-	/// <summary>The world map window with the objects and prefabs it uses, as NavigationScene holds it and MapScene holds a second one for caravan routes.</summary>
-	internal static MapWindow WorldMap(Canvas canvas)
+	/// <summary>The world map window with the objects and prefabs it uses, as NavigationScene holds it and MapScene holds a second one for caravan routes; its route editor opens the scene's price table and storage windows.</summary>
+	internal static MapWindow WorldMap(Canvas canvas, PriceComparer prices, ContainerControls containers)
 	{
 		CanvasScaler scaler = Add<CanvasScaler>(canvas.gameObject);
 		GameObject window = Object("MapWindow", canvas.transform);
@@ -115,7 +115,7 @@ public static partial class Scenes
 		Trigger(ff, EventTriggerType.PointerUp, _ => map.FFDisable());
 		map.quickNavButton = MenuButton("Quick navigation", window.transform, map.ShowQuickNavMenu).gameObject;
 		map.mapNavMenu = QuickNav(canvas.transform);
-		map.caravanMenu = Caravans(canvas);
+		map.caravanMenu = Caravans(canvas, prices, containers);
 		map.defeatMenu = Defeat(canvas);
 		Add<MapWindow>(window);
 		map.visitButton.onClick.AddListener(map.ConfirmVisit);
@@ -158,8 +158,8 @@ public static partial class Scenes
 		return nav;
 	}
 
-	/// <summary>The caravan route editor of the map, its gamepad menu on its own object, with the price table and storage windows it opens.</summary>
-	private static CaravanMenu Caravans(Canvas canvas)
+	/// <summary>The caravan route editor of the map, its gamepad menu on its own object; it opens the price table and storage windows given.</summary>
+	private static CaravanMenu Caravans(Canvas canvas, PriceComparer prices, ContainerControls containers)
 	{
 		CaravanMenu caravans = Component<CaravanMenu>("CaravanMenu", canvas.transform, false);
 		caravans.gameObject.AddComponent<Image>();
@@ -171,13 +171,13 @@ public static partial class Scenes
 		caravans.selector.AddComponent<Selector>();
 		caravans.menu.onUpButton.AddListener(caravans.AdjustElement);
 		caravans.menu.onDownButton.AddListener(caravans.AdjustElement);
-		caravans.actionButtonTemplate = Labelled("ActionButton");
+		caravans.actionButtonTemplate = RowPrefab("ActionButton");
 		caravans.actionButtonTemplate.AddComponent<CaravanHintButton>();
-		caravans.newObjectiveButtonTemplate = Labelled("NewObjectiveButton");
-		caravans.navMenuButtonTemplate = Labelled("QuickNavButton");
-		caravans.dayButtonTemplate = Labelled("DayButton");
+		caravans.newObjectiveButtonTemplate = RowPrefab("NewObjectiveButton");
+		caravans.navMenuButtonTemplate = RowPrefab("QuickNavButton");
+		caravans.dayButtonTemplate = RowPrefab("DayButton");
 		Component<Image>("Day", caravans.dayButtonTemplate.transform);
-		caravans.caravanNoteTemplate = Labelled("Note");
+		caravans.caravanNoteTemplate = RowPrefab("Note");
 		Button existing = Prefab<Button>("ExistingAction");
 		existing.gameObject.AddComponent<Image>();
 		existing.gameObject.AddComponent<MultirowMenuButton>().button = existing;
@@ -185,70 +185,9 @@ public static partial class Scenes
 		caravans.existingActionTemplate = existing.gameObject;
 		action.addButton.onClick.AddListener(action.Add);
 		action.removeButton.onClick.AddListener(action.Remove);
-		caravans.priceComparer = PriceTable(canvas.transform);
-		caravans.containerControls = Containers(canvas);
+		caravans.priceComparer = prices;
+		caravans.containerControls = containers;
 		return caravans;
-	}
-
-	/// <summary>The price table: sort buttons over one row a discovered town; Cancel closes it.</summary>
-	private static PriceComparer PriceTable(Transform canvas)
-	{
-		PriceComparer prices = Overlay<PriceComparer>("PriceComparer", canvas);
-		prices.menu = Menu("Prices", prices.transform);
-		prices.menu.onCancelButton.AddListener(prices.CloseNoCb);
-		prices.menu.onUpButton.AddListener(prices.AdjustElement);
-		prices.menu.onDownButton.AddListener(prices.AdjustElement);
-		prices.sortByDistanceButton.onClick.AddListener(prices.sortByDistance);
-		prices.cityNamePrefab = Labelled("TownName");
-		prices.cityNamePrefab.AddComponent<EventTrigger>();
-		prices.cityDistancePrefab = Prefab<TextMeshProUGUI>("TownDistance").gameObject;
-		prices.resourceIconPrefab = Labelled("ResourceIcon");
-		Component<Image>("Icon", prices.resourceIconPrefab.transform);
-		foreach (string prefab in new[] { "priceInfoPrefab", "dayInfoPrefab", "missingResourceIconPrefab", "activeCityMarkerPrefab", "darkBackgroundPrefab", "lineBackgroundPrefab", "overlayRowPrefab" })
-			typeof(PriceComparer).GetField(prefab).SetValue(prices, Prefab<Image>(prefab).gameObject);
-		return prices;
-	}
-
-	/// <summary>The storage windows: a window prefab (slots; Confirm/Close/Move buttons, on the gamepad Y/Cancel/X) for single and exchange views, the price setter and tooltip.</summary>
-	private static ContainerControls Containers(Canvas canvas)
-	{
-		ContainerControls containers = Component<ContainerControls>("ContainerControls", canvas.transform);
-		containers.mainCanvas = canvas.gameObject;
-		containers.containerOverlay.transform.SetParent(canvas.transform, false);
-		containers.resourceAssets = UnityEngine.Object.FindObjectOfType<ResourceLoader>();
-		containers.exchangeInfo = Component<StorageTooltip>("ExchangeInfo", canvas.transform, false);
-		PriceSetter setter = Component<PriceSetter>("PriceSetter", canvas.transform, false);
-		containers.priceSetter = setter.menu = Menu("PriceSetting", setter.transform);
-		ResourceContainerUI window = Prefab<ResourceContainerUI>("ContainerWindow");
-		window.gameObject.AddComponent<Image>();
-		window.containerMenu = Add<GamepadMultiRowMenu>(window.gameObject);
-		window.containerMenu.selectionIndicator.SetParent(window.slotContainer, false);
-		window.containerMenu.selectionIndicator.gameObject.AddComponent<Selector>();
-		window.containerMenu.hideOnMinimize = false;
-		window.containerMenu.circular = false;
-		window.containerMenu.onCancelButton.AddListener(window.CloseAction);
-		window.containerMenu.onYButton.AddListener(window.ConfirmAction);
-		window.containerMenu.onTravelButton.AddListener(window.MoveAction);
-		window.ConfirmButton.onClick.AddListener(window.ConfirmAction);
-		window.CloseButton.onClick.AddListener(window.CloseAction);
-		window.MoveButton.onClick.AddListener(window.MoveAction);
-		Add<TradePendingContainer>(window.gameObject);
-		ResourceSlotUI slot = Prefab<ResourceSlotUI>("Slot");
-		slot.gameObject.AddComponent<Image>();
-		slot.gameObject.AddComponent<Button>().onClick.AddListener(slot.OnPress);
-		window.resourceSlotPrefab = slot.gameObject;
-		containers.normalContainerPrefab = containers.exchangeContainerPrefab = window.gameObject;
-		return containers;
-	}
-
-	/// <summary>A button prefab with an Image and a text child, as the caravan menu's templates are.</summary>
-	private static GameObject Labelled(string name)
-	{
-		Button button = Prefab<Button>(name);
-		button.gameObject.AddComponent<Image>();
-		button.gameObject.AddComponent<MultirowMenuButton>().button = button;
-		Component<TextMeshProUGUI>("Text", button.transform);
-		return button.gameObject;
 	}
 
 	/// <summary>A hint prefab: the text box with its "Frame" child the hint is sized to.</summary>

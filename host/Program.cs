@@ -1,5 +1,6 @@
 // The start: does the engine's part for the game's scripts. It builds each scene the game asks for (Scenes), plays
-// frames, reads key presses from standard input (Keys) and prints what changed on screen after each.
+// frames, reads key presses from standard input (Keys) and prints what changed on screen after each. RANDOM_SEED, when
+// set, seeds the engine's random numbers, so that a run can be repeated.
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -21,6 +22,7 @@ public static class Program
 	public static int Main()
 	{
 		Console.WriteLine(Keys.HELP);
+		if (int.TryParse(Environment.GetEnvironmentVariable("RANDOM_SEED"), out int seed)) UnityEngine.Random.InitState(seed);
 		Load("LoadingScene");
 		Play(120);
 		PrintScreen();
