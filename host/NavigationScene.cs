@@ -14,21 +14,12 @@ public static partial class Scenes
 	private static void Navigation()
 	{
 		ResourceLoader loader = Common();
-		UILookup lookup = Component<UILookup>("UILookup");
-		lookup.caravanColors = new[] { Color.red, Color.green, Color.blue, Color.yellow, Color.white };
-		lookup.caravanSprites = lookup.caravanColors.Select(c => new Sprite()).ToArray();
-		lookup.daySprites = lookup.caravanColors.Select(c => new Sprite()).ToArray();
+		Lookup();
 		Component<AmbientPlayer>("AmbientPlayer");
 		Component<EventSystem>("EventSystem");
 		Canvas canvas = Component<Canvas>("Canvas");
 		Component<ToastPanel>("ToastPanel", canvas.transform);
-		EffectDirector effects = Component<EffectDirector>("EffectDirector", canvas.transform);
-		effects.flyingTextPrefab = Prefab<FlyUpText>("FlyingText").gameObject;
-		effects.gainedResourcePrefab = Prefab<Image>("GainedResource").gameObject;
-		effects.uiSmallBurstParticlePrefab = Prefab<BurstParticle>("SmallBurst").gameObject;
-		effects.uiSmallBurstParticlePrefab.AddComponent<Image>();
-		effects.errorHintPrefab = Hint("ErrorHint");
-		effects.priceHintPrefab = Hint("PriceHint");
+		Effects(canvas.transform);
 		ModalMenu(canvas.transform);
 		WorldMap(canvas, Prices(canvas.transform), Containers(canvas, loader));
 	}
@@ -188,14 +179,6 @@ public static partial class Scenes
 		caravans.priceComparer = prices;
 		caravans.containerControls = containers;
 		return caravans;
-	}
-
-	/// <summary>A hint prefab: the text box with its "Frame" child the hint is sized to.</summary>
-	private static GameObject Hint(string name)
-	{
-		BasicHint hint = Prefab<BasicHint>(name);
-		Object("Frame", hint.transform).transform.SetSiblingIndex(0);
-		return hint.gameObject;
 	}
 
 	/// <summary>A map event prefab: an icon with a trigger box of the side given.</summary>
