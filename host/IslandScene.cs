@@ -158,14 +158,16 @@ public static partial class Scenes
 		}).ToArray();
 	}
 
-	/// <summary>Effects: the UI layer effects fly in, the resource panels they fly to (under "ResourceHolder"), hints and particles.</summary>
+	/// <summary>Effects: the UI layer effects fly in, the gold, fuel and ticket panels they fly to (under "ResourceHolder"), hints and particles.</summary>
 	private static void Effects(Transform ui)
 	{
 		EffectDirector effects = Component<EffectDirector>("EffectDirector", ui);
 		Transform resources = Object("ResourceHolder", ui).transform;
-		effects.uiGoldPanel = Object("Gold", resources);
+		effects.uiGoldPanel = Amount("Gold", resources, ResourceHolder.RESOURCE_TYPE.GOLD);
 		effects.uiFuelPanel = Object("Fuel", resources);
-		effects.uiTicketPanel = Object("Tickets", resources);
+		Component<TextMeshProUGUI>("Label", effects.uiFuelPanel.transform).text = "Fuel";
+		Add<FuelInfoDisplay>(effects.uiFuelPanel);
+		effects.uiTicketPanel = Amount("Tickets", resources, ResourceHolder.RESOURCE_TYPE.GUILD_TICKET);
 		effects.flyingCoinPrefab = Prefab<Image>("FlyingCoin").gameObject;
 		effects.flyingFuelPrefab = Prefab<Image>("FlyingFuel").gameObject;
 		effects.flyingTicketPrefab = Prefab<Image>("FlyingTicket").gameObject;
@@ -191,7 +193,17 @@ public static partial class Scenes
 		effects.resourceCostHintPrefab = costs.gameObject;
 	}
 
-	/// <summary>The menu a building opens: one option a row (the prefab's button calls its own BuildingOptionUI), goods panel, portrait.</summary>
+	/// <summary>A panel showing how much of the resource the player has, under its label.</summary>
+	private static GameObject Amount(string label, Transform parent, ResourceHolder.RESOURCE_TYPE type)
+	{
+		ResourceInfoDisplay panel = Component<ResourceInfoDisplay>(label, parent);
+		Component<TextMeshProUGUI>("Label", panel.transform).text = label;
+		panel.rType = type;
+		panel.displayText = Component<AnimatedTextIncrease>("Amount", panel.transform);
+		return panel.gameObject;
+	}
+
+	/// <summary>The menu a building opens: one option a row (the prefab's button and its selection call its own BuildingOptionUI), goods panel, portrait.</summary>
 	private static void BuildingMenu(Transform ui)
 	{
 		BuildingInteractionMenu menu = Component<BuildingInteractionMenu>("BuildingInteractionMenu", ui);
@@ -199,6 +211,9 @@ public static partial class Scenes
 		menu.menuContainer = (menu.menu = Menu("Options", menu.transform)).transform;
 		BuildingOptionUI option = Prefab<BuildingOptionUI>("Option");
 		Add<UnityEngine.UI.Button>(option.gameObject).onClick.AddListener(option.OnClick);
+		EventTrigger selection = Add<EventTrigger>(option.gameObject);
+		Trigger(selection, EventTriggerType.Select, _ => option.OnSelect());
+		Trigger(selection, EventTriggerType.Deselect, _ => option.OnDeselect());
 		menu.optionPrefab = option.gameObject;
 		menu.blankTextPrefab = Prefab<TextMeshProUGUI>("Blank").gameObject;
 		menu.leftBorder.gameObject.AddComponent<RawImage>();
@@ -548,7 +563,7 @@ public static partial class Scenes
 		return container.gameObject;
 	}
 
-	/// <summary>The build menu of an owned island: a prefab button a building (each copy builds through its own BuildTileButton), Close; Y closes.</summary>
+	/// <summary>The build menu of an owned island: a prefab button a building (each copy builds and, selected, shows its hint through its own BuildTileButton), Close; Y closes.</summary>
 	private static BuildTileMenu BuildMenu(Transform ui)
 	{
 		BuildTileMenu build = Overlay<BuildTileMenu>("BuildTileMenu", ui);
@@ -557,6 +572,7 @@ public static partial class Scenes
 		BuildTileButton button = Prefab<BuildTileButton>("BuildButton");
 		button.gameObject.AddComponent<Image>();
 		Add<UnityEngine.UI.Button>(button.gameObject).onClick.AddListener(button.OnPress);
+		Trigger(Add<EventTrigger>(button.gameObject), EventTriggerType.Select, _ => button.OnSelect());
 		Add<MultirowMenuButton>(button.gameObject);
 		build.buildingButtonPrefab = button.gameObject;
 		return build;

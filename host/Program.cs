@@ -68,12 +68,16 @@ public static class Program
 		Quit();
 	}
 
-	/// <summary>Prints the texts of active objects that are new or changed since the last print, and the row the open menu's selection is on.</summary>
+	/// <summary>Prints the texts of active objects that are new or changed since the last print (a resource's icon as [its name]), and the row the open menu's selection is on.</summary>
 	private static void PrintScreen()
 	{
 		Dictionary<int, string> now = new Dictionary<int, string>();
-		foreach (TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMP_Text>()) Show(now, text, text.text);
-		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>()) Show(now, text, text.text);
+		foreach (Graphic graphic in UnityEngine.Object.FindObjectsOfType<Graphic>())
+		{
+			if (graphic is TMP_Text text) Show(now, text, text.text);
+			else if (graphic is Text label) Show(now, label, label.text);
+			else if (graphic is Image image && image.sprite != null && image.sprite.name != nameof(Sprite)) Show(now, image, "[" + TranslationHandler.Translate(image.sprite.name) + "]");
+		}
 		shown = now;
 		string selection = Selection();
 		if (selection != shownSelection && selection != null) Console.WriteLine("  > " + selection);

@@ -32,12 +32,12 @@ public static partial class Scenes
 	/// <summary>The line a building description shows a resource on (Resources folder).</summary>
 	private static GameObject resourceLine;
 
-	/// <summary>The game's Resources folder as a build ships it, made once and kept: blank resource icons (icons/resources/), and the building descriptions the island info shows (buildinginfo/: a title text, or the display the building fills).</summary>
+	/// <summary>The game's Resources folder as a build ships it, made once and kept: blank resource icons named by their resource (icons/resources/), and the building descriptions the island info shows (buildinginfo/: a title text, or the display the building fills).</summary>
 	private static void ResourcesFolder()
 	{
 		if (resourcesFolder) return;
 		UnityEngine.Object.DontDestroyOnLoad(resourcesFolder = Object("Resources", null, false));
-		foreach (ResourceLoader.Resource definition in ResourceDefinitions()) Resources.prefabs["icons/resources/" + definition.resourceIconPath] = new Sprite();
+		foreach (ResourceLoader.Resource definition in ResourceDefinitions()) Resources.prefabs["icons/resources/" + definition.resourceIconPath] = new Sprite { name = definition.resourceName };
 		foreach (string title in new[] { "appleGarden", "carrot", "forest", "gemMine", "giants", "hands", "house", "hubStatue", "hugeFish", "ironMine", "lake", "postOffice",
 			"sandpit", "shipShop", "shipWorkshop", "shipwreck", "spiceField", "stoneMine", "teaField", "tradeguild", "tradepost", "wheatField", "wisemen" }) Info<TextMeshProUGUI>(title);
 		GameObject resource = resourceLine = Component<InfoDayDisplay>("ResourceInfo", resourcesFolder.transform).gameObject;

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: UnityEngine.Events, events whose Invoke calls their listeners (not those of destroyed objects). Listeners added while a scene is built are the inspector's (persistent): Instantiate copies them, pointed at the copy's own components, and RemoveAllListeners keeps them, as in the engine.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine.Events
 {
@@ -18,9 +20,17 @@ namespace UnityEngine.Events
 			List<T> copy = new List<T>();
 			foreach (T call in calls)
 			{
-				object target = call.Target == null ? null : remap(call.Target);
+				object target = call.Target == null ? null : call.Target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false) ? Captures(call.Target, remap) : remap(call.Target);
 				copy.Add(ReferenceEquals(target, call.Target) ? call : (T)Delegate.CreateDelegate(typeof(T), target, call.Method));
 			}
+			return copy;
+		}
+
+		/// <summary>A lambda's captured objects, pointed likewise (the inspector binds a method of the copy's own component).</summary>
+		private static object Captures(object closure, Func<object, object> remap)
+		{
+			object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(closure, null);
+			foreach (FieldInfo field in closure.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) field.SetValue(copy, remap(field.GetValue(closure)));
 			return copy;
 		}
 
