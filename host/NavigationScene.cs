@@ -108,7 +108,7 @@ public static partial class Scenes
 		map.mapNavMenu = QuickNav(canvas.transform);
 		map.caravanMenu = Caravans(canvas, prices, containers);
 		map.defeatMenu = Defeat(canvas);
-		Add<MapWindow>(window);
+		Fill(map);
 		map.visitButton.onClick.AddListener(map.ConfirmVisit);
 		map.visitButton.gameObject.AddComponent<Image>();
 		Component<TextMeshProUGUI>("Text", map.visitButton.transform).text = "Visit";

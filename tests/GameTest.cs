@@ -42,10 +42,10 @@ public abstract class GameTest : IDisposable
 
 	protected static GameSession Session => Profile.getInstance().activeSession;
 
-	/// <summary>Plays frames, so that tweens complete and behaviours update.</summary>
-	protected static void Frames(int count = 1)
+	/// <summary>Plays frames as the start does, one at a time, until the condition holds (at most max).</summary>
+	protected void PlayUntil(Func<bool> done, int max = 1200)
 	{
-		for (int i = 0; i < count; i++) Engine.Step(1f / 60f);
+		for (int i = 0; i < max && !done(); i++) Play(1);
 	}
 
 	/// <summary>Loads the scene as the start does, with its builder, and plays its first frame.</summary>

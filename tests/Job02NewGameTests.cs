@@ -69,7 +69,7 @@ public class Job02NewGameTests : GameTest
 	/// <summary>Plays frames until the game has loaded the scene.</summary>
 	private void PlayUntil(string scene)
 	{
-		for (int i = 0; i < 300 && Engine.activeScene != scene; i++) Play(1);
+		PlayUntil(() => Engine.activeScene == scene, 300);
 		Assert.Equal(scene, Engine.activeScene);
 	}
 }

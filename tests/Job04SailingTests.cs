@@ -16,10 +16,6 @@ public class Job04SailingTests : GameTest
 		Profile.getInstance().PrepareNewSession(0, false, new GameSession.SessionSettings(ShipData.SHIP_TYPE.STARTER, 150, true, 1, false));
 	}
 
-	internal static void FramesUntil(System.Func<bool> done, int max = 2000)
-	{
-		for (int i = 0; i < max && !done(); i++) Frames(1);
-	}
 
 	/// <summary>A click on the island's point on the map.</summary>
 	internal static void Click(MapWindow map, IslandMapStruct island) => map.getIslandWithid(island.islandId).GetComponent<Button>().onClick.Invoke();
@@ -52,7 +48,7 @@ public class Job04SailingTests : GameTest
 		Play(60);
 		Assert.Equal(ship.shipSpeed * 1.25f, Vector2.Distance(start, map.shipImage.rectTransform.anchoredPosition), 0);
 
-		FramesUntil(() => map.visitButton.gameObject.activeSelf && !map.playerPathRenderer.gameObject.activeSelf);
+		PlayUntil(() => map.visitButton.gameObject.activeSelf && !map.playerPathRenderer.gameObject.activeSelf, 2000);
 		Key("confirm");
 		Play(30);
 		Assert.Equal("MapScene", Engine.activeScene);

@@ -28,7 +28,7 @@ public class Job05MapEventTests : GameTest
 		ship.mapPosition = new Vector2(600, 600);
 		Load("NavigationScene");
 		MapWindow map = Job04SailingTests.Map;
-		Job04SailingTests.FramesUntil(() => Object.FindObjectOfType<StormEvent>() != null, 8 * 60);
+		PlayUntil(() => Object.FindObjectOfType<StormEvent>() != null, 8 * 60);
 		StormEvent storm = Object.FindObjectOfType<StormEvent>();
 		Assert.InRange(Vector2.Distance(At(map.shipImage), At(storm)), 150, 400);
 
@@ -57,7 +57,7 @@ public class Job05MapEventTests : GameTest
 		ship.TotalRefill();
 		Load("NavigationScene");
 		MapWindow map = Job04SailingTests.Map;
-		Job04SailingTests.FramesUntil(() => Object.FindObjectOfType<ResourceGatherEvent>() != null, 8 * 60);
+		PlayUntil(() => Object.FindObjectOfType<ResourceGatherEvent>() != null, 8 * 60);
 		ResourceGatherEvent scrap = Object.FindObjectOfType<ResourceGatherEvent>();
 		Assert.Equal("res_scrap", scrap.res_key);
 
@@ -73,7 +73,7 @@ public class Job05MapEventTests : GameTest
 		Assert.Equal(charge - 1, scrap.charge);
 
 		for (int i = 0; i < 6; i++) ship.mainShipContainer.currentItems[i] = new ResourceContainer.StoredItem("res_stone", ResourceLoader.GetMaxStackSize("res_stone"));
-		Job04SailingTests.FramesUntil(() => Object.FindObjectsOfType<ResourceGatherEvent>().Any(c => c.res_key != "res_scrap"), 24 * 60);
+		PlayUntil(() => Object.FindObjectsOfType<ResourceGatherEvent>().Any(c => c.res_key != "res_scrap"), 24 * 60);
 		ResourceGatherEvent crate = Object.FindObjectsOfType<ResourceGatherEvent>().First(c => c.res_key != "res_scrap");
 		SailTo(At(crate));
 		Key("confirm 32");

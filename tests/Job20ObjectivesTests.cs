@@ -75,7 +75,7 @@ public class Job20ObjectivesTests : PuzzleIslandTest
 		Ship.AddWater(water);
 		Tap(fish);
 		Choose(T("start_feeding_fish_sam"));
-		Until(() => Scene.canLeave);
+		PlayUntil(() => Scene.canLeave);
 		Assert.Equal(goal.targetProgress - 5, goal.progress);
 		Assert.Equal(0, Ship.waterStored);
 		Assert.False(((FishGodTileStruct)fish).stopMovement);
@@ -104,10 +104,10 @@ public class Job20ObjectivesTests : PuzzleIslandTest
 		Tap(garden);
 		Choose(T("plant_seeds"));
 		PlayNotes(LocalMapScene.GetNoteSequence(LocalMapScene.NOTE_SEQUENCE_TYPE.BOTANICAL));
-		Until(() => Scene.campaignVictoryMenu.gameObject.activeSelf);
+		PlayUntil(() => Scene.campaignVictoryMenu.gameObject.activeSelf);
 		Assert.Equal(3, ((BotanicalGardenTileStruct)garden).upgradeProgress);
 		Assert.True(Session.GetMajorGoal(ConditionType.PLANT_PLANTS).triggered);
-		Until(() => Engine.activeScene == "MainMenuScene");
+		PlayUntil(() => Engine.activeScene == "MainMenuScene");
 		Assert.True(Session.currentMap.gamemodeSettings.wincondition.triggered);
 	}
 
@@ -129,7 +129,7 @@ public class Job20ObjectivesTests : PuzzleIslandTest
 		CampaignVictoryMenu ending = Scene.campaignVictoryMenu;
 		Tap(lighthouse);
 		Option(T("rebuild_lighthouse")).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-		Until(() => ending.menu.gameObject.activeInHierarchy);
+		PlayUntil(() => ending.menu.gameObject.activeInHierarchy);
 		Assert.True(goal.triggered);
 		Assert.Null(GameObject.Find("BottomMenu"));
 	}

@@ -18,7 +18,7 @@ public class Job21CarrotSongTests : PuzzleIslandTest
 	private List<int> Heard()
 	{
 		SingingCarrot singer = On<SingingCarrot>(carrot);
-		Until(() => (bool)typeof(SingingCarrot).GetField("listening", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(singer));
+		PlayUntil(() => (bool)typeof(SingingCarrot).GetField("listening", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(singer));
 		return new List<int>((List<int>)typeof(SingingCarrot).GetField("song", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(singer));
 	}
 

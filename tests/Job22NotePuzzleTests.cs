@@ -30,7 +30,7 @@ public class Job22NotePuzzleTests : PuzzleIslandTest
 		PlayNotes(Notes(NOTE_SEQUENCE_TYPE.HANDS));
 		Assert.True(Session.hasFlag("HR"));
 		Assert.True(Scene.canLeave);
-		Until(() => arms.idleAnimation.enabled);
+		PlayUntil(() => arms.idleAnimation.enabled);
 		Assert.False(arms.buildingAnimation.enabled);
 		Tap(hands);
 		Assert.Null(Option(T("play_duduk")));
@@ -75,7 +75,7 @@ public class Job22NotePuzzleTests : PuzzleIslandTest
 		Choose(T("play_duduk"));
 		PlayNotes(Notes(NOTE_SEQUENCE_TYPE.STATUE_ONE).Take(6));
 		Assert.True(Session.hasFlag("G1"));
-		Until(() => Scene.sheet.gameObject.activeSelf);
+		PlayUntil(() => Scene.sheet.gameObject.activeSelf);
 		Assert.True(On<GrietteStatue>(explorer).restoredAnimation.enabled);
 		Assert.Equal(Notes(NOTE_SEQUENCE_TYPE.STATUE_LAST).Select(n => Scene.spellPlayMenu.colorCodes[n]), Scene.sheet.notes.Select(n => n.color));
 		Dismiss(Scene.sheet);
@@ -88,7 +88,7 @@ public class Job22NotePuzzleTests : PuzzleIslandTest
 		Tap(musician);
 		Choose(T("play_duduk"));
 		PlayNotes(Notes(NOTE_SEQUENCE_TYPE.STATUE_LAST));
-		Until(() => Scene.itemMenu.gameObject.activeSelf);
+		PlayUntil(() => Scene.itemMenu.gameObject.activeSelf);
 		Assert.True(Session.hasFlag("G4") && Session.hasFlag("S5"));
 		Assert.Equal(gold + 3500, Gold);
 	}

@@ -11,12 +11,6 @@ public abstract class PuzzleIslandTest : IslandTest
 	/// <summary>The building's own behaviour on its object in the island view.</summary>
 	protected static T On<T>(IslandTileStruct tile) where T : Component => Scene.islandRenderer.islandList[tile.tileId].GetComponent<T>();
 
-	/// <summary>Plays frames until the condition holds (at most max).</summary>
-	protected void Until(Func<bool> done, int max = 1200)
-	{
-		for (int i = 0; i < max && !done(); i++) Play(1);
-	}
-
 	/// <summary>The player presses Confirm until the dialog or sheet is gone (a dialog's first press shows all its text).</summary>
 	protected void Dismiss(Component shown)
 	{
@@ -34,7 +28,7 @@ public abstract class PuzzleIslandTest : IslandTest
 		RectTransform buttons = (RectTransform)CarrotMinigameMenu.carrotMenu.choiceMenu.transform;
 		foreach (int note in notes)
 		{
-			Until(() => buttons.anchoredPosition.y != -500f);
+			PlayUntil(() => buttons.anchoredPosition.y != -500f);
 			CarrotMinigameMenu.carrotMenu.buttons[note].onClick.Invoke();
 			Play(5);
 		}

@@ -29,7 +29,7 @@ namespace UnityEngine.Events
 		/// <summary>A lambda's captured objects, pointed likewise (the inspector binds a method of the copy's own component).</summary>
 		private static object Captures(object closure, Func<object, object> remap)
 		{
-			object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(closure, null);
+			object copy = Object.MemberwiseCloneOf(closure);
 			foreach (FieldInfo field in closure.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) field.SetValue(copy, remap(field.GetValue(closure)));
 			return copy;
 		}

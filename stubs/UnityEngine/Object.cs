@@ -171,7 +171,7 @@ namespace UnityEngine
 
 		private static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-		private static object MemberwiseCloneOf(object value) => memberwiseClone.Invoke(value, null);
+		internal static object MemberwiseCloneOf(object value) => memberwiseClone.Invoke(value, null);
 
 		public static void Destroy(Object obj)
 		{
