@@ -496,6 +496,7 @@ public static class MapGenerator
             AddPredefinedTileToUniqueRandomCoordinates(ref preDefinedTiles, 0, W / 2, 0, H / 2, IslandMapStruct.IslandType.Shipwreck, IslandMapStruct.Ownership.ByAiNonPurchasable);
         }
 
+        AddPredefinedTileToUniqueRandomCoordinates(ref preDefinedTiles, 0, W, 0, H, IslandMapStruct.IslandType.Mansion, IslandMapStruct.Ownership.Purchasable);
         FillRemainingTilesWithCities(map, settings, ref preDefinedTiles, 0, W, 0, H);
 
         return preDefinedTiles;

@@ -22,7 +22,7 @@ public class Job05MapEventTests : GameTest
 	[Fact]
 	public void A_storm_spawned_near_the_ship_slows_it_and_held_confirm_gathers_a_battery_each_half_second_wearing_the_lightning_catcher_until_spent()
 	{
-		Job04SailingTests.NewGame(51);
+		Job04SailingTests.NewGame(53);
 		ShipData ship = Session.getPlayerShip();
 		ship.InstallAddon(0, ShipData.SHIP_ADDON.LIGHTNING_CATCHER);
 		ship.mapPosition = new Vector2(600, 600);
@@ -49,7 +49,7 @@ public class Job05MapEventTests : GameTest
 	[Fact]
 	public void Scrap_repairs_the_most_damaged_module_and_crates_refuse_when_nothing_needs_repair_or_the_hold_is_full()
 	{
-		Job04SailingTests.NewGame(55);
+		Job04SailingTests.NewGame(71);
 		ShipData ship = Session.getPlayerShip();
 		ship.addonSlots[0] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.AXES, 0.5f);
 		ship.addonSlots[1] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.BASKETS, 0.8f);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 using static IslandMapStruct;
 using static ResourceHolder;
@@ -53,7 +54,7 @@ public class Job12QuestsTests : IslandTest
 		Assert.NotNull(yvoOra);
 		Assert.True(Session.currentMap.islands[yvoOra.targetIslandId].HasTile("coldwild_ora_workshop"));
 
-		Visit("coldwild_house");
+		Visit(Session.currentMap.getIslandsWithBuilding("coldwild_house").First(i => i.ownership != Ownership.Purchasable), "coldwild_house");
 		Choose(T("take_tourist_onboard"));
 		Key("confirm");
 		Visit("coldwild_tradeguild", 0);

@@ -6,14 +6,27 @@ using static IslandMapStruct;
 
 public class Job24MansionTests : IslandTest
 {
-	// a mansion island of the player's; the scene's tile catalogue starts with a 2×2 wall for 100 gold and 2 bricks
-	private static MansionTileStruct Mansion()
+	// the generated map's mansion island, the player's; the scene's tile catalogue starts with a 2×2 wall for 100 gold and 2 bricks
+	private static MansionTileStruct Mansion() => (MansionTileStruct)Dock(IslandType.Mansion).tiles[0];
+
+	[Fact]
+	public void The_mansion_island_is_bought_through_the_mansion_and_then_refuels_the_ship_for_free()
 	{
-		GameMap map = Session.currentMap;
-		IslandMapStruct island = new IslandMapStruct(new Vector2(99, 99), map.islands.Count, IslandType.Mansion, Ownership.ByPlayer) { name = "Mansion" };
-		island.AddTile(new MansionTileStruct("coldwild_mansion", 0, island.islandId));
-		map.AddIsland(island);
-		return (MansionTileStruct)Dock(island).tiles[0];
+		MansionTileStruct mansion = (MansionTileStruct)Dock(IslandType.Mansion, false).tiles[0];
+		Session.resources.ChangeMoneyBy(7500);
+		Ship.currentFuel = 1;
+		Open();
+		Tap(mansion);
+		Assert.Null(Option(T("build_mansion")));
+		Choose(T("purchase_island"));
+		Key("confirm");
+		Assert.Equal(Ownership.ByPlayer, Island.ownership);
+		Assert.Equal(150, Gold);
+
+		Tap(mansion);
+		Choose(string.Format(T("action_refuel"), 0));
+		Assert.Equal(Ship.maxFuel, Ship.currentFuel);
+		Assert.Equal(150, Gold);
 	}
 
 	[Fact]
