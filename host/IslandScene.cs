@@ -153,7 +153,7 @@ public static partial class Scenes
 		tiles.gameObject.AddComponent<Terminal>();
 		tiles.preloadtiles = new[] { "m_wall", "m_window", "m_facade", "m_column", "m_bush" }.Select((name, layer) => new MansionTileLoader.PredefinedTile
 		{
-			name = name, icon = Art(4, 4), tileStage = (MansionTileStruct.MansionLayer)layer, groupIdx = "coldwild_" + (MansionTileStruct.MansionLayer)layer,
+			name = name, icon = Art(4, 4), tileStage = (MansionTileStruct.MansionLayer)layer, groupIdx = "coldwild_" + ((MansionTileStruct.MansionLayer)layer).ToString().ToLower(),
 			costs = new[] { new Cost(100, Cost.resType.resource, "gold"), new Cost(2, Cost.resType.item, "res_brick") }
 		}).ToArray();
 	}
