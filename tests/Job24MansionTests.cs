@@ -6,13 +6,13 @@ using static IslandMapStruct;
 
 public class Job24MansionTests : IslandTest
 {
-	// the generated map's mansion island, the player's; the scene's tile catalogue starts with a 2×2 wall for 100 gold and 2 bricks
-	private static MansionTileStruct Mansion() => (MansionTileStruct)Dock(IslandType.Mansion).tiles[0];
+	// the generated map's mansion island (the player's unless said otherwise); the scene's tile catalogue starts with a 2×2 wall for 100 gold and 2 bricks
+	private static MansionTileStruct Mansion(bool owned = true) => (MansionTileStruct)Dock(IslandType.Mansion, owned).tiles[0];
 
 	[Fact]
 	public void The_mansion_island_is_bought_through_the_mansion_and_then_refuels_the_ship_for_free()
 	{
-		MansionTileStruct mansion = (MansionTileStruct)Dock(IslandType.Mansion, false).tiles[0];
+		MansionTileStruct mansion = Mansion(false);
 		Session.resources.ChangeMoneyBy(7500);
 		Ship.currentFuel = 1;
 		Open();
