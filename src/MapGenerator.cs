@@ -427,54 +427,54 @@ public static class MapGenerator
         AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Bank, IslandMapStruct.Ownership.ByAiNonPurchasable, 1, BIOME_CENTRAL, new List<Util.DistanceWeight>() { new Util.DistanceWeight(2, 10, 100)}, new Vector2(0, 0));
         
         int speciaLIslandAmount = Mathf.Max(2, Mathf.RoundToInt(W * H * WHEAT_ISLAND_RATIO));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Wheat, IslandMapStruct.Ownership.ByAiNonPurchasable, speciaLIslandAmount, 1, new List<Util.DistanceWeight>() { new Util.DistanceWeight(3, 1, BORDER_X), new Util.DistanceWeight((W / 3f) + (H / 3f), H / 2, BORDER_X) }, new Vector2(W, 0));
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Wheat, IslandMapStruct.Ownership.Purchasable, speciaLIslandAmount, 1, new List<Util.DistanceWeight>() { new Util.DistanceWeight(3, 1, BORDER_X), new Util.DistanceWeight((W / 3f) + (H / 3f), H / 2, BORDER_X) }, new Vector2(W, 0));
         speciaLIslandAmount = Mathf.Max(2, Mathf.RoundToInt(W * H * WHEAT_ISLAND_RATIO));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Tea, IslandMapStruct.Ownership.ByAiNonPurchasable, speciaLIslandAmount, 2, 
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Tea, IslandMapStruct.Ownership.Purchasable, speciaLIslandAmount, 2, 
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(3, 1, 75), new Util.DistanceWeight((W / 3f) + (H / 3f), H / 2, BORDER_Y) }, new Vector2(0, H));
         speciaLIslandAmount = Mathf.Max(2, Mathf.RoundToInt(W * H * WHEAT_ISLAND_RATIO));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Spices, IslandMapStruct.Ownership.ByAiNonPurchasable, speciaLIslandAmount, 3,
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Spices, IslandMapStruct.Ownership.Purchasable, speciaLIslandAmount, 3,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(3, 1, 75), new Util.DistanceWeight((W / 3f) + (H / 3f), H / 2, BORDER_Y) }, new Vector2(W, H));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Forest, IslandMapStruct.Ownership.ByAiNonPurchasable, 1, 
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Forest, IslandMapStruct.Ownership.Purchasable, 1, 
             BIOME_CENTRAL, 
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(2, 1, BORDER_X) }, new Vector2(W/2, H/2));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Sand, IslandMapStruct.Ownership.ByAiNonPurchasable, 1, 
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Sand, IslandMapStruct.Ownership.Purchasable, 1, 
             BIOME_CENTRAL, 
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(3, 2, BORDER_X) }, new Vector2(W / 2, H / 2));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.GemMine, IslandMapStruct.Ownership.ByAiNonPurchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * GEM_ISLAND_RATIO)), BIOME_ANY,
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.GemMine, IslandMapStruct.Ownership.Purchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * GEM_ISLAND_RATIO)), BIOME_ANY,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(H / 3 + W / 3, H / 3, BORDER_Y), new Util.DistanceWeight(W / 2 + H / 2, H /2, BORDER_Y*3) }, new Vector2(W / 2, H / 2));
         AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Lake, IslandMapStruct.Ownership.Purchasable, Mathf.Max(2, Mathf.RoundToInt(W * H * WATER_ISLAND_RATIO)), BIOME_ANY,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(H / 3 + W / 3, H / 3, 10), new Util.DistanceWeight(W / 2 + H / 2, H / 2, 90) }, new Vector2(W / 2, H / 2));
 
 
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Apples, IslandMapStruct.Ownership.ByAiNonPurchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * APPLE_ISLAND_RATIO)-1), BIOME_ANY,
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Apples, IslandMapStruct.Ownership.Purchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * APPLE_ISLAND_RATIO)-1), BIOME_ANY,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(2), Util.SqrtEvenSidedTriangle(0),10), 
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(3), Util.SqrtEvenSidedTriangle(2),40) ,  
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(5), Util.SqrtEvenSidedTriangle(4),30),
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(6), Util.SqrtEvenSidedTriangle(5),20) },
             new Vector2(W / 2, H / 2));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.StoneMine, IslandMapStruct.Ownership.ByAiNonPurchasable, Mathf.Max(2, Mathf.RoundToInt(W * H * APPLE_ISLAND_RATIO)), BIOME_CENTRAL,
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.StoneMine, IslandMapStruct.Ownership.Purchasable, Mathf.Max(2, Mathf.RoundToInt(W * H * APPLE_ISLAND_RATIO)), BIOME_CENTRAL,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(2), Util.SqrtEvenSidedTriangle(0),20), 
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(3), Util.SqrtEvenSidedTriangle(2),BORDER_Y) },
             new Vector2(W *2/3, H / 2));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Sand, IslandMapStruct.Ownership.ByAiNonPurchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * APPLE_ISLAND_RATIO)-1), BIOME_ANY,
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Sand, IslandMapStruct.Ownership.Purchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * APPLE_ISLAND_RATIO)-1), BIOME_ANY,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(2), Util.SqrtEvenSidedTriangle(0), 20), 
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(3), Util.SqrtEvenSidedTriangle(2),BORDER_Y) ,  
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(5), Util.SqrtEvenSidedTriangle(4),30),
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(6), Util.SqrtEvenSidedTriangle(5),15) },
             new Vector2(0, 0));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.IronMine, IslandMapStruct.Ownership.ByAiNonPurchasable, Mathf.Max(2, Mathf.RoundToInt(W * H * APPLE_ISLAND_RATIO)), BIOME_CENTRAL,
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.IronMine, IslandMapStruct.Ownership.Purchasable, Mathf.Max(2, Mathf.RoundToInt(W * H * APPLE_ISLAND_RATIO)), BIOME_CENTRAL,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(3), Util.SqrtEvenSidedTriangle(2), 20), 
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(4), Util.SqrtEvenSidedTriangle(3), BORDER_Y) ,  
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(6), Util.SqrtEvenSidedTriangle(5), 30),
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(7), Util.SqrtEvenSidedTriangle(6), 15) },
             new Vector2(0, H));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Forest, IslandMapStruct.Ownership.ByAiNonPurchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * FOREST_ISLAND_RATIO)-1), BIOME_ANY,
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Forest, IslandMapStruct.Ownership.Purchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * FOREST_ISLAND_RATIO)-1), BIOME_ANY,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(2), Util.SqrtEvenSidedTriangle(0), 20), 
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(3), Util.SqrtEvenSidedTriangle(2), 40) , 
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(5), Util.SqrtEvenSidedTriangle(4), 20), 
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(6), Util.SqrtEvenSidedTriangle(5), 10) },
             new Vector2(W / 2, H / 2));
-        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Apples, IslandMapStruct.Ownership.ByAiNonPurchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * APPLE_ISLAND_RATIO)-1), BIOME_ANY,
+        AddPredefinedTileToBiomeWeighted(ref preDefinedTiles, map, IslandMapStruct.IslandType.Apples, IslandMapStruct.Ownership.Purchasable, Mathf.Max(1, Mathf.RoundToInt(W * H * APPLE_ISLAND_RATIO)-1), BIOME_ANY,
             new List<Util.DistanceWeight>() { new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(2), Util.SqrtEvenSidedTriangle(0), 10), 
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(3), Util.SqrtEvenSidedTriangle(2), 40) ,  
                 new Util.DistanceWeight(Util.SqrtEvenSidedTriangle(5), Util.SqrtEvenSidedTriangle(4), 30),

@@ -43,7 +43,6 @@ public class Job08IslandPurchaseTests : IslandTest
 	public void Island_types_are_priced_by_the_table()
 	{
 		IslandMapStruct island = Dock(IslandType.Spices, false);
-		island.ownership = Ownership.Purchasable;
 		Session.resources.ChangeMoneyBy(1499 - Gold);
 		Open();
 		Bar();

@@ -86,10 +86,15 @@ public class Job12QuestsTests : IslandTest
 		Assert.Equal(0, ash.currentStep);
 
 		IslandMapStruct sandpit = Session.currentMap.getIslandsWithBuilding("coldwild_sandpit")[0];
-		sandpit.ownership = Ownership.ByPlayer;
+		Session.resources.ChangeMoneyBy(250);
+		Dock(sandpit, false);
 		Open();
+		Key("y", "left", "confirm", "confirm");
+		Assert.Equal(Ownership.ByPlayer, sandpit.ownership);
+		Assert.Equal(150, Gold);
 		Assert.Equal(1, ash.currentStep);
 		foreach (string building in new[] { "coldwild_sand_digging", "coldwild_forge", "coldwild_tool_workshop" }) Build<IslandTileStruct>(sandpit, building);
+		Dock(Session.currentMap.islands[guild.islandId], false);
 		Open();
 		Assert.Equal(4, ash.currentStep);
 
