@@ -155,9 +155,9 @@ public class QuestAnimator : MonoBehaviour
             Profile p = Profile.getInstance();
             p.activeSession.flagList.Add("SE");
             LocalMapScene.instance.sceneControls.tutorialIntroMenu.Show("nea", TranslationHandler.Translate("nea_name"), TranslationHandler.Translate("quest_15_outro"), TranslationHandler.Translate("button_happy_to_help"), delegate{
-                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("coldwild_house") as HouseTileStruct).abandoned = false;
-                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("coldwild_shipshop") as ShipVendorTileStruct).abandoned = false;
-                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("coldwild_tradepost") as TradePostTileStruct).abandoned = false;
+                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("coldwild_house", true) as HouseTileStruct).abandoned = false;
+                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("coldwild_shipshop", true) as ShipVendorTileStruct).abandoned = false;
+                (p.activeSession.currentMap.islands[p.activeSession.islandId].GetFirstTileWithType("coldwild_tradepost", true) as TradePostTileStruct).abandoned = false;
                 LocalMapScene.instance.itemMenu.Show(LocalMapScene.instance.itemMenu.eggSprite);
             });
         } else if (questKey == "ira"){

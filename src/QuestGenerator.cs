@@ -400,7 +400,7 @@ public class QuestGenerator
         int i = 0;
         while( tales.Count < 8 && i < validIslands.Count)
         {
-            var tile=validIslands[i].GetFirstTileWithType("coldwild_house");
+            var tile=validIslands[i].GetFirstTileWithType("coldwild_house", true);
             if(!((tile as HouseTileStruct).abandoned))
             {
                 tales.Add(tile);
