@@ -77,6 +77,18 @@ public class Job12QuestsTests : IslandTest
 	}
 
 	[Fact]
+	public void Iras_tales_offered_at_the_post_office_pass_over_the_abandoned_city()
+	{
+		Session.flagList.Add("8"); // the mailbox quest is over
+		IslandMapStruct city = Session.currentMap.getIslandsWithBuilding("coldwild_house").Single(i => !i.HasTile("coldwild_house"));
+		Visit(Session.currentMap.capitalIsland, "coldwild_postoffice");
+		UnityEngine.Random.InitState(0); // the shuffle puts the abandoned city among the first eight house islands
+		Choose(T("quest_16_name_menu"));
+		Assert.True(Scene.questWindow.gameObject.activeSelf);
+		Assert.DoesNotContain(string.Format(T("visit_island_generic"), city.name), Scene.questWindow.questInfo.description.text);
+	}
+
+	[Fact]
 	public void Plot_steps_advance_on_docking_as_the_island_and_buildings_are_owned_and_the_delivery_needs_the_goods_aboard()
 	{
 		IslandTileStruct guild = Visit("coldwild_tradeguild", 0);

@@ -46,6 +46,29 @@ public class Job23IslandSpecialsTests : IslandTest
 	}
 
 	[Fact]
+	public void The_wreck_found_by_a_big_ship_sends_its_people_home_and_the_abandoned_city_reopens()
+	{
+		Session.SetPlayerShip(ShipGenerator.GenerateShip(SHIP_TYPE.YUGE)); // 30 crew, as bought at a shipwright
+		ShipWreckChickenTileStruct wreck = (ShipWreckChickenTileStruct)Dock(IslandType.Shipwreck, false).tiles[0];
+		Open();
+		Assert.True(Session.HasMail(9));
+		Tap(wreck);
+		Choose(T("quest_15_name"));
+		Key("confirm");
+		QuestGenerator.Quest quest = Session.GetQuest("swq");
+		IslandMapStruct city = Dock(Session.currentMap.islands[quest.GetTargetIslandId()], false);
+		bool Reopened() => new[] { "coldwild_house", "coldwild_shipshop", "coldwild_tradepost" }.All(city.HasTile);
+		Assert.False(Reopened());
+		Open();
+		Tap(city.tiles[0]);
+		Choose(string.Format(T("complete_quest"), quest.GetName()));
+		for (int i = 0; i < 5 && Scene.sceneControls.tutorialIntroMenu.gameObject.activeSelf; i++) Key("confirm");
+		Play(30);
+		Assert.True(Reopened());
+		Assert.True(Scene.itemMenu.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void The_lake_fills_a_water_barrel_only()
 	{
 		IslandTileStruct lake = Dock(IslandType.Lake, false).tiles[0];
