@@ -46,7 +46,14 @@ public class FishGodTileStruct : IslandTileStruct
         if (!stopMovement)
         {
             swimAngle = (swimAngle + Random.Range(10f, 20f)) % 360f;
-            map.islands[islandId].mapPos = new Vector2(originX + Mathf.Sin(swimAngle * Mathf.Deg2Rad) * SWIM_RADIUS, originY + Mathf.Cos(swimAngle * Mathf.Deg2Rad) * SWIM_RADIUS);
+            map.islands[islandId].mapPos = new Vector2(SwimCentre(originX, MapGenerator.TILE_W) + Mathf.Sin(swimAngle * Mathf.Deg2Rad) * SWIM_RADIUS, SwimCentre(originY, MapGenerator.TILE_H) + Mathf.Cos(swimAngle * Mathf.Deg2Rad) * SWIM_RADIUS);
         }
+    }
+
+    // the swim circle stays inside the map cell the fish was generated in (its origin may lie near the cell's edge)
+    static float SwimCentre(float origin, int cell)
+    {
+        float cellStart = Mathf.Floor(origin / cell) * cell;
+        return Mathf.Clamp(origin, cellStart + SWIM_RADIUS, cellStart + cell - SWIM_RADIUS - 1f);
     }
 }

@@ -50,7 +50,7 @@ public class WaterTowerProcessor : BuildingProcessor, BuildingProcessor.Building
 
     public void ExplainWater()
     {
-        ExplainAction(FormatTitle(tile), string.Format(TranslationHandler.Translate("water_tower_description"), 50 * (tile.buildingLevel + 1), WaterTowerTileStruct.WATER_USED_PER_DAY));
+        ExplainAction(FormatTitle(tile), string.Format(TranslationHandler.Translate("water_tower_description"), WaterTowerTileStruct.WATER_PER_LEVEL * (tile.buildingLevel + 1), WaterTowerTileStruct.WATER_USED_PER_DAY));
     }
 
     public GameObject getDescriptor()

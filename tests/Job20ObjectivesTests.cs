@@ -154,4 +154,14 @@ public class Job20ObjectivesTests : PuzzleIslandTest
 		loaded.activeSession.flagList.Add("CO");
 		Assert.False(loaded.activeSession.isCampaign());
 	}
+
+	[Fact]
+	public void The_fish_swims_for_a_day_and_stays_on_the_grid_where_the_ship_visits_it()
+	{
+		PassDays(1);
+		At("coldwild_hugefish");
+		Open();
+		Assert.InRange(Island.mapPos.x, 0f, Session.currentMap.GetMapW() - 1);
+		Assert.InRange(Island.mapPos.y, 0f, Session.currentMap.GetMapH() - 1);
+	}
 }
