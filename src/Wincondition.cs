@@ -70,9 +70,11 @@ public class Wincondition
     }
 
     // Records the goal's achievement; a goal that is the whole game mode (not a part of the campaign) wins the game.
+    // The victory shows in the island view: met elsewhere (a day turn at sea), the game's goal stays untriggered until the island view refreshes it.
     void Trigger()
     {
-        triggered = true;
+        bool gameGoal = Profile.getInstance().activeSession.currentMap.gamemodeSettings.wincondition == this;
+        triggered = !gameGoal || SingletonTemplate<ObserverEngine>.instance.listeners.ContainsKey("GAME_STATE");
         switch (conditionType)
         {
             case ConditionType.GET_RICH:
@@ -88,7 +90,7 @@ public class Wincondition
                 AchievementWrapper.Complete(AchievementWrapper.AType.FEED_FISH_GOD);
                 break;
         }
-        if (Profile.getInstance().activeSession.currentMap.gamemodeSettings.wincondition == this)
+        if (gameGoal)
         {
             SingletonTemplate<ObserverEngine>.instance.SendGameMessage("GAME_STATE", new ObserverEngine.ObserverMessage("GAME_VICTORY"));
         }

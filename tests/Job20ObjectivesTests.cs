@@ -135,6 +135,26 @@ public class Job20ObjectivesTests : PuzzleIslandTest
 	}
 
 	[Fact]
+	public void Inns_supplied_at_sea_win_the_game_at_the_next_docking()
+	{
+		Session.AssignMap(MapGenerator.Generate(10, 10, new GameMap.MapSettings { wincondition = new SupplyInnsCondition(1, true) }));
+		IslandTileStruct inn = At("coldwild_inn");
+		Island.visited = true;
+		Stow("res_bread", 20);
+		Stow("res_apple_juice", 5);
+		Open();
+		Tap(inn);
+		Choose(string.Format(T("provide_bread"), 20));
+		Choose(string.Format(T("provide_juice"), 5));
+		PassDays(4);
+		Load("MapScene");
+		Assert.True(Scene.campaignVictoryMenu.menu.gameObject.activeInHierarchy);
+		PlayUntil(() => Engine.activeScene == "MainMenuScene");
+		Assert.Equal("MainMenuScene", Engine.activeScene);
+		Assert.True(Session.currentMap.gamemodeSettings.wincondition.triggered);
+	}
+
+	[Fact]
 	public void A_campaign_saved_and_loaded_keeps_each_goal_where_it_was()
 	{
 		MultipleConditions campaign = (MultipleConditions)Session.currentMap.gamemodeSettings.wincondition;
