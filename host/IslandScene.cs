@@ -35,7 +35,6 @@ public static partial class Scenes
 		ModalMenu(ui);
 		Component<FactionPanel>("FactionPanel", ui);
 		Effects(ui);
-		Component<ObjectiveInfoDisplay>("ObjectiveInfo", ui);
 		BuildingMenu(ui);
 		Carrot(ui);
 
@@ -66,6 +65,7 @@ public static partial class Scenes
 
 		ResourceGatheringSceneControls controls = scene.sceneControls = Component<ResourceGatheringSceneControls>("SceneControls", ui);
 		controls.mainCanvas = canvas;
+		Component<ObjectiveInfoDisplay>("ObjectiveInfo", ui);
 		controls.selectedBuildingDisplay = Component<CurrentBuildingInfoDisplay>("BuildingInfo", ui);
 		EventTrigger fastForward = controls.ffButton.gameObject.AddComponent<EventTrigger>();
 		Trigger(fastForward, EventTriggerType.PointerDown, _ => controls.OnFFDown());

@@ -41,7 +41,7 @@ public class ObjectiveInfoDisplay : MonoBehaviour, ObserverEngine.ObserverListen
     }
 
     // Use this for initialization
-    void Start() {
+    void Awake() {
         Profile p = Profile.getInstance();
         activeCondition = p.activeSession.currentMap.gamemodeSettings.wincondition;
         if (p.activeSession.currentMap.gamemodeSettings.wincondition == null ||
