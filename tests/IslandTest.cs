@@ -73,6 +73,12 @@ public abstract class IslandTest : GameTest
 		Play(30);
 	}
 
+	/// <summary>The player opens the bottom bar on its Island button (the bar stays open after the purchase dialog).</summary>
+	protected void Bar() => Key("y", "left");
+
+	/// <summary>The player presses Island on the open bottom bar and Buy in the purchase dialog.</summary>
+	protected void Purchase() => Key("confirm", "confirm");
+
 	/// <summary>Days pass as in play: at sea, the world map fast-forwards while L1 and R1 are held (free in this session, so the tank lasts).</summary>
 	protected void PassDays(int days)
 	{

@@ -5,12 +5,6 @@ using static QuestGenerator;
 
 public class Job08IslandPurchaseTests : IslandTest
 {
-	/// <summary>The player opens the bottom bar on its Island button (the bar stays open after the purchase dialog).</summary>
-	private void Bar() => Key("y", "left");
-
-	/// <summary>The player presses Island on the open bottom bar and Buy in the purchase dialog.</summary>
-	private void Purchase() => Key("confirm", "confirm");
-
 	[Fact]
 	public void Buying_the_island_spends_its_price_makes_it_the_players_and_advances_the_island_purchase_quest()
 	{

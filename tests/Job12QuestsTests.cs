@@ -101,7 +101,8 @@ public class Job12QuestsTests : IslandTest
 		Session.resources.ChangeMoneyBy(250);
 		Dock(sandpit, false);
 		Open();
-		Key("y", "left", "confirm", "confirm");
+		Bar();
+		Purchase();
 		Assert.Equal(Ownership.ByPlayer, sandpit.ownership);
 		Assert.Equal(150, Gold);
 		Assert.Equal(1, ash.currentStep);
