@@ -66,6 +66,6 @@ public class BankTileStruct : IslandTileStruct
 
 	void RefreshRate(float extra = 0)
 	{
-		interestRate = UnityEngine.Random.Range(MIN_RATE,MAX_RATE);
+		interestRate = UnityEngine.Random.Range(MIN_RATE,MAX_RATE) + extra;
 	}
 }
