@@ -41,7 +41,7 @@ public class BottomActionMenu : MonoBehaviour
             bottomMenu.Add(pauseButton);
             if (mapMode)
             {
-                btnCount = 3;
+                btnCount = 4;
                 if (hasCaravans)
                 {
                     addCaravanButton.gameObject.SetActive(true);
