@@ -941,11 +941,12 @@ public class ContainerControls : MonoBehaviour {
 
 		var si = container.currentContainer.RemoveAt(slotNum, amount);
 		if (si != null) {
-			if (container == shipUi) {
-				islandUi.currentContainer.Add(si.key, si.amount, 1);
-			}
-			else {
-				shipUi.currentContainer.Add(si.key, si.amount, 1);
+			var ar = container == shipUi
+				? islandUi.currentContainer.Add(si.key, si.amount, 1)
+				: shipUi.currentContainer.Add(si.key, si.amount, 1);
+			if (ar.notAdded > 0) {
+				container.currentContainer.Add(si.key, ar.notAdded, 1);
+				ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("storage_container_full"));
 			}
 		}
 	}
