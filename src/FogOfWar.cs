@@ -184,7 +184,7 @@ public class FogOfWar : MonoBehaviour
 
                     if (map.revealMap != null)
                     {
-                        pixels[i][j][k].a = (byte)(!map.revealMap.revealedCoordinates[x][y] ? 255 : 0);
+                        pixels[i][j][k].a = (byte)(!map.revealMap.revealedCoordinates[i * textureWidth + x][j * textureHeight + y] ? 255 : 0);
                     }
                 }
 
