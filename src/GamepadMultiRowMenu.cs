@@ -329,7 +329,7 @@ public class GamepadMultiRowMenu : MonoBehaviour, MenuManager.Menu
 
     public void GoDown()
     {
-        if (rows.Length <= indexY || indexX < 0 || indexX >= rows[indexY].buttons.Length)
+        if (rows.Length <= indexY || indexX < 0 || indexX > Mathf.Max(0, rows[indexY].buttons.Length - 1))
         {
             Debug.LogWarning("Wrong navigation index x: " + indexX + " index y: " + indexY);
             return;
@@ -354,7 +354,7 @@ public class GamepadMultiRowMenu : MonoBehaviour, MenuManager.Menu
         }
         if (rows.Length != 0 && rows[indexY].buttons.Length <= indexX)
         {
-            indexX = rows[indexY].buttons.Length - 1;
+            indexX = Mathf.Max(0, rows[indexY].buttons.Length - 1);
         }
         if (moved && onDownButton != null)
         {
@@ -366,7 +366,7 @@ public class GamepadMultiRowMenu : MonoBehaviour, MenuManager.Menu
 
     public void GoUp()
     {
-        if (rows.Length <= indexY || indexX < 0 || indexX >= rows[indexY].buttons.Length)
+        if (rows.Length <= indexY || indexX < 0 || indexX > Mathf.Max(0, rows[indexY].buttons.Length - 1))
         {
             Debug.LogWarning("Wrong navigation index x: " + indexX + " index y: " + indexY + " at " + gameObject.name);
             return;
@@ -391,7 +391,7 @@ public class GamepadMultiRowMenu : MonoBehaviour, MenuManager.Menu
         }
         if (rows[indexY].buttons.Length <= indexX)
         {
-            indexX = rows[indexY].buttons.Length - 1;
+            indexX = Mathf.Max(0, rows[indexY].buttons.Length - 1);
         }
         if (moved && onUpButton != null)
         {
