@@ -53,6 +53,7 @@ public class GraphicSettingsMenu : MonoBehaviour {
 	public void ChangeDisplay() {
 		this.resolutionButton.interactable = true;
 		this.selectedDisplayIndex = (int)this.displaySlider.value;
+		this.profile.settings.displayIndex = this.selectedDisplayIndex;
 		RefreshDisplayList();
 		MusicHolder.instance.PlayButtonConfirm();
 	}
