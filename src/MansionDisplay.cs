@@ -588,6 +588,7 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 					tile.transform.SetParent(emptyTileUIContainer.transform);
 					SpriteRenderer sr = tile.GetComponent<SpriteRenderer>();
 					sr.sprite = spriteCursor.sprite;
+					spriteCursor.sprite = deletionSprite;
 					sr.sortingOrder = sortingOrder;
 					sr.color = new Color(.8f, .1f, .1f, 0.5f);
 					tile.transform.position = getTilePos(sprXStart, sprYStart, Mathf.RoundToInt(sr.sprite.rect.width), Mathf.RoundToInt(sr.sprite.rect.height));
