@@ -142,7 +142,7 @@ public class MapRandomEvent : MonoBehaviour
 
     public void OnCollisionEnter2D(Collision2D collision)
     {
-        CheckEnter(collision.otherCollider.gameObject.tag);
+        CheckEnter(collision.collider.gameObject.tag);
     }
 
     private void OnTriggerExit2D(Collider2D collision)
@@ -152,7 +152,7 @@ public class MapRandomEvent : MonoBehaviour
 
     public void OnCollisionExit2D(Collision2D collision)
     {
-        CheckExit(collision.otherCollider.gameObject.tag);
+        CheckExit(collision.collider.gameObject.tag);
     }
 
     public void OnSelect()
