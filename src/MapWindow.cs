@@ -286,6 +286,15 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
             if(profile.activeSession.currentMap.islands[i].islandType == IslandMapStruct.IslandType.HiddenTreasure
                && (!profile.activeSession.hasFlag("G1") || !profile.activeSession.hasFlag("G2") || !profile.activeSession.hasFlag("G3")))
             {
+                //keep a hidden placeholder so list indices match map island indices
+                GameObject hiddenMapPoint = ColdwildPoolManager.Create(mapPoint);
+                hiddenMapPoint.transform.SetParent(mapPointContainer.transform);
+                (hiddenMapPoint.transform as RectTransform).anchoredPosition =
+                    new Vector2(
+                        profile.activeSession.currentMap.islands[i].mapPos.x,
+                        profile.activeSession.currentMap.islands[i].mapPos.y);
+                hiddenMapPoint.transform.localScale = Vector3.zero;
+                islands.Add(hiddenMapPoint);
                 continue;
             }
 
