@@ -233,6 +233,7 @@ public class PlayerInputAxes
         } else
         {
             Controller c = playerInputs[0].controllers.GetLastActiveController();
+            if (c == null) return string.Empty;
             switch (c.type)
             {
                 case Rewired.ControllerType.Keyboard:
