@@ -127,11 +127,10 @@ public class PostOfficeProcessor : BuildingProcessor, BuildingProcessor.Building
                         {
                             Debug.LogWarning("ISLAND WITH NECESSARY CRITERIA NOT FOUND");
                             islandId = tile.islandId;
-                            while (islandId == tile.islandId || !p.activeSession.currentMap.islands[islandId].HasTile("coldwild_tradepost"))
-                            {
-                                int randomIndex = UnityEngine.Random.Range(0, guildIslands.Count);
-                                islandId = guildIslands[randomIndex].islandId;
-                            }
+                            List<IslandMapStruct> postIslands = guildIslands.FindAll(g => g.islandId != tile.islandId && p.activeSession.currentMap.islands[g.islandId].HasTile("coldwild_tradepost"));
+                            if (postIslands.Count == 0) return;
+                            int randomIndex = UnityEngine.Random.Range(0, postIslands.Count);
+                            islandId = postIslands[randomIndex].islandId;
                             TradePostTileStruct tradeStruct = p.activeSession.currentMap.islands[islandId].GetFirstTileWithType("coldwild_tradepost") as TradePostTileStruct;
                             Array.Resize(ref tradeStruct.tradeableItems, tradeStruct.tradeableItems.Length + 1);
                             tradeStruct.tradeableItems[tradeStruct.tradeableItems.Length - 1] = new TradePostTileStruct.ItemSaleRecord();
