@@ -181,6 +181,10 @@ public class PriceComparer : MonoBehaviour
             EventTrigger eventTrigger = cityName.GetComponent<EventTrigger>();
             Util.VoidCallback onHoverCallback = delegate ()
             {
+                if (mapWindow == null)
+                {
+                    return;
+                }
                 RectTransform islandRect = mapWindow.islands[pd.discoveredTowns[clickIndex]].transform as RectTransform;
                 mapWindow.FocusIslandWithGamepad(pd.discoveredTowns[clickIndex]);
                 
@@ -335,7 +339,7 @@ public class PriceComparer : MonoBehaviour
         mapWindow = window;
         if (!initialized)
         {
-            Init(Profile.getInstance().activeSession.priceDiscovery, Profile.getInstance().activeSession, mapWindow != null);
+            Init(Profile.getInstance().activeSession.priceDiscovery, Profile.getInstance().activeSession, true);
             initialized = true;
         }
         
