@@ -222,7 +222,7 @@ public class ResourceContainerUI : MonoBehaviour, ObserverListener {
     void OnRightClicked(int x, int y) {
         if(SingletonTemplate<ControllerEngine>.instance.activeControllerType[0] == ControllerEngine.CONTROL_TYPE.MOUSE_AND_KEYBOARD && Input.GetMouseButtonUp(1) 
             || SingletonTemplate<ControllerEngine>.instance.activeControllerType[0] != ControllerEngine.CONTROL_TYPE.MOUSE_AND_KEYBOARD) {
-            if (y < h && rightClickCallback != null && currentContainer.currentItems[x + w * y] != null) {
+            if (y < h && rightClickCallback != null && x + w * y < currentContainer.currentItems.Count && currentContainer.currentItems[x + w * y] != null) {
                 int amount = GetStackAmount();
                 rightClickCallback(this, x + w * y, Mathf.Min(amount, currentContainer.currentItems[x + w * y].amount));
             }
