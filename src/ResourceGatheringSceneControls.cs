@@ -120,6 +120,11 @@ public class ResourceGatheringSceneControls : MonoBehaviour, ObserverEngine.Obse
 
     private void Update()
     {
+        if (inputHandler.GetButtonUp(PlayerInputAxes.GetCancelButtonName()) && Time.timeScale > 1.0f)
+        {
+            ONFFUp();
+        }
+
         if (MenuManager.currentManager.hasMenuOpen() || disableControls)
         {
             isMouseDown = false;
