@@ -283,6 +283,7 @@ public class TradeGuildProcessor:BuildingProcessor, BuildingProcessor.BuildingIn
             Debug.Log(" No relevant unvisited islands found ");
             candidates = map.getIslandsWithBuilding("coldwild_tradeguild", -1);
         }
+        if (candidates.All(c => c.islandId == relatedStruct.islandId)) return;
         while(linkedIslandId == relatedStruct.islandId)
         {
             linkedIslandId = candidates[Random.Range(0, candidates.Count)].islandId;
