@@ -63,4 +63,25 @@ public class Job16BankTests : IslandTest
 		Assert.Equal(740, Gold);
 		Assert.Equal(0, bank.investment);
 	}
+
+	[Fact]
+	public void The_banking_skill_learnt_at_the_giants_raises_the_weekly_rate_by_its_level()
+	{
+		Session.captain.captainExp.GainExp(550);
+		IslandTileStruct giants = Dock(IslandType.Giants, false).tiles[0];
+		Open();
+		Tap(giants);
+		Choose(T("start_learning"));
+		for (int i = 0; i < 17; i++) Key("down");      // the last skill, banking
+		Key("confirm", "confirm");
+		Assert.Equal(2, Session.captain.gameSkills.GetSkillLevel(GameSkills.BANKING_SKILL_ID));
+
+		bank = (BankTileStruct)Dock(IslandType.Bank, false).tiles[0];
+		for (int week = 0; week < 3; week++)
+		{
+			PassDays(5);
+			Assert.Equal(0, Session.timer.day);
+			Assert.InRange(bank.interestRate, BankTileStruct.MIN_RATE + 0.02f, BankTileStruct.MAX_RATE + 0.02f);
+		}
+	}
 }
