@@ -66,8 +66,7 @@ public class BuildingInteractionMenu : MonoBehaviour
         if (!(key == string.Empty))
         {
             characterPortrait.gameObject.SetActive(value: true);
-            string text2 = key;
-            switch (text2)
+            switch (key)
             {
                 case "ash":
                     (fillingText.transform as RectTransform).anchoredPosition = new Vector2(-175f, 100f);
@@ -106,25 +105,25 @@ public class BuildingInteractionMenu : MonoBehaviour
 
     public void AddOption(BuildingProcessor.BuildingOption optionData, Vector2 position, int index)
     {
-        GameObject gameObject = optionPrefab;
+        GameObject optionTemplate = optionPrefab;
         if (optionData.blankText)
         {
-            gameObject = blankTextPrefab;
+            optionTemplate = blankTextPrefab;
             position = new Vector2(0f, position.y);
         }
-        GameObject gameObject2 = ColdwildPoolManager.Create(gameObject, menuContainer.transform.position, Quaternion.identity);
-        gameObject2.transform.SetParent(menuContainer);
-        gameObject2.transform.localScale = Vector3.one;
-        (gameObject2.transform as RectTransform).anchoredPosition = position;
+        GameObject optionObject = ColdwildPoolManager.Create(optionTemplate, menuContainer.transform.position, Quaternion.identity);
+        optionObject.transform.SetParent(menuContainer);
+        optionObject.transform.localScale = Vector3.one;
+        (optionObject.transform as RectTransform).anchoredPosition = position;
         if (optionData.blankText)
         {
-            gameObject2.GetComponentInChildren<TextMeshProUGUI>().text = optionData.name;
-            otherElements.Add(gameObject2);
+            optionObject.GetComponentInChildren<TextMeshProUGUI>().text = optionData.name;
+            otherElements.Add(optionObject);
         }
         else
         {
-            gameObject2.GetComponent<BuildingOptionUI>().Init(optionData.icon, optionData.name, optionData.clickCallback, optionData.hoverCallback);
-            menu.Add(gameObject2.GetComponent<Selectable>(), yIndex++);
+            optionObject.GetComponent<BuildingOptionUI>().Init(optionData.icon, optionData.name, optionData.clickCallback, optionData.hoverCallback);
+            menu.Add(optionObject.GetComponent<Selectable>(), yIndex++);
         }
     }
 
@@ -201,16 +200,16 @@ public class BuildingInteractionMenu : MonoBehaviour
         List<Quest> activeQuests = Profile.getInstance().activeSession.GetQuest(options.tile.islandId, options.tile.tileId);
         if (activeQuests != null)
         {
-            for (int num = 0; num < activeQuests.Count; num++)
+            for (int questIndex = 0; questIndex < activeQuests.Count; questIndex++)
             {
-                Quest quest = activeQuests[num];
+                Quest quest = activeQuests[questIndex];
                 if (!(quest == null))
                 {
                     switch (quest.CanComplete(Profile.getInstance()))
                     {
                         case Quest.COMPLETION_STATUS.COMPLETE_FULLY:
                             {
-                                int qIdx = num;
+                                int qIdx = questIndex;
                                 if (quest.qType != QUEST_TYPE.MULTILAYER || ((quest as MultiLayerQuest).GetCurrentStep().CanCompleteAutomatically() ))
                                 {
                                     options.options.Insert(0, new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.TRADE, string.Format(TranslationHandler.Translate("complete_quest"), quest.GetName()), delegate
@@ -226,7 +225,7 @@ public class BuildingInteractionMenu : MonoBehaviour
                         case Quest.COMPLETION_STATUS.COMPLETE_CURRENT_STEP:
                             {
                                 MultiLayerQuest qMulti = (MultiLayerQuest)quest;
-                                int qIdx = num;
+                                int qIdx = questIndex;
                                 if (qMulti.GetCurrentStep().CanCompleteAutomatically())
                                 {
                                     options.options.Insert(0, new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.TRADE, qMulti.GetCurrentStepName(), delegate
@@ -250,70 +249,70 @@ public class BuildingInteractionMenu : MonoBehaviour
             }
         }
 
-        int i2 = 0;
-        float num4 = 64f;
+        int optionIndex = 0;
+        float optionSpacing = 64f;
         if (CanOperate(options))
         {
-            for (i2 = 0; i2 < options.options.Count; i2++)
+            for (optionIndex = 0; optionIndex < options.options.Count; optionIndex++)
             {
-                AddOption(options.options[i2], new Vector2(33f, -96f - (float)i2 * num4), i2);
+                AddOption(options.options[optionIndex], new Vector2(BASE_OPTION_X, -BASE_OPTION_Y - optionIndex * optionSpacing), optionIndex);
             }
             if (options.tile != null && Profile.getInstance().activeSession.currentMap.islands[options.tile.islandId].ownership == IslandMapStruct.Ownership.ByPlayer && BuildingRequirements.POSSIBLE_BUILDINGS.ContainsKey(options.tile.buildingType) && options.tile.buildingLevel < BuildingRequirements.POSSIBLE_BUILDINGS[options.tile.buildingType].maxLevel)
             {
-                AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.BUILD, string.Format(TranslationHandler.Translate("upgrade_to_level"), TranslationHandler.Translate(options.tile.buildingType), options.tile.buildingLevel + 2), UpgradeBuilding, ShowHoverTooltip), new Vector2(33f, -96f - (float)i2 * num4), i2);
-                i2++;
+                AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.BUILD, string.Format(TranslationHandler.Translate("upgrade_to_level"), TranslationHandler.Translate(options.tile.buildingType), options.tile.buildingLevel + 2), UpgradeBuilding, ShowHoverTooltip), new Vector2(BASE_OPTION_X, -BASE_OPTION_Y - optionIndex * optionSpacing), optionIndex);
+                optionIndex++;
             }
         }
         else
         {
             GameSession activeSession = Profile.getInstance().activeSession;
-            AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, string.Format(TranslationHandler.Translate("island_needs_x_crew"), options.tile.peopleToOperate - options.tile.peopleAssigned), null, null, _blankText: true), new Vector2(33f, -96f - (float)i2 * num4), i2++);
+            AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, string.Format(TranslationHandler.Translate("island_needs_x_crew"), options.tile.peopleToOperate - options.tile.peopleAssigned), null, null, _blankText: true), new Vector2(BASE_OPTION_X, -BASE_OPTION_Y - optionIndex * optionSpacing), optionIndex++);
             if (activeSession.getPlayerShip().crew > 1)
             {
-                AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.RECRUIT, TranslationHandler.Translate("send_one_worker"), SendOneWorker), new Vector2(33f, -96f - (float)i2 * num4), i2++);
+                AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.RECRUIT, TranslationHandler.Translate("send_one_worker"), SendOneWorker), new Vector2(BASE_OPTION_X, -BASE_OPTION_Y - optionIndex * optionSpacing), optionIndex++);
                 if (activeSession.getPlayerShip().crew > 2)
                 {
                     if (activeSession.getPlayerShip().crew > options.tile.getNeededPeopleAmount())
                     {
-                        AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.RECRUIT, TranslationHandler.Translate("send_all_necessary_workers"), SendAllYouCan), new Vector2(33f, -96f - (float)i2 * num4), i2++);
+                        AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.RECRUIT, TranslationHandler.Translate("send_all_necessary_workers"), SendAllYouCan), new Vector2(BASE_OPTION_X, -BASE_OPTION_Y - optionIndex * optionSpacing), optionIndex++);
                     }
                     else
                     {
-                        AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.RECRUIT, TranslationHandler.Translate("send_all_you_can"), SendAllYouCan), new Vector2(33f, -96f - (float)i2 * num4), i2++);
+                        AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.RECRUIT, TranslationHandler.Translate("send_all_you_can"), SendAllYouCan), new Vector2(BASE_OPTION_X, -BASE_OPTION_Y - optionIndex * optionSpacing), optionIndex++);
                     }
                 }
             }
             else
             {
-                AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, TranslationHandler.Translate("island_and_ship_need_crew"), null, null, _blankText: true), new Vector2(33f, -96f - (float)i2 * num4), i2++);
+                AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, TranslationHandler.Translate("island_and_ship_need_crew"), null, null, _blankText: true), new Vector2(BASE_OPTION_X, -BASE_OPTION_Y - optionIndex * optionSpacing), optionIndex++);
             }
         }
         if (BuildingRequirements.POSSIBLE_BUILDINGS.ContainsKey(options.tile.buildingType) && Profile.getInstance().activeSession.currentMap.islands[options.tile.islandId].ownership == IslandMapStruct.Ownership.ByPlayer)
         {
-            AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, TranslationHandler.Translate("demolish_building"), DemolishBuilding, ShowDemolishTooltip), new Vector2(33f, -96f - (float)i2 * num4), i2);
-            i2++;
+            AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, TranslationHandler.Translate("demolish_building"), DemolishBuilding, ShowDemolishTooltip), new Vector2(BASE_OPTION_X, -BASE_OPTION_Y - optionIndex * optionSpacing), optionIndex);
+            optionIndex++;
         }
         AddOption(new BuildingProcessor.BuildingOption(BuildingProcessor.BuildingOption.ICON_TYPE.CANCEL, TranslationHandler.Translate("cancel_interaction"), CloseMenuNoCallback, delegate
         {
             HideCharacter();
-        }), new Vector2(33f, -96f - (float)i2 * num4), i2);
+        }), new Vector2(BASE_OPTION_X, -BASE_OPTION_Y - optionIndex * optionSpacing), optionIndex);
         header.text = options.welcomeMessage;
         if (baseH == -1f)
         {
             baseH = (menuContainer as RectTransform).sizeDelta.y;
         }
-        RectTransform obj = menuContainer.transform as RectTransform;
-        if (i2 > 4)
+        RectTransform containerRect = menuContainer.transform as RectTransform;
+        if (optionIndex > 4)
         {
-            obj.sizeDelta = new Vector2(obj.sizeDelta.x, baseH + 64f * (float)(i2 - 4));
-            leftBorder.sizeDelta = new Vector2(leftBorder.sizeDelta.x, 270 + 64 * (i2 - 4));
-            rightBorder.sizeDelta = new Vector2(rightBorder.sizeDelta.x, 270 + 64 * (i2 - 4));
-            leftBorder.gameObject.GetComponent<RawImage>().uvRect = new Rect(0f, 0f, 1f, i2 + 1);
-            rightBorder.gameObject.GetComponent<RawImage>().uvRect = new Rect(0f, 0f, 1f, i2 + 1);
+            containerRect.sizeDelta = new Vector2(containerRect.sizeDelta.x, baseH + 64f * (optionIndex - 4));
+            leftBorder.sizeDelta = new Vector2(leftBorder.sizeDelta.x, 270 + 64 * (optionIndex - 4));
+            rightBorder.sizeDelta = new Vector2(rightBorder.sizeDelta.x, 270 + 64 * (optionIndex - 4));
+            leftBorder.gameObject.GetComponent<RawImage>().uvRect = new Rect(0f, 0f, 1f, optionIndex + 1);
+            rightBorder.gameObject.GetComponent<RawImage>().uvRect = new Rect(0f, 0f, 1f, optionIndex + 1);
         }
         else
         {
-            obj.sizeDelta = new Vector2(obj.sizeDelta.x, baseH);
+            containerRect.sizeDelta = new Vector2(containerRect.sizeDelta.x, baseH);
             leftBorder.sizeDelta = new Vector2(leftBorder.sizeDelta.x, 270f);
             rightBorder.sizeDelta = new Vector2(rightBorder.sizeDelta.x, 270f);
             leftBorder.gameObject.GetComponent<RawImage>().uvRect = new Rect(0f, 0f, 1f, 5f);
@@ -331,9 +330,9 @@ public class BuildingInteractionMenu : MonoBehaviour
             List<Waypoint> path = LocalMapScene.instance.islandRenderer.waypointConnector.GetPathTo(LocalMapScene.instance.dockingShip.gameObject, tileWithType, isReturnPath: false, "visitLeft");
             sequence.AppendInterval(0.2f).AppendCallback(delegate
             {
-                LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position, delegate (GameObject obj)
+                LocalMapScene.instance.crewRenderer.CreateCustomer(path, path[0].transform.position, delegate (GameObject customer)
                 {
-                  ColdwildPoolManager.Return(obj);
+                  ColdwildPoolManager.Return(customer);
                 });
             });
         }
@@ -358,10 +357,10 @@ public class BuildingInteractionMenu : MonoBehaviour
         }
         else
         {
-            int num = playerShip.crew - 1;
-            SendPeople(num);
-            playerShip.RemoveCrew(num);
-            options.tile.peopleAssigned += num;
+            int workersSent = playerShip.crew - 1;
+            SendPeople(workersSent);
+            playerShip.RemoveCrew(workersSent);
+            options.tile.peopleAssigned += workersSent;
         }
         CloseMenuNoCallback();
     }
@@ -414,21 +413,21 @@ public class BuildingInteractionMenu : MonoBehaviour
 
     public void ShowQuestInfo(Quest activeQuest)
     {
-        string text = activeQuest.GetCharName();
-        string text2 = string.Empty;
+        string charName = activeQuest.GetCharName();
+        string lineKey = string.Empty;
         Profile instance = Profile.getInstance();
         if (instance.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.COMPLETE_QUEST_WAITING && instance.activeSession.questList.IndexOf(activeQuest) == 0)
         {
-            text = "ash";
-            text2 = "ash_take_letter";
+            charName = "ash";
+            lineKey = "ash_take_letter";
         }
-        if (text != string.Empty)
+        if (charName != string.Empty)
         {
-            if (text2 == string.Empty)
+            if (lineKey == string.Empty)
             {
-                text2 = activeQuest.GetCharLine();
+                lineKey = activeQuest.GetCharLine();
             }
-            activeMenu.ShowCharacter(text, TranslationHandler.Translate(text2));
+            activeMenu.ShowCharacter(charName, TranslationHandler.Translate(lineKey));
         }
     }
 
@@ -440,8 +439,8 @@ public class BuildingInteractionMenu : MonoBehaviour
             MultiLayerQuest multiLayerQuest = (MultiLayerQuest)activeQuest;
             if (activeQuest != null && multiLayerQuest.CanComplete(Profile.getInstance()) == Quest.COMPLETION_STATUS.COMPLETE_CURRENT_STEP)
             {
-                GameObject gameObject = LocalMapScene.instance.islandRenderer.islandList[multiLayerQuest.GetTargetTileId()];
-                EffectDirector.activeDirector.TakeQuestEffect(Camera.main.WorldToScreenPoint(gameObject.transform.position), ResourceGatheringSceneControls.instance.bottomActionMenu.questButton.transform.position + new Vector3(-32f, 32f));
+                GameObject targetTile = LocalMapScene.instance.islandRenderer.islandList[multiLayerQuest.GetTargetTileId()];
+                EffectDirector.activeDirector.TakeQuestEffect(Camera.main.WorldToScreenPoint(targetTile.transform.position), ResourceGatheringSceneControls.instance.bottomActionMenu.questButton.transform.position + new Vector3(-32f, 32f));
                 QuestAnimator.AnimateQuestStage(multiLayerQuest);
                 QuestAnimator.OnQuestStepProcessor(multiLayerQuest.specialIndex, multiLayerQuest.currentStep);
                 multiLayerQuest.CompleteStep(Profile.getInstance());
