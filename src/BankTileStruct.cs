@@ -25,9 +25,9 @@ public class BankTileStruct : IslandTileStruct
 		investment = reader.ReadDouble();
 		creditScore = reader.ReadInt32();
 		interestRate = reader.ReadSingle();
-		if(investment > 2000000000)
+		if(investment > MAX_INVESTMENT)
 		{
-			investment = 2000000000;
+			investment = MAX_INVESTMENT;
 		}
 	}
 
@@ -47,11 +47,11 @@ public class BankTileStruct : IslandTileStruct
 	{
 		if (investment > 0)
 		{
-			investment *= (1 + ((((float)interestRate) - 1f) / 5f));
+			investment *= (1 + ((interestRate - 1f) / 5f));
 		}
-		if(investment > 2000000000)
+		if(investment > MAX_INVESTMENT)
 		{
-			investment = 2000000000;
+			investment = MAX_INVESTMENT;
 		}
 		if(investment < -2000000000)
 		{
