@@ -41,9 +41,9 @@ public class BankProcessor : BuildingProcessor, BuildingProcessor.BuildingIntera
 
 		profile.activeSession.resources.ChangeMoneyBy(-goldAmount);
 		tileStruct.investment += goldAmount;
-		if(tileStruct.investment > 2000000000)
+		if(tileStruct.investment > BankTileStruct.MAX_INVESTMENT)
 		{
-			tileStruct.investment = 2000000000;
+			tileStruct.investment = BankTileStruct.MAX_INVESTMENT;
 		}
 		BuildingInteractionMenu.activeMenu.CloseMenu(delegate {
 			EffectDirector.activeDirector.FlyUpCoins(EffectDirector.activeDirector.uiGoldPanel,LocalMapScene.instance.islandRenderer.islandList[tile.tileId].gameObject,7);
@@ -88,7 +88,7 @@ public class BankProcessor : BuildingProcessor, BuildingProcessor.BuildingIntera
 		BankTileStruct tileStruct = (BankTileStruct)tile;
 		if (goldAmount > 10)
 		{
-			if (tileStruct.investment < -0.00001f)
+			if (tileStruct.investment < BankTileStruct.BANKRUPCY_BEGINNING_VALUE)
 			{
 				int debt = Mathf.Abs(Mathf.FloorToInt((float)tileStruct.investment));
 				if(goldAmount > Mathf.RoundToInt(debt*1.2f))
@@ -120,7 +120,7 @@ public class BankProcessor : BuildingProcessor, BuildingProcessor.BuildingIntera
 			optionList.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.INVEST, string.Format(TranslationHandler.Translate("need_more_gold")),null,null,true));
 		}
 
-		if(tileStruct.investment < -0.00001f)
+		if(tileStruct.investment < BankTileStruct.BANKRUPCY_BEGINNING_VALUE)
 		{
 			optionList.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.INVEST, string.Format(TranslationHandler.TranslateRichText("current_money_owed"), -Mathf.FloorToInt((float)tileStruct.investment)),null,null,true));
 		}
@@ -140,9 +140,9 @@ public class BankProcessor : BuildingProcessor, BuildingProcessor.BuildingIntera
 
     public GameObject getDescriptor()
     {
-        GameObject obj = ColdwildPoolManager.Create(bankDescriptorPrefab, Vector3.zero, Quaternion.identity);
-		obj.GetComponentInChildren<BankInfoDisplay>().Init(TranslationHandler.Translate("coldwild_bank"), TranslationHandler.TranslateRichText((((BankTileStruct)tile).investment >= -0.00001f) ? "bank_investment":"bank_debt"), (int)((BankTileStruct)tile).investment);
+        GameObject descriptor = ColdwildPoolManager.Create(bankDescriptorPrefab, Vector3.zero, Quaternion.identity);
+		descriptor.GetComponentInChildren<BankInfoDisplay>().Init(TranslationHandler.Translate("coldwild_bank"), TranslationHandler.TranslateRichText((((BankTileStruct)tile).investment >= BankTileStruct.BANKRUPCY_BEGINNING_VALUE) ? "bank_investment":"bank_debt"), (int)((BankTileStruct)tile).investment);
 
-        return obj;
+        return descriptor;
     }
 }
