@@ -13,7 +13,7 @@ public class ColdwildPoolManager : SingletonTemplate<ColdwildPoolManager>
 
 	public static T Create<T>(T prefab, Vector3 position, Quaternion rotation) where T : MonoBehaviour
 	{
-		if ((bool)(Object)prefab.gameObject)
+		if ((bool)prefab.gameObject)
 		{
 			return Create(prefab.gameObject, position, rotation).GetComponent<T>();
 		}
@@ -27,12 +27,12 @@ public class ColdwildPoolManager : SingletonTemplate<ColdwildPoolManager>
 
 	public static GameObject CreateAndRescale(GameObject prefab, Vector3 position, Quaternion rotation)
 	{
-		GameObject gameObject = Create(prefab, position, rotation);
-		if ((bool)gameObject)
+		GameObject created = Create(prefab, position, rotation);
+		if ((bool)created)
 		{
-			gameObject.transform.localScale = Vector3.one;
+			created.transform.localScale = Vector3.one;
 		}
-		return gameObject;
+		return created;
 	}
 
 	public static GameObject CreateAndRescale(GameObject prefab) => CreateAndRescale(prefab, Vector3.zero, Quaternion.identity);
@@ -45,30 +45,30 @@ public class ColdwildPoolManager : SingletonTemplate<ColdwildPoolManager>
 		{
 			return null;
 		}
-		GameObject gameObject;
+		GameObject created;
 		int instanceID = prefab.GetInstanceID();
 		if (activePool.pooledObjects.ContainsKey(instanceID))
 		{
 			Queue<GameObject> queue = activePool.pooledObjects[instanceID];
 			if (queue.Count > 0)
 			{
-				gameObject = queue.Dequeue();
-				gameObject.SetActive(value: true);
+				created = queue.Dequeue();
+				created.SetActive(value: true);
 			}
 			else
 			{
-				gameObject = Object.Instantiate(prefab, activePool.transform);
+				created = Object.Instantiate(prefab, activePool.transform);
 			}
 		}
 		else
 		{
 			activePool.pooledObjects.Add(instanceID, new Queue<GameObject>());
-			gameObject = Object.Instantiate(prefab, activePool.transform);
+			created = Object.Instantiate(prefab, activePool.transform);
 		}
-		activePool.retrievedObjectKeys.Add(gameObject.GetInstanceID(), instanceID);
-		gameObject.transform.position = position;
-		gameObject.transform.rotation = rotation;
-		return gameObject;
+		activePool.retrievedObjectKeys.Add(created.GetInstanceID(), instanceID);
+		created.transform.position = position;
+		created.transform.rotation = rotation;
+		return created;
 	}
 
 	public static bool Return(GameObject obj)
@@ -80,9 +80,9 @@ public class ColdwildPoolManager : SingletonTemplate<ColdwildPoolManager>
 		int instanceID = obj.GetInstanceID();
 		if (activePool.retrievedObjectKeys.ContainsKey(instanceID))
 		{
-			int num = activePool.retrievedObjectKeys[instanceID];
+			int prefabId = activePool.retrievedObjectKeys[instanceID];
 			activePool.retrievedObjectKeys.Remove(instanceID);
-			activePool.pooledObjects[num].Enqueue(obj);
+			activePool.pooledObjects[prefabId].Enqueue(obj);
 			obj.SetActive(value: false);
 			return true;
 		}
