@@ -17,8 +17,8 @@ public class CompanyOfficeProcessor : BuildingProcessor, BuildingProcessor.Build
 	public BuildingOptionList getBuildingOptions()
 	{
 		BuildingOptionList buildingOptionList = new BuildingOptionList(BuildingProcessor.FormatTitle(tile), tile);
-		ShippingOfficeTileStruct obj = tile as ShippingOfficeTileStruct;
-		if (obj.GetFreeShipSlots() == obj.GetMaxShips())
+		ShippingOfficeTileStruct officeTile = tile as ShippingOfficeTileStruct;
+		if (officeTile.GetFreeShipSlots() == officeTile.GetMaxShips())
 		{
 			_ = Profile.getInstance().activeSession.currentMap.islands[tile.islandId];
 			buildingOptionList.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.CARAVAN, TranslationHandler.Translate("no_ships_assigned"), null, null, _blankText: true));
@@ -39,9 +39,9 @@ public class CompanyOfficeProcessor : BuildingProcessor, BuildingProcessor.Build
 
 	public GameObject getDescriptor()
 	{
-		ShippingOfficeTileStruct obj = tile as ShippingOfficeTileStruct;
-		GameObject obj2 = ColdwildPoolManager.Create(companyOfficePrefab, Vector3.zero, Quaternion.identity);
-		obj2.GetComponentInChildren<CompanyOfficeDisplay>().Init(BuildingProcessor.FormatTitle(tile), string.Format(TranslationHandler.Translate("ships_stored"), obj.availableShipList.Count, obj.GetMaxShips()), string.Format(TranslationHandler.Translate("ships_unused"), obj.GetUnusedShips()));
-		return obj2;
+		ShippingOfficeTileStruct officeTile = tile as ShippingOfficeTileStruct;
+		GameObject descriptor = ColdwildPoolManager.Create(companyOfficePrefab, Vector3.zero, Quaternion.identity);
+		descriptor.GetComponentInChildren<CompanyOfficeDisplay>().Init(BuildingProcessor.FormatTitle(tile), string.Format(TranslationHandler.Translate("ships_stored"), officeTile.availableShipList.Count, officeTile.GetMaxShips()), string.Format(TranslationHandler.Translate("ships_unused"), officeTile.GetUnusedShips()));
+		return descriptor;
 	}
 }
