@@ -45,9 +45,9 @@ public class AppleGardenProcessor : BuildingProcessor, BuildingProcessor.Buildin
 
     public GameObject getDescriptor()
     {
-        GameObject obj = ColdwildPoolManager.Create(appleDescriptionPrefab, Vector3.zero, Quaternion.identity);
-		obj.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_apples");
-        return obj;
+        GameObject descriptor = ColdwildPoolManager.Create(appleDescriptionPrefab, Vector3.zero, Quaternion.identity);
+		descriptor.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_apples");
+        return descriptor;
     }
 
     public void StartGathering()
