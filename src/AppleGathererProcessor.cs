@@ -18,8 +18,8 @@ public class AppleGathererProcessor : BuildingProcessor, BuildingProcessor.Build
 
 	public GameObject getDescriptor()
 	{
-		GameObject obj = ColdwildPoolManager.Create(appleGathererDescPrefab, Vector3.zero, Quaternion.identity);
-		obj.GetComponentInChildren<ProductionBuildingDisplay>().Init(FormatTitle(tile), tile.getGoodsProduced());
-		return obj;
+		GameObject descriptor = ColdwildPoolManager.Create(appleGathererDescPrefab, Vector3.zero, Quaternion.identity);
+		descriptor.GetComponentInChildren<ProductionBuildingDisplay>().Init(FormatTitle(tile), tile.getGoodsProduced());
+		return descriptor;
 	}
 }
