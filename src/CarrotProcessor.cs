@@ -64,9 +64,9 @@ public class CarrotProcessor : BuildingProcessor, BuildingProcessor.BuildingInte
 
 	public GameObject getDescriptor()
 	{
-		GameObject obj = ColdwildPoolManager.Create(carrotDescPrefab, Vector3.zero, Quaternion.identity);
-		obj.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_carrot");
-		return obj;
+		GameObject descriptor = ColdwildPoolManager.Create(carrotDescPrefab, Vector3.zero, Quaternion.identity);
+		descriptor.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate("coldwild_carrot");
+		return descriptor;
 	}
 
 	public void StartSinging()
