@@ -48,16 +48,16 @@ public class BuildTileMenu : MonoBehaviour {
                 continue;
             }
 
-            Button obj = ColdwildPoolManager.Create(buildingButtonPrefab, Vector3.zero, Quaternion.identity).GetComponent<Button>();
+            Button button = ColdwildPoolManager.Create(buildingButtonPrefab, Vector3.zero, Quaternion.identity).GetComponent<Button>();
 
             row = counter / buttons_per_row;
-            buildingMenu.Add(obj, row);
+            buildingMenu.Add(button, row);
 
             float spacing = (buildingMenu.transform as RectTransform).sizeDelta.x / (buttons_per_row+2);
 
-            obj.transform.SetParent(buildingButtonContainer);
-            obj.transform.localScale = Vector3.one;
-            obj.image.rectTransform.anchoredPosition = new Vector2(spacing * ((counter % buttons_per_row)+1), -50 - (counter / buttons_per_row)* 70);
+            button.transform.SetParent(buildingButtonContainer);
+            button.transform.localScale = Vector3.one;
+            button.image.rectTransform.anchoredPosition = new Vector2(spacing * ((counter % buttons_per_row)+1), -50 - (counter / buttons_per_row)* 70);
             Sprite tempSprite = null;
             for (int ii = 0; ii < possibleBuildingButtonImages.Length; ii++)
             {
@@ -67,7 +67,7 @@ public class BuildTileMenu : MonoBehaviour {
                     break;
                 }
             }
-            obj.GetComponent<BuildTileButton>().Init(buildKVP.Key, result, buildRequest,tempSprite);
+            button.GetComponent<BuildTileButton>().Init(buildKVP.Key, result, buildRequest,tempSprite);
             counter++;
         }
         buildingMenu.Add(exitButton, row+1);
