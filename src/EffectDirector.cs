@@ -136,8 +136,8 @@ public class EffectDirector : MonoBehaviour
     }
     public void CreateFirework(Vector3 position)
     {
-        GameObject obj = ColdwildPoolManager.Create(fireworkPrefabs[UnityEngine.Random.Range(0, fireworkPrefabs.Length)], position, Quaternion.identity);
-        obj.transform.localScale = new Vector3(Util.RandomSign(), 1f);
+        GameObject firework = ColdwildPoolManager.Create(fireworkPrefabs[UnityEngine.Random.Range(0, fireworkPrefabs.Length)], position, Quaternion.identity);
+        firework.transform.localScale = new Vector3(Util.RandomSign(), 1f);
     }
     public void CreateBurstUI(float burstParticleLifeTime, int amount, Transform parent, Color color, bool setPosition, Vector3 position, float strength)
     {
@@ -153,12 +153,12 @@ public class EffectDirector : MonoBehaviour
 
             ps.dx = UnityEngine.Random.Range(-strength * 0.2f, strength * 0.2f) * 10f;
             ps.dy = UnityEngine.Random.Range(strength, strength * 1.25f) * 2.5f;
-            var obj = ColdwildPoolManager.Create(uiBurstParticlePrefab, Vector2.zero, Quaternion.identity);
-            obj.transform.SetParent(parent);
-            obj.GetComponent<BurstParticle>().Init(ps);
+            var particle = ColdwildPoolManager.Create(uiBurstParticlePrefab, Vector2.zero, Quaternion.identity);
+            particle.transform.SetParent(parent);
+            particle.GetComponent<BurstParticle>().Init(ps);
             if (setPosition)
             {
-                obj.transform.position = position;
+                particle.transform.position = position;
             }
         }
     }
@@ -178,12 +178,12 @@ public class EffectDirector : MonoBehaviour
             ps.gravityX = startPos.x * 2 / (ps.lifetime * ps.lifetime);
             ps.dy = 0;
             ps.dx = 0;
-            var obj = ColdwildPoolManager.Create(particlePrefab, Vector2.zero, Quaternion.identity);
-            obj.transform.SetParent(parent);
-            obj.GetComponent<BurstParticle>().Init(ps);
+            var particle = ColdwildPoolManager.Create(particlePrefab, Vector2.zero, Quaternion.identity);
+            particle.transform.SetParent(parent);
+            particle.GetComponent<BurstParticle>().Init(ps);
             if (setPosition)
             {
-                obj.transform.position = targetPosition + startPos;
+                particle.transform.position = targetPosition + startPos;
             }
         }
     }
@@ -201,12 +201,12 @@ public class EffectDirector : MonoBehaviour
             ps.dx += 10f * Mathf.Sign(ps.dx);
             ps.dy = UnityEngine.Random.Range(-strength, strength) * 5f;
             ps.dy += 10f * Mathf.Sign(ps.dy);
-            var obj = ColdwildPoolManager.Create(uiBurstParticle, Vector2.zero, Quaternion.identity);
-            obj.transform.SetParent(parent);
-            obj.GetComponent<BurstParticle>().Init(ps);
+            var particle = ColdwildPoolManager.Create(uiBurstParticle, Vector2.zero, Quaternion.identity);
+            particle.transform.SetParent(parent);
+            particle.GetComponent<BurstParticle>().Init(ps);
             if (setPosition)
             {
-                obj.transform.position = position;
+                particle.transform.position = position;
             }
         }
     }
@@ -286,9 +286,9 @@ public class EffectDirector : MonoBehaviour
     }
     public void CreateResourceBurst(Vector3 position, float scale, Color color)
     {
-        GameObject obj = ColdwildPoolManager.Create(burstPrefab, position, Quaternion.identity);
-        obj.GetComponent<ParticleSystem>().startColor = color;
-        obj.transform.localScale = Vector3.one * scale;
+        GameObject burst = ColdwildPoolManager.Create(burstPrefab, position, Quaternion.identity);
+        burst.GetComponent<ParticleSystem>().startColor = color;
+        burst.transform.localScale = Vector3.one * scale;
     }
     public void LoadToShip(GameObject objPrefab, RectTransform canvas, GameObject from, GameObject to, Sprite resourceSprite, int amount = 1, AudioClip sound = null)
     {
