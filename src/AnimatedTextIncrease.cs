@@ -50,7 +50,7 @@ public class AnimatedTextIncrease : MonoBehaviour
 			}
 			else
 			{
-				currentVal = (int)Mathf.SmoothStep((int)finalVal, (int)initialVal, (lastTime / fillTime));
+				currentVal = (int)Mathf.SmoothStep(finalVal, initialVal, (lastTime / fillTime));
 				RefreshText();
 			}
 		}
