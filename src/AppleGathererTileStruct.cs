@@ -14,7 +14,7 @@ public class AppleGathererTileStruct : IslandTileStruct
 
     public override ResourceCostHint.ResourceCostRecord[] getGoodsProduced()
     {
-        return new ResourceCostHint.ResourceCostRecord[1] { new ResourceCostHint.ResourceCostRecord((peopleAssigned < peopleToOperate) ? 0 : Mathf.RoundToInt((float)((buildingLevel + 1) * 2) * getWaterBonus()),ResourceCostHint.ResourceCostRecord.resType.item,"res_apple")};
+        return new ResourceCostHint.ResourceCostRecord[1] { new ResourceCostHint.ResourceCostRecord((peopleAssigned < peopleToOperate) ? 0 : Mathf.RoundToInt(((buildingLevel + 1) * 2) * getWaterBonus()),ResourceCostHint.ResourceCostRecord.resType.item,"res_apple")};
     }
 
     public override void NewDay(int dayNum)
@@ -36,7 +36,7 @@ public class AppleGathererTileStruct : IslandTileStruct
 
             quantityToAdd *= getWaterBonus();
 
-            ProduceResource("res_apple", Mathf.RoundToInt((float)((buildingLevel + 1)) * quantityToAdd), true);
+            ProduceResource("res_apple", Mathf.RoundToInt((buildingLevel + 1) * quantityToAdd), true);
         }
     }
 }
