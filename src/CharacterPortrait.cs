@@ -76,6 +76,6 @@ public class CharacterPortrait : MonoBehaviour
 			characterImage.sprite = samSprite;
 			break;
 		}
-		characterImage.rectTransform.sizeDelta = new Vector2((float)characterImage.sprite.rect.width * 3f, (float)characterImage.sprite.rect.height * 3f);
+		characterImage.rectTransform.sizeDelta = new Vector2(characterImage.sprite.rect.width * 3f, characterImage.sprite.rect.height * 3f);
 	}
 }
