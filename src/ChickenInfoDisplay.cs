@@ -40,7 +40,7 @@ public class ChickenInfoDisplay : MonoBehaviour
 				barStatus.gameObject.SetActive(value: true);
 				wheatIcon.enabled = false;
 				wheatLeft.text = TranslationHandler.Translate("hatching_in_progress");
-				barFill.fillAmount = (float)(int)tile.chickenGrowth / 15f;
+				barFill.fillAmount = tile.chickenGrowth / 15f;
 				barStatus.text = TranslationHandler.Translate("growth");
 				break;
 			}
@@ -51,7 +51,7 @@ public class ChickenInfoDisplay : MonoBehaviour
 			statusBar.gameObject.SetActive(value: true);
 			barStatus.gameObject.SetActive(value: true);
 			wheatIcon.enabled = false;
-			barFill.fillAmount = (float)(int)tile.eggCompletion / 30f;
+			barFill.fillAmount = tile.eggCompletion / 30f;
 			barStatus.text = string.Format(TranslationHandler.Translate("egg_amount"), tile.eggsStored);
 			wheatLeft.text = string.Format(TranslationHandler.Translate("wheat_left"), tile.wheatStored, 15, 1);
 		}
