@@ -866,7 +866,7 @@ public class ContainerControls : MonoBehaviour {
 
 			foreach (var record in tc.itemsSoldByPlayer) {
 				var entry = Economy.GetAveragePurchasePrice(profile.activeSession.economy.averagePricingTablePlayer, record.Key);
-				paidRetrieved += Mathf.RoundToInt((float)record.Value.amount * record.Value.averagePrice);
+				paidRetrieved += Mathf.RoundToInt(record.Value.amount * record.Value.averagePrice);
 				
 				if (entry != null) 
 					retrievedDistance += Mathf.RoundToInt(record.Value.amount * (record.Value.averagePrice - entry.averagePrice));
@@ -886,9 +886,9 @@ public class ContainerControls : MonoBehaviour {
 
 			var spent = 0;
 			foreach (var record in tc.itemsSoldByAI) {
-				spent += Mathf.RoundToInt((float)record.Value.amount * record.Value.averagePrice);
+				spent += Mathf.RoundToInt(record.Value.amount * record.Value.averagePrice);
 				Economy.AddPurchasedItem(profile.activeSession.economy.averagePricingTablePlayer, record.Key, record.Value.amount, 
-					Mathf.RoundToInt((float)record.Value.amount * record.Value.averagePrice));
+					Mathf.RoundToInt(record.Value.amount * record.Value.averagePrice));
 			}
 
 			if (spent + paidRetrieved != 0 && !boughtAndSoldSame) {
