@@ -73,10 +73,10 @@ public class Economy
             float oldValue = priceDictionary[key].amount * priceDictionary[key].averagePrice;
 
             priceDictionary[key].amount = newCount;
-            priceDictionary[key].averagePrice = ((float)totalCostTotalNewTransaction + oldValue) / (float)newCount;
+            priceDictionary[key].averagePrice = (totalCostTotalNewTransaction + oldValue) / newCount;
         } else
         {
-            priceDictionary.Add(key, new AveragePricingTableEntry(amount, ((float)totalCostTotalNewTransaction) / (float)amount));
+            priceDictionary.Add(key, new AveragePricingTableEntry(amount, ((float)totalCostTotalNewTransaction) / amount));
         }
     }
 
@@ -128,7 +128,7 @@ public class Economy
         if (!bazaarSupply.ContainsKey(key))
             bazaarSupply.Add(key, BASE_DEMAND);
 
-        supplyRatio = (float)bazaarSupply[key] / (float)totalSupply;
+        supplyRatio = (float)bazaarSupply[key] / totalSupply;
 
         if(supplyRatio >= 0.25f)
         {
