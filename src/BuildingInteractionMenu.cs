@@ -371,8 +371,8 @@ public class BuildingInteractionMenu : MonoBehaviour
         {
             ModalMenu.currentMenu.Show(string.Format(TranslationHandler.Translate("really_demolish"), TranslationHandler.Translate(options.tile.buildingType)), TranslationHandler.Translate("yes_demolish"), TranslationHandler.Translate("cancel"), delegate
             {
-                Profile instance = Profile.getInstance();
-                instance.activeSession.currentMap.islands[instance.activeSession.islandId].RemoveTile(options.tile.tileId);
+                Profile profile = Profile.getInstance();
+                profile.activeSession.currentMap.islands[profile.activeSession.islandId].RemoveTile(options.tile.tileId);
                 SingletonTemplate<Fader>.instance.FadeNormalCallback(transform.parent.transform as RectTransform, 0f, 1f, 0.33f, triggerExpectedWebEvent: true, delegate
                 {
                     SceneManager.LoadScene("MapScene");
@@ -385,12 +385,12 @@ public class BuildingInteractionMenu : MonoBehaviour
     {
         if (options.tile != null)
         {
-            Profile instance = Profile.getInstance();
-            ResourceCostRecord[] upgradeCost = BuildingRequirements.POSSIBLE_BUILDINGS[options.tile.buildingType].getUpgradeCost(options.tile.buildingLevel + 1, instance.activeSession.captain.gameSkills.availableSkills[GameSkills.UPGRADE_EFFICIENCY_SKILL_ID].getPercentageBasedOnLevelEffects());
-            if (CanAfford(upgradeCost, instance.activeSession.resources, instance.activeSession.getPlayerShip().mainShipContainer))
+            Profile profile = Profile.getInstance();
+            ResourceCostRecord[] upgradeCost = BuildingRequirements.POSSIBLE_BUILDINGS[options.tile.buildingType].getUpgradeCost(options.tile.buildingLevel + 1, profile.activeSession.captain.gameSkills.availableSkills[GameSkills.UPGRADE_EFFICIENCY_SKILL_ID].getPercentageBasedOnLevelEffects());
+            if (CanAfford(upgradeCost, profile.activeSession.resources, profile.activeSession.getPlayerShip().mainShipContainer))
             {
                 MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.purchaseDoneSound, 1f, 1f, 0.15f, stackable: true);
-                Purchase(upgradeCost, instance.activeSession.resources, instance.activeSession.getPlayerShip().mainShipContainer);
+                Purchase(upgradeCost, profile.activeSession.resources, profile.activeSession.getPlayerShip().mainShipContainer);
                 options.tile.Upgrade();
             }
             else
@@ -415,8 +415,8 @@ public class BuildingInteractionMenu : MonoBehaviour
     {
         string charName = activeQuest.GetCharName();
         string lineKey = string.Empty;
-        Profile instance = Profile.getInstance();
-        if (instance.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.COMPLETE_QUEST_WAITING && instance.activeSession.questList.IndexOf(activeQuest) == 0)
+        Profile profile = Profile.getInstance();
+        if (profile.activeSession.tutorialStep == GameSession.TUTORIAL_STEP.COMPLETE_QUEST_WAITING && profile.activeSession.questList.IndexOf(activeQuest) == 0)
         {
             charName = "ash";
             lineKey = "ash_take_letter";
