@@ -91,9 +91,9 @@ public class ColdwildPoolManager : SingletonTemplate<ColdwildPoolManager>
 
 	private static void Clear()
 	{
-		foreach (KeyValuePair<int, Queue<GameObject>> pooledObject in activePool.pooledObjects)
+		foreach (KeyValuePair<int, Queue<GameObject>> prefabQueue in activePool.pooledObjects)
 		{
-			pooledObject.Value.Clear();
+			prefabQueue.Value.Clear();
 		}
 		activePool.pooledObjects.Clear();
 	}
