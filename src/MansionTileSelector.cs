@@ -145,45 +145,45 @@ public class MansionTileSelector : MonoBehaviour
 
 	public void SetStage(MansionTileStruct.MansionLayer newStage)
 	{
-		int num;
+		int buttonIndex;
 		for (int i = 0; i < modeButtons.Length; i++)
 		{
 			modeButtons[i].transform.DOKill();
 			(modeButtons[i].transform as RectTransform).anchoredPosition = new Vector2(45f, (modeButtons[i].transform as RectTransform).anchoredPosition.y);
 		}
 
-		num = 0;
+		buttonIndex = 0;
 		currentStage = newStage;
 		switch (newStage)
 		{
 			case MansionTileStruct.MansionLayer.STRUCTURE_BASICS:
-				num = 0;
+				buttonIndex = 0;
 				currentSelectedTileset = SingletonTemplate<MansionTileLoader>.instance.structTileImages;
 				header.text = TranslationHandler.Translate("tab_structure");
 				break;
 			case MansionTileStruct.MansionLayer.STRUCTURE_DECORATIONS:
-				num = 3;
+				buttonIndex = 3;
 				currentSelectedTileset = SingletonTemplate<MansionTileLoader>.instance.structureDecorTileImages;
 				header.text = TranslationHandler.Translate("tab_decorations");
 				break;
 			case MansionTileStruct.MansionLayer.STRUCTURE_FACADE:
-				num = 2;
+				buttonIndex = 2;
 				currentSelectedTileset = SingletonTemplate<MansionTileLoader>.instance.facadeTileImages;
 				header.text = TranslationHandler.Translate("tab_facade");
 				break;
 			case MansionTileStruct.MansionLayer.FACADE_COLUMNS:
-				num = 1;
+				buttonIndex = 1;
 				currentSelectedTileset = SingletonTemplate<MansionTileLoader>.instance.columnTileImages;
 				header.text = TranslationHandler.Translate("tab_columns");
 				break;
 			case MansionTileStruct.MansionLayer.GROUND_DECOR:
-				num = 4;
+				buttonIndex = 4;
 				currentSelectedTileset = SingletonTemplate<MansionTileLoader>.instance.groundDecorImages;
 				header.text = TranslationHandler.Translate("tab_ground");
 				break;
 		}
-		(modeButtons[num].transform as RectTransform).DOAnchorPosX(60f, 0.4f);
-		referenceImage.sprite = sampleImages[num];
+		(modeButtons[buttonIndex].transform as RectTransform).DOAnchorPosX(60f, 0.4f);
+		referenceImage.sprite = sampleImages[buttonIndex];
 		tileGroups = new Dictionary<string, Dictionary<int, MansionTileImage>>();
 		foreach (KeyValuePair<int, MansionTileImage> item in currentSelectedTileset)
 		{
@@ -341,38 +341,38 @@ public class MansionTileSelector : MonoBehaviour
 		menu.selectionIndicator.transform.SetParent(base.transform);
 		Util.ReturnAllChildren(listContainer);
 		menu.selectionIndicator.transform.SetParent(listContainer);
-		float num = 0f;
+		float listHeight = 0f;
 		menu.ClearButtons();
 		GameSession activeSession = Profile.getInstance().activeSession;
-		int num2 = 0;
-		int num3 = 0;
-		int num4 = 0;
+		int buttonSlot = 0;
+		int sectionCount = 0;
+		int rowCount = 0;
 		foreach (KeyValuePair<string, Dictionary<int, MansionTileImage>> tileGroup in tileGroups)
 		{
-			int num5 = 0;
+			int sectionRows = 0;
 			GameObject gameObject = ColdwildPoolManager.Create(sectionPrefab, Vector3.zero, Quaternion.identity);
 			gameObject.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate(tileGroup.Key);
 			gameObject.transform.SetParent(listContainer);
 			gameObject.transform.localScale = Vector3.one;
 			RectTransform rectTransform = gameObject.transform as RectTransform;
-			rectTransform.anchoredPosition = new Vector2(0f, (float)(-(num4 + num3) * 27 - 44 * num3));
+			rectTransform.anchoredPosition = new Vector2(0f, -(rowCount + sectionCount) * 27 - 44 * sectionCount);
 			foreach (KeyValuePair<int, MansionTileImage> tilePair in tileGroup.Value)
 			{
-				GameObject gameObject2 = ColdwildPoolManager.Create(tileButtonPrefab, Vector3.zero, Quaternion.identity);
-				gameObject2.transform.SetParent(listContainer);
-				gameObject2.transform.localScale = Vector3.one;
-				gameObject2.GetComponent<Image>().sprite = tilePair.Value.tileSprite;
-				(gameObject2.transform as RectTransform).anchoredPosition = new Vector2(25 + 36 * (num2 % 5), (float)(-(num4 + num3) * 27 - 44 * (num3 + 1)));
-				Button component = gameObject2.GetComponent<Button>();
-				menu.Add(component, num2 / 5);
-				num2++;
-				if (num2 % 5 == 1 || tilePair.Value.newLine)
+				GameObject tileButtonObject = ColdwildPoolManager.Create(tileButtonPrefab, Vector3.zero, Quaternion.identity);
+				tileButtonObject.transform.SetParent(listContainer);
+				tileButtonObject.transform.localScale = Vector3.one;
+				tileButtonObject.GetComponent<Image>().sprite = tilePair.Value.tileSprite;
+				(tileButtonObject.transform as RectTransform).anchoredPosition = new Vector2(25 + 36 * (buttonSlot % 5), -(rowCount + sectionCount) * 27 - 44 * (sectionCount + 1));
+				Button tileButton = tileButtonObject.GetComponent<Button>();
+				menu.Add(tileButton, buttonSlot / 5);
+				buttonSlot++;
+				if (buttonSlot % 5 == 1 || tilePair.Value.newLine)
 				{
-					num5++;
+					sectionRows++;
 				}
-				if (num2 % 5 == 0 || tilePair.Value.newLine)
+				if (buttonSlot % 5 == 0 || tilePair.Value.newLine)
 				{
-					num4++;
+					rowCount++;
 				}
 				Button.ButtonClickedEvent buttonClickedEvent = new Button.ButtonClickedEvent();
 				buttonClickedEvent.AddListener(delegate
@@ -382,34 +382,34 @@ public class MansionTileSelector : MonoBehaviour
 					eraserButton.image.sprite = eraserUp;
 					mansionDisplay.StartDesign(tilePair.Key, tilePair.Value.tileSprite, currentStage, Refocus, ShowMansionCosts);
 				});
-				component.onClick = buttonClickedEvent;
-				EventTrigger component2 = component.GetComponent<EventTrigger>();
+				tileButton.onClick = buttonClickedEvent;
+				EventTrigger eventTrigger = tileButton.GetComponent<EventTrigger>();
 				Util.VoidCallback callback = delegate
 				{
 					blockPriceHint.Init(TranslationHandler.Translate("mansion_block_cost"), tilePair.Value.costs);
 					ShowPart(tilePair.Value.tileSprite);
 				};
-				component2.triggers.Clear();
-				Util.AddEventTriggerListener(component2, EventTriggerType.Select, callback);
-				Util.AddEventTriggerListener(component2, EventTriggerType.PointerEnter, callback);
+				eventTrigger.triggers.Clear();
+				Util.AddEventTriggerListener(eventTrigger, EventTriggerType.Select, callback);
+				Util.AddEventTriggerListener(eventTrigger, EventTriggerType.PointerEnter, callback);
 				if (tilePair.Value.newLine)
 				{
-					num2 += 5 - num2 % 5;
+					buttonSlot += 5 - buttonSlot % 5;
 				}
 			}
-			rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, (float)(44 + num5 * 27 + 14));
-			num += rectTransform.sizeDelta.y;
-			num3++;
-			if (num2 % 5 != 0)
+			rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, 44 + sectionRows * 27 + 14);
+			listHeight += rectTransform.sizeDelta.y;
+			sectionCount++;
+			if (buttonSlot % 5 != 0)
 			{
-				num2 += 5 - num2 % 5;
-				num4++;
+				buttonSlot += 5 - buttonSlot % 5;
+				rowCount++;
 			}
 		}
-		if (num > baseHeight)
+		if (listHeight > baseHeight)
 		{
 			adjustable = true;
-			listContainer.sizeDelta = new Vector2(listContainer.sizeDelta.x, num - baseHeight);
+			listContainer.sizeDelta = new Vector2(listContainer.sizeDelta.x, listHeight - baseHeight);
 		}
 		else
 		{
@@ -422,16 +422,16 @@ public class MansionTileSelector : MonoBehaviour
 
 	public void ScrollGamepad(float scrollDir)
 	{
-		float num = scrollableRect.normalizedPosition.y - 0.5f * Time.deltaTime * scrollDir;
-		if (num < 0f)
+		float scrollPosition = scrollableRect.normalizedPosition.y - 0.5f * Time.deltaTime * scrollDir;
+		if (scrollPosition < 0f)
 		{
-			num = 0f;
+			scrollPosition = 0f;
 		}
-		else if (num > 1f)
+		else if (scrollPosition > 1f)
 		{
-			num = 1f;
+			scrollPosition = 1f;
 		}
-		scrollableRect.normalizedPosition = new Vector2(0f, num);
+		scrollableRect.normalizedPosition = new Vector2(0f, scrollPosition);
 	}
 
 	public void Refocus()
@@ -464,25 +464,25 @@ public class MansionTileSelector : MonoBehaviour
 	public void ShowPart(Sprite sprite)
 	{
 		activePartTarget.sprite = sprite;
-		float num = sprite.rect.width * 3f;
-		float num2 = sprite.rect.height * 3f;
-		bool flag = false;
-		while (num * 2f > 100f || num2 * 2f > 100f)
+		float width = sprite.rect.width * 3f;
+		float height = sprite.rect.height * 3f;
+		bool scaledDown = false;
+		while (width * 2f > 100f || height * 2f > 100f)
 		{
-			if (!flag)
+			if (!scaledDown)
 			{
-				num = sprite.rect.width * 2f;
-				num2 = sprite.rect.height * 2f;
-				flag = true;
+				width = sprite.rect.width * 2f;
+				height = sprite.rect.height * 2f;
+				scaledDown = true;
 			}
 			else
 			{
-				num /= 2f;
-				num2 /= 2f;
+				width /= 2f;
+				height /= 2f;
 			}
 		}
 
-		activePartTarget.rectTransform.sizeDelta = new Vector2(num, num2);
+		activePartTarget.rectTransform.sizeDelta = new Vector2(width, height);
 		activePartTarget.preserveAspect = true;
 	}
 }
