@@ -45,7 +45,7 @@ public class GameSession
             else if (currentMap.gamemodeSettings.wincondition.conditionType == conditionType)
                 return currentMap.gamemodeSettings.wincondition;
         }
-        return (Wincondition)null;
+        return null;
     }
 
     public void init(bool skipMapGeneration, GameSession.SessionSettings _sessionSettings) {
@@ -95,33 +95,33 @@ public class GameSession
 
     public bool AddQuest(QuestGenerator.Quest quest)
     {
-        bool flag = false;
+        bool added = false;
         for (int index = 0; index < this.questList.Count && index < 4; ++index)
         {
             if (this.questList[index] == null)
             {
                 this.questList[index] = quest;
-                flag = true;
+                added = true;
                 break;
             }
         }
-        if (!flag && this.questList.Count < 4)
+        if (!added && this.questList.Count < 4)
         {
             this.questList.Add(quest);
-            flag = true;
+            added = true;
         }
-        return flag;
+        return added;
     }
 
     public void CheckPlotQuests(string msg)
     {
-        bool flag = false;
-        foreach (QuestGenerator.Quest quest1 in this.questList)
+        bool stepCompleted = false;
+        foreach (QuestGenerator.Quest quest in this.questList)
         {
-            if (quest1 != null && quest1.qType == QuestGenerator.QUEST_TYPE.MULTILAYER)
+            if (quest != null && quest.qType == QuestGenerator.QUEST_TYPE.MULTILAYER)
             {
-                QuestGenerator.MultiLayerQuest quest2 = (QuestGenerator.MultiLayerQuest) quest1;
-                QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP currentStep = quest2.GetCurrentStep();
+                QuestGenerator.MultiLayerQuest multiLayerQuest = (QuestGenerator.MultiLayerQuest) quest;
+                QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP currentStep = multiLayerQuest.GetCurrentStep();
                 if (currentStep != null)
                 {
                     switch (currentStep.stepType)
@@ -129,12 +129,12 @@ public class GameSession
                         case QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP.STEP_TYPE.MAILBOX_BUILDING:
                             if (msg == "mailbox_built")
                             {
-                                QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP_MAILXBOX_BUILDING xboxBuilding = currentStep as QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP_MAILXBOX_BUILDING;
-                                ++xboxBuilding.mailboxesBuilt;
-                                if (xboxBuilding.mailboxesBuilt >= xboxBuilding.mailboxesNeeded)
+                                QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP_MAILXBOX_BUILDING mailboxStep = currentStep as QuestGenerator.MultiLayerQuest.INTERMEDIATE_STEP_MAILXBOX_BUILDING;
+                                ++mailboxStep.mailboxesBuilt;
+                                if (mailboxStep.mailboxesBuilt >= mailboxStep.mailboxesNeeded)
                                 {
-                                    quest2.CompleteStep(Profile.getInstance());
-                                    flag = true;
+                                    multiLayerQuest.CompleteStep(Profile.getInstance());
+                                    stepCompleted = true;
                                     break;
                                 }
                                 MusicHandler.currentHandler.PlayAudio(MusicHolder.instance.questDone, 1f, 1f, 1f);
@@ -148,8 +148,8 @@ public class GameSession
                             {
                                 if (islandMapStruct.ownership == IslandMapStruct.Ownership.ByPlayer)
                                 {
-                                    quest2.CompleteStep(Profile.getInstance());
-                                    flag = true;
+                                    multiLayerQuest.CompleteStep(Profile.getInstance());
+                                    stepCompleted = true;
                                     break;
                                 }
                             }
@@ -158,7 +158,7 @@ public class GameSession
                 }
             }
         }
-        if (!flag)
+        if (!stepCompleted)
             return;
         this.CheckPlotQuests(string.Empty);
     }
@@ -181,12 +181,12 @@ public class GameSession
         {
             if (this.questList[index].qType == QuestGenerator.QUEST_TYPE.MULTILAYER)
             {
-                QuestGenerator.MultiLayerQuest questList = this.questList[index] as QuestGenerator.MultiLayerQuest;
-                if (questList.specialIndex == key)
-                    return questList;
+                QuestGenerator.MultiLayerQuest multiLayerQuest = this.questList[index] as QuestGenerator.MultiLayerQuest;
+                if (multiLayerQuest.specialIndex == key)
+                    return multiLayerQuest;
             }
         }
-        return (QuestGenerator.MultiLayerQuest) null;
+        return null;
     }
 
     public ShipData getPlayerShip() => this.ships[0];
@@ -194,9 +194,9 @@ public class GameSession
     public void SetPlayerShip(ShipData ship, bool transferItems = true)
     {
         UnityEngine.Vector2 mapPosition = this.ships[0].mapPosition;
-        ShipData ship1 = this.ships[0];
-        if (ship1 != null && transferItems)
-            ship1.mainShipContainer.MoveItems(ship.mainShipContainer);
+        ShipData previousShip = this.ships[0];
+        if (previousShip != null && transferItems)
+            previousShip.mainShipContainer.MoveItems(ship.mainShipContainer);
         this.ships[0] = ship;
         this.ships[0].mapPosition = mapPosition;
     }
@@ -205,7 +205,7 @@ public class GameSession
 
     public int getCaravanMaintenance()
     {
-        int num = 0;
+        int shipMaintenance = 0;
         for (int index1 = 0; index1 < this.currentMap.islands.Count; ++index1)
         {
             if (this.currentMap.islands[index1].ownership == IslandMapStruct.Ownership.ByPlayer)
@@ -215,27 +215,27 @@ public class GameSession
                     if (this.currentMap.islands[index1].tiles[index2].buildingType == "coldwild_caravan_office")
                     {
                         foreach (ShipData availableShip in (this.currentMap.islands[index1].tiles[index2] as ShippingOfficeTileStruct).availableShipList)
-                            num += availableShip.maintenanceCost + availableShip.optimalCrew * 2;
+                            shipMaintenance += availableShip.maintenanceCost + availableShip.optimalCrew * 2;
                     }
                 }
             }
         }
-        return UnityEngine.Mathf.RoundToInt(this.caravanFuelConsumed) + num * this.sessionSettings.maintenanceCostMultiplier;
+        return UnityEngine.Mathf.RoundToInt(this.caravanFuelConsumed) + shipMaintenance * this.sessionSettings.maintenanceCostMultiplier;
     }
 
     public int getBaseMaintenance()
     {
-        int num = 0;
+        int maintenance = 0;
         for (int index1 = 0; index1 < this.currentMap.islands.Count; ++index1)
         {
             if (this.currentMap.islands[index1].ownership == IslandMapStruct.Ownership.ByPlayer)
             {
-                num += 2;
+                maintenance += 2;
                 for (int index2 = 0; index2 < this.currentMap.islands[index1].tiles.Count; ++index2)
-                    num += this.currentMap.islands[index1].tiles[index2].peopleAssigned * 3;
+                    maintenance += this.currentMap.islands[index1].tiles[index2].peopleAssigned * 3;
             }
         }
-        return num * this.sessionSettings.maintenanceCostMultiplier;
+        return maintenance * this.sessionSettings.maintenanceCostMultiplier;
     }
 
     public bool IsQuestTarget(int islandId)
@@ -252,13 +252,13 @@ public class GameSession
       int islandId,
       int tileId)
     {
-        System.Collections.Generic.List<QuestGenerator.Quest> questList = new System.Collections.Generic.List<QuestGenerator.Quest>();
+        System.Collections.Generic.List<QuestGenerator.Quest> matchingQuests = new System.Collections.Generic.List<QuestGenerator.Quest>();
         for (int index = 0; index < this.questList.Count; ++index)
         {
             if (this.questList[index] != null && this.questList[index].GetTargetIslandId() == islandId && this.questList[index].GetTargetTileId() == tileId)
-                questList.Add(this.questList[index]);
+                matchingQuests.Add(this.questList[index]);
         }
-        return questList.Count <= 0 ? (System.Collections.Generic.List<QuestGenerator.Quest>) null : questList;
+        return matchingQuests.Count <= 0 ? null : matchingQuests;
     }
 
     public void AssignMap(GameMap gameMap)
@@ -266,17 +266,17 @@ public class GameSession
         this.currentMap = gameMap;
         this.ships[0].mapPosition = this.currentMap.capitalIsland.mapPos;
         this.islandId = this.currentMap.capitalIsland.islandId;
-        bool flag = false;
+        bool addSdAndHrFlags = false;
         if (gameMap.gamemodeSettings.wincondition == null)
-            flag = true;
+            addSdAndHrFlags = true;
         else if (gameMap.gamemodeSettings.GetCondition(Wincondition.ConditionType.BUILD_A_LIGHTHOUSE) == null)
         {
             this.flagList.Add("LR");
-            flag = true;
+            addSdAndHrFlags = true;
         }
         else if (gameMap.gamemodeSettings.GetCondition(Wincondition.ConditionType.STORY_CAMPAIGN_MULTIPLE) == null)
-            flag = true;
-        if (!flag)
+            addSdAndHrFlags = true;
+        if (!addSdAndHrFlags)
             return;
         this.flagList.Add("SD");
         this.flagList.Add("HR");
@@ -287,35 +287,35 @@ public class GameSession
         this.gameStarted = reader.ReadBoolean();
         this.gameTime = reader.ReadSingle();
         this.resources.Load(reader, loadedSaveVer);
-        int num1 = reader.ReadInt32();
-        this.ships = new System.Collections.Generic.List<ShipData>(num1);
-        for (int index = 0; index < num1; ++index)
+        int shipCount = reader.ReadInt32();
+        this.ships = new System.Collections.Generic.List<ShipData>(shipCount);
+        for (int index = 0; index < shipCount; ++index)
             this.ships.Add(new ShipData(reader, loadedSaveVer));
         this.currentMap = new GameMap(reader, loadedSaveVer);
         this.islandId = reader.ReadInt32();
         this.timer = new InGameTimer(reader, loadedSaveVer);
         this.preferences = loadedSaveVer < 6 ? new SessionPreferences() : new SessionPreferences(reader, loadedSaveVer);
-        int num2 = reader.ReadInt32();
+        int questCount = reader.ReadInt32();
         this.questList = new System.Collections.Generic.List<QuestGenerator.Quest>();
-        for (int index = 0; index < num2; ++index)
+        for (int index = 0; index < questCount; ++index)
         {
             switch ((QuestGenerator.QUEST_TYPE) reader.ReadInt32())
             {
                 case QuestGenerator.QUEST_TYPE.FETCH:
-                    this.questList.Add((QuestGenerator.Quest) new QuestGenerator.FetchQuest());
+                    this.questList.Add(new QuestGenerator.FetchQuest());
                     break;
                 case QuestGenerator.QUEST_TYPE.MULTILAYER:
-                    this.questList.Add((QuestGenerator.Quest) new QuestGenerator.MultiLayerQuest());
+                    this.questList.Add(new QuestGenerator.MultiLayerQuest());
                     break;
                 case QuestGenerator.QUEST_TYPE.TRAVEL:
-                    this.questList.Add((QuestGenerator.Quest) new QuestGenerator.TravelQuest());
+                    this.questList.Add(new QuestGenerator.TravelQuest());
                     break;
             }
             this.questList[index].Load(reader, loadedSaveVer);
         }
-        int num3 = reader.ReadInt32();
+        int flagCount = reader.ReadInt32();
         this.flagList = new System.Collections.Generic.List<string>();
-        for (int index = 0; index < num3; ++index)
+        for (int index = 0; index < flagCount; ++index)
             this.flagList.Add(reader.ReadString());
         if (this.flagList.Contains("SB") && !this.flagList.Contains("6"))
             this.flagList.Add("6");
@@ -338,8 +338,8 @@ public class GameSession
         this.markedItems = new System.Collections.Generic.List<string>();
         if (loadedSaveVer >= 4)
         {
-            int num4 = reader.ReadInt32();
-            for (int index = 0; index < num4; ++index)
+            int markedItemCount = reader.ReadInt32();
+            for (int index = 0; index < markedItemCount; ++index)
                 this.markedItems.Add(reader.ReadString());
         }
         this.captain = new Captain(reader, loadedSaveVer);
@@ -370,11 +370,11 @@ public class GameSession
         this.playerNotes = new System.Collections.Generic.List<Mail>();
         if (loadedSaveVer < 15)
             return;
-        int num5 = reader.ReadInt32();
-        for (int index = 0; index < num5; ++index)
+        int mailCount = reader.ReadInt32();
+        for (int index = 0; index < mailCount; ++index)
             this.playerMail.Add(new Mail(reader, loadedSaveVer));
-        int num6 = reader.ReadInt32();
-        for (int index = 0; index < num6; ++index)
+        int noteCount = reader.ReadInt32();
+        for (int index = 0; index < noteCount; ++index)
             this.playerNotes.Add(new Mail(reader, loadedSaveVer));
     }
 
@@ -421,13 +421,13 @@ public class GameSession
 
     public System.Collections.Generic.List<Wincondition> GetWinconditionList()
     {
-        System.Collections.Generic.List<Wincondition> winconditionList1 = new System.Collections.Generic.List<Wincondition>();
+        System.Collections.Generic.List<Wincondition> winconditions = new System.Collections.Generic.List<Wincondition>();
         if (this.currentMap.gamemodeSettings.wincondition == null)
-            return winconditionList1;
+            return winconditions;
         if (this.currentMap.gamemodeSettings.wincondition.conditionType == Wincondition.ConditionType.STORY_CAMPAIGN_MULTIPLE)
             return (this.currentMap.gamemodeSettings.wincondition as MultipleConditions).allConditions;
-        winconditionList1.Add(this.currentMap.gamemodeSettings.wincondition);
-        return winconditionList1;
+        winconditions.Add(this.currentMap.gamemodeSettings.wincondition);
+        return winconditions;
     }
 
 
@@ -445,7 +445,7 @@ public class GameSession
             case GameSession.TUTORIAL_STEP.VISIT_MARKET:
                 return "tutorial_visit_market";
             case GameSession.TUTORIAL_STEP.COMPLETE_QUEST:
-                return string.Format(TranslationHandler.Translate("tutorial_complete_quest_land"), (object) this.currentMap.islands[this.questList[0].GetTargetIslandId()].name);
+                return string.Format(TranslationHandler.Translate("tutorial_complete_quest_land"), this.currentMap.islands[this.questList[0].GetTargetIslandId()].name);
             case GameSession.TUTORIAL_STEP.COMPLETE_QUEST_LANDED:
             case GameSession.TUTORIAL_STEP.COMPLETE_QUEST_WAITING:
                 return "tutorial_complete_quest";
@@ -467,16 +467,16 @@ public class GameSession
         System.Collections.Generic.List<Mail> playerMail = this.playerMail;
         if (isNote)
             playerMail = this.playerNotes;
-        bool flag = false;
+        bool alreadyReceived = false;
         if (unique)
         {
             for (int index = 0; index < playerMail.Count; ++index)
             {
                 if (playerMail[index].key == mail.key)
-                    flag = true;
+                    alreadyReceived = true;
             }
         }
-        if (flag)
+        if (alreadyReceived)
             return;
         playerMail.Add(mail);
         if (isNote)
@@ -492,7 +492,7 @@ public class GameSession
             if (!this.playerMail[index].wasRead)
                 return this.playerMail[index];
         }
-        return (Mail) null;
+        return null;
     }
 
     public void ReadMail(Mail mail)
