@@ -53,10 +53,10 @@ public class MansionTileLoader : SingletonTemplate<MansionTileLoader>
         UnityEngine.Object.DontDestroyOnLoad(gameObject);
         GetComponent<Terminal>().enabled = false;
         Dictionary<int, MansionTileImage> dict = null;
-        MansionTileLoader.PredefinedTile[] array = this.preloadtiles;
-        for (int i = 0; i < array.Length; i++)
+        MansionTileLoader.PredefinedTile[] tiles = this.preloadtiles;
+        for (int i = 0; i < tiles.Length; i++)
         {
-            MansionTileLoader.PredefinedTile predefinedTile = array[i];
+            MansionTileLoader.PredefinedTile predefinedTile = tiles[i];
             switch (predefinedTile.tileStage)
             {
                 case MansionTileStruct.MansionLayer.STRUCTURE_BASICS:
@@ -82,10 +82,10 @@ public class MansionTileLoader : SingletonTemplate<MansionTileLoader>
 
     public void AssignDefaultValues()
     {
-        MansionTileLoader.PredefinedTile[] array = this.preloadtiles;
-        for (int i = 0; i < array.Length; i++)
+        MansionTileLoader.PredefinedTile[] tiles = this.preloadtiles;
+        for (int i = 0; i < tiles.Length; i++)
         {
-            MansionTileLoader.PredefinedTile predefinedTile = array[i];
+            MansionTileLoader.PredefinedTile predefinedTile = tiles[i];
             Debug.Log("Going through preload tile " + predefinedTile.name + " stage ?" + predefinedTile.tileStage);
             Debug.Log("Costs ?" + (predefinedTile.costs == null ? 0 : predefinedTile.costs.Length));
             if (predefinedTile.costs == null || predefinedTile.costs.Length == 0)
@@ -101,10 +101,10 @@ public class MansionTileLoader : SingletonTemplate<MansionTileLoader>
 
     public void ClearBadValues()
     {
-        MansionTileLoader.PredefinedTile[] array = this.preloadtiles;
-        for (int i = 0; i < array.Length; i++)
+        MansionTileLoader.PredefinedTile[] tiles = this.preloadtiles;
+        for (int i = 0; i < tiles.Length; i++)
         {
-            MansionTileLoader.PredefinedTile predefinedTile = array[i];
+            MansionTileLoader.PredefinedTile predefinedTile = tiles[i];
 
             if (predefinedTile.costs != null )
             {
@@ -128,10 +128,10 @@ public class MansionTileLoader : SingletonTemplate<MansionTileLoader>
 
     public void ChangeResourcesToItems()
     {
-        MansionTileLoader.PredefinedTile[] array = this.preloadtiles;
-        for (int i = 0; i < array.Length; i++)
+        MansionTileLoader.PredefinedTile[] tiles = this.preloadtiles;
+        for (int i = 0; i < tiles.Length; i++)
         {
-            MansionTileLoader.PredefinedTile predefinedTile = array[i];
+            MansionTileLoader.PredefinedTile predefinedTile = tiles[i];
             
             if (predefinedTile.costs != null) 
             {
@@ -152,8 +152,8 @@ public class MansionTileLoader : SingletonTemplate<MansionTileLoader>
 
     public void AssignDefaultGroups()
     {
-        int num = this.preloadtiles.Length;
-        for (int i = 0; i < num; i++)
+        int tileCount = this.preloadtiles.Length;
+        for (int i = 0; i < tileCount; i++)
         {
             if (this.preloadtiles[i].groupIdx.Trim() == string.Empty)
             {
@@ -164,8 +164,8 @@ public class MansionTileLoader : SingletonTemplate<MansionTileLoader>
 
     public void ExpandTiles()
     {
-        int num = this.preloadtiles.Length;
-        for (int i = 0; i < num; i++)
+        int tileCount = this.preloadtiles.Length;
+        for (int i = 0; i < tileCount; i++)
         {
             if (this.preloadtiles[i].name.Contains("f_stairs_left_") || this.preloadtiles[i].name.Contains("f_stairs_right_"))
             {
