@@ -49,14 +49,14 @@ public class MansionTileStruct : IslandTileStruct
 		{
 			for (int i = 0; i < layerTiles.Length; i++)
 			{
-				int num = reader.ReadInt32();
-				for (int j = 0; j < num; j++)
+				int tileCount = reader.ReadInt32();
+				for (int j = 0; j < tileCount; j++)
 				{
 					int key = reader.ReadInt32();
-					int num2 = reader.ReadInt32();
-					if (num2 != 0)
+					int tileIndex = reader.ReadInt32();
+					if (tileIndex != 0)
 					{
-						layerTiles[i].Add(key, num2);
+						layerTiles[i].Add(key, tileIndex);
 					}
 				}
 			}
