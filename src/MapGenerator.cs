@@ -379,13 +379,13 @@ public static class MapGenerator
 
         for (int id = 0; id < amount; id++)
         {
-            UnityEngine.Vector2 vector2 = Util.RandomWeightedCoordinateDistributionAmongPoints(validCoords, distanceWeights, centerPoint);
-            var i = (int)vector2.x;
-            var j = (int)vector2.y;
+            UnityEngine.Vector2 coord = Util.RandomWeightedCoordinateDistributionAmongPoints(validCoords, distanceWeights, centerPoint);
+            var i = (int)coord.x;
+            var j = (int)coord.y;
             PredefinedTile pt = new PredefinedTile(i, j, 0, islandType, islandOwnership);
             predefinedTiles.Add(pt);
             result.Add(pt);
-            validCoords.Remove(vector2);
+            validCoords.Remove(coord);
         }
 
         return result;
@@ -666,8 +666,8 @@ public static class MapGenerator
         var preDefinedTiles = GetPreGeneratedTiles(width, height, currentMap, gameSettings);
         Debug.Log("Done");
 
-        float islandDistanceX = width * 198 / width;
-        float islandDistanceY = height * 198 / height;
+        float islandDistanceX = width * TILE_W / width;
+        float islandDistanceY = height * TILE_H / height;
         int xhalf = width / 2;
         int yhalf = height / 2;
         int shipShopCount = 0;
@@ -991,9 +991,9 @@ public static class MapGenerator
         if (gameSettings.GetCondition(Wincondition.ConditionType.STORY_CAMPAIGN_MULTIPLE) != null)
         {
             //If theres the three wise men condition, we add the three wise men islands.
-            float quadX = width * 198 / 3;
-            float quadY = height * 198 / 3;
-            var wisemenIslandTile = new WisemenTileStruct("coldwild_wisemen", 0, currentMap.islands.Count, new ResourceContainer(6), 0, new Vector2(xhalf * 198, yhalf * 198),new Vector2(quadX, quadY));
+            float quadX = width * TILE_W / 3;
+            float quadY = height * TILE_H / 3;
+            var wisemenIslandTile = new WisemenTileStruct("coldwild_wisemen", 0, currentMap.islands.Count, new ResourceContainer(6), 0, new Vector2(xhalf * TILE_W, yhalf * TILE_H),new Vector2(quadX, quadY));
             var wisemenisland = new IslandMapStruct(new Vector2(wisemenIslandTile.centerPosX + (Mathf.Sin(wisemenIslandTile.angle * Mathf.PI / 180) * quadX),
                                                                 wisemenIslandTile.centerPosY + Mathf.Cos(wisemenIslandTile.angle * Mathf.PI / 180) * quadY), currentMap.islands.Count, IslandMapStruct.IslandType.Wisemen, IslandMapStruct.Ownership.ByAiNonPurchasable);
             wisemenisland.name = TranslationHandler.Translate("coldwild_wisemen");
