@@ -176,8 +176,8 @@ public class GameMap : ObserverListener
 
 	public int GetTileIdByMapCoords(Vector2 mapPos)
 	{
-		int mapX = (int)Mathf.Floor(mapPos.x / 198f);
-		int mapY = (int)Mathf.Floor(mapPos.y / 198f);
+		int mapX = (int)Mathf.Floor(mapPos.x / MapGenerator.TILE_W);
+		int mapY = (int)Mathf.Floor(mapPos.y / MapGenerator.TILE_H);
 		return this.tileTypes[mapX][mapY];
 	}
 
@@ -335,8 +335,8 @@ public class GameMap : ObserverListener
                     if (storage != null)
                     {
                         string res = (string)message.data[0];
-                        int num = (int)message.data[1];
-                        storage.inventory.Add(res, num, ResourceLoader.GetMaxStackSize(res));
+                        int amount = (int)message.data[1];
+                        storage.inventory.Add(res, amount, ResourceLoader.GetMaxStackSize(res));
                         storage.inventory.AutoArrange();
                     }
                 }
@@ -443,12 +443,12 @@ public class GameMap : ObserverListener
 
     public int GetMapW()
     {
-        return this.mapTileWidth * 198;
+        return this.mapTileWidth * MapGenerator.TILE_W;
     }
 
     public int GetMapH()
     {
-        return this.mapTileHeight * 198;
+        return this.mapTileHeight * MapGenerator.TILE_H;
     }
 
     public static bool TileIsRedZone(int tileType)
