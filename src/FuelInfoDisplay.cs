@@ -17,9 +17,9 @@ public class FuelInfoDisplay : MonoBehaviour, ObserverListener
         if (message.key == "fuel")
         {
             displayText.text = ((int)Mathf.Round((float)message.data[2])).ToString();
-            float num = (float)message.data[0];
+            float newFillAmount = (float)message.data[0];
             float fillAmount = this.fillImage.fillAmount;
-            if (num > fillAmount)
+            if (newFillAmount > fillAmount)
             {
                 if ((bool)message.data[3])
                 {
