@@ -155,7 +155,7 @@ public class FogOfWar : MonoBehaviour
         if (map == null)
         {
             map = Profile.getInstance().activeSession.currentMap;
-            this.Init(198, 198);
+            this.Init(MapGenerator.TILE_W, MapGenerator.TILE_H);
         }
 
         shadowMaps = new Texture2D[map.mapTileWidth][];
