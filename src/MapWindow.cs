@@ -156,7 +156,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 				RectTransform rect = g.transform as RectTransform;
 				rect.SetParent(tileContainer);
 				g.transform.localScale = Vector3.one;
-				rect.anchoredPosition  = new Vector2(x * 198, y * 198);
+				rect.anchoredPosition  = new Vector2(x * MapGenerator.TILE_W, y * MapGenerator.TILE_H);
 				g.GetComponent<UIMapTile>().Init(x, y);
 
 				if (x == 0 || x == currentMap.mapTileWidth - 1) {
@@ -165,7 +165,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 						RectTransform rect2 = g.transform as RectTransform;
 						rect2.SetParent(tileContainer);
 						g.transform.localScale = new Vector3((x == 0 ? 1 : -1), 1);
-						rect2.anchoredPosition = new Vector2(x == 0 ? -BORDER_DIST : currentMap.GetMapW() + BORDER_DIST, y * 198);
+						rect2.anchoredPosition = new Vector2(x == 0 ? -BORDER_DIST : currentMap.GetMapW() + BORDER_DIST, y * MapGenerator.TILE_H);
 					}
 				}
 
@@ -175,7 +175,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 						RectTransform rect3 = g.transform as RectTransform;
 						rect3.SetParent(tileContainer);
 						g.transform.localScale = new Vector3(1, (y == 0 ? 1 : -1));
-						rect3.anchoredPosition = new Vector2(x * 198, y == 0 ? -BORDER_DIST : currentMap.GetMapH() + BORDER_DIST);
+						rect3.anchoredPosition = new Vector2(x * MapGenerator.TILE_W, y == 0 ? -BORDER_DIST : currentMap.GetMapH() + BORDER_DIST);
 					}
 				}
 			}
@@ -383,7 +383,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 			}
 
             if(profile.activeSession.currentMap.islands[i].islandType == IslandMapStruct.IslandType.Bank
-               && ((profile.activeSession.currentMap.islands[i].tiles[0] as BankTileStruct).investment < -0.00001f)){ //has not yet got the cash (account for floating point errors)
+               && ((profile.activeSession.currentMap.islands[i].tiles[0] as BankTileStruct).investment < BankTileStruct.BANKRUPCY_BEGINNING_VALUE)){ //has not yet got the cash (account for floating point errors)
                 //player currently targeting this bank
                 GameObject targetEffect =
                     ColdwildPoolManager.Create(bankTargetPrefab);
@@ -445,7 +445,7 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 			SetMapMode(MapMode.Navigation);
 
             if (Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("coldwild_bank").Count > 0 
-                && ( (Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("coldwild_bank")[0].tiles[0] as BankTileStruct).investment < -0.00001f)) { //if bank exists, and it hasnt been paid back yet (account for floating point errors)            
+                && ( (Profile.getInstance().activeSession.currentMap.getIslandsWithBuilding("coldwild_bank")[0].tiles[0] as BankTileStruct).investment < BankTileStruct.BANKRUPCY_BEGINNING_VALUE)) { //if bank exists, and it hasnt been paid back yet (account for floating point errors)            
                 GameObject newObjectiveIndicator =
                     ColdwildPoolManager.Create(objectivePointerPrefab);
                 newObjectiveIndicator.transform.SetParent(
