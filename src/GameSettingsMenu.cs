@@ -20,7 +20,7 @@ public class GameSettingsMenu : UnityEngine.MonoBehaviour
         string template,
         bool isOn)
     {
-        targetText.text = string.Format(TranslationHandler.Translate(template), (object) (!isOn ? TranslationHandler.Translate("settings_off") : TranslationHandler.Translate("settings_on")));
+        targetText.text = string.Format(TranslationHandler.Translate(template), !isOn ? TranslationHandler.Translate("settings_off") : TranslationHandler.Translate("settings_on"));
     }
 
     public static void SetOnOffOption(int val, ref bool target) => target = val == 1;
@@ -38,19 +38,19 @@ public class GameSettingsMenu : UnityEngine.MonoBehaviour
     public void Open()
     {
         this.menu.interactable = false;
-        MenuManager.OpenWithOverlay(this.gameObject, this.menu.gameObject, (MenuManager.Menu) this.menu, new UnityEngine.Vector2(0.0f, -2048f), () => this.menu.interactable = true);
+        MenuManager.OpenWithOverlay(this.gameObject, this.menu.gameObject, this.menu, new UnityEngine.Vector2(0.0f, -2048f), () => this.menu.interactable = true);
         this.RefreshGameSettings();
     }
 
     public void Close()
     {
         this.menu.interactable = false;
-        MenuManager.CloseWithOverlay(this.gameObject, this.menu.gameObject, (MenuManager.Menu) this.menu, new UnityEngine.Vector2(0.0f, -2048f), (MenuManager.OnActionCallback) (() => { }), 0.33f, true, true);
+        MenuManager.CloseWithOverlay(this.gameObject, this.menu.gameObject, this.menu, new UnityEngine.Vector2(0.0f, -2048f), () => { }, 0.33f, true, true);
     }
 
-    private void RefreshSensitivityText() => this.mouseWheelText.text = string.Format(TranslationHandler.Translate("mousewheel_sensitivity"), (object) this.profile.settings.mouseScrollwheelSensitivity);
+    private void RefreshSensitivityText() => this.mouseWheelText.text = string.Format(TranslationHandler.Translate("mousewheel_sensitivity"), this.profile.settings.mouseScrollwheelSensitivity);
 
-    private void RefreshIslandScrollText() => this.islandSensitivityText.text = string.Format(TranslationHandler.Translate("island_scroll_sensitivity"), (object) this.profile.settings.islandScrollSensitivity);
+    private void RefreshIslandScrollText() => this.islandSensitivityText.text = string.Format(TranslationHandler.Translate("island_scroll_sensitivity"), this.profile.settings.islandScrollSensitivity);
 
     private void RefreshGameSettings()
     {
@@ -63,9 +63,9 @@ public class GameSettingsMenu : UnityEngine.MonoBehaviour
         GameSettingsMenu.SetOnOffText(this.weeklySummaryText, "weekly_summary_display", settings.showWeeklySummary);
         GameSettingsMenu.SetCheckbox(this.fixedIslandScrollToggle, settings.fixedIslandScrollSpeed);
         GameSettingsMenu.SetOnOffText(this.fixedIslandScrollText, "fixed_island_scroll", settings.fixedIslandScrollSpeed);
-        this.mousewheelSensitivitySlider.value = (float) settings.mouseScrollwheelSensitivity;
+        this.mousewheelSensitivitySlider.value = settings.mouseScrollwheelSensitivity;
         this.RefreshSensitivityText();
-        this.islandViewSensitivitySlider.value = (float) settings.islandScrollSensitivity;
+        this.islandViewSensitivitySlider.value = settings.islandScrollSensitivity;
         this.RefreshIslandScrollText();
     }
 
