@@ -206,15 +206,15 @@ public class GameSession
     public int getCaravanMaintenance()
     {
         int shipMaintenance = 0;
-        for (int index1 = 0; index1 < this.currentMap.islands.Count; ++index1)
+        for (int islandIndex = 0; islandIndex < this.currentMap.islands.Count; ++islandIndex)
         {
-            if (this.currentMap.islands[index1].ownership == IslandMapStruct.Ownership.ByPlayer)
+            if (this.currentMap.islands[islandIndex].ownership == IslandMapStruct.Ownership.ByPlayer)
             {
-                for (int index2 = 0; index2 < this.currentMap.islands[index1].tiles.Count; ++index2)
+                for (int tileIndex = 0; tileIndex < this.currentMap.islands[islandIndex].tiles.Count; ++tileIndex)
                 {
-                    if (this.currentMap.islands[index1].tiles[index2].buildingType == "coldwild_caravan_office")
+                    if (this.currentMap.islands[islandIndex].tiles[tileIndex].buildingType == "coldwild_caravan_office")
                     {
-                        foreach (ShipData availableShip in (this.currentMap.islands[index1].tiles[index2] as ShippingOfficeTileStruct).availableShipList)
+                        foreach (ShipData availableShip in (this.currentMap.islands[islandIndex].tiles[tileIndex] as ShippingOfficeTileStruct).availableShipList)
                             shipMaintenance += availableShip.maintenanceCost + availableShip.optimalCrew * 2;
                     }
                 }
@@ -226,13 +226,13 @@ public class GameSession
     public int getBaseMaintenance()
     {
         int maintenance = 0;
-        for (int index1 = 0; index1 < this.currentMap.islands.Count; ++index1)
+        for (int islandIndex = 0; islandIndex < this.currentMap.islands.Count; ++islandIndex)
         {
-            if (this.currentMap.islands[index1].ownership == IslandMapStruct.Ownership.ByPlayer)
+            if (this.currentMap.islands[islandIndex].ownership == IslandMapStruct.Ownership.ByPlayer)
             {
                 maintenance += 2;
-                for (int index2 = 0; index2 < this.currentMap.islands[index1].tiles.Count; ++index2)
-                    maintenance += this.currentMap.islands[index1].tiles[index2].peopleAssigned * 3;
+                for (int tileIndex = 0; tileIndex < this.currentMap.islands[islandIndex].tiles.Count; ++tileIndex)
+                    maintenance += this.currentMap.islands[islandIndex].tiles[tileIndex].peopleAssigned * 3;
             }
         }
         return maintenance * this.sessionSettings.maintenanceCostMultiplier;
