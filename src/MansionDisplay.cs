@@ -842,8 +842,8 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 
 	public void HandleBuildMode(Vector2 mousePos)
 	{
-		int temp1 = xGamepad;
-		int temp2 = yGamepad;
+		int tileX = xGamepad;
+		int tileY = yGamepad;
 
 		ControllerEngine.CONTROL_TYPE first = ControllerEngine.instance.activeControllerType[0];
 
@@ -851,28 +851,28 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 		{
 			if (first == ControllerEngine.CONTROL_TYPE.MOUSE_AND_KEYBOARD)
 			{
-				temp1 = getTileX(mousePos.x, Mathf.RoundToInt(spriteCursor.sprite.rect.width));
-				temp2 = getTileY(mousePos.y, Mathf.RoundToInt(spriteCursor.sprite.rect.height));
+				tileX = getTileX(mousePos.x, Mathf.RoundToInt(spriteCursor.sprite.rect.width));
+				tileY = getTileY(mousePos.y, Mathf.RoundToInt(spriteCursor.sprite.rect.height));
 
 			}
 			else
 			{
-				temp1 -= temp1%(Mathf.RoundToInt(spriteCursor.sprite.rect.width)/2);
-				temp2 -= temp2%(Mathf.RoundToInt(spriteCursor.sprite.rect.height)/2);
+				tileX -= tileX%(Mathf.RoundToInt(spriteCursor.sprite.rect.width)/2);
+				tileY -= tileY%(Mathf.RoundToInt(spriteCursor.sprite.rect.height)/2);
 			}
 		}
 		else
 		{
 			if (first == ControllerEngine.CONTROL_TYPE.MOUSE_AND_KEYBOARD)
 			{
-				temp1 = getTileX(mousePos.x,  2);
-				temp2 = getTileY(mousePos.y, 2);
+				tileX = getTileX(mousePos.x,  2);
+				tileY = getTileY(mousePos.y, 2);
 
 			}
 			else
 			{
-				temp1 = xGamepad;
-				temp2 = yGamepad;
+				tileX = xGamepad;
+				tileY = yGamepad;
 
 			}
 
@@ -883,13 +883,13 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 		if (first == ControllerEngine.CONTROL_TYPE.GAMEPAD || tileSelected(mousePos))
 		{
 			spriteCursor.gameObject.SetActive(true);
-			spriteCursor.transform.position = getTilePos(temp1, temp2, Mathf.RoundToInt(spriteCursor.sprite.rect.width), Mathf.RoundToInt(spriteCursor.sprite.rect.height));
+			spriteCursor.transform.position = getTilePos(tileX, tileY, Mathf.RoundToInt(spriteCursor.sprite.rect.width), Mathf.RoundToInt(spriteCursor.sprite.rect.height));
 
 			if (!btnDown)
 			{
 				int width = Mathf.RoundToInt(spriteCursor.sprite.rect.width)/2;
 				int height = Mathf.RoundToInt(spriteCursor.sprite.rect.height)/2;
-				if (canPlaceArea(temp1, temp2, temp1 + width-1, temp2 + height-1) && canPlaceTile(temp1, temp2, width, height, activeEditingLayer.tileFill))
+				if (canPlaceArea(tileX, tileY, tileX + width-1, tileY + height-1) && canPlaceTile(tileX, tileY, width, height, activeEditingLayer.tileFill))
 				{
 					spriteCursor.color = placementColor;
 				}
@@ -921,10 +921,10 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 			{
 				if (tileSelected(mousePos))
 				{
-					if (temp1 != xCurrent || temp2 != yCurrent)
+					if (tileX != xCurrent || tileY != yCurrent)
 					{
-						xCurrent = temp1;
-						yCurrent = temp2;
+						xCurrent = tileX;
+						yCurrent = tileY;
 						PopulateSelectedTiles(xStart, yStart, xCurrent, yCurrent);
 					}
 				}
@@ -940,8 +940,8 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 		{
 			if (Input.GetMouseButtonDown(0) || inputHandler.GetButtonDown(PlayerInputAxes.GetConfirmButtonName(0)))
 			{
-				xStart = temp1;
-				yStart = temp2;
+				xStart = tileX;
+				yStart = tileY;
 				xCurrent = xStart;
 				yCurrent = yStart;
 
@@ -958,10 +958,10 @@ public class MansionDisplay : MonoBehaviour, ObserverEngine.ObserverListener
 			else if ((inputHandler.GetButton(PlayerInputAxes.GetConfirmButtonName(0)) || Input.GetMouseButton(0)) && btnDown)
 			{
 
-				if (temp1 != xCurrent || temp2 != yCurrent)
+				if (tileX != xCurrent || tileY != yCurrent)
 				{
-					xCurrent = temp1;
-					yCurrent = temp2;
+					xCurrent = tileX;
+					yCurrent = tileY;
 					if (PopulateSelectedTiles(xStart, yStart, xCurrent, yCurrent))
 					{
 						spriteCursor.color = placementColor;
