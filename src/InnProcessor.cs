@@ -21,18 +21,18 @@ public class InnProcessor : BuildingProcessor, BuildingProcessor.BuildingInterac
     {
         BuildingOptionList bos = new BuildingOptionList(TranslationHandler.Translate("coldwild_inn"), tile);
 
-        if (innTile.breadStored < 20)
+        if (innTile.breadStored < InnTileStruct.MAX_BREAD)
         {
             //Offer to add bread.
             int amnt = Profile.getInstance().activeSession.getPlayerShip().mainShipContainer.CountAmount("res_bread");
             if (amnt > 0)
             {
-                int amnt2 = InnTileStruct.MAX_BREAD - innTile.breadStored;
-                if (amnt < amnt2)
+                int provideAmount = InnTileStruct.MAX_BREAD - innTile.breadStored;
+                if (amnt < provideAmount)
                 {
-                    amnt2 = amnt;
+                    provideAmount = amnt;
                 }
-                bos.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.STORE, string.Format(TranslationHandler.Translate("provide_bread"), amnt2), ProvideBread, ExplainBread));
+                bos.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.STORE, string.Format(TranslationHandler.Translate("provide_bread"), provideAmount), ProvideBread, ExplainBread));
             }
             else
             {
@@ -40,18 +40,18 @@ public class InnProcessor : BuildingProcessor, BuildingProcessor.BuildingInterac
             }
         }
 
-        if (innTile.juiceStored < 20)
+        if (innTile.juiceStored < InnTileStruct.MAX_JUICE)
         {
             //Offer to add juice.
             int amnt = Profile.getInstance().activeSession.getPlayerShip().mainShipContainer.CountAmount("res_apple_juice");
             if (amnt > 0)
             {
-                int amnt2 = InnTileStruct.MAX_JUICE - innTile.juiceStored;
-                if (amnt < amnt2)
+                int provideAmount = InnTileStruct.MAX_JUICE - innTile.juiceStored;
+                if (amnt < provideAmount)
                 {
-                    amnt2 = amnt;
+                    provideAmount = amnt;
                 }
-                bos.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.LIQUIDS, string.Format(TranslationHandler.Translate("provide_juice"), amnt2), ProvideJuice, ExplainJuice));
+                bos.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.LIQUIDS, string.Format(TranslationHandler.Translate("provide_juice"), provideAmount), ProvideJuice, ExplainJuice));
             }
             else
             {
