@@ -55,7 +55,7 @@ public class GameSession
         this.economy = new Economy();
         this.economy.PopulateDemand(ResourceLoader.activeLoader);
         this.priceDiscovery = new PriceDiscovery();
-        this.timer = new InGameTimer(5, 10f);
+        this.timer = new InGameTimer(InGameTimer.DAYS_IN_A_WEEK, InGameTimer.SECONDS_IN_A_DAY);
         this.preferences = new SessionPreferences();
         this.ships = new System.Collections.Generic.List<ShipData>();
         this.captain = new Captain();
@@ -85,18 +85,18 @@ public class GameSession
 
     public bool CanAddQuest()
     {
-        for (int index = 0; index < this.questList.Count && index < 4; ++index)
+        for (int index = 0; index < this.questList.Count && index < MAX_QUEST_AMOUNT; ++index)
         {
             if (this.questList[index] == null)
                 return true;
         }
-        return this.questList.Count < 4;
+        return this.questList.Count < MAX_QUEST_AMOUNT;
     }
 
     public bool AddQuest(QuestGenerator.Quest quest)
     {
         bool added = false;
-        for (int index = 0; index < this.questList.Count && index < 4; ++index)
+        for (int index = 0; index < this.questList.Count && index < MAX_QUEST_AMOUNT; ++index)
         {
             if (this.questList[index] == null)
             {
@@ -105,7 +105,7 @@ public class GameSession
                 break;
             }
         }
-        if (!added && this.questList.Count < 4)
+        if (!added && this.questList.Count < MAX_QUEST_AMOUNT)
         {
             this.questList.Add(quest);
             added = true;
