@@ -45,7 +45,7 @@ public class GiantHandProcessor : BuildingProcessor, BuildingProcessor.BuildingI
 
     public void StartGiveout() {
         BuildingInteractionMenu.activeMenu.CloseMenu(delegate {
-            (this.tile as GiantHandsTileStruct).daysLeft = 5;
+            (this.tile as GiantHandsTileStruct).daysLeft = GiantHandsTileStruct.RELOAD_TIME;
             LocalMapScene.instance.LoadBatteries();
         });
     }
