@@ -35,16 +35,16 @@ public class QuestList : MonoBehaviour
 
 	public void ScrollGamepad(float scrollDir)
 	{
-		float num = this.activeRect.normalizedPosition.y - 0.5f * Time.deltaTime * scrollDir;
-		if (num < 0f)
+		float scrollPosition = this.activeRect.normalizedPosition.y - 0.5f * Time.deltaTime * scrollDir;
+		if (scrollPosition < 0f)
 		{
-			num = 0f;
+			scrollPosition = 0f;
 		}
-		else if (num > 1f)
+		else if (scrollPosition > 1f)
 		{
-			num = 1f;
+			scrollPosition = 1f;
 		}
-		this.activeRect.normalizedPosition = new Vector2(0f, num);
+		this.activeRect.normalizedPosition = new Vector2(0f, scrollPosition);
 	}
 
 	public void MoveGameModeUp()
@@ -143,8 +143,8 @@ public class QuestList : MonoBehaviour
 	private void RefreshLetters(int forceYIndex = -1, int forceXIndex = -1)
 	{
 		List<Mail> playerMail = Profile.getInstance().activeSession.playerMail;
-		List<Mail> list = new List<Mail>();
-		int num = 0;
+		List<Mail> readLetters = new List<Mail>();
+		int buttonIndex = 0;
 		for (int i = 0; i < playerMail.Count + 1; i++)
 		{
 			GameObject gameObject = null;
@@ -156,7 +156,7 @@ public class QuestList : MonoBehaviour
 					gameObject.GetComponent<MultirowMenuButton>().buttonHovered = new MultirowMenuButton.ButtonPressed(this.OnHoverLetter);
 					gameObject.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.OnClickLetter);
 					gameObject.GetComponent<MultirowMenuButton>().buttonSelected = new MultirowMenuButton.ButtonPressed(this.OnHoverLetter);
-					list.Add(playerMail[i]);
+					readLetters.Add(playerMail[i]);
 					gameObject.GetComponentInChildren<TextMeshProUGUI>().text = TranslationHandler.Translate(Mail.LETTER_VARIANTS[playerMail[i].key].from_name);
 				}
 			}
@@ -170,9 +170,9 @@ public class QuestList : MonoBehaviour
 			{
 				gameObject.transform.SetParent(this.questListContainer);
 				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)(50 + num % 4 * 64), (float)(-40 - 64 * (num / 4)));
-				this.menu.Add(gameObject.GetComponent<Button>(), num / 4);
-				num++;
+				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)(50 + buttonIndex % 4 * 64), (float)(-40 - 64 * (buttonIndex / 4)));
+				this.menu.Add(gameObject.GetComponent<Button>(), buttonIndex / 4);
+				buttonIndex++;
 			}
 		}
 		if (forceYIndex != -1 && forceXIndex != -1)
@@ -180,34 +180,34 @@ public class QuestList : MonoBehaviour
 			this.menu.SetY(forceYIndex);
 			this.menu.SetX(forceXIndex);
 			this.plainInfo.gameObject.SetActive(true);
-			this.plainInfoText.text = TranslationHandler.Translate(Mail.LETTER_VARIANTS[list[forceYIndex * 4 + forceXIndex].key].text_key);
-			this.plainInfoHeader.text = TranslationHandler.Translate(Mail.LETTER_VARIANTS[list[forceYIndex * 4 + forceXIndex].key].from_name);
+			this.plainInfoText.text = TranslationHandler.Translate(Mail.LETTER_VARIANTS[readLetters[forceYIndex * 4 + forceXIndex].key].text_key);
+			this.plainInfoHeader.text = TranslationHandler.Translate(Mail.LETTER_VARIANTS[readLetters[forceYIndex * 4 + forceXIndex].key].from_name);
 			this.activeRect.normalizedPosition = new Vector2(0f, 1f);
 		}
 	}
 
 	public static List<ResourceLoader.Resource> getTradeableItems()
 	{
-		List<ResourceLoader.Resource> list = new List<ResourceLoader.Resource>();
+		List<ResourceLoader.Resource> tradeableItems = new List<ResourceLoader.Resource>();
 		for (int i = 0; i < ResourceLoader.activeLoader.defaultResources.Length; i++)
 		{
 			string resourceName = ResourceLoader.activeLoader.defaultResources[i].resourceName;
 			if (resourceName != "res_coal" && resourceName != "res_scrap" && resourceName != "res_paper")
 			{
-				list.Add(ResourceLoader.activeLoader.defaultResources[i]);
+				tradeableItems.Add(ResourceLoader.activeLoader.defaultResources[i]);
 			}
 		}
-		return list;
+		return tradeableItems;
 	}
 
 	private void RefreshNotes(int forceYIndex = -1, int forceXIndex = -1)
 	{
 		_ = Profile.getInstance().activeSession.playerNotes;
 		List<ResourceLoader.Resource> tradeableItems = QuestList.getTradeableItems();
-		int num = 0;
+		int buttonIndex = 0;
 		for (int i = 0; i < tradeableItems.Count + 1; i++)
 		{
-			bool flag = false;
+			bool isCloseButton = false;
 			GameObject gameObject;
 			if (i < tradeableItems.Count)
 			{
@@ -218,12 +218,12 @@ public class QuestList : MonoBehaviour
 				gameObject.GetComponent<MultirowMenuButton>().buttonSelected = new MultirowMenuButton.ButtonPressed(this.OnHoverLetter);
 				gameObject.GetComponentInChildren<TextMeshProUGUI>().text = string.Empty;
 				gameObject.GetComponentsInChildren<Image>()[1].enabled = false;
-				int num2 = (i + i / 2) % this.potentialNoteSprites.Length;
+				int noteSpriteIndex = (i + i / 2) % this.potentialNoteSprites.Length;
 				gameObject.GetComponent<Image>().rectTransform.sizeDelta = new Vector2(gameObject.GetComponent<Image>().sprite.rect.width * 2f, gameObject.GetComponent<Image>().sprite.rect.height * 2f);
 			}
 			else
 			{
-				flag = true;
+				isCloseButton = true;
 				gameObject = ColdwildPoolManager.Create(this.closeItemButtonPrefab, Vector3.zero, Quaternion.identity);
 				gameObject.GetComponent<MultirowMenuButton>().buttonHovered = null;
 				gameObject.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.CloseMenu);
@@ -232,9 +232,9 @@ public class QuestList : MonoBehaviour
 			{
 				gameObject.transform.SetParent(this.questListContainer);
 				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)(50 + num % 4 * 70), (float)(-40 - 64 * (num / 4) - (flag ? 4 : 0)));
-				this.menu.Add(gameObject.GetComponent<Button>(), num / 4);
-				num++;
+				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)(50 + buttonIndex % 4 * 70), (float)(-40 - 64 * (buttonIndex / 4) - (isCloseButton ? 4 : 0)));
+				this.menu.Add(gameObject.GetComponent<Button>(), buttonIndex / 4);
+				buttonIndex++;
 			}
 		}
 		if (forceYIndex != -1 && forceXIndex != -1)
@@ -289,13 +289,13 @@ public class QuestList : MonoBehaviour
 				this.menu.Add(gameObject.GetComponent<Button>(), i);
 			}
 		}
-		GameObject gameObject2 = ColdwildPoolManager.Create(this.closeItemButtonPrefab, Vector3.zero, Quaternion.identity);
-		gameObject2.GetComponent<MultirowMenuButton>().buttonHovered = null;
-		gameObject2.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.CloseMenu);
-		gameObject2.transform.SetParent(this.questListContainer);
-		gameObject2.transform.localScale = Vector3.one;
-		gameObject2.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(242f, (float)(-40 - 92 * (QuestList.SPECIAL_ITEM_FLAGS.Length - 1)));
-		this.menu.Add(gameObject2.GetComponent<Button>(), QuestList.SPECIAL_ITEM_FLAGS.Length - 1);
+		GameObject closeButton = ColdwildPoolManager.Create(this.closeItemButtonPrefab, Vector3.zero, Quaternion.identity);
+		closeButton.GetComponent<MultirowMenuButton>().buttonHovered = null;
+		closeButton.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.CloseMenu);
+		closeButton.transform.SetParent(this.questListContainer);
+		closeButton.transform.localScale = Vector3.one;
+		closeButton.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(242f, (float)(-40 - 92 * (QuestList.SPECIAL_ITEM_FLAGS.Length - 1)));
+		this.menu.Add(closeButton.GetComponent<Button>(), QuestList.SPECIAL_ITEM_FLAGS.Length - 1);
 		this.materialApplied = true;
 		if (forceYIndex != -1 && forceXIndex != -1)
 		{
@@ -308,15 +308,15 @@ public class QuestList : MonoBehaviour
 				this.plainInfoText.text = TranslationHandler.Translate(QuestList.SPECIAL_ITEM_FLAGS[forceYIndex][forceXIndex] + "_desc");
 				if (QuestList.SPECIAL_ITEM_FLAGS[forceYIndex][forceXIndex] == "SA")
 				{
-					bool flag = true;
+					bool hidden = true;
 					if (Profile.getInstance().activeSession.hasFlag("AD"))
 					{
 						TextMeshProUGUI textMeshProUGUI = this.plainInfoText;
 						textMeshProUGUI.text = textMeshProUGUI.text + " " + TranslationHandler.Translate("scroll_a_extra");
-						flag = false;
+						hidden = false;
 					}
 					this.soundSheet.gameObject.SetActive(true);
-					this.soundSheet.Init(this.colorCodes, LocalMapScene.GetNoteSequence(LocalMapScene.NOTE_SEQUENCE_TYPE.HANDS), flag, UILookup.instance.sheetSpriteGiants, this.soundSheet.DEFAULT_NOTE_POSITIONS, 0f, 8, TranslationHandler.Translate("scroll_a_header"), new Vector2(185f, -380f), false);
+					this.soundSheet.Init(this.colorCodes, LocalMapScene.GetNoteSequence(LocalMapScene.NOTE_SEQUENCE_TYPE.HANDS), hidden, UILookup.instance.sheetSpriteGiants, this.soundSheet.DEFAULT_NOTE_POSITIONS, 0f, 8, TranslationHandler.Translate("scroll_a_header"), new Vector2(185f, -380f), false);
 				}
 				else if (QuestList.SPECIAL_ITEM_FLAGS[forceYIndex][forceXIndex] == "SB")
 				{
@@ -347,13 +347,13 @@ public class QuestList : MonoBehaviour
 				}
 				if (QuestList.SPECIAL_ITEM_FLAGS[forceYIndex][forceXIndex] == "SC")
 				{
-					bool manualInput2 = true;
+					bool hidden = true;
 					if (Profile.getInstance().activeSession.hasFlag("CD"))
 					{
-						manualInput2 = false;
+						hidden = false;
 					}
 					this.soundSheet.gameObject.SetActive(true);
-					this.soundSheet.Init(this.colorCodes, LocalMapScene.GetNoteSequence(LocalMapScene.NOTE_SEQUENCE_TYPE.BOTANICAL), manualInput2, UILookup.instance.sheetBotanical, new Vector2(110f, -160f), 0f, 8, TranslationHandler.Translate("scroll_c_header"), new Vector2(185f, -380f), false);
+					this.soundSheet.Init(this.colorCodes, LocalMapScene.GetNoteSequence(LocalMapScene.NOTE_SEQUENCE_TYPE.BOTANICAL), hidden, UILookup.instance.sheetBotanical, new Vector2(110f, -160f), 0f, 8, TranslationHandler.Translate("scroll_c_header"), new Vector2(185f, -380f), false);
 					return;
 				}
 			}
@@ -369,20 +369,20 @@ public class QuestList : MonoBehaviour
 	{
 		List<Wincondition> winconditionList = Profile.getInstance().activeSession.GetWinconditionList();
 		Debug.Log("win condition amount? " + winconditionList.Count);
-		List<int> list = new List<int>();
-		int num = 0;
+		List<int> revealedIndices = new List<int>();
+		int row = 0;
 		for (int i = 0; i < winconditionList.Count + 1; i++)
 		{
 			if ((i < winconditionList.Count && winconditionList[i].revealed) || i == winconditionList.Count)
 			{
 				if (i < winconditionList.Count)
 				{
-					list.Add(i);
+					revealedIndices.Add(i);
 				}
 				GameObject gameObject = ColdwildPoolManager.Create(this.questButtonPrefab, Vector3.zero, Quaternion.identity);
 				gameObject.transform.SetParent(this.questListContainer);
 				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, (float)(-100 - 50 * num));
+				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, (float)(-100 - 50 * row));
 				if (i < winconditionList.Count)
 				{
 					if (winconditionList[i].triggered)
@@ -409,18 +409,18 @@ public class QuestList : MonoBehaviour
 					gameObject.GetComponent<MultirowMenuButton>().buttonHovered = null;
 					gameObject.GetComponent<MultirowMenuButton>().buttonSelected = null;
 				}
-				this.menu.Add(gameObject.GetComponent<Button>(), num);
-				num++;
+				this.menu.Add(gameObject.GetComponent<Button>(), row);
+				row++;
 			}
 		}
 		if (forceYIndex != -1)
 		{
 			this.menu.SetY(forceYIndex);
 		}
-		if (this.menu.GetYIndex() < list.Count)
+		if (this.menu.GetYIndex() < revealedIndices.Count)
 		{
 			this.goalInfo.gameObject.SetActive(true);
-			this.goalDesc.text = winconditionList[list[this.menu.GetYIndex()]].getProgress(Profile.getInstance().activeSession);
+			this.goalDesc.text = winconditionList[revealedIndices[this.menu.GetYIndex()]].getProgress(Profile.getInstance().activeSession);
 		}
 	}
 
@@ -541,22 +541,22 @@ public class QuestList : MonoBehaviour
 	public void OnClickGoal(int x, int y)
 	{
 		List<Wincondition> winconditionList = Profile.getInstance().activeSession.GetWinconditionList();
-		List<int> list = new List<int>();
+		List<int> revealedIndices = new List<int>();
 		for (int i = 0; i < winconditionList.Count; i++)
 		{
 			if (winconditionList[i].revealed)
 			{
-				list.Add(i);
+				revealedIndices.Add(i);
 			}
 		}
-		if (y >= list.Count)
+		if (y >= revealedIndices.Count)
 		{
 			this.Close();
 			return;
 		}
 		if (Profile.getInstance().activeSession.currentMap.gamemodeSettings.wincondition != null && Profile.getInstance().activeSession.currentMap.gamemodeSettings.wincondition is MultipleConditions)
 		{
-			(Profile.getInstance().activeSession.currentMap.gamemodeSettings.wincondition as MultipleConditions).currentlySelectedConditionIndex = list[y];
+			(Profile.getInstance().activeSession.currentMap.gamemodeSettings.wincondition as MultipleConditions).currentlySelectedConditionIndex = revealedIndices[y];
 			SingletonTemplate<ObserverEngine>.instance.SendGameMessage("objectives", new ObserverEngine.ObserverMessage("objrefresh"));
 			return;
 		}
