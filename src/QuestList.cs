@@ -35,7 +35,7 @@ public class QuestList : MonoBehaviour
 
 	public void ScrollGamepad(float scrollDir)
 	{
-		float scrollPosition = this.activeRect.normalizedPosition.y - 0.5f * Time.deltaTime * scrollDir;
+		float scrollPosition = this.activeRect.normalizedPosition.y - QuestList.SCROLL_SPEED * Time.deltaTime * scrollDir;
 		if (scrollPosition < 0f)
 		{
 			scrollPosition = 0f;
@@ -311,8 +311,7 @@ public class QuestList : MonoBehaviour
 					bool hidden = true;
 					if (Profile.getInstance().activeSession.hasFlag("AD"))
 					{
-						TextMeshProUGUI textMeshProUGUI = this.plainInfoText;
-						textMeshProUGUI.text = textMeshProUGUI.text + " " + TranslationHandler.Translate("scroll_a_extra");
+						this.plainInfoText.text += " " + TranslationHandler.Translate("scroll_a_extra");
 						hidden = false;
 					}
 					this.soundSheet.gameObject.SetActive(true);
@@ -325,14 +324,12 @@ public class QuestList : MonoBehaviour
 					if (Profile.getInstance().activeSession.hasFlag("BD"))
 					{
 						skip = false;
-						TextMeshProUGUI textMeshProUGUI2 = this.plainInfoText;
-						textMeshProUGUI2.text = textMeshProUGUI2.text + " " + TranslationHandler.Translate("scroll_b_extra");
+						this.plainInfoText.text += " " + TranslationHandler.Translate("scroll_b_extra");
 						Profile profile = Profile.getInstance();
 						if (profile.activeSession.hasFlag("G1") && profile.activeSession.hasFlag("G2") && profile.activeSession.hasFlag("G3"))
 						{
 							manualInput = false;
-							TextMeshProUGUI textMeshProUGUI3 = this.plainInfoText;
-							textMeshProUGUI3.text = textMeshProUGUI3.text + " " + TranslationHandler.Translate("scroll_b_extra_2");
+							this.plainInfoText.text += " " + TranslationHandler.Translate("scroll_b_extra_2");
 						}
 					}
 					this.soundSheet.gameObject.SetActive(true);
