@@ -170,7 +170,7 @@ public class QuestList : MonoBehaviour
 			{
 				gameObject.transform.SetParent(this.questListContainer);
 				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)(50 + buttonIndex % 4 * 64), (float)(-40 - 64 * (buttonIndex / 4)));
+				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(50 + buttonIndex % 4 * 64, -40 - 64 * (buttonIndex / 4));
 				this.menu.Add(gameObject.GetComponent<Button>(), buttonIndex / 4);
 				buttonIndex++;
 			}
@@ -232,7 +232,7 @@ public class QuestList : MonoBehaviour
 			{
 				gameObject.transform.SetParent(this.questListContainer);
 				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)(50 + buttonIndex % 4 * 70), (float)(-40 - 64 * (buttonIndex / 4) - (isCloseButton ? 4 : 0)));
+				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(50 + buttonIndex % 4 * 70, -40 - 64 * (buttonIndex / 4) - (isCloseButton ? 4 : 0));
 				this.menu.Add(gameObject.GetComponent<Button>(), buttonIndex / 4);
 				buttonIndex++;
 			}
@@ -285,7 +285,7 @@ public class QuestList : MonoBehaviour
 				}
 				gameObject.transform.SetParent(this.questListContainer);
 				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2((float)(50 + j * 96), (float)(-40 - 92 * i));
+				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(50 + j * 96, -40 - 92 * i);
 				this.menu.Add(gameObject.GetComponent<Button>(), i);
 			}
 		}
@@ -294,7 +294,7 @@ public class QuestList : MonoBehaviour
 		closeButton.GetComponent<MultirowMenuButton>().buttonPressed = new MultirowMenuButton.ButtonPressed(this.CloseMenu);
 		closeButton.transform.SetParent(this.questListContainer);
 		closeButton.transform.localScale = Vector3.one;
-		closeButton.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(242f, (float)(-40 - 92 * (QuestList.SPECIAL_ITEM_FLAGS.Length - 1)));
+		closeButton.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(242f, -40 - 92 * (QuestList.SPECIAL_ITEM_FLAGS.Length - 1));
 		this.menu.Add(closeButton.GetComponent<Button>(), QuestList.SPECIAL_ITEM_FLAGS.Length - 1);
 		this.materialApplied = true;
 		if (forceYIndex != -1 && forceXIndex != -1)
@@ -379,7 +379,7 @@ public class QuestList : MonoBehaviour
 				GameObject gameObject = ColdwildPoolManager.Create(this.questButtonPrefab, Vector3.zero, Quaternion.identity);
 				gameObject.transform.SetParent(this.questListContainer);
 				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, (float)(-100 - 50 * row));
+				gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -100 - 50 * row);
 				if (i < winconditionList.Count)
 				{
 					if (winconditionList[i].triggered)
@@ -460,7 +460,7 @@ public class QuestList : MonoBehaviour
 			GameObject gameObject = ColdwildPoolManager.Create(this.questButtonPrefab, Vector3.zero, Quaternion.identity);
 			gameObject.transform.SetParent(this.questListContainer);
 			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, (float)(-100 - 50 * i));
+			gameObject.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -100 - 50 * i);
 			if (i < questList.Count)
 			{
 				gameObject.GetComponentInChildren<TextMeshProUGUI>().text = questList[i].GetName();
