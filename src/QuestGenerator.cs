@@ -1045,8 +1045,8 @@ public class QuestGenerator
             base.Load(reader, loadedSaveVer);
             name = reader.ReadString();
             currentStep = reader.ReadInt32();
-            int num = reader.ReadInt32();
-            steps = new INTERMEDIATE_STEP[num];           
+            int stepCount = reader.ReadInt32();
+            steps = new INTERMEDIATE_STEP[stepCount];           
             for (int i = 0; i< steps.Length; ++i)
             {
                 var t = (INTERMEDIATE_STEP.STEP_TYPE)reader.ReadInt32();
