@@ -107,15 +107,15 @@ public class Profile {
     {
         if (hasSaveFile())
         {
-            int num = 1;
+            int backupNumber = 1;
             string extension = ".bak";
-            while (File.Exists(SAVE_FILE_PATH + num.ToString() + extension))
+            while (File.Exists(SAVE_FILE_PATH + backupNumber.ToString() + extension))
             {
-                num++;
+                backupNumber++;
             }
 
             // make backup by simply making an identical save file under a diff name
-            File.Copy(SAVE_FILE_PATH, SAVE_FILE_PATH + num.ToString() + extension, true);
+            File.Copy(SAVE_FILE_PATH, SAVE_FILE_PATH + backupNumber.ToString() + extension, true);
 
         }
     }
