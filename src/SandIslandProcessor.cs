@@ -61,6 +61,6 @@ public class SandIslandProcessor : BuildingProcessor, BuildingProcessor.Building
     public void GenerateScoutedItems()
     {
         this.scoutedItemContainer = new ResourceContainer(1);
-        this.scoutedItemContainer.Add("res_sand", (int) UnityEngine.Random.Range(4, 10) + Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GATHERER_SKILL_ID].level, ResourceLoader.GetMaxStackSize("res_sand"));
+        this.scoutedItemContainer.Add("res_sand", UnityEngine.Random.Range(4, 10) + Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GATHERER_SKILL_ID].level, ResourceLoader.GetMaxStackSize("res_sand"));
     }
 }
