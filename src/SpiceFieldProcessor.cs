@@ -58,6 +58,6 @@ public class SpiceFieldProcessor : BuildingProcessor, BuildingProcessor.Building
     public void GenerateScoutedItems()
     {
         this.scoutedItemContainer = new ResourceContainer(1);
-        this.scoutedItemContainer.Add("res_spices", (int) UnityEngine.Random.Range(2, 6) + Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GATHERER_SKILL_ID].level, ResourceLoader.GetMaxStackSize("res_spices"));
+        this.scoutedItemContainer.Add("res_spices", UnityEngine.Random.Range(2, 6) + Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GATHERER_SKILL_ID].level, ResourceLoader.GetMaxStackSize("res_spices"));
     }
 }
