@@ -74,6 +74,6 @@ public class StoneMineProcessor : BuildingProcessor, BuildingProcessor.BuildingI
     public void GenerateScoutedItems()
     {
         this.scoutedItemContainer = new ResourceContainer(1);
-        this.scoutedItemContainer.Add("res_stone", (int) UnityEngine.Random.Range(1,5) + Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GATHERER_SKILL_ID].level, ResourceLoader.GetMaxStackSize("res_stone"));
+        this.scoutedItemContainer.Add("res_stone", UnityEngine.Random.Range(1,5) + Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GATHERER_SKILL_ID].level, ResourceLoader.GetMaxStackSize("res_stone"));
     }
 }
