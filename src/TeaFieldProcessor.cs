@@ -58,6 +58,6 @@ public class TeaFieldProcessor : BuildingProcessor, BuildingProcessor.BuildingIn
     public void GenerateScoutedItems()
     {
         this.scoutedItemContainer = new ResourceContainer(1);
-        this.scoutedItemContainer.Add("res_tea", (int) UnityEngine.Random.Range(4, 10) + Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GATHERER_SKILL_ID].level, ResourceLoader.GetMaxStackSize("res_tea"));
+        this.scoutedItemContainer.Add("res_tea", UnityEngine.Random.Range(4, 10) + Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GATHERER_SKILL_ID].level, ResourceLoader.GetMaxStackSize("res_tea"));
     }
 }
