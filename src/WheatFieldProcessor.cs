@@ -58,6 +58,6 @@ public class WheatFieldProcessor : BuildingProcessor, BuildingProcessor.Building
     public void GenerateScoutedItems()
     {
         this.scoutedItemContainer = new ResourceContainer(1);
-        this.scoutedItemContainer.Add("res_wheat", (int) UnityEngine.Random.Range(5, 12) + Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GATHERER_SKILL_ID].level, ResourceLoader.GetMaxStackSize("res_wheat"));
+        this.scoutedItemContainer.Add("res_wheat", UnityEngine.Random.Range(5, 12) + Profile.getInstance().activeSession.captain.gameSkills.availableSkills[GameSkills.GATHERER_SKILL_ID].level, ResourceLoader.GetMaxStackSize("res_wheat"));
     }
 }
