@@ -377,7 +377,7 @@ public class PriceComparer : MonoBehaviour
 
     public void ScrollGamepad(float scrollDir)
     {
-        float target = scrollableRect.normalizedPosition.y - 0.5f * Time.deltaTime * scrollDir;
+        float target = scrollableRect.normalizedPosition.y - SCROLL_SPEED * Time.deltaTime * scrollDir;
         if (target < 0)
         {
             target = 0;
