@@ -94,7 +94,7 @@ public class ResourceGatheringPoint : MonoBehaviour
     public void StartGathering(ResourceContainer _targetContainer, int _assignedCrew, CrewRenderer _crewRenderer, List<Waypoint> _crewPath,
      string _resourceType, int _gatherAmount, int _amountPerPieceMin, int _amountPerPieceMax, OnDoneCallback _onDoneCb)
     {
-        timeSinceLastCrewSent = 3;
+        timeSinceLastCrewSent = INTERVAL_BETWEEN_CREW_ASSIGNMENTS;
         //cache update information
         resourceType = _resourceType;
         amountPerPieceMax = _amountPerPieceMax;
@@ -114,7 +114,7 @@ public class ResourceGatheringPoint : MonoBehaviour
 
     public void StartGathering(ResourceContainer _targetContainer, ResourceContainer _sourceContainer, int _assignedCrew, CrewRenderer _crewRenderer, List<Waypoint> _crewPath, OnDoneCallback _onDoneCb)
     {
-        timeSinceLastCrewSent = 3;
+        timeSinceLastCrewSent = INTERVAL_BETWEEN_CREW_ASSIGNMENTS;
         //cache update information
         onDoneCb = _onDoneCb;
         targetContainer = _targetContainer;
