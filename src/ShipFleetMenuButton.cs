@@ -41,15 +41,15 @@ public class ShipFleetMenuButton : MonoBehaviour
         LocalMapScene.instance.sceneControls.containerControls.ViewSingleStorage(shippingOffice.availableShipList[id].mainShipContainer,new Vector3(636,-200),TranslationHandler.Translate("ship_storage_alternative"),null);
     }
     public void ShowCaravanRouteHint(){
-        hintMode = 0;
+        hintMode = CARAVAN_HINT;
         EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.errorHintPrefab,plotRouteButton.transform as RectTransform,plotRouteButton.transform.position,TranslationHandler.Translate("navigate_caravan_header"),TranslationHandler.Translate("navigate_caravan_explanation"),true,new Vector2(0.5f,0f),plotRouteButton.transform as RectTransform,new Vector2(0,0.5f),false);
     }
     public void ShowSellHint(){
-        hintMode = 1;
+        hintMode = SELL_HINT;
         EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.errorHintPrefab,sellButton.transform as RectTransform,sellButton.transform.position,TranslationHandler.Translate("sell_ship_header"),TranslationHandler.Translate("sell_ship_explanation"),true,new Vector2(0.5f,0f),sellButton.transform as RectTransform,new Vector2(0,0.5f),false);
     }
     public void ShowStorageHint(){
-        hintMode = 2;
+        hintMode = STORAGE_HINT;
         EffectDirector.activeDirector.ShowHint(EffectDirector.activeDirector.errorHintPrefab,seeStorageButton.transform as RectTransform,seeStorageButton.transform.position,TranslationHandler.Translate("ship_storage_alternative"),TranslationHandler.Translate("ship_storage_explanation"),true,new Vector2(0.5f,0f),seeStorageButton.transform as RectTransform,new Vector2(0,0.5f),false);
     }
     int hintMode = -1;
