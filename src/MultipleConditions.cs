@@ -19,7 +19,7 @@ public class MultipleConditions : Wincondition{
 	public MultipleConditions(int duration) : base(ConditionType.STORY_CAMPAIGN_MULTIPLE, duration, true)
 	{
 		allConditions = new List<Wincondition>();
-		allConditions.Add(new BuildLighthouseWincondition(5,false));
+		allConditions.Add(new BuildLighthouseWincondition(MAX_LIGHTHOUSE_STEP_PROGRESS,false));
 		allConditions.Add(new SupplyInnsCondition(4,false));
 		allConditions.Add(new FeedTheMonsterCondition(800, false));
 		allConditions.Add(new GatherGoldWincondition(15000, true));
