@@ -205,7 +205,7 @@ public class ModeSetupMenu : MonoBehaviour
 				map_s.wincondition = new FeedTheMonsterCondition(possibleConditions[conditionIndex].conditionTypes[lengthIndex].Value, true);
 				break;
 			case Wincondition.ConditionType.BUILD_A_LIGHTHOUSE:
-				map_s.wincondition = new BuildLighthouseWincondition(5, true);
+				map_s.wincondition = new BuildLighthouseWincondition(BuildLighthouseWincondition.MAX_LIGHTHOUSE_STEP_PROGRESS, true);
 				break;
 			case Wincondition.ConditionType.SUPPLY_INNS:
 				map_s.wincondition = new SupplyInnsCondition(possibleConditions[conditionIndex].conditionTypes[lengthIndex].Value, true);
