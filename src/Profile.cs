@@ -347,7 +347,7 @@ public class Profile {
     private bool LoadData(BinaryReader reader)
     {
         loadedSaveVer = reader.ReadInt32();
-        if (loadedSaveVer == 0) {
+        if (loadedSaveVer == Version.BASE) {
             startedFirstGame = true;
         }
         else
@@ -357,7 +357,7 @@ public class Profile {
 
         string language = reader.ReadString();
 
-        if (loadedSaveVer < 2)
+        if (loadedSaveVer < Version.EXTRA_TUTORIAL_SETTINGS_ADDED)
         {
             islandPurchaseTipShown = false;
         }
