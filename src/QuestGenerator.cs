@@ -533,7 +533,7 @@ public class QuestGenerator
             targetTileId = reader.ReadInt32();
             goldReward = reader.ReadInt32();
             expReward = reader.ReadInt32();
-            if (loadedSaveVer < 6)
+            if (loadedSaveVer < Profile.Version.GUILD_TICKETS)
             {
                 ticketReward = 1;
             }
@@ -1072,7 +1072,7 @@ public class QuestGenerator
                         break;
                 }                
             }
-            if (loadedSaveVer < 14)
+            if (loadedSaveVer < Profile.Version.MULTILAYER_QUEST_KEYS)
             {
                 specialIndex = string.Empty;
             }else
