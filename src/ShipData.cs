@@ -87,7 +87,7 @@ public class ShipData{
             float durability = reader.ReadSingle();
             addonSlots[i] = new ShipAddonSlot(addonType, durability);
         }
-        if(saveVer >= 8){
+        if(saveVer >= Profile.Version.CARAVANS){
             if(reader.ReadBoolean()){
                 activeCaravanRoute = new ShipRoute(reader, saveVer);
             }
@@ -98,7 +98,7 @@ public class ShipData{
         else{
             activeCaravanRoute = null;
         }
-        if(saveVer >= 15){
+        if(saveVer >= Profile.Version.FULL_RELEASE){
             waterStored = reader.ReadInt32();
         }
         else{
