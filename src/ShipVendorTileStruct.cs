@@ -17,7 +17,7 @@ public class ShipVendorTileStruct : IslandTileStruct {
 			availableShipList [t] = new ShipData (reader, saveVer);
 		}
 
-        if (saveVer < 15) {
+        if (saveVer < Profile.Version.FULL_RELEASE) {
             abandoned = false;
         }
         else {
