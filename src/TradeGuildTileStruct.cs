@@ -23,7 +23,7 @@ public class TradeGuildTileStruct : IslandTileStruct {
     public override void Load(BinaryReader reader, int saveVer)
     {
         base.Load(reader, saveVer);
-        if (saveVer >= 15)
+        if (saveVer >= Profile.Version.FULL_RELEASE)
         {
             hasMailbox = reader.ReadBoolean();
         }
