@@ -163,7 +163,7 @@ public class TradePostTileStruct : IslandTileStruct
         incomeTax = reader.ReadInt32();
         discountLevel = reader.ReadInt32();
         tradeMoneySpent = reader.ReadInt32();
-        if (saveVer < 15)
+        if (saveVer < Profile.Version.FULL_RELEASE)
         {
             abandoned = false;
         }
