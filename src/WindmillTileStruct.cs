@@ -15,7 +15,7 @@ public class WindmillTileStruct : IslandTileStruct
 	{
 		base.Load(reader, saveVer);
 		flourProductionTurnedOn = reader.ReadBoolean();
-		if (saveVer < 10)
+		if (saveVer < Profile.Version.NEW_SETTINGS)
 		{
 			dyeProductionTurnedOn = true;
 		}
