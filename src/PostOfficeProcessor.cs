@@ -55,7 +55,7 @@ public class PostOfficeProcessor : BuildingProcessor, BuildingProcessor.Building
             optionList.options.Add(new BuildingOption(BuildingOption.ICON_TYPE.QUEST, TranslationHandler.Translate("quest_16_name_menu"), new BuildingOption.Callback(ArticleQuest), new BuildingOption.HoverCallback(ArticleQuestExplain)));
         }
         //check for letter quest
-        if (((int)activeSession.tutorialStep) >= 13 && !activeSession.HasQuest(tile.islandId, tile.tileId) && activeSession.CanAddQuest())
+        if (((int)activeSession.tutorialStep) >= (int)GameSession.TUTORIAL_STEP.TUTORIAL_OVER_COMPLETELY && !activeSession.HasQuest(tile.islandId, tile.tileId) && activeSession.CanAddQuest())
         {
             if(letterQuest == null)
             {
@@ -216,7 +216,7 @@ public class PostOfficeProcessor : BuildingProcessor, BuildingProcessor.Building
     public static bool MailQuestAvailable(Profile profile)
     {
         return (profile.activeSession.isCampaign() &&  //it's a campaign
-            ((int)profile.activeSession.tutorialStep) >= 13 &&   //the letter quest is over
+            ((int)profile.activeSession.tutorialStep) >= (int)GameSession.TUTORIAL_STEP.TUTORIAL_OVER_COMPLETELY &&   //the letter quest is over
             profile.activeSession.CanAddQuest() &&                //and the quest board has room
             profile.activeSession.hasFlag("6") &&               //and the lighthouse delivery quest is over
             profile.activeSession.GetQuest("mbx") == null &&  //the mailbox quest isn't in progress
