@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>The island view at the map's special buildings (goals and puzzles, jobs 20–22), loaded by the start's builder.</summary>
+/// <summary>The island view at the map's special buildings (goals and puzzles), loaded by the start's builder.</summary>
 public abstract class PuzzleIslandTest : IslandTest
 {
 	/// <summary>The ship at the first island holding the building; returns its tile.</summary>

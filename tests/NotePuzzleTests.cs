@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 using static LocalMapScene;
 
-public class Job22NotePuzzleTests : PuzzleIslandTest
+public class NotePuzzleTests : PuzzleIslandTest
 {
 	private static int[] Notes(NOTE_SEQUENCE_TYPE type) => GetNoteSequence(type);
 

@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using System.Reflection;
 using Xunit;
 
-public class Job21CarrotSongTests : PuzzleIslandTest
+public class CarrotSongTests : PuzzleIslandTest
 {
 	private readonly IslandTileStruct carrot;
 	private readonly FactionRelationship.Faction faction;
 
-	public Job21CarrotSongTests()
+	public CarrotSongTests()
 	{
 		Session.flagList.Add("12");
 		carrot = At("coldwild_carrot");

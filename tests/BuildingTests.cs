@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static IslandMapStruct;
 
-public class Job09BuildingTests : IslandTest
+public class BuildingTests : IslandTest
 {
 	private static BuildTileButton Building(string key) => ResourceGatheringSceneControls.instance.buildTileMenu.buildingMenu.rows.SelectMany(r => r.buttons).Select(b => b.GetComponent<BuildTileButton>()).FirstOrDefault(b => b != null && b.building_key == key);
 

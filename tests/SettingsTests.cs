@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class Job26SettingsTests : GameTest
+public class SettingsTests : GameTest
 {
 	[Fact]
 	public void Settings_changed_in_the_menus_are_saved_on_closing_and_applied_at_the_next_start()

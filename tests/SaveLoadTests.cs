@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class Job25SaveLoadTests : GameTest
+public class SaveLoadTests : GameTest
 {
 	[Fact]
 	public void A_played_session_comes_back_whole_after_a_restart()

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-public class Job17InnTests : IslandTest
+public class InnTests : IslandTest
 {
 	private InnTileStruct inn;
 

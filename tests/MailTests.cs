@@ -1,6 +1,6 @@
 using Xunit;
 
-public class Job13MailTests : IslandTest
+public class MailTests : IslandTest
 {
 	[Fact]
 	public void Mail_received_on_docking_is_read_at_the_post_office_once_and_sets_its_flag()

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Wincondition;
 
-public class Job20ObjectivesTests : PuzzleIslandTest
+public class ObjectivesTests : PuzzleIslandTest
 {
 	private static ObjectiveInfoDisplay Display => Scene.sceneControls.mainCanvas.GetComponentInChildren<ObjectiveInfoDisplay>(true);
 

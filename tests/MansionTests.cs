@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static IslandMapStruct;
 
-public class Job24MansionTests : IslandTest
+public class MansionTests : IslandTest
 {
 	// the generated map's mansion island (the player's unless said otherwise); the scene's tile catalogue starts with a 2×2 wall for 100 gold and 2 bricks
 	private static MansionTileStruct Mansion(bool owned = true) => (MansionTileStruct)Dock(IslandType.Mansion, owned).tiles[0];

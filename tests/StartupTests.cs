@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class Job01StartupTests : GameTest
+public class StartupTests : GameTest
 {
 	[Fact]
 	public void The_first_start_asks_the_language_the_main_menu_asks_it_again_on_demand_and_a_saved_language_is_not_asked()

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class Job04SailingTests : GameTest
+public class SailingTests : GameTest
 {
 	/// <summary>The world map of the loaded NavigationScene.</summary>
 	internal static MapWindow Map => Object.FindObjectOfType<MapWindow>();

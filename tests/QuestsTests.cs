@@ -3,7 +3,7 @@ using Xunit;
 using static IslandMapStruct;
 using static ResourceHolder;
 
-public class Job12QuestsTests : IslandTest
+public class QuestsTests : IslandTest
 {
 	/// <summary>The ship at the first island with the building (not the player's), the island view open, the building tapped.</summary>
 	private IslandTileStruct Visit(string building, int biome = -1)

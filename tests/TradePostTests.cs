@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Job06TradePostTests : IslandTest
+public class TradePostTests : IslandTest
 {
 	private TradePostTileStruct post;
 

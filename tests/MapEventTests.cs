@@ -2,14 +2,14 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Job05MapEventTests : GameTest
+public class MapEventTests : GameTest
 {
 	static Vector2 At(Component c) => (c.transform as RectTransform).anchoredPosition;
 
 	/// <summary>Sails by the held direction keys, one axis after the other, until the ship is at the point.</summary>
 	void SailTo(Vector2 target)
 	{
-		MapWindow map = Job04SailingTests.Map;
+		MapWindow map = SailingTests.Map;
 		for (int i = 0; i < 8 && Vector2.Distance(At(map.shipImage), target) > 3; i++)
 		{
 			Vector2 d = target - At(map.shipImage);
@@ -22,12 +22,12 @@ public class Job05MapEventTests : GameTest
 	[Fact]
 	public void A_storm_spawned_near_the_ship_slows_it_and_held_confirm_gathers_a_battery_each_half_second_wearing_the_lightning_catcher_until_spent()
 	{
-		Job04SailingTests.NewGame(53);
+		SailingTests.NewGame(53);
 		ShipData ship = Session.getPlayerShip();
 		ship.InstallAddon(0, ShipData.SHIP_ADDON.LIGHTNING_CATCHER);
 		ship.mapPosition = new Vector2(600, 600);
 		Load("NavigationScene");
-		MapWindow map = Job04SailingTests.Map;
+		MapWindow map = SailingTests.Map;
 		PlayUntil(() => Object.FindObjectOfType<StormEvent>() != null, 8 * 60);
 		StormEvent storm = Object.FindObjectOfType<StormEvent>();
 		Assert.InRange(Vector2.Distance(At(map.shipImage), At(storm)), 150, 400);
@@ -49,14 +49,14 @@ public class Job05MapEventTests : GameTest
 	[Fact]
 	public void Scrap_repairs_the_most_damaged_module_and_crates_refuse_when_nothing_needs_repair_or_the_hold_is_full()
 	{
-		Job04SailingTests.NewGame(71);
+		SailingTests.NewGame(71);
 		ShipData ship = Session.getPlayerShip();
 		ship.addonSlots[0] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.AXES, 0.5f);
 		ship.addonSlots[1] = new ShipData.ShipAddonSlot(ShipData.SHIP_ADDON.BASKETS, 0.8f);
 		ship.mapPosition = new Vector2(600, 600);
 		ship.TotalRefill();
 		Load("NavigationScene");
-		MapWindow map = Job04SailingTests.Map;
+		MapWindow map = SailingTests.Map;
 		PlayUntil(() => Object.FindObjectOfType<ResourceGatherEvent>() != null, 8 * 60);
 		ResourceGatherEvent scrap = Object.FindObjectOfType<ResourceGatherEvent>();
 		Assert.Equal("res_scrap", scrap.res_key);

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-public class Job18FactionsTests : IslandTest
+public class FactionsTests : IslandTest
 {
 	[Fact]
 	public void Factions_are_found_from_their_tiles_rank_up_with_reputation_and_survive_a_save()

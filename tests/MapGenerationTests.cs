@@ -3,12 +3,12 @@ using System.Linq;
 using Xunit;
 using Type = IslandMapStruct.IslandType;
 
-public class Job03MapGenerationTests : GameTest
+public class MapGenerationTests : GameTest
 {
 	[Fact]
 	public void A_campaign_map_gets_zones_special_islands_towns_and_factions_with_tiles_the_game_knows_and_a_sandbox_only_what_it_needs()
 	{
-		Job04SailingTests.NewGame(3);
+		SailingTests.NewGame(3);
 		GameMap sandbox = Session.currentMap;
 		Assert.DoesNotContain(sandbox.islands, i => i.islandType == Type.Wisemen || i.islandType == Type.HiddenTreasure || i.islandType == Type.HugeFish || i.islandType == Type.Botanical || i.islandType == Type.Shipwreck);
 		Assert.Equal(2, sandbox.getAllBuildingsOfType("coldwild_inn").Count);

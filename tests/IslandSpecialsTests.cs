@@ -3,7 +3,7 @@ using Xunit;
 using static IslandMapStruct;
 using static ShipData;
 
-public class Job23IslandSpecialsTests : IslandTest
+public class IslandSpecialsTests : IslandTest
 {
 	[Fact]
 	public void The_shipwreck_chicken_is_raised_fed_and_lays_golden_eggs()

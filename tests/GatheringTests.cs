@@ -3,7 +3,7 @@ using Xunit;
 using static IslandMapStruct;
 using static ShipData;
 
-public class Job11GatheringTests : IslandTest
+public class GatheringTests : IslandTest
 {
 	/// <summary>Plays until the crew is back from gathering (the ship may leave again).</summary>
 	private void Gather()

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class Job14ShipsTests : IslandTest
+public class ShipsTests : IslandTest
 {
 	/// <summary>The ship at the first shipwright of the first biome that works and is not the capital's, the island view open.</summary>
 	private ShipVendorTileStruct OpenShipShop()

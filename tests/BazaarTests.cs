@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static IslandMapStruct;
 
-public class Job07BazaarTests : IslandTest
+public class BazaarTests : IslandTest
 {
 	private MarketTileStruct market;
 	private Market Stall => Scene.islandRenderer.islandList[market.tileId].GetComponent<Market>();

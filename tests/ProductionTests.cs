@@ -3,7 +3,7 @@ using Xunit;
 using static IslandMapStruct;
 using static ShipData;
 
-public class Job10ProductionTests : IslandTest
+public class ProductionTests : IslandTest
 {
 	private static ResourceContainer Storage(IslandMapStruct island) => island.tiles.OfType<StorageTileStruct>().First().inventory;
 

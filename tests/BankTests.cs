@@ -2,7 +2,7 @@ using System;
 using Xunit;
 using static IslandMapStruct;
 
-public class Job16BankTests : IslandTest
+public class BankTests : IslandTest
 {
 	private BankTileStruct bank;
 

@@ -4,7 +4,7 @@ using Xunit;
 using static GameSession.TUTORIAL_STEP;
 
 /// <summary>The first campaign's tutorial as the island view runs it: the uncle's dialogs (closed by keys) and the buildings each step opens.</summary>
-public class Job28TutorialTests : IslandTest
+public class TutorialTests : IslandTest
 {
 	static IslandMapStruct Capital => Session.currentMap.capitalIsland;
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Point = ShipRoute.PointType;
 
-public class Job15CaravanTests : IslandTest
+public class CaravanTests : IslandTest
 {
 	static ResourceContainer Goods(string key, int amount)
 	{
@@ -87,7 +87,7 @@ public class Job15CaravanTests : IslandTest
 		Assert.Equal(1, ((ShipRoute.TradeRoutePoint)caravan.activeCaravanRoute.routePoints[0]).resourcesInvolved.CountAmount(good));
 		Assert.Equal("NavigationScene", Engine.activeScene);
 
-		MapWindow window = Job04SailingTests.Map;
+		MapWindow window = SailingTests.Map;
 		Assert.Equal(0, window.CountUnusedCaravans());
 		FastForwardUntil(() => caravan.activeCaravanRoute.currentPointTarget == 1);
 		Assert.Equal(gold - stock * price, Gold);

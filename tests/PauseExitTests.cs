@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Job27PauseExitTests : IslandTest
+public class PauseExitTests : IslandTest
 {
 	[Fact]
 	public void Pausing_stops_time_until_continued_the_settings_lead_back_to_it_and_quitting_returns_to_the_main_menu_with_time_running()

@@ -3,7 +3,7 @@ using Xunit;
 using static IslandMapStruct;
 using static QuestGenerator;
 
-public class Job08IslandPurchaseTests : IslandTest
+public class IslandPurchaseTests : IslandTest
 {
 	[Fact]
 	public void Buying_the_island_spends_its_price_makes_it_the_players_and_advances_the_island_purchase_quest()

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Job19CaptainSkillsTests : IslandTest
+public class CaptainSkillsTests : IslandTest
 {
 	private static CharacterSkillWindow Window => ResourceGatheringSceneControls.instance.characterPerkWindow;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class Job02NewGameTests : GameTest
+public class NewGameTests : GameTest
 {
 	[Fact]
 	public void The_first_play_starts_a_ten_by_ten_campaign_in_the_first_slot_and_loads_the_island()

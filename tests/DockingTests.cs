@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 using static IslandMapStruct;
 
-public class Job04DockingTests : IslandTest
+public class DockingTests : IslandTest
 {
 	[Fact]
 	public void Docking_discovers_the_towns_trade_post_and_the_autocharger_refuels_at_its_fuel_depot()
