@@ -283,27 +283,21 @@ public class MapWindow : MonoBehaviour, MenuManager.Menu, ObserverEngine.Observe
 		     i < profile.activeSession.currentMap.islands.Count;
 		     i++) {
 
-            if(profile.activeSession.currentMap.islands[i].islandType == IslandMapStruct.IslandType.HiddenTreasure
-               && (!profile.activeSession.hasFlag("G1") || !profile.activeSession.hasFlag("G2") || !profile.activeSession.hasFlag("G3")))
-            {
-                //keep a hidden placeholder so list indices match map island indices
-                GameObject hiddenMapPoint = ColdwildPoolManager.Create(mapPoint);
-                hiddenMapPoint.transform.SetParent(mapPointContainer.transform);
-                (hiddenMapPoint.transform as RectTransform).anchoredPosition =
-                    new Vector2(
-                        profile.activeSession.currentMap.islands[i].mapPos.x,
-                        profile.activeSession.currentMap.islands[i].mapPos.y);
-                hiddenMapPoint.transform.localScale = Vector3.zero;
-                islands.Add(hiddenMapPoint);
-                continue;
-            }
-
 			GameObject newMapPoint = ColdwildPoolManager.Create(mapPoint);
 			newMapPoint.transform.SetParent(mapPointContainer.transform);
 			(newMapPoint.transform as RectTransform).anchoredPosition =
 				new Vector2(
 					profile.activeSession.currentMap.islands[i].mapPos.x,
 					profile.activeSession.currentMap.islands[i].mapPos.y);
+            if(profile.activeSession.currentMap.islands[i].islandType == IslandMapStruct.IslandType.HiddenTreasure
+               && (!profile.activeSession.hasFlag("G1") || !profile.activeSession.hasFlag("G2") || !profile.activeSession.hasFlag("G3")))
+            {
+                //keep the hidden island's point, inactive, so list indices match map island indices
+                newMapPoint.SetActive(false);
+                islands.Add(newMapPoint);
+                continue;
+            }
+
 			newMapPoint.GetComponent<MapIcon>()
 				.Init(
 					i, profile.activeSession.currentMap.islands[i].name,
