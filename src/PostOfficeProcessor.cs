@@ -126,7 +126,6 @@ public class PostOfficeProcessor : BuildingProcessor, BuildingProcessor.Building
                         if (islandFound)
                         {
                             Debug.LogWarning("ISLAND WITH NECESSARY CRITERIA NOT FOUND");
-                            islandId = tile.islandId;
                             List<IslandMapStruct> postIslands = guildIslands.FindAll(g => g.islandId != tile.islandId && p.activeSession.currentMap.islands[g.islandId].HasTile("coldwild_tradepost"));
                             if (postIslands.Count == 0) return;
                             int randomIndex = UnityEngine.Random.Range(0, postIslands.Count);
